@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace DrariFen
+{
+public class CameraDeviceOrientation : MonoBehaviour
+{
+}
+}

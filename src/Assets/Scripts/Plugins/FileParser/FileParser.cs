@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DrariFen
+{
+    [ExecuteInEditMode]
+    public class FileParser
+    {
+    }
+}

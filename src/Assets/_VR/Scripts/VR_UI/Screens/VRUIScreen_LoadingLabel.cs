@@ -1,0 +1,12 @@
+using UnityEngine;
+using TMPro;
+
+namespace DrariFen.VR.UI.Screens {
+
+	public class VRUIScreen_LoadingLabel : VRUIScreen {
+
+		
+
+	}
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace DrariFen.SSS3.UI.Screens.Components.Popup {
+	public class ContentLoading : PopupContent {
+
+	}
+}

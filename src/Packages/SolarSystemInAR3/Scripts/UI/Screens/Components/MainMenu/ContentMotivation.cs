@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DrariFen.SSS3.UI.Screens.Components.MainMenu
+{
+    public class ContentMotivation : MonoBehaviour
+    {
+
+    }
+}

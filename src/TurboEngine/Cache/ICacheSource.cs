@@ -1,0 +1,9 @@
+namespace TurboEngine
+{
+    public interface ICacheSource<T>
+    {
+        void LoadItem(CacheItem<T> item);
+
+        void UnloadItem(CacheItem<T> item);
+    }
+}

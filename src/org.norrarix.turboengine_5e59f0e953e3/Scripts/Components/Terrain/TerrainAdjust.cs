@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DrariFen
+{
+    [RequireComponent(typeof(Terrain))]
+    public class TerrainAdjust : MonoBehaviour
+    {
+    }
+}
