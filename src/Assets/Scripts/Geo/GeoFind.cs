@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+using com.kleberswf.lib.core;
+
+// Finds where the user is. No location service is reached: the country comes from the system's region settings.
+public class GeoFind : Singleton<GeoFind>
+{
+	public enum Status { None, Finding, Found, Error }
+
+	public Status status = Status.None;
+	public string countryCodeBase = "";
+	public string country = "";
+	public string city = "";
+	public float lat;
+	public float lon;
+
+	public Action onValuesChange;
+
+	public void Find()
+	{
+		if (status == Status.Found || status == Status.Finding) return;
+		FindNew();
+	}
+
+	public void FindNew()
+	{
+		status = Status.Finding;
+		try
+		{
+			// the invariant culture names no country
+			RegionInfo region = new RegionInfo(CultureInfo.CurrentCulture.Name);
+			countryCodeBase = region.TwoLetterISORegionName;
+			country = region.EnglishName;
+			status = Status.Found;
+		}
+		catch (ArgumentException)
+		{
+			status = Status.Error;
+		}
+		if (status == Status.Error) countryCodeBase = "";
+		if (onValuesChange != null) onValuesChange();
+	}
+}

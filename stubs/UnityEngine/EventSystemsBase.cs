@@ -1,0 +1,20 @@
+// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, the base of UI components (the event system itself is another stand-in).
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() => isActiveAndEnabled;
+        public bool IsDestroyed() => this == null;
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnBeforeTransformParentChanged() { }
+        protected virtual void OnTransformParentChanged() { }
+        protected virtual void OnDidApplyAnimationProperties() { }
+        protected virtual void OnCanvasGroupChanged() { }
+        protected virtual void OnCanvasHierarchyChanged() { }
+    }
+}

@@ -1,0 +1,315 @@
+// Stand-in for Unity's UnityEngine: Transform and RectTransform hierarchy with local and world space.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space { World = 0, Self = 1 }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform m_Parent;
+        internal readonly List<Transform> m_Children = new List<Transform>();
+        internal Vector3 m_LocalPosition = Vector3.zero;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Vector3 m_LocalScale = Vector3.one;
+
+        public bool hasChanged { get; set; } = true;
+
+        protected internal Transform() { }
+
+        // Replaces this transform by another (RectTransform) on the same GameObject, keeping the hierarchy.
+        internal Transform ReplaceWith(Transform t)
+        {
+            var go = m_GameObject;
+            t.m_GameObject = go;
+            t.m_Parent = m_Parent;
+            t.m_LocalPosition = m_LocalPosition; t.m_LocalRotation = m_LocalRotation; t.m_LocalScale = m_LocalScale;
+            t.m_Children.AddRange(m_Children);
+            foreach (var c in m_Children) c.m_Parent = t;
+            if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(this)] = t;
+            go.m_Components[go.m_Components.IndexOf(this)] = t;
+            go.m_Transform = t;
+            m_Children.Clear();
+            m_Parent = null;
+            m_Destroyed = true;
+            return t;
+        }
+
+        // ---- hierarchy ----
+        public Transform parent
+        {
+            get => m_Parent;
+            set => SetParent(value, true);
+        }
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (ReferenceEquals(p, m_Parent)) return;
+            for (Transform t = p; t != null; t = t.m_Parent)
+                if (ReferenceEquals(t, this)) { Debug.LogError("Cannot make a transform a child of itself."); return; }
+            bool wasActive = m_GameObject.activeInHierarchy;
+            Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
+            if (m_Parent != null) m_Parent.m_Children.Remove(this);
+            m_Parent = p;
+            if (p != null) p.m_Children.Add(this);
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                if (p == null) m_LocalScale = scale;
+                else
+                {
+                    Vector3 ps = p.lossyScale;
+                    m_LocalScale = new Vector3(ps.x != 0f ? scale.x / ps.x : 0f, ps.y != 0f ? scale.y / ps.y : 0f, ps.z != 0f ? scale.z / ps.z : 0f);
+                }
+            }
+            hasChanged = true;
+            bool isActive = m_GameObject.activeInHierarchy;
+            if (wasActive != isActive && !m_GameObject.m_IsAsset)
+            {
+                if (isActive) Lifecycle.Activate(m_GameObject); else Lifecycle.Deactivate(m_GameObject);
+            }
+        }
+
+        public Transform root
+        {
+            get
+            {
+                Transform t = this;
+                while (t.m_Parent != null) t = t.m_Parent;
+                return t;
+            }
+        }
+        public int childCount => m_Children.Count;
+        public Transform GetChild(int index) => m_Children[index];
+        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
+
+        public Transform Find(string n)
+        {
+            if (n == null) return null;
+            Transform cur = this;
+            foreach (var part in n.Split('/'))
+            {
+                if (part.Length == 0) continue;
+                Transform next = null;
+                foreach (var c in cur.m_Children)
+                    if (c.m_GameObject.name == part) { next = c; break; }
+                if (next == null) return null;
+                cur = next;
+            }
+            return cur;
+        }
+        [Obsolete] public Transform FindChild(string n) => Find(n);
+
+        public bool IsChildOf(Transform p)
+        {
+            for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true;
+            return false;
+        }
+        public void DetachChildren()
+        {
+            foreach (var c in m_Children.ToArray()) c.SetParent(null, true);
+        }
+        public int GetSiblingIndex() => m_Parent != null ? m_Parent.m_Children.IndexOf(this) : SiblingsOfRoot().IndexOf(m_GameObject);
+        public void SetSiblingIndex(int index)
+        {
+            if (m_Parent == null) return;
+            var list = m_Parent.m_Children;
+            list.Remove(this);
+            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+        }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        private static List<GameObject> SiblingsOfRoot() => GameObject.s_All.FindAll(g => g.m_Transform.m_Parent == null);
+
+        // ---- local ----
+        public Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; hasChanged = true; } }
+        public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = Quaternion.Normalize(value); hasChanged = true; } }
+        public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
+        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+
+        // ---- world ----
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Matrix4x4 m = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+                return m_Parent != null ? m_Parent.localToWorldMatrix * m : m;
+            }
+        }
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
+        public Vector3 position
+        {
+            get => m_Parent != null ? m_Parent.localToWorldMatrix.MultiplyPoint3x4(m_LocalPosition) : m_LocalPosition;
+            set { m_LocalPosition = m_Parent != null ? m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value) : value; hasChanged = true; }
+        }
+        public Quaternion rotation
+        {
+            get => m_Parent != null ? m_Parent.rotation * m_LocalRotation : m_LocalRotation;
+            set { m_LocalRotation = Quaternion.Normalize(m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * value : value); hasChanged = true; }
+        }
+        public Vector3 lossyScale
+        {
+            get
+            {
+                if (m_Parent == null) return m_LocalScale;
+                return Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
+            }
+        }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
+        public void GetPositionAndRotation(out Vector3 position, out Quaternion rotation) { position = this.position; rotation = this.rotation; }
+        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { this.localPosition = localPosition; this.localRotation = localRotation; }
+
+        // ---- conversions ----
+        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
+        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+        public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
+        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
+        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
+        public Vector3 TransformVector(float x, float y, float z) => TransformVector(new Vector3(x, y, z));
+        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
+
+        // ---- motion ----
+        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            if (relativeTo == Space.World) position += translation;
+            else position += TransformDirection(translation);
+        }
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
+        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
+        public void Translate(Vector3 translation, Transform relativeTo)
+        {
+            if (relativeTo != null) position += relativeTo.TransformDirection(translation);
+            else position += translation;
+        }
+
+        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
+        public void Rotate(Vector3 eulers, Space relativeTo)
+        {
+            Quaternion q = Quaternion.Euler(eulers);
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 dir = worldPosition - position;
+            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
+        }
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
+        public enum Axis { Horizontal = 0, Vertical = 1 }
+
+        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+        private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        private Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
+        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
+        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        public Vector2 anchoredPosition
+        {
+            get => new Vector2(m_LocalPosition.x, m_LocalPosition.y);
+            set => localPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
+        }
+        public Vector3 anchoredPosition3D
+        {
+            get => m_LocalPosition;
+            set => localPosition = value;
+        }
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                m_SizeDelta -= offset;
+                anchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
+            }
+        }
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
+            set
+            {
+                Vector2 offset = value - offsetMax;
+                m_SizeDelta += offset;
+                anchoredPosition += Vector2.Scale(offset, m_Pivot);
+            }
+        }
+
+        private Vector2 ParentSize()
+        {
+            if (m_Parent is RectTransform prt) return prt.rect.size;
+            return new Vector2(Screen.width, Screen.height);
+        }
+
+        public Rect rect
+        {
+            get
+            {
+                Vector2 ps = ParentSize();
+                Vector2 size = m_SizeDelta + Vector2.Scale(m_AnchorMax - m_AnchorMin, ps);
+                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            Vector2 ps = ParentSize();
+            int i = (int)axis;
+            var sd = m_SizeDelta;
+            sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            m_SizeDelta = sd;
+        }
+
+        public void GetWorldCorners(Vector3[] fourCornersArray) => GetCorners(fourCornersArray, true);
+        public void GetLocalCorners(Vector3[] fourCornersArray) => GetCorners(fourCornersArray, false);
+        private void GetCorners(Vector3[] c, bool world)
+        {
+            if (c == null || c.Length < 4) return;
+            Rect r = rect;
+            c[0] = new Vector3(r.xMin, r.yMin, 0f);
+            c[1] = new Vector3(r.xMin, r.yMax, 0f);
+            c[2] = new Vector3(r.xMax, r.yMax, 0f);
+            c[3] = new Vector3(r.xMax, r.yMin, 0f);
+            if (world) for (int i = 0; i < 4; i++) c[i] = TransformPoint(c[i]);
+        }
+    }
+}
