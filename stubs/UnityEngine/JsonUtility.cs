@@ -198,7 +198,9 @@ namespace UnityEngine
                 return list;
             }
             if (e.ValueKind != JsonValueKind.Object) return current;
-            object obj = current ?? Activator.CreateInstance(type, true);
+            // as Unity, a class without a parameterless constructor is made without running one
+            object obj = current ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             ReadInto(e, ref obj, type);
             return obj;
         }

@@ -16,9 +16,10 @@ public class GeoFind : Singleton<GeoFind>
 
 	public Action onValuesChange;
 
+	// a find that was done stays until FindNew asks again
 	public void Find()
 	{
-		if (status == Status.Found || status == Status.Finding) return;
+		if (status != Status.None) return;
 		FindNew();
 	}
 

@@ -1,7 +1,7 @@
 namespace DrariFen.Stars
 {
 	// The 88 constellations in the order of sss3_constellation_names: abbreviation and Latin genitive.
-	public static class Constellation
+	public class Constellation
 	{
 		public static readonly string[] Abrs;
 		public static readonly string[] NamesLatinGenitive;
