@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
+    public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
     public enum GraphicsDeviceType { OpenGL2 = 0, Direct3D9 = 1, Direct3D11 = 2, Null = 4, OpenGLES2 = 8, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, Vulkan = 21 }
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
     public enum ReflectionProbeMode { Baked = 0, Realtime = 1, Custom = 2 }
@@ -247,6 +248,10 @@ namespace UnityEngine
         {
             for (int i = 0; i < Math.Min(colors.Length, m_Pixels.Length); i++) m_Pixels[i] = colors[i];
         }
+        // mip levels above 0 are kept as they are set
+        private readonly Dictionary<int, Color32[]> m_Mips = new Dictionary<int, Color32[]>();
+        public Color32[] GetPixels32(int miplevel) => miplevel == 0 ? GetPixels32() : m_Mips.TryGetValue(miplevel, out var m) ? (Color32[])m.Clone() : new Color32[Math.Max(1, width >> miplevel) * Math.Max(1, height >> miplevel)];
+        public void SetPixels32(Color32[] colors, int miplevel) { if (miplevel == 0) SetPixels32(colors); else m_Mips[miplevel] = (Color32[])colors.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
@@ -325,6 +330,7 @@ namespace UnityEngine
         public int antiAliasing { get; set; } = 1;
         public bool isCubemap { get; set; }
         public int volumeDepth { get; set; } = 1;
+        public UnityEngine.Rendering.TextureDimension dimension { get; set; } = UnityEngine.Rendering.TextureDimension.Tex2D;
         private bool m_Created;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
