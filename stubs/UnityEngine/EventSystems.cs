@@ -1,6 +1,7 @@
-// Stand-in for Unity's UnityEngine.EventSystems: pointer events sent to the handlers on a target object.
+// Stand-in for Unity's UnityEngine.EventSystems: pointer events sent to the handlers on a target object, and RaycastAll.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -45,6 +46,18 @@ namespace UnityEngine.EventSystems
 		void OnDisable() { if (current == this) current = null; }
 
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+
+		// the hits of every enabled raycaster, front first (higher depth, then nearer)
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+		{
+			raycastResults.Clear();
+			BaseRaycaster.s_Enabled.RemoveAll(r => r == null);
+			foreach (BaseRaycaster raycaster in BaseRaycaster.s_Enabled.ToArray())
+				if (raycaster.isActiveAndEnabled) raycaster.Raycast(eventData, raycastResults);
+			RaycastResult[] sorted = raycastResults.OrderByDescending(r => r.depth).ThenBy(r => r.distance).ToArray();
+			raycastResults.Clear();
+			raycastResults.AddRange(sorted);
+		}
 	}
 
 	public static class ExecuteEvents

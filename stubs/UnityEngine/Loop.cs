@@ -58,6 +58,7 @@ namespace UnityEngine
         public static event Action PreLateUpdate;
         public static event Action PostLateUpdate;
         public static event Action EndOfFrame;
+        public static event Action AfterReset; // stand-ins clear their own state (live tweens)
 
         internal static void Register(MonoBehaviour mb) => s_Behaviours.Add(mb);
 
@@ -139,6 +140,7 @@ namespace UnityEngine
             Resources.ResetCache();
             PlayerPrefs.ResetCache();
             Application.ResetState();
+            AfterReset?.Invoke();
         }
 
         private static int OrderOf(Type t)
