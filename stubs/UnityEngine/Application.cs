@@ -168,14 +168,7 @@ namespace UnityEngine
                 string p = Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH");
                 if (!string.IsNullOrEmpty(p)) return p;
                 string root = RepoRoot;
-                if (root != null)
-                {
-                    string beside = Path.Combine(root, "StreamingAssets");
-                    if (Directory.Exists(beside)) return beside;
-                    string parent = Path.GetDirectoryName(root);
-                    if (parent != null && Directory.Exists(Path.Combine(parent, "StreamingAssets"))) return Path.Combine(parent, "StreamingAssets");
-                }
-                return Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+                return root != null ? Path.Combine(root, "src", "Assets", "StreamingAssets") : Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
             }
         }
 

@@ -50,5 +50,7 @@ namespace DrariFen
         }
 
         public event Action onChange;
+
+        public event Action change { add { onChange += value; } remove { onChange -= value; } }
     }
 }

@@ -1,0 +1,7 @@
+// BundleLoader.BundleSource under its short name, so that BundleSource.Source names the same sources.
+public class BundleSource : BundleLoader.BundleSource
+{
+    public BundleSource(string _filePath, long _fileSizeBytes = 0, Source _source = Source.Default, int _version = 1) : base(_filePath, _fileSizeBytes, _source, _version)
+    {
+    }
+}
