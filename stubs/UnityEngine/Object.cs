@@ -207,7 +207,7 @@ namespace UnityEngine
                 return null;
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+                    if (rt != null && !rt.IsAssignableFrom(componentType) && GetComponent(rt) == null) AddComponent(rt); // the component itself may be what it requires
 
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
