@@ -1,0 +1,42 @@
+// Stand-in for Unity's UI module (UnityEngine namespace): Canvas and CanvasGroup keep their settings; nothing is drawn.
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+	public sealed class Canvas : Behaviour
+	{
+		public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
+		public Camera worldCamera;
+		public float planeDistance = 100f;
+		public float scaleFactor = 1f;
+		public float referencePixelsPerUnit = 100f;
+		public int sortingOrder;
+		public bool overrideSorting;
+		public bool pixelPerfect;
+		public string sortingLayerName = "Default";
+		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+		public Canvas rootCanvas { get { Canvas root = this; for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; } return root; } }
+		public static void ForceUpdateCanvases() { }
+	}
+
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha = 1f;
+		public bool interactable = true;
+		public bool blocksRaycasts = true;
+		public bool ignoreParentGroups;
+
+		// whether the groups from t up let their objects be used, as Unity's UI asks them
+		internal static bool Allows(Transform t, System.Func<CanvasGroup, bool> allows)
+		{
+			for (; t != null; t = t.parent)
+				foreach (var g in t.GetComponents<CanvasGroup>())
+				{
+					if (!g.enabled) continue;
+					if (!allows(g)) return false;
+					if (g.ignoreParentGroups) return true;
+				}
+			return true;
+		}
+	}
+}
