@@ -194,8 +194,6 @@ namespace UnityEngine
         private MaterialPropertyBlock m_Block;
     }
 
-    public enum ReflectionProbeUsage { Off = 0, BlendProbes = 1, BlendProbesAndSkybox = 2, Simple = 3 }
-    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
 
     public sealed class MaterialPropertyBlock
     {

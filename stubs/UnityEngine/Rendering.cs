@@ -164,7 +164,7 @@ namespace UnityEngine
         public TextureWrapMode wrapModeV { get => wrapMode; set => wrapMode = value; }
         public int anisoLevel { get; set; } = 1;
         public float mipMapBias { get; set; }
-        public int mipmapCount => 1;
+        public virtual int mipmapCount => 1;
         public Vector2 texelSize => new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f);
         public static AnisotropicFiltering anisotropicFiltering { get; set; }
         public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
@@ -188,7 +188,7 @@ namespace UnityEngine
         }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Resize(width, height); format = textureFormat; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Resize(width, height); format = textureFormat; m_MipChain = mipChain; }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
 
         public bool Resize(int width, int height)
@@ -247,9 +247,34 @@ namespace UnityEngine
         {
             for (int i = 0; i < Math.Min(colors.Length, m_Pixels.Length); i++) m_Pixels[i] = colors[i];
         }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        public void Apply() => Apply(true);
+        public void Apply(bool updateMipmaps) { if (updateMipmaps) m_Mips = null; }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) => Apply(updateMipmaps);
+
+        // mip levels: set ones kept, the others worked out from level 0 by averaging blocks of pixels
+        private bool m_MipChain;
+        private Dictionary<int, Color32[]> m_Mips;
+        public override int mipmapCount => m_MipChain ? 1 + (int)Math.Log2(Math.Max(1, Math.Max(m_Width, m_Height))) : 1;
+        public Color32[] GetPixels32(int miplevel)
+        {
+            if (miplevel == 0) return GetPixels32();
+            if (m_Mips != null && m_Mips.TryGetValue(miplevel, out var kept)) return (Color32[])kept.Clone();
+            int w = Math.Max(1, m_Width >> miplevel), h = Math.Max(1, m_Height >> miplevel), bw = m_Width / w, bh = m_Height / h;
+            var r = new Color32[w * h];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    Color sum = Color.clear;
+                    for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) sum += m_Pixels[(y * bh + j) * m_Width + x * bw + i];
+                    r[y * w + x] = sum / (bw * bh);
+                }
+            return r;
+        }
+        public void SetPixels32(Color32[] colors, int miplevel)
+        {
+            if (miplevel == 0) SetPixels32(colors);
+            else (m_Mips ??= new Dictionary<int, Color32[]>())[miplevel] = (Color32[])colors.Clone();
+        }
         public void Compress(bool highQuality) { }
         public byte[] GetRawTextureData()
         {
@@ -317,6 +342,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        public UnityEngine.Rendering.TextureDimension dimension { get; set; } = UnityEngine.Rendering.TextureDimension.Tex2D;
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
