@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
     public enum GraphicsDeviceType { OpenGL2 = 0, Direct3D9 = 1, Direct3D11 = 2, Null = 4, OpenGLES2 = 8, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, Vulkan = 21 }
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
     public enum ReflectionProbeMode { Baked = 0, Realtime = 1, Custom = 2 }
@@ -165,7 +164,7 @@ namespace UnityEngine
         public TextureWrapMode wrapModeV { get => wrapMode; set => wrapMode = value; }
         public int anisoLevel { get; set; } = 1;
         public float mipMapBias { get; set; }
-        public int mipmapCount => 1;
+        public virtual int mipmapCount => 1;
         public Vector2 texelSize => new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f);
         public static AnisotropicFiltering anisotropicFiltering { get; set; }
         public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
@@ -189,7 +188,7 @@ namespace UnityEngine
         }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Resize(width, height); format = textureFormat; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Resize(width, height); format = textureFormat; m_MipChain = mipChain; }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
 
         public bool Resize(int width, int height)
@@ -248,13 +247,34 @@ namespace UnityEngine
         {
             for (int i = 0; i < Math.Min(colors.Length, m_Pixels.Length); i++) m_Pixels[i] = colors[i];
         }
-        // mip levels above 0 are kept as they are set
-        private readonly Dictionary<int, Color32[]> m_Mips = new Dictionary<int, Color32[]>();
-        public Color32[] GetPixels32(int miplevel) => miplevel == 0 ? GetPixels32() : m_Mips.TryGetValue(miplevel, out var m) ? (Color32[])m.Clone() : new Color32[Math.Max(1, width >> miplevel) * Math.Max(1, height >> miplevel)];
-        public void SetPixels32(Color32[] colors, int miplevel) { if (miplevel == 0) SetPixels32(colors); else m_Mips[miplevel] = (Color32[])colors.Clone(); }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        public void Apply() => Apply(true);
+        public void Apply(bool updateMipmaps) { if (updateMipmaps) m_Mips = null; }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) => Apply(updateMipmaps);
+
+        // mip levels: set ones kept, the others worked out from level 0 by averaging blocks of pixels
+        private bool m_MipChain;
+        private Dictionary<int, Color32[]> m_Mips;
+        public override int mipmapCount => m_MipChain ? 1 + (int)Math.Log2(Math.Max(1, Math.Max(m_Width, m_Height))) : 1;
+        public Color32[] GetPixels32(int miplevel)
+        {
+            if (miplevel == 0) return GetPixels32();
+            if (m_Mips != null && m_Mips.TryGetValue(miplevel, out var kept)) return (Color32[])kept.Clone();
+            int w = Math.Max(1, m_Width >> miplevel), h = Math.Max(1, m_Height >> miplevel), bw = m_Width / w, bh = m_Height / h;
+            var r = new Color32[w * h];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    Color sum = Color.clear;
+                    for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) sum += m_Pixels[(y * bh + j) * m_Width + x * bw + i];
+                    r[y * w + x] = sum / (bw * bh);
+                }
+            return r;
+        }
+        public void SetPixels32(Color32[] colors, int miplevel)
+        {
+            if (miplevel == 0) SetPixels32(colors);
+            else (m_Mips ??= new Dictionary<int, Color32[]>())[miplevel] = (Color32[])colors.Clone();
+        }
         public void Compress(bool highQuality) { }
         public byte[] GetRawTextureData()
         {
@@ -322,6 +342,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        public UnityEngine.Rendering.TextureDimension dimension { get; set; } = UnityEngine.Rendering.TextureDimension.Tex2D;
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
@@ -330,7 +351,6 @@ namespace UnityEngine
         public int antiAliasing { get; set; } = 1;
         public bool isCubemap { get; set; }
         public int volumeDepth { get; set; } = 1;
-        public UnityEngine.Rendering.TextureDimension dimension { get; set; } = UnityEngine.Rendering.TextureDimension.Tex2D;
         private bool m_Created;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
