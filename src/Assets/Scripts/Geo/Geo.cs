@@ -132,7 +132,7 @@ public class Geo : MonoBehaviour {
 		if(autoSave) { SaveLocation(); }
 	}
 
-	public void SetLocation(float lat, float lon, bool autoSave) {
+	public void SetLocation(float lat, float lon, bool autoSave = false) {
 		SetLocation(lat, lon, string.Empty, string.Empty, autoSave);
 	}
 

@@ -10,6 +10,7 @@ namespace DrariFen
 {
     public class View : MonoBehaviour
     {
+        public static class Space { public const int Unit = DrariFen.Space.Unit, Observer = DrariFen.Space.Observer; }
         public Engine engine;
         public PointerEvents pointerEvents;
         public UnityEngine.Camera backgroundCamera;
@@ -440,7 +441,7 @@ namespace DrariFen
                 return SphereDistanceTan(radius, screenSizePer, tan);
             }
 
-            public static float SphereDistance(float radius, float screenSizePer, float fov)
+            public static float SphereDistance(float radius, float screenSizePer, float fov = 60f)
             {
                 return SphereDistanceTan(radius, screenSizePer, fov == 60f ? Camera.tan60 : Mathf.Tan(0.5f * fov * Mathf.Deg2Rad));
             }
@@ -1674,12 +1675,12 @@ namespace DrariFen
             pointerEvents.SetSelElement(elementTarget);
         }
 
-        public void SelectAndLookAt(Element.TargetIncludingConstellation elementTarget, bool keepLook, bool tween)
+        public void SelectAndLookAt(Element.TargetIncludingConstellation elementTarget, bool keepLook = false, bool tween = true)
         {
             pointerEvents.SetSelElementIncludingConstellation(elementTarget);
             LookAt(elementTarget, keepLook, tween);
         }
-        public void SelectAndLookAt(Element.Target elementTarget, bool keepLook, bool tween)
+        public void SelectAndLookAt(Element.Target elementTarget, bool keepLook = false, bool tween = true)
         {
             SelectAndLookAt(new Element.TargetIncludingConstellation(elementTarget), keepLook, tween);
         }

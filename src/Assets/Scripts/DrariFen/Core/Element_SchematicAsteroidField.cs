@@ -34,7 +34,7 @@ namespace DrariFen
     protected override bool UpdateViewNearFar(View view)
     {
       //we need the space used to render, from the viewGroup
-      int space = viewPosition.space > radius.space ? viewPosition.space : radius.space;
+      int space = viewPosition.space > this.radius.space ? viewPosition.space : this.radius.space;
 
       //convert to that space so we can use the radius in functions
       Vector3 pos = viewPosition.GetVector(space);

@@ -19,7 +19,7 @@ public class BodyBundleLoader : com.kleberswf.lib.core.Singleton<BodyBundleLoade
 
         public BodyTextures textures;
 
-        public BodyBundleSource(string _filePath, long _fileSizeBytes = -1, BundleSource.Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source, version) {
+        public BodyBundleSource(string _filePath, long _fileSizeBytes = -1, BundleSource.Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source, BodyBundleLoader.version) {
 
             string name = fileName;
             if (fileName.IndexOf(".bundle") != -1) {

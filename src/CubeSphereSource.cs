@@ -1,0 +1,272 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The shared cube sphere meshes of all LODs (0 ~ MaxLOD), made once on first use:
+///  - CubeSideMeshLODs: the six sides with tangents, CubeSideMeshLODsNormalSame: the six sides without tangents,
+///  - CubeSideMeshHalf1/2LODs: half spheres cut by the plane x + z = 0 (Half1 keeps x + z &lt; 0, Half2 the other half):
+///    sides Top, Bottom, the two whole sides (Half1: Right, Back; Half2: Left, Front) and the Cut disc,
+///    made from the sides without tangents; ...FromFullLODs the same made from the sides with tangents,
+///  - CubeSingleMesh*LODs: the same sides joined into one mesh.
+/// </summary>
+public class CubeSphereSource : MonoBehaviour
+{
+    private static CubeSphereSource _A;
+    public static CubeSphereSource A
+    {
+        get
+        {
+            if (_A == null)
+            {
+                _A = FindObjectOfType<CubeSphereSource>();
+                if (_A == null)
+                {
+                    _A = new GameObject("CubeSphereSource").AddComponent<CubeSphereSource>();
+                }
+            }
+            return _A;
+        }
+    }
+
+    public const int MaxLODValue = 5;
+    public int MaxLOD { get { return MaxLODValue; } }
+
+    public Shader defaultSphereShader;
+    public Shader DefaultSphereShader
+    {
+        get
+        {
+            if (defaultSphereShader == null) defaultSphereShader = Shader.Find("Standard");
+            return defaultSphereShader;
+        }
+    }
+
+    private CubeMeshSides[] _sides, _sidesNormalSame, _half1, _half2, _half1FromFull, _half2FromFull;
+    private Mesh[] _single, _singleHalf1, _singleHalf2;
+
+    public CubeMeshSides[] CubeSideMeshLODs { get { if (_sides == null) _sides = CreateLODs(false); return _sides; } }
+    public CubeMeshSides[] CubeSideMeshLODsNormalSame { get { if (_sidesNormalSame == null) _sidesNormalSame = CreateLODs(true); return _sidesNormalSame; } }
+    public CubeMeshSides[] CubeSideMeshHalf1LODs { get { if (_half1 == null) _half1 = CreateHalfLODs(CubeSideMeshLODsNormalSame, false); return _half1; } }
+    public CubeMeshSides[] CubeSideMeshHalf2LODs { get { if (_half2 == null) _half2 = CreateHalfLODs(CubeSideMeshLODsNormalSame, true); return _half2; } }
+    public CubeMeshSides[] CubeSideMeshHalf1FromFullLODs { get { if (_half1FromFull == null) _half1FromFull = CreateHalfLODs(CubeSideMeshLODs, false); return _half1FromFull; } }
+    public CubeMeshSides[] CubeSideMeshHalf2FromFullLODs { get { if (_half2FromFull == null) _half2FromFull = CreateHalfLODs(CubeSideMeshLODs, true); return _half2FromFull; } }
+    public Mesh[] CubeSingleMeshLODs { get { if (_single == null) _single = CreateSingleLODs(CubeSideMeshLODs, "CubeSingleMesh"); return _single; } }
+    public Mesh[] CubeSingleMeshHalf1LODs { get { if (_singleHalf1 == null) _singleHalf1 = CreateSingleLODs(CubeSideMeshHalf1FromFullLODs, "CubeSingleMeshHalf1"); return _singleHalf1; } }
+    public Mesh[] CubeSingleMeshHalf2LODs { get { if (_singleHalf2 == null) _singleHalf2 = CreateSingleLODs(CubeSideMeshHalf2FromFullLODs, "CubeSingleMeshHalf2"); return _singleHalf2; } }
+
+    private void Awake()
+    {
+        if (_A == null) _A = this;
+    }
+
+    //-------------------------------------------------------------------
+
+    public static int GetGridSize(int lod)
+    {
+        switch (lod)
+        {
+            case 0: return 1;
+            case 1: return 4;
+            case 2: return 12;
+            case 3: return 16;
+            case 4: return 24;
+            default: return 32;
+        }
+    }
+
+    private static CubeMeshSides[] CreateLODs(bool normalSame)
+    {
+        CubeMeshSides[] lods = new CubeMeshSides[MaxLODValue + 1];
+        for (int lod = 0; lod <= MaxLODValue; lod++)
+        {
+            lods[lod] = new CubeMeshSides();
+            lods[lod].sides = new Mesh[6];
+            for (int side = 0; side < 6; side++)
+            {
+                lods[lod].sides[side] = CreateSide(side, GetGridSize(lod), normalSame);
+                lods[lod].sides[side].name += "_LOD" + lod;
+            }
+        }
+        return lods;
+    }
+
+    // a side's grid, vertex index = ix + (gridSize + 1) * iy (the corners and edges that ModelCubeSphere maps)
+    private static Mesh CreateSide(int side, int gridSize, bool normalSame)
+    {
+        int vertSize = gridSize + 1;
+        Vector3[] vertices = new Vector3[vertSize * vertSize];
+        Vector3[] normals  = new Vector3[vertices.Length];
+        Vector2[] uvs      = new Vector2[vertices.Length];
+        int[] triangles    = new int[gridSize * gridSize * 6];
+
+        int index = 0;
+        for (int ix = 0; ix < gridSize; ix++)
+        {
+            for (int iy = 0; iy < gridSize; iy++)
+            {
+                int tl = ix + vertSize * iy;
+                int br = tl + 1;
+                int tr = br + vertSize;
+                int bl = tl + vertSize;
+                triangles[index++] = tl; triangles[index++] = br; triangles[index++] = bl;
+                triangles[index++] = bl; triangles[index++] = br; triangles[index++] = tr;
+            }
+        }
+
+        index = 0;
+        for (int iy = 0; iy < vertSize; iy++)
+        {
+            for (int ix = 0; ix < vertSize; ix++)
+            {
+                float a = iy / (float)gridSize * 2 - 1;  // -1 ~ 1 along iy
+                float b = ix / (float)gridSize * 2 - 1;  // -1 ~ 1 along ix
+                Vector3 dir;
+                Vector2 uv;
+                switch (side)
+                {
+                    case 0:  dir = new Vector3(a, 1, b);   uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Top
+                    case 1:  dir = new Vector3(1, a, -b);  uv = new Vector2(1 - ix / (float)gridSize, iy / (float)gridSize);     break; // Left
+                    case 2:  dir = new Vector3(a, -b, 1);  uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Front
+                    case 3:  dir = new Vector3(-1, a, b);  uv = new Vector2(1 - ix / (float)gridSize, iy / (float)gridSize);     break; // Right
+                    case 4:  dir = new Vector3(a, -1, -b); uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Bottom
+                    default: dir = new Vector3(a, b, -1);  uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Back
+                }
+                normals[index]  = dir.normalized;
+                vertices[index] = normals[index];
+                uvs[index++]    = uv;
+            }
+        }
+
+        Mesh mesh = new Mesh();
+        mesh.name = "CubeSideMesh" + side + (normalSame ? "_NormalsSame" : "");
+        mesh.vertices = vertices;
+        mesh.normals = normals;
+        mesh.uv = uvs;
+        mesh.triangles = triangles;
+        if (!normalSame)
+        {
+            TangentSolver.Solve(mesh, false);
+            mesh.normals = normals;
+        }
+        mesh.RecalculateBounds();
+        return mesh;
+    }
+
+    //-------------------------------------------------------------------
+
+    private static CubeMeshSides[] CreateHalfLODs(CubeMeshSides[] full, bool second)
+    {
+        CubeMeshSides[] lods = new CubeMeshSides[full.Length];
+        for (int lod = 0; lod < full.Length; lod++)
+        {
+            Mesh[] s = full[lod].sides;
+            lods[lod] = new CubeMeshSides();
+            lods[lod].sides = new Mesh[]
+            {
+                CreateHalfSide(s[0], second),
+                CreateHalfSide(s[4], second),
+                Object.Instantiate(second ? s[1] : s[3]),
+                Object.Instantiate(second ? s[2] : s[5]),
+                CreateCut(GetGridSize(lod) * 4, second),
+            };
+            string half = second ? "_Half2" : "_Half1";
+            for (int n = 0; n < 4; n++) lods[lod].sides[n].name = s[new int[] { 0, 4, second ? 1 : 3, second ? 2 : 5 }[n]].name + half;
+            lods[lod].sides[4].name = "CubeSideMeshCut" + half + "_LOD" + lod;
+        }
+        return lods;
+    }
+
+    // the triangles of a Top or Bottom side on one side of the plane x + z = 0
+    private static Mesh CreateHalfSide(Mesh side, bool second)
+    {
+        Vector3[] vertices = side.vertices;
+        int[] triangles = side.triangles;
+        List<int> kept = new List<int>();
+        for (int t = 0; t + 2 < triangles.Length; t += 3)
+        {
+            Vector3 center = vertices[triangles[t]] + vertices[triangles[t + 1]] + vertices[triangles[t + 2]];
+            if ((center.x + center.z < 0f) != second)
+            {
+                kept.Add(triangles[t]); kept.Add(triangles[t + 1]); kept.Add(triangles[t + 2]);
+            }
+        }
+        Mesh mesh = Object.Instantiate(side);
+        mesh.triangles = kept.ToArray();
+        mesh.RecalculateBounds();
+        return mesh;
+    }
+
+    // the disc where the half sphere is cut, facing the removed half
+    private static Mesh CreateCut(int segments, bool second)
+    {
+        if (segments < 8) segments = 8;
+        Vector3 e1 = new Vector3(1, 0, -1).normalized;
+        Vector3 normal = new Vector3(1, 0, 1).normalized * (second ? -1f : 1f);
+
+        Vector3[] vertices = new Vector3[segments + 1];
+        Vector3[] normals  = new Vector3[segments + 1];
+        Vector2[] uvs      = new Vector2[segments + 1];
+        int[] triangles    = new int[segments * 3];
+
+        vertices[0] = Vector3.zero;
+        normals[0]  = normal;
+        uvs[0]      = new Vector2(0.5f, 0.5f);
+        for (int i = 0; i < segments; i++)
+        {
+            float angle = i * 2f * Mathf.PI / segments;
+            float c = Mathf.Cos(angle), s = Mathf.Sin(angle);
+            vertices[i + 1] = e1 * c + Vector3.up * s;
+            normals[i + 1]  = normal;
+            uvs[i + 1]      = new Vector2(0.5f + 0.5f * c, 0.5f + 0.5f * s);
+
+            int a = i + 1, b = (i + 1) % segments + 1;
+            triangles[i * 3]     = 0;
+            triangles[i * 3 + 1] = second ? b : a;
+            triangles[i * 3 + 2] = second ? a : b;
+        }
+
+        Mesh mesh = new Mesh();
+        mesh.vertices = vertices;
+        mesh.normals = normals;
+        mesh.uv = uvs;
+        mesh.triangles = triangles;
+        mesh.RecalculateBounds();
+        return mesh;
+    }
+
+    //-------------------------------------------------------------------
+
+    private static Mesh[] CreateSingleLODs(CubeMeshSides[] lods, string name)
+    {
+        Mesh[] meshes = new Mesh[lods.Length];
+        for (int lod = 0; lod < lods.Length; lod++)
+        {
+            List<Vector3> vertices = new List<Vector3>();
+            List<Vector3> normals  = new List<Vector3>();
+            List<Vector4> tangents = new List<Vector4>();
+            List<Vector2> uvs      = new List<Vector2>();
+            List<int> triangles    = new List<int>();
+            foreach (Mesh side in lods[lod].sides)
+            {
+                int offset = vertices.Count;
+                Vector3[] v = side.vertices;
+                Vector4[] t = side.tangents;
+                vertices.AddRange(v);
+                normals.AddRange(side.normals);
+                uvs.AddRange(side.uv);
+                for (int i = 0; i < v.Length; i++) tangents.Add(i < t.Length ? t[i] : new Vector4(1, 0, 0, 1));
+                foreach (int index in side.triangles) triangles.Add(index + offset);
+            }
+            Mesh mesh = new Mesh();
+            mesh.name = name + "_LOD" + lod;
+            mesh.vertices = vertices.ToArray();
+            mesh.normals = normals.ToArray();
+            mesh.tangents = tangents.ToArray();
+            mesh.uv = uvs.ToArray();
+            mesh.triangles = triangles.ToArray();
+            mesh.RecalculateBounds();
+            meshes[lod] = mesh;
+        }
+        return meshes;
+    }
+}
