@@ -165,8 +165,8 @@ public class CubeSphereSource : MonoBehaviour
             {
                 CreateHalfSide(s[0], second),
                 CreateHalfSide(s[4], second),
-                Object.Instantiate(second ? s[1] : s[3]),
-                Object.Instantiate(second ? s[2] : s[5]),
+                CopyMesh(second ? s[1] : s[3]),
+                CopyMesh(second ? s[2] : s[5]),
                 CreateCut(GetGridSize(lod) * 4, second),
             };
             string half = second ? "_Half2" : "_Half1";
@@ -176,7 +176,8 @@ public class CubeSphereSource : MonoBehaviour
         return lods;
     }
 
-    // the triangles of a Top or Bottom side on one side of the plane x + z = 0
+    // the triangles of a Top or Bottom side with a corner on one side of the plane x + z = 0
+    // (a triangle that the plane crosses goes to both halves; the Cut covers the rest)
     private static Mesh CreateHalfSide(Mesh side, bool second)
     {
         Vector3[] vertices = side.vertices;
@@ -184,15 +185,33 @@ public class CubeSphereSource : MonoBehaviour
         List<int> kept = new List<int>();
         for (int t = 0; t + 2 < triangles.Length; t += 3)
         {
-            Vector3 center = vertices[triangles[t]] + vertices[triangles[t + 1]] + vertices[triangles[t + 2]];
-            if ((center.x + center.z < 0f) != second)
+            bool inside = false;
+            for (int n = 0; n < 3; n++)
+            {
+                float d = vertices[triangles[t + n]].x + vertices[triangles[t + n]].z;
+                if (second ? d > 0.00001f : d < -0.00001f) inside = true;
+            }
+            if (inside)
             {
                 kept.Add(triangles[t]); kept.Add(triangles[t + 1]); kept.Add(triangles[t + 2]);
             }
         }
-        Mesh mesh = Object.Instantiate(side);
+        Mesh mesh = CopyMesh(side);
         mesh.triangles = kept.ToArray();
         mesh.RecalculateBounds();
+        return mesh;
+    }
+
+    private static Mesh CopyMesh(Mesh from)
+    {
+        Mesh mesh = new Mesh();
+        mesh.name = from.name;
+        mesh.vertices = from.vertices;
+        mesh.normals = from.normals;
+        mesh.tangents = from.tangents;
+        mesh.uv = from.uv;
+        mesh.triangles = from.triangles;
+        mesh.bounds = from.bounds;
         return mesh;
     }
 
