@@ -877,7 +877,7 @@ namespace DrariFen.Stars
 			if( yerkerClass == SpectralClass.YerkesClass.V || yerkerClass == SpectralClass.YerkesClass.IV || yerkerClass == SpectralClass.YerkesClass.III || yerkerClass == SpectralClass.YerkesClass.II || yerkerClass == SpectralClass.YerkesClass.VII || yerkerClass == SpectralClass.YerkesClass.VI )
 				return new Equation( ConvertColorIndexToTemperatureK_MainSequenceStarsAndGiants );
 			// Super Giant Stars
-			if( yerkerClass == SpectralClass.YerkesClass.Ia || yerkerClass == SpectralClass.YerkesClass.Ianb || yerkerClass == SpectralClass.YerkesClass.Ib || yerkerClass == SpectralClass.YerkesClass.I )
+			if( yerkerClass == SpectralClass.YerkesClass.Ia || yerkerClass == SpectralClass.YerkesClass.Iab || yerkerClass == SpectralClass.YerkesClass.Ib || yerkerClass == SpectralClass.YerkesClass.I )
 				return new Equation( ConvertColorIndexToTemperatureK_SuperGiants );
 			// Special Subtypes With Both Super And Main Data Types Not Researched Yet
 			return new Equation( ConvertColorIndexToTemperatureK_MainSequenceStarsAndGiants );

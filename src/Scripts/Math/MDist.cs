@@ -8,6 +8,7 @@ namespace DrariFen
     public class MDist : Metrics
     {
         public enum MType { m, Km, In, Ft, Mi, AU, PC, LY};
+        public static class Key { public const int Rs = 9; } // spaces by name: Rs that of the Sun's radius (7e8 m, about 1e9)
         public enum NameType { Shortest/*5km*/, Longest/*five kilometers*/}
 
         public const float PcToM16 = 3.0856776f;

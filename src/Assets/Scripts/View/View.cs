@@ -49,6 +49,7 @@ namespace DrariFen
             return changed;
         }
 
+        public static class Space { public const int Unit = 0; } // spaces (powers of ten of metres) by name
         public class Camera
         {
             private View view;
@@ -444,6 +445,7 @@ namespace DrariFen
             {
                 return SphereDistanceTan(radius, screenSizePer, fov == 60f ? Camera.tan60 : Mathf.Tan(0.5f * fov * Mathf.Deg2Rad));
             }
+            public static float SphereDistance(float radius) { return SphereDistance(radius, 0.1f, 60f); } // at a tenth of the screen, fov 60
 
             private static float SphereDistanceTan(float radius, float screenSizePer, float tan)
             {

@@ -1,5 +1,5 @@
 using System;
-using DrariFen.PlanetStructure;
+using static DrariFen.PlanetStructure;
 using DG.Tweening;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DrariFen.PlanetStructure;
+using static DrariFen.PlanetStructure;
 using DrariFen.ViewAddons.PlanetStructure;
 using UnityEngine;
 
@@ -47,7 +47,7 @@ namespace DrariFen.ViewAddons.PlanetStructure
 				sum += layerData.weight;
 				PlanetStructureLayer layer = AddLayer();
 				layer.name = "Layer_" + layerData.type;
-				layer.SetData(this, layerData, sum, i == 0 ? PlanetStructureLayer.MeshType.SingleSphere : i < layersData.Count - 1 ? PlanetStructureLayer.MeshType.HalfSphereB : PlanetStructureLayer.MeshType.HalfSphereA, i == layersData.Count - 1);
+				layer.SetData(this, layerData, sum, i == 0 ? PlanetStructureLayer.MeshType.SingleFullSphere : i < layersData.Count - 1 ? PlanetStructureLayer.MeshType.TwoHalfSpheres : PlanetStructureLayer.MeshType.SingleHalfSphere, i == layersData.Count - 1);
 			}
 			
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using Vectrosity;
 
 using DrariFen.DeepSpace;
-using DrariFen.ScreenTopics;
+using DrariFen.ViewAddons.ScreenTopics;
 using DrariFen.Stars;
 
 namespace DrariFen.ViewAddons.PositionLines

@@ -169,7 +169,7 @@ namespace DrariFen.ViewAddons.ScreenTopics
 				StarTopic topic = GetOrCreateTopicID(starID);
 				topic.targetPosition = position;
 				topic.targetDistance = position.magnitude;
-				topic.align = (starIDsStat.Contains(starID) ? StarTopic.Align.Above : StarTopic.Align.Below);
+				topic.align = (starIDsStat.Contains(starID) ? StarTopic.Align.Top : StarTopic.Align.Bottom);
 				topic.gameObject.layer = gameObject.layer;
 				starsGroup.manualStarIDNearFar.Add(starID);
 

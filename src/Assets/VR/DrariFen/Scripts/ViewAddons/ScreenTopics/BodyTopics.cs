@@ -111,7 +111,7 @@ namespace DrariFen.ViewAddons.ScreenTopics {
 				BodyTypeParams params_ = GetBodyTypeParams(body.type);
 
 				BodyTopic topicID = GetOrCreateTopicID(body);
-				topicID.align = bodyInteracting ? Align.Top : Align.Bottom;
+				topicID.align = bodyInteracting ? ElementTopic.Align.Top : ElementTopic.Align.Bottom;
 				topicID.text.color = params_.overrideScaleAndColor ? params_.color : topicColor;
 				topicID.baseScale = topicScaleBase * (params_.overrideScaleAndColor ? params_.scale/topicScale : 1f);
 
