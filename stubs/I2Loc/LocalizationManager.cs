@@ -1,5 +1,5 @@
 // Stand-in for I2 Localization: terms are looked up in language sources read from the CSV resource "I2Languages"
-// (first column the term, then one column a language, its name in the header).
+// (first column the term, then one column a language, its name in the header, optionally with its code: "English [en]").
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,6 +38,40 @@ namespace I2.Loc
 			}
 		}
 
+		// the code of the current language; setting a code of a language that a source holds switches to it
+		public static string CurrentLanguageCode
+		{
+			get
+			{
+				foreach (LanguageSourceData source in Sources)
+				{
+					int index = source.languages.IndexOf(CurrentLanguage);
+					if (index >= 0) return source.codes[index];
+				}
+				return "";
+			}
+			set
+			{
+				if (string.IsNullOrEmpty(value)) return;
+				foreach (LanguageSourceData source in Sources)
+				{
+					int index = source.codes.IndexOf(value);
+					if (index < 0) index = source.codes.FindIndex(c => c.Length > 0 && (value.StartsWith(c + "-") || c.StartsWith(value + "-")));
+					if (index >= 0) { CurrentLanguage = source.languages[index]; return; }
+				}
+			}
+		}
+
+		// the languages of all sources, each once
+		public static List<string> GetAllLanguages(bool SkipDisabled = true)
+		{
+			List<string> languages = new List<string>();
+			foreach (LanguageSourceData source in Sources)
+				foreach (string language in source.languages)
+					if (!languages.Contains(language)) languages.Add(language);
+			return languages;
+		}
+
 		public static string GetTranslation(string Term)
 		{
 			string translation;
@@ -65,6 +99,7 @@ namespace I2.Loc
 		public MissingTranslationAction OnMissingTranslation = MissingTranslationAction.Fallback;
 
 		public List<string> languages = new List<string>();
+		public List<string> codes = new List<string>();
 		public Dictionary<string, string[]> terms = new Dictionary<string, string[]>();
 
 		public bool TryGetTranslation(string term, out string translation, string language)
@@ -98,7 +133,14 @@ namespace I2.Loc
 			LanguageSourceData data = new LanguageSourceData();
 			string[] lines = csv.Replace("\r", "").Split('\n');
 			string[] header = SplitCSVLine(lines[0]);
-			for (int i = 1; i < header.Length; i++) data.languages.Add(header[i]);
+			for (int i = 1; i < header.Length; i++)
+			{
+				string name = header[i], code = null;
+				int open = name.LastIndexOf(" ["), close = name.LastIndexOf(']');
+				if (open > 0 && close > open) { code = name.Substring(open + 2, close - open - 2); name = name.Substring(0, open); }
+				data.languages.Add(name);
+				data.codes.Add(code ?? CodeOfLanguage(name));
+			}
 			for (int l = 1; l < lines.Length; l++)
 			{
 				if (lines[l].Length == 0) continue;
@@ -108,6 +150,14 @@ namespace I2.Loc
 				data.terms[cells[0]] = row;
 			}
 			return data;
+		}
+
+		// the ISO code of a language named in English ("English": "en"), "" when unknown
+		private static string CodeOfLanguage(string name)
+		{
+			foreach (System.Globalization.CultureInfo culture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.NeutralCultures))
+				if (culture.EnglishName == name && culture.Name.Length > 0) return culture.Name;
+			return "";
 		}
 
 		// cells split by commas; a cell in double quotes may hold commas, and "" stands for a quote

@@ -17,6 +17,14 @@ namespace TMPro
 	}
 
 	public class TMP_FontAsset : ScriptableObject { }
+	public class TMP_ColorGradient : ScriptableObject { }
+	public struct VertexGradient { public Color topLeft, topRight, bottomLeft, bottomRight; }
+	[System.Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
+	public enum FontWeight { Thin = 100, ExtraLight = 200, Light = 300, Regular = 400, Medium = 500, SemiBold = 600, Bold = 700, Heavy = 800, Black = 900 }
+	public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
+	public enum TextureMappingOptions { Character = 0, Line = 1, Paragraph = 2, MatchAspect = 3 }
+	public enum TextRenderFlags { DontRender = 0, Render = 255 }
+	public enum VertexSortingOrder { Normal, Reverse }
 
 	public abstract class TMP_Text : MaskableGraphic
 	{
@@ -26,7 +34,60 @@ namespace TMPro
 		public float fontSize { get; set; } = 36f;
 		public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
 		public void SetText(string sourceText) => text = sourceText;
+		public void UpdateFontAsset() { }
+
+		// settings that are kept (RTLTMPro copies them from one text to another)
+		public float alpha { get => color.a; set { Color c = color; c.a = value; color = c; } }
+		public VertexGradient colorGradient { get; set; }
+		public TMP_ColorGradient colorGradientPreset { get; set; }
+		public bool tintAllSprites { get; set; }
+		public bool overrideColorTags { get; set; }
+		public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
+		public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
+		public float outlineWidth { get; set; }
+		public FontWeight fontWeight { get; set; } = FontWeight.Regular;
+		public bool enableAutoSizing { get; set; }
+		public float fontSizeMin { get; set; } = 18f;
+		public float fontSizeMax { get; set; } = 72f;
+		public FontStyles fontStyle { get; set; }
+		public float characterSpacing { get; set; }
+		public float wordSpacing { get; set; }
+		public float lineSpacing { get; set; }
+		public float lineSpacingAdjustment { get; set; }
+		public float paragraphSpacing { get; set; }
+		public float characterWidthAdjustment { get; set; }
+		public bool enableWordWrapping { get; set; } = true;
+		public float wordWrappingRatios { get; set; } = 0.4f;
+		public TextOverflowModes overflowMode { get; set; }
+		public TMP_Text linkedTextComponent { get; set; }
+		public bool enableKerning { get; set; } = true;
+		public bool extraPadding { get; set; }
+		public bool richText { get; set; } = true;
+		public bool isOverlay { get; set; }
+		public bool isOrthographic { get; set; }
+		public bool enableCulling { get; set; }
+		public bool ignoreVisibility { get; set; }
+		public TextureMappingOptions horizontalMapping { get; set; }
+		public TextureMappingOptions verticalMapping { get; set; }
+		public float mappingUvLineOffset { get; set; }
+		public TextRenderFlags renderMode { get; set; } = TextRenderFlags.Render;
+		public VertexSortingOrder geometrySortingOrder { get; set; }
+		public int firstVisibleCharacter { get; set; }
+		public int maxVisibleCharacters { get; set; } = 99999;
+		public int maxVisibleWords { get; set; } = 99999;
+		public int maxVisibleLines { get; set; } = 99999;
+		public bool useMaxVisibleDescender { get; set; } = true;
+		public int pageToDisplay { get; set; } = 1;
+		public Vector4 margin { get; set; }
+		public bool isUsingLegacyAnimationComponent { get; set; }
+		public bool autoSizeTextContainer { get; set; }
+		public bool isVolumetricText { get; set; }
+		public bool isRightToLeftText { get; set; }
 	}
+
+	// the extra meshes of a text (fallback fonts, sprites); nothing is drawn
+	public class TMP_SubMesh : MonoBehaviour { }
+	public class TMP_SubMeshUI : MaskableGraphic { }
 
 	public class TextMeshProUGUI : TMP_Text { }
 	public class TextMeshPro : TMP_Text { }

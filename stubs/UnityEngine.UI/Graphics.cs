@@ -10,6 +10,8 @@ namespace UnityEngine.UI
 		public virtual Material material { get; set; }
 		public RectTransform rectTransform => GetComponent<RectTransform>() ?? gameObject.AddComponent<RectTransform>();
 		public Canvas canvas => GetComponentInParent<Canvas>();
+		// the texture that it shows
+		public virtual Texture mainTexture => null;
 	}
 
 	public abstract class MaskableGraphic : Graphic
@@ -25,12 +27,14 @@ namespace UnityEngine.UI
 		public Type type { get; set; } = Type.Simple;
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 		public bool preserveAspect { get; set; }
+		public override Texture mainTexture => sprite != null ? sprite.texture : null;
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture { get; set; }
 		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public override Texture mainTexture => texture;
 	}
 
 	public class Text : MaskableGraphic

@@ -1,21 +1,83 @@
-// Stand-in for Unity's UnityEngine.UI: ScrollRect, LayoutElement, CanvasScaler and GraphicRaycaster keep their settings; CanvasScaler works out the canvas scale.
+// Stand-in for Unity's UnityEngine.UI: ScrollRect, LayoutElement, CanvasScaler and GraphicRaycaster keep their settings; CanvasScaler works out the canvas scale; ScrollRect scrolls by drag and wheel and drives its scrollbars; RectTransformUtility maps screen points.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class ScrollRect : UIBehaviour
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
 	{
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public RectTransform content, viewport;
 		public bool horizontal = true, vertical = true;
+		public float scrollSensitivity = 1f;
 		public Vector2 velocity;
 		Vector2 m_Normalized = new Vector2(0f, 1f);
-		public Vector2 normalizedPosition { get => m_Normalized; set { if (m_Normalized == value) return; m_Normalized = value; onValueChanged.Invoke(value); } }
+		public Vector2 normalizedPosition { get => m_Normalized; set { if (m_Normalized == value) return; m_Normalized = value; UpdateScrollbars(); onValueChanged.Invoke(value); } }
 		public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
 		public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
 		public void StopMovement() => velocity = Vector2.zero;
+
+		// a scrollbar set here follows the position and scrolls it, as in Unity
+		Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
+		UnityAction<float> m_OnHorizontal, m_OnVertical;
+		public Scrollbar horizontalScrollbar
+		{
+			get => m_HorizontalScrollbar;
+			set { m_OnHorizontal ??= v => horizontalNormalizedPosition = v; m_HorizontalScrollbar?.onValueChanged.RemoveListener(m_OnHorizontal); m_HorizontalScrollbar = value; m_HorizontalScrollbar?.onValueChanged.AddListener(m_OnHorizontal); UpdateScrollbars(); }
+		}
+		public Scrollbar verticalScrollbar
+		{
+			get => m_VerticalScrollbar;
+			set { m_OnVertical ??= v => verticalNormalizedPosition = v; m_VerticalScrollbar?.onValueChanged.RemoveListener(m_OnVertical); m_VerticalScrollbar = value; m_VerticalScrollbar?.onValueChanged.AddListener(m_OnVertical); UpdateScrollbars(); }
+		}
+		void UpdateScrollbars()
+		{
+			if (m_HorizontalScrollbar != null) m_HorizontalScrollbar.SetValueWithoutNotify(m_Normalized.x);
+			if (m_VerticalScrollbar != null) m_VerticalScrollbar.SetValueWithoutNotify(m_Normalized.y);
+		}
+
+		// dragging moves the content with the pointer; the wheel scrolls it
+		Vector2 m_DragLast;
+		bool m_Dragging;
+		public virtual void OnBeginDrag(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
+			m_Dragging = true;
+			m_DragLast = eventData.position;
+			velocity = Vector2.zero;
+		}
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
+			Vector2 delta = eventData.position - m_DragLast;
+			m_DragLast = eventData.position;
+			ScrollBy(-delta);
+		}
+		public virtual void OnEndDrag(PointerEventData eventData)
+		{
+			if (eventData.button == PointerEventData.InputButton.Left) m_Dragging = false;
+		}
+		public virtual void OnScroll(PointerEventData data)
+		{
+			if (!IsActive()) return;
+			Vector2 delta = data.scrollDelta;
+			delta.y *= -1f;
+			if (vertical && !horizontal) { if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y)) delta.y = delta.x; delta.x = 0f; }
+			if (horizontal && !vertical) { if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y; delta.y = 0f; }
+			ScrollBy(delta * scrollSensitivity);
+		}
+		// moves the view over the content by delta pixels (x right, y down)
+		void ScrollBy(Vector2 delta)
+		{
+			RectTransform view = viewport != null ? viewport : GetComponent<RectTransform>();
+			if (content == null || view == null) return;
+			Vector2 hidden = content.rect.size - view.rect.size;
+			Vector2 p = m_Normalized;
+			if (horizontal && hidden.x > 0f) p.x = Mathf.Clamp01(p.x + delta.x / hidden.x);
+			if (vertical && hidden.y > 0f) p.y = Mathf.Clamp01(p.y - delta.y / hidden.y);
+			normalizedPosition = p;
+		}
 	}
 
 	public class LayoutElement : UIBehaviour
@@ -56,5 +118,28 @@ namespace UnityEngine.UI
 		protected override void OnEnable() => Handle();
 		protected virtual void Update() => Handle();
 		void Handle() { var c = GetComponent<Canvas>(); if (c != null) c.scaleFactor = CurrentScale(); }
+	}
+}
+
+namespace UnityEngine
+{
+	public static class RectTransformUtility
+	{
+		// the point in the rect's local space under a screen point (on the rect's plane when a camera looks at it)
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+		{
+			localPoint = Vector2.zero;
+			Vector3 world = screenPoint;
+			if (cam != null)
+			{
+				Ray ray = cam.ScreenPointToRay(screenPoint);
+				Plane plane = new Plane(rect.rotation * Vector3.back, rect.position);
+				if (!plane.Raycast(ray, out float enter)) return false;
+				world = ray.GetPoint(enter);
+			}
+			localPoint = rect.InverseTransformPoint(world);
+			return true;
+		}
+		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
 	}
 }

@@ -1,18 +1,37 @@
-// Stand-in for Unity's UnityEngine.UI: the controls (Button, Toggle, Slider, InputField) keep their values and call their listeners as Unity does.
+// Stand-in for Unity's UnityEngine.UI: the controls (Button, Toggle, Slider, Scrollbar, InputField) keep their values and call their listeners as Unity does; a slider follows the pointer that presses or drags it.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Selectable : UIBehaviour
+	// the tints of a control's states, kept (nothing is drawn)
+	public struct ColorBlock
+	{
+		public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+		public float colorMultiplier, fadeDuration;
+		public static ColorBlock defaultColorBlock => new ColorBlock
+		{
+			normalColor = new Color32(255, 255, 255, 255), highlightedColor = new Color32(245, 245, 245, 255), pressedColor = new Color32(200, 200, 200, 255),
+			selectedColor = new Color32(245, 245, 245, 255), disabledColor = new Color32(200, 200, 200, 128), colorMultiplier = 1f, fadeDuration = 0.1f
+		};
+	}
+
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
 	{
 		[SerializeField] bool m_Interactable = true;
+		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+		protected bool isPointerInside { get; set; }
+		protected bool isPointerDown { get; set; }
 		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 		public Graphic targetGraphic;
 		public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
 		// interactable, and no enclosing CanvasGroup forbids it
 		public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(transform, g => g.interactable);
 		protected bool CanUse => IsActive() && IsInteractable();
+		public virtual void OnPointerDown(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = true; }
+		public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
+		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
+		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -39,7 +58,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Slider : Selectable
+	public class Slider : Selectable, IDragHandler
 	{
 		public class SliderEvent : UnityEvent<float> { }
 		public SliderEvent onValueChanged = new SliderEvent();
@@ -54,6 +73,45 @@ namespace UnityEngine.UI
 		{
 			float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
 			if (wholeNumbers) v = Mathf.Round(v);
+			if (m_Value == v) return;
+			m_Value = v;
+			if (notify) onValueChanged.Invoke(v);
+		}
+
+		// pressing or dragging sets the value at the pointer, left to right across the slider's rect
+		public override void OnPointerDown(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left || !CanUse) return;
+			base.OnPointerDown(eventData);
+			UpdateDrag(eventData);
+		}
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (eventData.button == PointerEventData.InputButton.Left && CanUse) UpdateDrag(eventData);
+		}
+		void UpdateDrag(PointerEventData eventData)
+		{
+			RectTransform rt = GetComponent<RectTransform>();
+			Canvas canvas = GetComponentInParent<Canvas>();
+			Camera cam = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
+			if (rt == null || rt.rect.width <= 0f || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, cam, out Vector2 local)) return;
+			normalizedValue = Mathf.Clamp01((local.x - rt.rect.x) / rt.rect.width);
+		}
+	}
+
+	public class Scrollbar : Selectable
+	{
+		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+		public class ScrollEvent : UnityEvent<float> { }
+		public ScrollEvent onValueChanged = new ScrollEvent();
+		public Direction direction = Direction.LeftToRight;
+		[SerializeField] float m_Value, m_Size = 0.2f;
+		public float value { get => m_Value; set => Set(value, true); }
+		public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
+		public void SetValueWithoutNotify(float input) => Set(input, false);
+		void Set(float input, bool notify)
+		{
+			float v = Mathf.Clamp01(input);
 			if (m_Value == v) return;
 			m_Value = v;
 			if (notify) onValueChanged.Invoke(v);

@@ -9,7 +9,7 @@ namespace UnityEngine
         void OnAfterDeserialize();
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    // as in Unity, it may stand on any member (on a property it does nothing)
     public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems: pointer events sent to the handlers on a target object, and RaycastAll.
+// Stand-in for Unity's UnityEngine.EventSystems: pointer, drag and scroll events sent to the handlers on a target object, EventTrigger, RaycastAll and IsPointerOverGameObject.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,10 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 
 	public class BaseEventData
 	{
@@ -28,6 +32,7 @@ namespace UnityEngine.EventSystems
 		public Vector2 position;
 		public Vector2 pressPosition;
 		public Vector2 delta;
+		public Vector2 scrollDelta;
 		public InputButton button;
 		public int pointerId;
 		public int clickCount;
@@ -47,6 +52,18 @@ namespace UnityEngine.EventSystems
 
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 
+		// whether a raycaster hits an object under the mouse (or under the touch of that finger)
+		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
+		public bool IsPointerOverGameObject(int pointerId)
+		{
+			PointerEventData data = new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition };
+			for (int i = 0; i < Input.touchCount; i++)
+				if (Input.GetTouch(i).fingerId == pointerId) data.position = Input.GetTouch(i).position;
+			List<RaycastResult> hits = new List<RaycastResult>();
+			RaycastAll(data, hits);
+			return hits.Count > 0;
+		}
+
 		// the hits of every enabled raycaster, front first (higher depth, then nearer)
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
@@ -58,6 +75,40 @@ namespace UnityEngine.EventSystems
 			raycastResults.Clear();
 			raycastResults.AddRange(sorted);
 		}
+	}
+
+	public enum EventTriggerType
+	{
+		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
+		UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
+	}
+
+	// calls the callbacks of its entries for the events that reach its object
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
+		IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+	{
+		public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+		public class Entry
+		{
+			public EventTriggerType eventID = EventTriggerType.PointerClick;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+		public List<Entry> triggers = new List<Entry>();
+
+		void Execute(EventTriggerType id, BaseEventData eventData)
+		{
+			foreach (Entry entry in triggers.ToArray())
+				if (entry.eventID == id) entry.callback?.Invoke(eventData);
+		}
+		public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+		public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+		public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+		public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+		public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+		public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
+		public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
+		public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
+		public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
 	}
 
 	public static class ExecuteEvents

@@ -1,9 +1,16 @@
-// Stand-in for Unity's UnityEngine: Rect, RectInt, Bounds, Ray, Plane and Random.
+// Stand-in for Unity's UnityEngine: Rect, RectInt, RectOffset, Bounds, Ray, Plane and Random.
 using System;
 using System.Globalization;
 
 namespace UnityEngine
 {
+    // the padding of a layout (the UI's layout groups, EnhancedScroller)
+    [Serializable]
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+    }
+
     [Serializable]
     public struct Rect : IEquatable<Rect>
     {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine: Input (driven by state that the host sets per frame), KeyCode, Touch and sensors.
+// Stand-in for Unity's UnityEngine: Input (driven by state that the host sets per frame), KeyCode, Touch, sensors and the Cursor (kept, not drawn).
 using System;
 using System.Collections.Generic;
 
@@ -215,4 +215,15 @@ namespace UnityEngine
     }
 
     public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
+
+    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
+
+    // the pointer's image and visibility are kept; nothing is drawn
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static Texture2D texture { get; private set; }
+        public static Vector2 hotspot { get; private set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; Cursor.hotspot = hotspot; }
+    }
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Element;
+using DrariFen;
 
 namespace DrariFen.UI
 {
