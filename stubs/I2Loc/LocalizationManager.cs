@@ -1,5 +1,5 @@
 // Stand-in for I2 Localization: terms are looked up in language sources read from the CSV resource "I2Languages"
-// (first column the term, then one column a language, its name in the header).
+// (first column the term, then one column a language, its name in the header, optionally with its code: "English [en]").
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,53 +38,31 @@ namespace I2.Loc
 			}
 		}
 
-		// the language's code (ISO 639-1, as I2's language list names them); setting a code sets the language
+		// the code of the current language; setting a code of a language that a source holds switches to it
 		public static string CurrentLanguageCode
 		{
-			get { return GetLanguageCode(CurrentLanguage); }
+			get
+			{
+				foreach (LanguageSourceData source in Sources)
+				{
+					int index = source.languages.IndexOf(CurrentLanguage);
+					if (index >= 0) return source.codes[index];
+				}
+				return "";
+			}
 			set
 			{
-				string language = GetLanguageFromCode(value);
-				if (language != null) CurrentLanguage = language;
+				if (string.IsNullOrEmpty(value)) return;
+				foreach (LanguageSourceData source in Sources)
+				{
+					int index = source.codes.IndexOf(value);
+					if (index < 0) index = source.codes.FindIndex(c => c.Length > 0 && (value.StartsWith(c + "-") || c.StartsWith(value + "-")));
+					if (index >= 0) { CurrentLanguage = source.languages[index]; return; }
+				}
 			}
 		}
 
-		private static readonly string[,] LanguageCodes =
-		{
-			{ "English", "en" }, { "German", "de" }, { "French", "fr" }, { "Spanish", "es" }, { "Italian", "it" },
-			{ "Portuguese", "pt" }, { "Russian", "ru" }, { "Polish", "pl" }, { "Czech", "cs" }, { "Slovak", "sk" },
-			{ "Hungarian", "hu" }, { "Dutch", "nl" }, { "Swedish", "sv" }, { "Norwegian", "no" }, { "Danish", "da" },
-			{ "Finnish", "fi" }, { "Greek", "el" }, { "Turkish", "tr" }, { "Ukrainian", "uk" }, { "Romanian", "ro" },
-			{ "Bulgarian", "bg" }, { "Croatian", "hr" }, { "Serbian", "sr" }, { "Slovenian", "sl" }, { "Lithuanian", "lt" },
-			{ "Latvian", "lv" }, { "Estonian", "et" }, { "Arabic", "ar" }, { "Hebrew", "he" }, { "Persian", "fa" },
-			{ "Hindi", "hi" }, { "Chinese", "zh" }, { "Chinese (Simplified)", "zh-CN" }, { "Chinese (Traditional)", "zh-TW" },
-			{ "Japanese", "ja" }, { "Korean", "ko" }, { "Thai", "th" }, { "Vietnamese", "vi" }, { "Indonesian", "id" },
-			{ "Malay", "ms" }, { "Catalan", "ca" }, { "Portuguese (Brazil)", "pt-BR" },
-		};
-
-		public static string GetLanguageCode(string language)
-		{
-			foreach (LanguageSourceData source in Sources)
-				foreach (LanguageData data in source.mLanguages)
-					if (data.Name == language && !string.IsNullOrEmpty(data.Code)) return data.Code;
-			for (int i = 0; i < LanguageCodes.GetLength(0); i++)
-				if (LanguageCodes[i, 0] == language) return LanguageCodes[i, 1];
-			return "";
-		}
-
-		// the language of the sources with that code (a code of a region, such as "pt-BR", falls back to its language)
-		public static string GetLanguageFromCode(string code)
-		{
-			if (string.IsNullOrEmpty(code)) return null;
-			List<string> languages = GetAllLanguages();
-			foreach (string language in languages)
-				if (string.Equals(GetLanguageCode(language), code, StringComparison.OrdinalIgnoreCase)) return language;
-			string main = code.Split('-')[0];
-			foreach (string language in languages)
-				if (string.Equals(GetLanguageCode(language), main, StringComparison.OrdinalIgnoreCase)) return language;
-			return null;
-		}
-
+		// the languages of all sources, each once
 		public static List<string> GetAllLanguages(bool SkipDisabled = true)
 		{
 			List<string> languages = new List<string>();
@@ -123,7 +101,7 @@ namespace I2.Loc
 		public MissingTranslationAction OnMissingTranslation = MissingTranslationAction.Fallback;
 
 		public List<string> languages = new List<string>();
-		public List<LanguageData> mLanguages = new List<LanguageData>();
+		public List<string> codes = new List<string>();
 		public Dictionary<string, string[]> terms = new Dictionary<string, string[]>();
 
 		public bool TryGetTranslation(string term, out string translation, string language)
@@ -159,8 +137,11 @@ namespace I2.Loc
 			string[] header = SplitCSVLine(lines[0]);
 			for (int i = 1; i < header.Length; i++)
 			{
-				data.languages.Add(header[i]);
-				data.mLanguages.Add(new LanguageData { Name = header[i], Code = "" });
+				string name = header[i], code = null;
+				int open = name.LastIndexOf(" ["), close = name.LastIndexOf(']');
+				if (open > 0 && close > open) { code = name.Substring(open + 2, close - open - 2); name = name.Substring(0, open); }
+				data.languages.Add(name);
+				data.codes.Add(code ?? CodeOfLanguage(name));
 			}
 			for (int l = 1; l < lines.Length; l++)
 			{
@@ -171,6 +152,14 @@ namespace I2.Loc
 				data.terms[cells[0]] = row;
 			}
 			return data;
+		}
+
+		// the ISO code of a language named in English ("English": "en"), "" when unknown
+		private static string CodeOfLanguage(string name)
+		{
+			foreach (System.Globalization.CultureInfo culture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.NeutralCultures))
+				if (culture.EnglishName == name && culture.Name.Length > 0) return culture.Name;
+			return "";
 		}
 
 		// cells split by commas; a cell in double quotes may hold commas, and "" stands for a quote
@@ -195,12 +184,5 @@ namespace I2.Loc
 			cells.Add(cell.ToString());
 			return cells.ToArray();
 		}
-	}
-
-	// a language of a source: its name and code (empty: the code of the name from LocalizationManager's list)
-	public class LanguageData
-	{
-		public string Name;
-		public string Code;
 	}
 }
