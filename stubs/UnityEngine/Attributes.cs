@@ -9,7 +9,7 @@ namespace UnityEngine
         void OnAfterDeserialize();
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    // Unity puts no usage limit on it: on a property it compiles and does nothing.
     public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -1,5 +1,7 @@
 using DrariFen.SSS3.UI.Screens.Components.OptionsVList;
 using DrariFen.UI;
+using SelectLanguage = DrariFen.SSS3.UI.Screens.Components.OptionsVList.SelectLanguage;
+using SelectResolution = DrariFen.SSS3.UI.Screens.Components.OptionsVList.SelectResolution;
 
 namespace DrariFen.SSS3.UI.Screens
 {
