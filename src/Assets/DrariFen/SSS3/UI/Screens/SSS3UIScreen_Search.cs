@@ -1,6 +1,8 @@
 using DrariFen.SSS3.UI.Screens.Components.Search.Input;
 using DrariFen.SSS3.UI.Screens.Components.Search.Panels;
 using DrariFen.SSS3.UI.Screens.Components.Search.Panels.Data;
+using Panel = DrariFen.SSS3.UI.Screens.Components.Search.Panels.Panel;
+using Cell = DrariFen.SSS3.UI.Screens.Components.Search.Panels.Data.Cell;
 
 namespace DrariFen.SSS3.UI.Screens
 {

@@ -42,7 +42,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView {
 			UpdateSelPanelOpen();
 		}
 		public void UpdateSelPanelOpen() {
-			if (selPanel.validOpen && this.finalStatus == FinalStatuses.Open) {
+			if (selPanel.validOpen && this.finalStatus == FinalStatus.Opened) {
 				selPanel.panelOpener.ManualOpen(true);
 			} else {
 				selPanel.panelOpener.ManualClose(true);

@@ -34,7 +34,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.Options {
 			if(s == (int)TextureQuality.Type.Max) {
 				fieldSlider.text=I2.Loc.LocalizationManager.GetTranslation("ui/options/system/planetMapsBest");
 			}
-			else if(s == (int)TextureQuality.Type.Medium) {
+			else if(s == (int)TextureQuality.Type.Mid) {
 				fieldSlider.text=I2.Loc.LocalizationManager.GetTranslation("ui/options/system/planetMapsMedium");
 			}
 			else if(s == (int)TextureQuality.Type.Min) {

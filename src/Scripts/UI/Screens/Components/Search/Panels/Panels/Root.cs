@@ -10,7 +10,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.Search.Panels.Data
 {
     public class Root : Panel
     {
-        public enum Type { None, SolarSystem, Nightsky, NearStars, StarSystem, Galaxy }
+        public enum Type { None, SolarSystem, Nightsky, NearStars, StarSystem, Galaxy, PlanetSystem }
 
         public const int MainStarsCount = 100;
 
@@ -271,6 +271,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.Search.Panels.Data
 
                     case Type.NearStars:
                     case Type.StarSystem:
+                    case Type.PlanetSystem:
                     case Type.Galaxy:
                         AddCell(cellSolarSystem);
                         AddCell(cellMajorStars);

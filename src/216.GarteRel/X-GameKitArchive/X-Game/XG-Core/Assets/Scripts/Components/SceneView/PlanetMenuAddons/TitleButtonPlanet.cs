@@ -69,7 +69,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
             starNodeRoot = starNode != null ? starNode.GetRootNode() : null;
 
             isStar = (starID != -1);
-            starsCount = isStar ? starsGroup.stars.data.GetStarsCount(starID) : 0;
+            starsCount = isStar ? starsGroup.stars.data.GetStarsCount(starID, true) : 0;
 
             //##################################
 
