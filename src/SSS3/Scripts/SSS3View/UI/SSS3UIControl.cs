@@ -1,6 +1,5 @@
 using com.kleberswf.lib.core;
 using DG.Tweening;
-using DrariFen.SSS3.UI.Controls;
 using DrariFen.SSS3.UI.Screens;
 using DrariFen.UI;
 using System;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using EaseOne;
+using static EaseOne;
 using DrariFen.ViewAddons;
 using DrariFen.SSS3.UI;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using DrariFen.Model;
+using DrariFen;
 using DrariFen.Stars;
 using DrariFen.ViewAddons;
 //----------------------------------------------------

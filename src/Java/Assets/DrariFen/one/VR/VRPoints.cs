@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using DrariFen.Model;
+using DrariFen;
 
 //----------------------------------------------------
 // Base class for Viewpoint collection (use with VRPoint).

@@ -1,0 +1,7 @@
+// Stand-in for the EasyWebCam plug-in: the project only imports its namespace.
+namespace EasyWebCamLib
+{
+	internal static class EasyWebCam
+	{
+	}
+}
