@@ -10,6 +10,7 @@ using DrariFen.Stars;
 
 namespace DrariFen.SSS3
 {
+	using SphereGrid = DrariFen.ViewAddons.SphereGrid;
 	public class SSS3Options : MonoBehaviour
     {
 		public class SerializedOptionsObject : MonoBehaviour
@@ -391,7 +392,7 @@ namespace DrariFen.SSS3
 
 			bool enableMoons = preset == ViewPresets.Type.SolarSystem && this.schematizeSizesSolarSystem.v > 0f;
 
-			view.addons.screenTopics.bodyTopics.paramsMoon.enableType = enableMoons ? ScreenTopicsAddon.EnableType.StatsOnly : ScreenTopicsAddon.EnableType.NormalOnly;
+			view.addons.screenTopics.bodyTopics.paramsMoon.enableType = enableMoons ? ScreenTopicsAddon.EnableType.StatsOnly : ScreenTopicsAddon.EnableType.All;
 		}
 
 		void AfterElementsAttach()
@@ -731,19 +732,19 @@ namespace DrariFen.SSS3
 				view.elementsAll.starsGroup.stars.enableParticles = showStars.v;
 
 			if (this.showStarsTopicsMain.changed)
-				view.addons.screenTopics.starTopics.enableType = showStarsTopicsMain.v ? ScreenTopicsAddon.EnableType.NormalOnly : ScreenTopicsAddon.EnableType.StatsOnly;
+				view.addons.screenTopics.starTopics.enableType = showStarsTopicsMain.v ? ScreenTopicsAddon.EnableType.All : ScreenTopicsAddon.EnableType.StatsOnly;
 
 			if (this.showMessierObjects.changed)
 				view.addons.dsoEnabler.disableMessierObjects = !showMessierObjects.v;
 			if (this.showMessierObjectsTopics.changed)
-				view.addons.screenTopics.dsoTopics.enableType = showMessierObjectsTopics.v ? ScreenTopicsAddon.EnableType.NormalOnly : ScreenTopicsAddon.EnableType.StatsOnly;
+				view.addons.screenTopics.dsoTopics.enableType = showMessierObjectsTopics.v ? ScreenTopicsAddon.EnableType.All : ScreenTopicsAddon.EnableType.StatsOnly;
 
 
 			if (this.showStarPositionLines.changed)
 				view.addons.positionLines.gameObject.SetActive(showStarPositionLines.v);
 
 			if (this.showConstellationLines.changed)
-				view.elementsAll.starsGroup.constellations.enableType = showConstellationLines.v ? ConstellationsControl.EnableType.Static : ConstellationsControl.EnableType.Off;
+				view.elementsAll.starsGroup.constellations.enableType = showConstellationLines.v ? ConstellationsControl.EnableType.All : ConstellationsControl.EnableType.None;
 
 			if (this.showConstellationAsterisms.changed)
 				view.elementsAll.starsGroup.constellations.enableAsterismLines = showConstellationAsterisms.v;
@@ -752,7 +753,7 @@ namespace DrariFen.SSS3
 			view.elementsAll.starsGroup.constellations.enableLinesAsterisSwitch2DTo3D = true;
 
 			if (this.showConstellationNames.changed)
-				view.addons.screenTopics.constellationTopics.enableType = showConstellationNames.v ? ScreenTopicsAddon.EnableType.NormalOnly : ScreenTopicsAddon.EnableType.StatsOnly;
+				view.addons.screenTopics.constellationTopics.enableType = showConstellationNames.v ? ScreenTopicsAddon.EnableType.All : ScreenTopicsAddon.EnableType.StatsOnly;
 			if (this.constellationNamesLatin.changed)
 				view.elementsAll.starsGroup.constellations.data.nameSource = constellationNamesLatin.v ? ConstellationsData.ConstellationNameSource.Latin : ConstellationsData.ConstellationNameSource.Localized;
 

@@ -30,7 +30,7 @@ namespace DrariFen.VR {
     public VRInteract interact;
     public VRIntro intro;
     public VRRotation vrRotation;
-    public MDist eyesScale = new MDist(1f);
+    public MDist eyesScale = new MDist(1f, 0);
 
     public Light oculusControllerLight;
 
@@ -118,8 +118,8 @@ namespace DrariFen.VR {
         Singleton<TextureQuality>.Instance.auto.v = false;
         Singleton<TextureQuality>.Instance.type.v =
             Singleton<UnlockMobileVR>.Instance.status.unlocked || Singleton<UnlockMobileVR>.Instance.status.alphaVersion
-            ? TextureQuality.Type.Normal
-            : TextureQuality.Type.Low;
+            ? TextureQuality.Type.Mid
+            : TextureQuality.Type.Min;
       }
       
 
@@ -193,7 +193,7 @@ namespace DrariFen.VR {
 
     #region UI methods
     public void SetScreenSelectMode() {
-      view.addons.interactFirstPerson.MoveStop(stopInertion: true);
+      view.addons.interactFirstPerson.MoveStop(immediate: true);
       ui.ClearScreenAndLabel();
       
       if(XRSettings.enabled) {
@@ -352,7 +352,7 @@ namespace DrariFen.VR {
       });
     }
     public void SetScreenViewSelect() {
-      view.addons.interactFirstPerson.MoveStop(stopInertion: false);
+      view.addons.interactFirstPerson.MoveStop(immediate: false);
       ui.SetScreen(XRSettings.enabled ? ui.screenViewSelectVR : ui.screenViewSelect);
     }
     public void SetScreenVRPointerMenu() {
@@ -361,7 +361,7 @@ namespace DrariFen.VR {
       }
     }
     public void SetScreenAbout() {
-      view.addons.interactFirstPerson.MoveStop(stopInertion: true);
+      view.addons.interactFirstPerson.MoveStop(immediate: true);
       ui.SetScreen(ui.screenAbout);
     }
     #endregion UI methods

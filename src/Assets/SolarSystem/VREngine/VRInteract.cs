@@ -85,9 +85,9 @@ namespace DrariFen.VR {
         if(!engine.view.addons.interactFirstPerson.isActiveAndEnabled) { return; }
 
         if(moving) {
-          engine.view.addons.interactFirstPerson.MoveStart(fromAutoPlayer: false, useScreenMove: true);
+          engine.view.addons.interactFirstPerson.MoveStart();
         } else {
-          engine.view.addons.interactFirstPerson.MoveStop(stopInertion: false);
+          engine.view.addons.interactFirstPerson.MoveStop(immediate: false);
         }
       }
       public override void Frame() {

@@ -84,7 +84,7 @@ namespace DrariFen.SSS3
 
             if (screen == null || screen == engine.ui.sceneView)
             {
-                if (screen == engine.ui.sceneView && engine.ui.sceneView.planetMenu.finalStatus == ScreenComponent.Status.Active && engine.ui.sceneView.planetMenu.positionType == SceneView.PlanetMenu.PositionType.Opened)
+                if (screen == engine.ui.sceneView && engine.ui.sceneView.planetMenu.finalStatus == DrariFen.UI.UITweenScreen.FinalStatus.Opened && engine.ui.sceneView.planetMenu.positionType == UI.Screens.Components.SceneView.PlanetMenu.PositionType.Opened)
                 {
                     if (currentElementID != cElementID || currentUIScreenID != cUIScreenID || currentUIScreenSubID != cUIScreenSubID)
                     {

@@ -237,7 +237,7 @@ namespace DrariFen.SSS3 {
                 }
                 case TargetActionType.SetTime: {
                     if (ui.bodyDates.BodyHasDates(body, false)) {
-                        ui.bodyDates.SetBody(body);
+                        ui.bodyDates.SetBody(body, false);
                         ui.SetScreen(ui.bodyDates);
                     }
                     break;
@@ -442,7 +442,7 @@ namespace DrariFen.SSS3 {
         }
 
         public bool CheckAvailableTextureQuality(TextureQuality.Type type) {
-            if (CheckUnlockedQuality() || type == TextureQuality.Type.Normal) {
+            if (CheckUnlockedQuality() || type == TextureQuality.Type.Mid) {
                 return true;
             }
             ui.SetPopupPurchaseQualityPrompt();
@@ -450,7 +450,7 @@ namespace DrariFen.SSS3 {
         }
 
         public void CheckAvailableAndSetTextureQuality(TextureQuality.Type type) {
-            if (CheckUnlockedQuality() || type == TextureQuality.Type.Normal) {
+            if (CheckUnlockedQuality() || type == TextureQuality.Type.Mid) {
                 Singleton<TextureQuality>.Instance.auto.v = false;
                 Singleton<TextureQuality>.Instance.type.v = type;
             }

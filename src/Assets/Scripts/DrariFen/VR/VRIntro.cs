@@ -7,6 +7,7 @@ using DrariFen.ViewAddons;
 
 namespace DrariFen.VR
 {
+	using ScreenTopics = DrariFen.ViewAddons.ScreenTopics;
 	public class VRIntro : MonoBehaviour
 	{
 		public View view { get { return engine.view; } }

@@ -31,7 +31,7 @@ namespace DrariFen.VR.UI.Screens {
 
 			//Link
 
-			contentLinkPlanetOrbiterVR.gameObject.SetActive(!string.IsNullOrEmpty(VREngine.URL_SOLAR_APP_PO));
+			contentLinkPlanetOrbiterVR.gameObject.SetActive(!string.IsNullOrEmpty(VREngine.Link_PlanetOrbiterVR_Store));
 		}
 
 	}

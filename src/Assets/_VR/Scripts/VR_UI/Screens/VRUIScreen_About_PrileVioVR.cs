@@ -31,7 +31,7 @@ namespace DrariFen.VR.UI.Screens {
 
 			//Link
 
-			contentLinkSolarVR.gameObject.SetActive(!string.IsNullOrEmpty(VREngine.URL_SOLAR_APP));
+			contentLinkSolarVR.gameObject.SetActive(!string.IsNullOrEmpty(VREngine.Link_SolarVR_Store));
 		}
 
 	}

@@ -21,7 +21,7 @@ namespace DrariFen.VR.UI.Screens {
 		protected override void LateUpdate() {
 			fieldTapScreenToStart.gameObject.SetActive(!XRSettings.enabled);
 			fieldClickVRButtonToStart.gameObject.SetActive(XRSettings.enabled);
-			if (finalStatus == Status.Open && Time.time > timeOpen + 4)  TweenClose();
+			if (finalStatus == FinalStatus.Opened && Time.time > timeOpen + 4)  TweenClose();
 			base.LateUpdate();
 		}
 

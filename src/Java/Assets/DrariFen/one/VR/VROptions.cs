@@ -45,7 +45,7 @@ namespace DrariFen.VR {
 			_view.addons.bodiesEnabler.DisableType(Body.BodyType.Dwarf, true);
 			_view.addons.bodiesEnabler.DisableType(Body.BodyType.Spacecraft, true);
 			_view.addons.schematizer.gameObject.SetActive(false);
-			_view.addons.schematizer.SchematizeSizes(0f);
+			_view.addons.schematizer.SchematizeSizes(0f, false);
 			_view.addons.schematizer.enableAsteroidBelt = false;
 			_view.addons.schematizer.enableKuiperBelt = false;
 			_view.addons.groundGrid.gameObject.SetActive(false);

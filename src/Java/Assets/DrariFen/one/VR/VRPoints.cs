@@ -63,9 +63,9 @@ namespace DrariFen.VR {
 					view.addons.screenTopics.bodyTopics.enableType = ViewAddons.ScreenTopics.ScreenTopicsAddon.EnableType.All;
 					view.addons.screenTopics.bodyTopics.SetEnableTypeToAllBodyTypeParams(ViewAddons.ScreenTopics.ScreenTopicsAddon.EnableType.All);
 					view.addons.groundGrid.gameObject.SetActive(false);
-					view.addons.bodiesEnabler.DisableType(Body.BodyType.Dwarf);
+					view.addons.bodiesEnabler.DisableType(Body.BodyType.Dwarf, true);
 					view.addons.schematizer.gameObject.SetActive(true);
-					view.addons.schematizer.SchematizeSizes(1f);
+					view.addons.schematizer.SchematizeSizes(1f, false);
 					view.addons.schematizer.enableAsteroidBelt = true;
 					view.addons.schematizer.enableKuiperBelt = true;
 					view.addons.interactFirstPerson.moveSpeedMaxType = ViewAddons.ViewInteractFirstPerson.MoveSpeedMaxType.RelativeToBody;
@@ -106,7 +106,7 @@ namespace DrariFen.VR {
 						t.enableElement = true;
 					}
 					view.addons.bodiesEnabler.DisableType(Body.BodyType.Planet, false);
-					view.addons.bodiesEnabler.ReenableIDs("mars");
+					view.addons.bodiesEnabler.ReenableIDs("mars", true);
 					view.target.focus.SetElement(terrainMars[0]);
 					view.target.position.vector = Vector3.up * 1.7f;
 					view.target.position.space = 0;
@@ -122,7 +122,7 @@ namespace DrariFen.VR {
 						t.enableElement = true;
 					}
 					view.addons.bodiesEnabler.DisableType(Body.BodyType.Planet, false);
-					view.addons.bodiesEnabler.ReenableIDs("earth");
+					view.addons.bodiesEnabler.ReenableIDs("earth", true);
 					view.elementsAll.starsGroup.constellations.enableAsterismLines = false;
 					view.target.focus.SetElement(terrainMoon[0]);
 					view.target.position.vector = Vector3.up * 1.7f;
@@ -144,7 +144,7 @@ namespace DrariFen.VR {
 						case VRPointType.OrbiterMars: focusBody = view.elementsAll.bodyIDDict["mars"]; break;
 					}
 					view.addons.bodiesEnabler.DisableType(Body.BodyType.Planet, false);
-					view.addons.bodiesEnabler.ReenableIDs(focusBody.id);
+					view.addons.bodiesEnabler.ReenableIDs(focusBody.id, true);
 					view.elementsAll.starsGroup.constellations.enableAsterismLines = false;
 					view.target.focus.SetElement(focusBody);
 					engine.eyesScale.size = 1f;

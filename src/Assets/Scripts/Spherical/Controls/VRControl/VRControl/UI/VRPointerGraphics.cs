@@ -69,11 +69,11 @@ namespace DrariFen.VR.UI {
 
         public void Show() {
             Init();
-            tweenOpener.ManualOpen();
+            tweenOpener.ManualOpen(true);
         }
         public void Hide() {
             Init();
-            tweenOpener.ManualClose();
+            tweenOpener.ManualClose(true);
         }
         public void HideImmediate() {
             Init();
