@@ -50,7 +50,6 @@ namespace DrariFen
             return changed;
         }
 
-        public static class Space { public const int Unit = 0; } // spaces (powers of ten of metres) by name
         public class Camera
         {
             private View view;
