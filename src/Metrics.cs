@@ -345,6 +345,7 @@ namespace DrariFen {
 
         public class Acceleration : Metrics {
             public Acceleration(float __size) : base(__size) {}
+            public float GetSize() { return this.GetSizeSpaceZero(); } // m/s2
         }
         public class Temperature : Metrics {
             public enum MType { Celsius, Kelvin, Fahrenheit }

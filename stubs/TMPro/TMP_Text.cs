@@ -9,7 +9,7 @@ namespace TMPro
 	public enum TextAlignmentOptions
 	{
 		TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264,
-		Left = 513, Center = 514, Right = 516, Justified = 520,
+		Left = 513, Center = 514, Right = 516, Justified = 520, CenterGeoAligned = 544,
 		BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
 		BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052,
 		MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100,

@@ -51,6 +51,7 @@ namespace UnityEngine.EventSystems
 		void OnDisable() { if (current == this) current = null; }
 
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { SetSelectedGameObject(selected); }
 
 		// whether a raycaster hits an object under the mouse (or under the touch of that finger)
 		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);

@@ -23,9 +23,9 @@ namespace DrariFen {
 			if (updated) return;
 			updated = true;
 			foreach (LanguageSourceData source in LocalizationManager.Sources) {
-				foreach (LanguageData language in source.mLanguages) {
+				for (int i = 0; i < source.languages.Count; i++) {
 					string code;
-					if (codes.TryGetValue(language.Name, out code) && language.Code != code) language.Code = code;
+					if (codes.TryGetValue(source.languages[i], out code)) source.codes[i] = code;
 				}
 			}
 		}

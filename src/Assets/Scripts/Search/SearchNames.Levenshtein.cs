@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using UnityEngine;
+using System.Linq;
 
 public partial class SearchNames
 {
