@@ -7,7 +7,8 @@ using System.IO.Compression;
 namespace UnityEngine
 {
     // Assets are read as Resources reads its folder: images are Texture2D (blank pixels, real size), .prefab files are
-    // GameObjects from the factory the host registers under that name (else an empty object), other files TextAssets.
+    // GameObjects from the factory the host registers under that name (else an empty object), .wav files AudioClips (the
+    // length from the header), .ttf/.otf files Fonts, other files TextAssets.
     public class AssetBundle : Object
     {
         private static readonly Dictionary<string, Func<GameObject>> s_Prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
@@ -99,6 +100,10 @@ namespace UnityEngine
             }
             else if (ext == ".prefab")
                 o = Resources.BuildPrefab(s_Prefabs.TryGetValue(assetName, out var factory) ? factory : () => new GameObject(assetName));
+            else if (ext == ".wav" && AudioClip.FromWav(m_Files[key], assetName) is AudioClip clip)
+                o = clip;
+            else if (ext == ".ttf" || ext == ".otf")
+                o = new Font(assetName);
             else
                 o = new TextAsset(m_Files[key], assetName);
             o.name = assetName;
