@@ -280,3 +280,20 @@ public class EaseTests : SceneTest
 		Assert.Equal(0.134f, SimpleEase01.easeInCirc(0.5f), 3);
 	}
 }
+
+public class BodyMetricsTests : SceneTest
+{
+	[Fact]
+	public void TableGivesTheRowsOfABody()
+	{
+		BodyMetricsTable table = Add<BodyMetricsTable>();
+		BodyMetricsTable.A = table;
+		JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("BodyMetricsTable").text, table);
+
+		Assert.Equal(9.81f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceGravity>("earth").GetSize(), 2);
+		Assert.Equal(59f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceTemperature>("earth").GetSize(Metrics.Temperature.MType.Fahrenheit), 1);
+		Assert.Equal(1.881f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.OrbitalPeriod>("mars").GetSize(Metrics.Time.MType.Years), 3);
+		Assert.Equal(5.972f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.Mass>("earth").GetSize(24), 3);
+		Assert.Null(BodyMetricsTable.GetBodyParams("vulcan"));
+	}
+}

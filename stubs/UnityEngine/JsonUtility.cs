@@ -30,11 +30,15 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             if (typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type))
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            object obj = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Activator.CreateInstance(type, true);
+            object obj = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : New(type);
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             ReadInto(doc.RootElement, ref obj, type);
             return obj;
         }
+
+        // as Unity, a class without a parameterless constructor is made without running one
+        private static object New(Type type) => type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
@@ -156,6 +160,10 @@ namespace UnityEngine
                     // a value of the wrong kind is skipped, like Unity does
                 }
             }
+            // as Unity, a serialized list or array is never left null
+            foreach (var f in fields)
+                if (f.GetValue(obj) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                    f.SetValue(obj, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
             if (obj is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }
 
@@ -198,9 +206,7 @@ namespace UnityEngine
                 return list;
             }
             if (e.ValueKind != JsonValueKind.Object) return current;
-            // as Unity, a class without a parameterless constructor is made without running one
-            object obj = current ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
+            object obj = current ?? New(type);
             ReadInto(e, ref obj, type);
             return obj;
         }
