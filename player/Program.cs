@@ -20,7 +20,7 @@ namespace Player
 			{ "sss3", null },
 			{ "vr", null },
 			{ "vrorbiter", null },
-			{ "proxy", null },
+			{ "proxy", () => ProxyScene.Start() },
 			{ "legacy", null },
 		};
 

@@ -490,7 +490,10 @@ namespace UnityEngine
     // ---- layers and physics ----
     public struct LayerMask
     {
-        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        // the project's layer names (Unity's TagManager): the built-in ones; the host names the user layers 8..31
+        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI",
+            "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+        public static void SetLayerName(int layer, string layerName) { s_Names[layer] = layerName ?? ""; }
         private int m_Mask;
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;

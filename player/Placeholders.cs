@@ -1,0 +1,76 @@
+// Blank art for what a scene's components hold and the art files would give: materials, textures, meshes and
+// shaders that are left empty, and component prefabs (fields named ...Prefab) as inactive template objects.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Placeholders
+	{
+		// parts: the component's own parts (a field of a project component type, as BodyTopics on ScreenTopicsAddon)
+		// are child objects of it, filled the same way; a part that the scene already holds under root is that one
+		public static void Fill(Component component, Transform templates, Transform root = null, int depth = 0)
+		{
+			for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					bool serialized = field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
+					if (!serialized || field.GetValue(component) as UnityEngine.Object != null) continue;
+					object blank = Blank(field, templates);
+					if (blank == null && root != null && depth < 3) blank = Part(component, field, templates, root, depth);
+					if (blank == null && field.FieldType == typeof(GameObject) && field.Name.StartsWith("quad")) blank = Quad(component, field.Name);
+					if (blank != null) field.SetValue(component, blank);
+				}
+			}
+		}
+
+		static object Part(Component owner, FieldInfo field, Transform templates, Transform root, int depth)
+		{
+			Type t = field.FieldType;
+			if (!typeof(MonoBehaviour).IsAssignableFrom(t) || t.Assembly != typeof(DrariFen.View).Assembly || t.IsAbstract) return null;
+			if (t == typeof(DrariFen.Element) || typeof(DrariFen.Body).IsAssignableFrom(t) || typeof(DrariFen.DeepSpace.DSO).IsAssignableFrom(t) || typeof(DrariFen.ElementGroup).IsAssignableFrom(t)
+				|| typeof(DrariFen.ProxyElement).IsAssignableFrom(t) || typeof(DrariFen.View).IsAssignableFrom(t) || typeof(DrariFen.Engine).IsAssignableFrom(t)) return null;
+			if (t.Namespace == null || !(t.Namespace.StartsWith("DrariFen") || t.Namespace == "TMPro")) return null;
+			foreach (Component held in root.GetComponentsInChildren(t, true))
+				if (typeof(DrariFen.ViewAddons.ViewAddon).IsAssignableFrom(t) || held.name == field.Name) return held;
+			GameObject go = new GameObject(field.Name);
+			go.transform.SetParent(owner.transform, false);
+			Component part = go.AddComponent(t);
+			if (part is DrariFen.Element) ((DrariFen.Element)part).id = root.name + "_" + field.Name;
+			Fill(part, templates, root, depth + 1);
+			return part;
+		}
+
+		// a quad the component draws with: a child with a blank mesh and material
+		static GameObject Quad(Component owner, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(owner.transform, false);
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Blank"));
+			return go;
+		}
+
+		static object Blank(FieldInfo field, Transform templates)
+		{
+			Type t = field.FieldType;
+			if (t == typeof(Material)) return new Material(Shader.Find("Blank"));
+			if (t == typeof(Shader)) return Shader.Find("Blank");
+			if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
+			if (t == typeof(Mesh)) return new Mesh();
+			if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+			{
+				GameObject go = new GameObject(field.Name);
+				go.SetActive(false);
+				go.transform.SetParent(templates, false);
+				if (t == typeof(Transform)) return go.transform;
+				Component prefab = go.AddComponent(t);
+				Fill(prefab, templates, go.transform, 1);
+				return prefab;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,43 @@
+// The proxy project's scene: the engine's scene with ProxyProjectEngine and its base element, a proxy element standing
+// on the Earth's ground; activated as EngineSwitcher does for ProjectSwitcher.Project.ProxyProject.
+using com.kleberswf.lib.core;
+using DrariFen;
+using DrariFen.ProxyProject;
+using UnityEngine;
+
+namespace Player
+{
+	public static class ProxyScene
+	{
+		public const string BaseElementPath = "Engine/Elements/proxyBase";
+
+		public static SolarSystemScene Build()
+		{
+			Singleton<ProjectSwitcher>.Instance.project = ProjectSwitcher.Project.ProxyProject;
+			SolarSystemScene scene = SolarSystemScene.Build<ProxyProjectEngine>();
+			ProxyProjectEngine engine = (ProxyProjectEngine)scene.engine;
+
+			GameObject go = new GameObject("proxyBase");
+			go.transform.SetParent(scene.elements, false);
+			ProxyElement baseElement = go.AddComponent<ProxyElement>();
+			baseElement.id = "proxyBase";
+			baseElement.parentTarget.SetElement(SolarSystemScene.Find(scene, "earth"));
+			// on the Earth's ground (its radius in km), 100 m across
+			baseElement.position.SetSphereMetrics(MDist.MType.Km, 0f, 45f, 6378.14f);
+			baseElement.radius.CopyFrom(MDist.CreateKm(0.1f));
+			baseElement.proxySpace = baseElement.radius.space;
+			engine.baseElement = baseElement;
+			scene.view.target.focus.CopyFrom(baseElement.selfTarget);
+			return scene;
+		}
+
+		// the host's start of the proxy edition: what EngineSwitcher.Awake does for ProxyProject
+		public static SolarSystemScene Start()
+		{
+			Host.Start();
+			SolarSystemScene scene = Build();
+			scene.engine.Activate();
+			return scene;
+		}
+	}
+}

@@ -1,0 +1,333 @@
+// The engine's scene, built in code as the Unity scene holds it: the engine with its date, geo and view (its
+// background camera, pointer events and one child object a view addon), the prefabs, and under the elements holder
+// the stars group (the Sun is its key 0), the planets, moons, a dwarf planet, comets and deep-space objects, each
+// with its orbit's Calc. Orbit elements come from the older edition's Calc classes (src/Calc*.cs).
+using System;
+using DrariFen;
+using DrariFen.DeepSpace;
+using DrariFen.Stars;
+using DrariFen.ViewAddons;
+using UnityEngine;
+
+namespace Player
+{
+	public class SolarSystemScene
+	{
+		public Engine engine;
+		public View view;
+		public Date date;
+		public Geo geo;
+		public Transform elements;
+		public StarsGroup stars;
+		public SatellitesMaker satellitesMaker;
+
+		// the layers the project names (its TagManager): LayerSpace0..11 at the user layers 8..19
+		public static void DefineLayers()
+		{
+			for (int i = 0; i < 12; i++) LayerMask.SetLayerName(8 + i, "LayerSpace" + i);
+		}
+
+		public static SolarSystemScene Build<TEngine>() where TEngine : Engine
+		{
+			DefineLayers();
+			SolarSystemScene scene = new SolarSystemScene();
+			BuildPrefabs();
+
+			GameObject engineGo = new GameObject("Engine");
+			engineGo.SetActive(false);
+			scene.engine = engineGo.AddComponent<TEngine>();
+			scene.engine.autoUpdate = true;
+			scene.date = Child<Date>(engineGo, "Date");
+			scene.geo = Child<Geo>(engineGo, "Geo");
+			scene.engine.date = scene.date;
+			scene.engine.geo = scene.geo;
+			scene.view = BuildView(engineGo);
+			scene.view.engine = scene.engine;
+			scene.engine.view = scene.view;
+
+			scene.elements = new GameObject("Elements").transform;
+			scene.elements.SetParent(engineGo.transform, false);
+			scene.engine.elementsHolder = scene.elements;
+			scene.stars = BuildStars(scene.elements);
+			BuildBodies(scene);
+			BuildDSOs(scene);
+
+			scene.satellitesMaker = Child<SatellitesMaker>(engineGo, "SatellitesMaker");
+			scene.engine.satellitesMaker = scene.satellitesMaker;
+			scene.satellitesMaker.view = scene.view;
+			scene.satellitesMaker.elementsHolder = scene.elements.gameObject;
+			scene.satellitesMaker.parentTarget = new Element.Target(Find(scene, "earth"));
+
+			scene.view.target.focus.CopyFrom(Find(scene, "earth").selfTarget);
+			return scene;
+		}
+
+		public static Element Find(SolarSystemScene scene, string id)
+		{
+			foreach (Element element in scene.elements.GetComponentsInChildren<Element>(true))
+				if (element.id == id) return element;
+			return null;
+		}
+
+		static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go.AddComponent<T>();
+		}
+
+		// the scene's Prefabs object: templates that bodies instantiate (path lines, particles, the star)
+		static void BuildPrefabs()
+		{
+			GameObject go = new GameObject("Prefabs");
+			Prefabs prefabs = go.AddComponent<Prefabs>();
+			Prefabs.A = prefabs;
+			prefabs.pathLine = Child<PathLine>(go, "PathLine");
+			prefabs.particle = Child<ModelParticle>(go, "Particle");
+			prefabs.particleComet = Child<ModelParticle>(go, "ParticleComet");
+			foreach (Transform child in go.transform) child.gameObject.SetActive(false);
+		}
+
+		static View BuildView(GameObject engineGo)
+		{
+			Transform templates = GameObject.Find("Prefabs").transform;
+			View view = Child<View>(engineGo, "View");
+			view.pointerEvents = view.gameObject.AddComponent<PointerEvents>();
+			view.backgroundCamera = Child<Camera>(view.gameObject, "BackgroundCamera");
+			view.backgroundCamera.fieldOfView = 60f;
+
+			ViewAddonsList addons = Child<ViewAddonsList>(view.gameObject, "Addons");
+			addons.view = view;
+			view.addons = addons;
+			GameObject a = addons.gameObject;
+			addons.interactLook = Child<ViewInteractLook>(a, "InteractLook");
+			addons.interactOrbit = Child<ViewInteractOrbit>(a, "InteractOrbit");
+			addons.interactFirstPerson = Child<ViewInteractFirstPerson>(a, "InteractFirstPerson");
+			addons.interactMove = Child<ViewInteractMove>(a, "InteractMove");
+			addons.bodiesEnabler = Child<BodiesEnabler>(a, "BodiesEnabler");
+			addons.dsoEnabler = Child<DSOEnabler>(a, "DSOEnabler");
+			addons.schematizer = Child<Schematizer>(a, "Schematizer");
+			addons.sphereGrid = Child<DrariFen.ViewAddons.SphereGrid.SphereGridAddon>(a, "SphereGrid");
+			addons.groundGrid = Child<DrariFen.ViewAddons.GroundGrid.GroundGridAddon>(a, "GroundGrid");
+			addons.positionLines = Child<DrariFen.ViewAddons.PositionLines.PositionLinesAddon>(a, "PositionLines");
+			addons.screenTopics = Child<DrariFen.ViewAddons.ScreenTopics.ScreenTopicsAddon>(a, "ScreenTopics");
+			addons.selectionBox = Child<DrariFen.ViewAddons.SelectionBox.SelectionBoxAddon>(a, "SelectionBox");
+			addons.searchPointer = Child<DrariFen.ViewAddons.SearchPointer.SearchPointerAddon>(a, "SearchPointer");
+			addons.lensFlares = Child<DrariFen.ViewAddons.LensFlares.LensFlaresAddon>(a, "LensFlares");
+			addons.autoAmbient = Child<AutoAmbient>(a, "AutoAmbient");
+			addons.fastOptions = Child<FastOptions>(a, "FastOptions");
+			addons.pathLineVisibility = Child<PathLineVisibility>(a, "PathLineVisibility");
+			addons.bodyTopicsVisibility = Child<BodyTopicsVisibility>(a, "BodyTopicsVisibility");
+			addons.planetStructure = Child<DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon>(a, "PlanetStructure");
+			addons.bodyDrag = Child<BodyDrag>(a, "BodyDrag");
+			foreach (ViewAddon addon in a.GetComponentsInChildren<ViewAddon>(true)) Placeholders.Fill(addon, templates, view.transform);
+			return view;
+		}
+
+		// the stars group: the Sun is its star 0, made by the generic star system from its star prefab
+		static StarsGroup BuildStars(Transform holder)
+		{
+			GameObject go = new GameObject("Stars");
+			go.transform.SetParent(holder, false);
+			StarsGroup group = go.AddComponent<StarsGroup>();
+			group.id = "stars";
+			group.stars = Child<StarsControl>(go, "StarsControl");
+			group.stars.starsGroup = group;
+			group.stars.data = group.stars.gameObject.AddComponent<StarsData>();
+			StarsData data = group.stars.data;
+			data.starPositions.Add(Vector3.zero);
+			data.starAbsMags.Add(4.83f);
+			data.starHIPIDs.Add(0);
+			data.starColorIndices.Add(0.65f);
+			group.constellations = Child<ConstellationsControl>(go, "Constellations");
+			data.constellations = group.constellations.data = group.constellations.gameObject.AddComponent<ConstellationsData>();
+			data.constellations.stars = data;
+			for (int i = 0; i < data.constellations.constellations.Length; i++)
+				data.constellations.constellations[i] = new Constellation { id = i, data = data.constellations };
+			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
+			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
+			Placeholders.Fill(group.stars, GameObject.Find("Prefabs").transform, go.transform);
+			Placeholders.Fill(group.constellations, GameObject.Find("Prefabs").transform, go.transform);
+			group.genericStarSystem = Child<GenericStarSystem>(go, "GenericStarSystem");
+			group.genericStarSystem.starsGroup = group;
+
+			// the star prefab: a body with the Sun's calc (radius, rotation) and a star model
+			GameObject star = new GameObject("StarPrefab");
+			star.SetActive(false);
+			star.transform.SetParent(GameObject.Find("Prefabs").transform, false);
+			Calc calc = star.AddComponent<Calc>();
+			CalcSun sun = Legacy<CalcSun>();
+			calc.radius.CopyFrom(MDist.CreateKm(sun.radius * Kepler.AU));
+			calc.axialTilt = sun.axialTilt;
+			calc.rotationPeriod = sun.rotationPeriod;
+			Body body = star.AddComponent<Body>();
+			body.type = Body.BodyType.Star;
+			body.model = body.modelPlanet = Child<ModelStar>(star, "Model");
+			group.genericStarSystem.prefabStar = body;
+			return group;
+		}
+
+		// the older edition's Calc component, made on a temporary object to read its values
+		static T Legacy<T>() where T : CalcOrbital
+		{
+			GameObject go = new GameObject(typeof(T).Name);
+			T calc = go.AddComponent<T>();
+			UnityEngine.Object.DestroyImmediate(go);
+			return calc;
+		}
+
+		static Body AddBody<TCalc>(Transform holder, string id, Body.BodyType type, Element parent, ElementGroup parentGroup = null) where TCalc : Calc
+		{
+			GameObject go = new GameObject(id);
+			go.transform.SetParent(holder, false);
+			go.AddComponent<TCalc>();
+			Body body = go.AddComponent<Body>();
+			body.id = id;
+			body.type = type;
+			if (type == Body.BodyType.Comet) body.model = body.modelComet = Child<ModelComet>(go, "Model");
+			else body.model = body.modelPlanet = Child<ModelPlanet>(go, "Model");
+			if (parentGroup != null) body.parentTarget.SetElement(parentGroup, 0);
+			else body.parentTarget.SetElement(parent);
+			return body;
+		}
+
+		// a body on an elliptic orbit from the older edition's elements; unitKm: the size of the elements' distance unit
+		// (1 AU, or the parent's radius for a moon)
+		static Body Elliptic(Transform holder, string id, Body.BodyType type, CalcElliptic from, float unitKm, Element parent, ElementGroup parentGroup = null, Matrix4x4? axialMatrix = null)
+		{
+			Body body = AddBody<DrariFen.CalcElliptic>(holder, id, type, parent, parentGroup);
+			DrariFen.CalcElliptic calc = (DrariFen.CalcElliptic)body.calc;
+			CopyElements(from, calc);
+			if (unitKm == 0f)
+			{
+				calc.calcMetrics = MDist.MType.AU;
+				calc.calcMetricsMultiply = 1f;
+			}
+			else
+			{
+				calc.calcMetrics = MDist.MType.Km;
+				calc.calcMetricsMultiply = unitKm;
+			}
+			if (axialMatrix.HasValue)
+			{
+				calc.axialMatrixEnabled = true;
+				calc.axialMatrix = axialMatrix.Value;
+			}
+			calc.UpdateOrbitalPlane();
+			return body;
+		}
+
+		static void CopyElements(CalcElliptic from, DrariFen.CalcElliptic calc)
+		{
+			calc.N0 = from.N0; calc.N1 = from.N1;
+			calc.i0 = from.i0; calc.i1 = from.i1;
+			calc.w0 = from.w0; calc.w1 = from.w1;
+			calc.a0 = from.a0; calc.a1 = from.a1;
+			calc.e0 = from.e0; calc.e1 = from.e1;
+			calc.M0 = from.M0; calc.M1 = from.M1;
+			calc.jdPlus = from.jdPlus;
+			CopyBase(from, calc);
+			calc.smAxis.CopyFrom(MDist.CreateAU(from.smAxis));
+			calc.orbitalPeriod = from.orbitalPeriod;
+		}
+
+		static void CopyBase(CalcOrbital from, Calc calc)
+		{
+			calc.radius.CopyFrom(MDist.CreateKm(from.radius * Kepler.AU));
+			calc.radiusEqatorial.CopyFrom(calc.radius);
+			calc.radiusPolar.CopyFrom(calc.radius);
+			calc.radiusScale = new Vector3(from.radiusScaleX, from.radiusScaleY, from.radiusScaleX);
+			calc.axialTilt = from.axialTilt;
+			calc.rotationPeriod = from.rotationPeriod;
+			calc.rotationStart = from.rotationStart;
+		}
+
+		static float RadiusKm(Body body) { return body.calc.radius.GetSize(3); }
+
+		static void BuildBodies(SolarSystemScene scene)
+		{
+			Transform h = scene.elements;
+			StarsGroup sun = scene.stars;
+
+			// the Earth from the Sun's apparent orbit (Schlyter's elements of the Sun, as CalcEarth wants them)
+			Body earth = AddBody<CalcEarth>(h, "earth", Body.BodyType.Planet, null, sun);
+			CalcEarth ce = (CalcEarth)earth.calc;
+			ce.w0 = 282.9404f; ce.w1 = 4.70935E-5f;
+			ce.e0 = 0.016709f; ce.e1 = -1.151E-9f;
+			ce.M0 = 356.0470f; ce.M1 = 0.9856002585f;
+			ce.a0 = 1f;
+			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
+			ce.orbitalPeriod = 1.0000174f;
+			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
+			ce.rotationPeriod = 1.0;
+
+			// Mercury, Mars and Jupiter: the older edition has no Calc class for them; Schlyter's elements
+			// ("How to compute planetary positions", the source of CalcVenus' and the others' values)
+			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Schlyter(48.3313f, 3.24587E-5f, 7.0047f, 5.00E-8f, 29.1241f, 1.01444E-5f, 0.387098f, 0.205635f, 5.59E-10f, 168.6562f, 4.0923344368f, 2439.7f, 0.034f, 58.646f, 0.2408467f), 0f, null, sun);
+			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);
+			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Schlyter(49.5574f, 2.11081E-5f, 1.8497f, -1.78E-8f, 286.5016f, 2.92961E-5f, 1.523688f, 0.093405f, 2.516E-9f, 18.6021f, 0.5240207766f, 3389.5f, 25.19f, 1.02596f, 1.8808476f), 0f, null, sun);
+			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Schlyter(100.4542f, 2.76854E-5f, 1.3030f, -1.557E-7f, 273.8777f, 1.64505E-5f, 5.20256f, 0.048498f, 4.469E-9f, 19.8950f, 0.0830853001f, 69911f, 3.13f, 0.41354f, 11.862615f), 0f, null, sun);
+			Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
+			Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
+			Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
+			Elliptic(h, "ceres", Body.BodyType.Dwarf, Legacy<CalcCeres>(), 0f, null, sun);
+
+			// moons: distances in their planet's radii
+			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
+			Elliptic(h, "io", Body.BodyType.Moon, Legacy<CalcIo>(), RadiusKm(jupiter), jupiter, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(3.13f, Vector3.right), Vector3.one));
+			Elliptic(h, "phobos", Body.BodyType.Moon, Legacy<CalcPhobos>(), RadiusKm(mars), mars, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(25.19f, -Vector3.forward), Vector3.one));
+
+			// comets: Halley elliptic, ISON parabolic
+			Elliptic(h, "halley", Body.BodyType.Comet, Legacy<CalcHalley>(), 0f, null, sun);
+			Body ison = AddBody<DrariFen.CalcParabolic>(h, "ison", Body.BodyType.Comet, null, sun);
+			global::CalcParabolic from = Legacy<CalcISON>();
+			DrariFen.CalcParabolic cp = (DrariFen.CalcParabolic)ison.calc;
+			cp.e = from.e; cp.q = from.q; cp.i = from.i; cp.N = from.N; cp.w = from.w;
+			cp.tp = (float)from.tp; cp.jd_min = (float)from.jd_min; cp.jd_max = (float)from.jd_max;
+			cp.jdPlus = from.jdPlus;
+			CopyBase(from, cp);
+			cp.UpdateKEQ();
+			cp.UpdateJDAvailables();
+		}
+
+		// an older-edition elliptic calc holding the given elements (rates a day), for the planets it has no class of
+		static CalcElliptic Schlyter(float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
+		{
+			CalcElliptic c = Legacy<CalcElliptic>();
+			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
+			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
+			c.radius = radiusKm / Kepler.AU; c.smAxis = a0; c.axialTilt = axialTilt;
+			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
+			return c;
+		}
+
+		// deep-space objects by right ascension, declination and distance from the Sun
+		static void BuildDSOs(SolarSystemScene scene)
+		{
+			Galaxy m31 = DSO<Galaxy>(scene, "m31", 10.6847f, 41.2687f, MDist.CreatePC(778000f), MDist.CreatePC(33700f));
+			m31.gameObject.AddComponent<MessierObject>().messierID = 31;
+			GlobularCluster m13 = DSO<GlobularCluster>(scene, "m13", 250.4235f, 36.4613f, MDist.CreatePC(6800f), MDist.CreatePC(25f));
+			MessierObject messier = m13.gameObject.AddComponent<MessierObject>();
+			messier.messierID = 13;
+			messier.isMajor = true;
+		}
+
+		static T DSO<T>(SolarSystemScene scene, string id, float ra, float de, MDist distance, MDist radius) where T : DSO
+		{
+			GameObject go = new GameObject(id);
+			go.transform.SetParent(scene.elements, false);
+			T dso = go.AddComponent<T>();
+			dso.id = id;
+			dso.ra = ra;
+			dso.de = de;
+			MSpace position = dso.position;
+			StarsData.ConvertRaDeToPosition3D(ra, de, distance, ref position);
+			dso.radius.CopyFrom(radius);
+			dso.possibleDistanceMin = new MDist(); dso.possibleDistanceMin.CopyFrom(distance);
+			dso.possibleDistanceMax = new MDist(); dso.possibleDistanceMax.CopyFrom(distance);
+			dso.parentTarget.SetElement(scene.stars, 0);
+			return dso;
+		}
+	}
+}
