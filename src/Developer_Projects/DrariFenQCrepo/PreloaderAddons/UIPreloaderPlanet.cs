@@ -22,7 +22,7 @@ namespace DrariFen.PreloaderAddons {
 				if (materials[i].HasProperty("_Glossiness")) materials[i].SetFloat("_Glossiness", 0.3f);
 			}
 
-			BodyBundleLoader.BodyBundleSource bundle = Singleton<BodyBundleLoader>.Instance.GetBodyBundle(id);
+			BodyBundleLoader.BodyBundleSource bundle = Singleton<BodyBundleLoader>.Instance.GetBodyBundlePreloaded(id);
 			Texture[] diffuse = GetTex6(bundle, BodyBundleLoader.Tex6.Type.Diffuse);
 			Texture[] diffuseNight = GetTex6(bundle, BodyBundleLoader.Tex6.Type.DiffuseNight);
 			Texture[] normal = GetTex6(bundle, BodyBundleLoader.Tex6.Type.Normal);
