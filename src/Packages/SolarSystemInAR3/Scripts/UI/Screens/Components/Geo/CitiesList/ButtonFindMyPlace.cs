@@ -1,5 +1,5 @@
 using com.kleberswf.lib.core;
-using Control;
+using static DrariFen.SSS3.UI.Screens.Components.Geo.CitiesList.Control;
 using I2.Loc;
 using DrariFen.UI;
 using TMPro;

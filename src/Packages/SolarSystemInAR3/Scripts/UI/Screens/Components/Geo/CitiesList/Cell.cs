@@ -1,6 +1,6 @@
 using System;
 using com.soreuze.aspectratiocontroller;
-using Control;
+using static DrariFen.SSS3.UI.Screens.Components.Geo.CitiesList.Control;
 using EnhancedUI.EnhancedScroller;
 using DrariFen.SSS3.UI.Screens;
 using DrariFen.UI;
