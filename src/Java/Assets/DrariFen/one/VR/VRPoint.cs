@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using DrariFen.Model;
+using static DrariFen.Model;
 using DrariFen.Stars;
 using DrariFen.ViewAddons;
 using TMPro;
@@ -35,8 +35,8 @@ namespace DrariFen.VR {
 
 		public virtual void SetPoint() {
 			view.addons.schematizer.gameObject.SetActive(schematizeSizes);
-			view.addons.schematizer.SchematizeSizes(schematizeSizes ? 1f : 0f);
-			view.addons.schematizer.SchematizeDistances(0f);
+			view.addons.schematizer.SchematizeSizes(schematizeSizes ? 1f : 0f, false);
+			view.addons.schematizer.SchematizeDistances(0f, false);
 			engine.date.SetJDate(jd);
 			engine.date.playSpeed = playSpeed;
 			engine.date.SetPlayType(playType);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using DrariFen.Model;
+using static DrariFen.Model;
 //----------------------------------------------------
 // VR2 -- VR ViewPoint at Curiosity Rover Landing.
 //----------------------------------------------------

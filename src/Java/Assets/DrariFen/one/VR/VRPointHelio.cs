@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DrariFen.Model;
+using static DrariFen.Model;
 
 //----------------------------------------------------
 // VR3 -- VR ViewPoint at Planetary (Heliocentric) View (Only needed to control planet colliders for raytracing).

@@ -1,4 +1,4 @@
-using DrariFen.Model;
+using static DrariFen.Model;
 using UnityEngine;
 
 //----------------------------------------------------

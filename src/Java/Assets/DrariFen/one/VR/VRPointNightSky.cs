@@ -1,5 +1,5 @@
 using UnityEngine;
-using DrariFen.Model;
+using static DrariFen.Model;
 
 //----------------------------------------------------
 // VR3 -- VR ViewPoint at Earth Center.
