@@ -48,7 +48,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.Ads
                 if (keyProgress < 1f)
                 {
                     EaseOne.Func func = EaseOne.GetFunc(switchEase);
-                    EaseOne.FuncInv funcInv = EaseOne.GetFuncInv(switchEase);
+                    EaseOne.Func funcInv = EaseOne.GetFuncInv(switchEase);
 
                     float t = funcInv(keyProgress);
 
