@@ -21,6 +21,21 @@ namespace Player
 				go.GetComponent<DrariFen.CalcTLEUpdaterISS>().downloadFromUrl = TLEUrl;
 				return go;
 			});
+			// the body texture bundles that ship in StreamingAssets, by file name (platform_body_resolution.bundle);
+			// as the prefab's serialized list, each with its texture lists made
+			Resources.RegisterPrefab("BodyBundleLoader", () =>
+			{
+				GameObject go = new GameObject("BodyBundleLoader");
+				BodyBundleLoader loader = go.AddComponent<BodyBundleLoader>();
+				foreach (string file in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Bodies"), "*.bundle"))
+				{
+					BodyBundleLoader.BodyBundleSource source = new BodyBundleLoader.BodyBundleSource("Bodies/" + Path.GetFileName(file),
+						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets);
+					source.textures = new BodyBundleLoader.BodyTextures();
+					loader.bundleSources.Add(source);
+				}
+				return go;
+			});
 		}
 	}
 }

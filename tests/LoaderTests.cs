@@ -114,3 +114,25 @@ public class LoaderTests : SceneTest
 		Assert.Equal(1f, AssetBundlesLoader.Instance.GetProgress());
 	}
 }
+
+public class BodyBundleTests : SceneTest
+{
+	[Fact]
+	public void BodyTexturesFollowTheTextureQuality()
+	{
+		// manual quality: Mid (256) and then Min (128); Max stays locked while the quality is not bought
+		Player.Host.Start();
+		TextureQuality quality = com.kleberswf.lib.core.Singleton<TextureQuality>.Instance;
+		quality.auto.v = false;
+		quality.type.v = TextureQuality.Type.Mid;
+		BodyBundleLoader.BodyBundleAuto earth = com.kleberswf.lib.core.Singleton<BodyBundleLoader>.Instance.GetBodyBundleAuto("earth");
+		int loads = 0;
+		earth.Load(this, () => loads++);
+		for (int i = 0; i < 300 && loads == 0; i++) PlayerLoop.Frame();
+		Assert.Equal(256, earth.GetTex6(BodyBundleLoader.Tex6.Type.Diffuse)[0].width);
+
+		quality.type.v = TextureQuality.Type.Min;
+		for (int i = 0; i < 300 && loads == 1; i++) PlayerLoop.Frame();
+		Assert.Equal(128, earth.GetTex6(BodyBundleLoader.Tex6.Type.Diffuse)[0].width);
+	}
+}

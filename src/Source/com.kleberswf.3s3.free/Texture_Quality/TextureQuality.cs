@@ -12,7 +12,6 @@ public class TextureQuality : com.kleberswf.lib.core.Singleton<TextureQuality>
         Max = 0,
         Mid = 1,
         Min = 2,
-        Normal = Mid, Medium = Mid, Low = Min, // the names the engines and the options screen call them by
     }
 
     public const string PlayerPrefsKey_Type = "TextureQualtyType";
