@@ -1,5 +1,6 @@
 using Obbeno.Filters;
 using com.kleberswf.lib.core;
+using DeviceEnabler = DrariFen.MobileInputEnabler;
 using UnityEngine;
 
 [RequireComponent(typeof(CameraOrbitMotion))]

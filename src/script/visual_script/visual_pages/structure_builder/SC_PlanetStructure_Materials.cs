@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using BodyBundleLoader;
+using static BodyBundleLoader;
 
 public class SC_PlanetStructure_Materials : MonoBehaviour
 {
