@@ -209,7 +209,7 @@ public class SphereEarth : SphereBody
 		}
 	}
 
-	public void EnableEffects(bool enable)
+	public override void EnableEffects(bool enable)
 	{
 		enableCloudsphere = enable;
 		enableAtmosphere = enable;

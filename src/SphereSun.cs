@@ -124,7 +124,7 @@ public class SphereSun : SphereBody
 		base.UnloadTextures();
 	}
 
-	public void EnableEffects(bool enable)
+	public override void EnableEffects(bool enable)
 	{
 		enableCorona     = enable;
 		enableProminence = enable;

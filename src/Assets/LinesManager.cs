@@ -17,11 +17,14 @@ public class LinesManager : MonoBehaviour
     private Vector3 cameraPositionLast = new Vector3(float.NaN, float.NaN, float.NaN);
     private Quaternion cameraRotationLast = Quaternion.identity;
 
-    // the camera that renders this object's layer (else the main camera)
+    // the camera set (the older edition's views set it), else the one that renders this object's layer, else the main camera
+    private Camera _camera;
     public new Camera camera
     {
+        set { _camera = value; }
         get
         {
+            if (_camera != null) return _camera;
             foreach (Camera c in Camera.allCameras)
             {
                 if ((c.cullingMask & (1 << gameObject.layer)) != 0) return c;

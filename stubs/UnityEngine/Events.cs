@@ -10,11 +10,17 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
+
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] internal readonly List<Delegate> m_Calls = new List<Delegate>();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => 0; // no listeners are wired in an inspector here
+        public void SetPersistentListenerState(int index, UnityEventCallState state)
+        {
+            throw new ArgumentOutOfRangeException(nameof(index), "no persistent listener " + index);
+        }
         public void RemoveAllListeners() => m_Calls.Clear();
         internal void Add(Delegate d) { if (d != null) m_Calls.Add(d); }
         internal void Remove(Delegate d) { m_Calls.Remove(d); }

@@ -155,18 +155,18 @@ public class ViewPlanetList : ViewConstruct
 				int idx = GridUI.constraintCount;
 				foreach (SolarBody s in Control.A.solarSystem.Planets)
 				{
-					buttons[idx++].SetTypeBody(s, GetSchemSize(s), hasChildren: true);
+					buttons[idx++].SetTypeBody(s, GetSchemSize(s), enableSub: true);
 				}
 
 				break;
 			case ListType.PlanetSystem:
 				buttons[0].SetTypeBackToSolarSystem();
-				buttons[1].SetTypeBody(planet, GetSchemSize(planet), hasChildren: false);
+				buttons[1].SetTypeBody(planet, GetSchemSize(planet), enableSub: false);
 
 				idx = GridUI.constraintCount;
 				foreach (SolarBody s in planet.PlanetSystem)
 				{
-					buttons[idx++].SetTypeBody(s, GetSchemSize(s), hasChildren: true);
+					buttons[idx++].SetTypeBody(s, GetSchemSize(s), enableSub: true);
 				}
 
 				break;

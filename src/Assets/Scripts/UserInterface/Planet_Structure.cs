@@ -73,7 +73,7 @@ public class ViewPlanetStructure : ViewPlanetSystem
 	protected override void LateUpdate()
 	{
 		// Must update if close
-		if (!updatePending && cameraActionZoom == CameraActionZoom.NONE && !cameraActionRotate) return;
+		if (!updatePending && cameraActionZoom == CameraActionZoom.None && !cameraActionRotate) return;
 
 		base.LateUpdate();
 		UpdateStructureBodyTransforms();

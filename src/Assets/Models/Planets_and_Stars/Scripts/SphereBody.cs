@@ -123,6 +123,8 @@ public class SphereBody : CubeSphere
 			loadQueue.Unload ();
 	}
 
+	public virtual void EnableEffects(bool enable){}
+
 	protected SolarBody GetBody(){
 		SolarBody[] bodies = GetComponentsInParent<SolarBody> (true);
 		return (bodies != null && bodies.Length > 0) ? bodies [0] : null;
