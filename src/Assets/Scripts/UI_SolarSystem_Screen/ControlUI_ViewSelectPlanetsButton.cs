@@ -1,6 +1,7 @@
 using I2.Loc;
 using TMPro;
 using UnityEngine;
+using SolarBodyRendering;
 
 public class ControlUI_ViewSelectPlanetsButton : MonoBehaviour {
 

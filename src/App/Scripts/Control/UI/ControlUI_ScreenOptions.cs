@@ -1,4 +1,4 @@
-using ControlUI;
+using static ControlUI;
 using System;
 using TMPro;
 using UnityEngine;

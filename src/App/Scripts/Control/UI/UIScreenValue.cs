@@ -1,4 +1,4 @@
-using ControlUI;
+using static ControlUI;
 using System;
 
 public class UIScreenValue

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SolarBodyRendering;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;
