@@ -64,6 +64,7 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged = new SliderEvent();
 		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
 		public bool wholeNumbers;
+		public RectTransform handleRect;
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
 		public float value { get => m_Value; set => Set(value, true); }

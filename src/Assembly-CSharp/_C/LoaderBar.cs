@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using DG.Tweening;
 
 public class LoaderBar : MonoBehaviour {
 	public GameObject part0Done;

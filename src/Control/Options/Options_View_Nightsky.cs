@@ -131,7 +131,7 @@ public class Options_View_Nightsky : Options
     
     public void ChangeOrientationDevice(bool v)
     {
-        if (CameraDeviceOrientation.inputDefault != CameraDeviceOrientation.InputType.Noone)
+        if (CameraDeviceOrientation.inputDefault != CameraDeviceOrientation.InputType.None)
             view.deviceOrientation.enabled = v;
         else
             view.deviceOrientation.enabled = false;
@@ -227,31 +227,31 @@ public class Options_View_Nightsky : Options
     {
         view.gridAzimutal.SetType(
             show_grid_azimutal.v
-                ? (show_groundAndAtmosphere.v ? NightskyGrid.Type.GRID_STARS_GROUND : NightskyGrid.Type.GRID_STARS)
-                : (show_line_azimutal.v ? NightskyGrid.Type.LINE_STARS_GROUND : NightskyGrid.Type.OFF));
+                ? (show_groundAndAtmosphere.v ? NightskyGrid.Type.SphereTop : NightskyGrid.Type.SphereFull)
+                : (show_line_azimutal.v ? NightskyGrid.Type.CircleBase : NightskyGrid.Type.None));
     }
 
     private void UpdateGridEquatorial()
     {
         view.gridEquatorial.SetType(
             show_grid_equatorial.v
-                ? NightskyGrid.Type.GRID_STARS
-                : (show_line_equatorial.v ? NightskyGrid.Type.LINE_STARS_GROUND : NightskyGrid.Type.OFF));
+                ? NightskyGrid.Type.SphereFull
+                : (show_line_equatorial.v ? NightskyGrid.Type.CircleBase : NightskyGrid.Type.None));
     }
 
     private void UpdateGridEcliptic()
     {
         view.gridEcliptic.SetType(
             show_grid_ecliptic.v
-                ? NightskyGrid.Type.GRID_STARS
-                : (show_line_ecliptic.v ? NightskyGrid.Type.LINE_STARS_GROUND : NightskyGrid.Type.OFF));
+                ? NightskyGrid.Type.SphereFull
+                : (show_line_ecliptic.v ? NightskyGrid.Type.CircleBase : NightskyGrid.Type.None));
     }
 
     public void ShowGroundAndAtmosphere(bool v)
     {
         view.groundGrid.gameObject.SetActive(v);
         view.skyboxBlackOverlay.SetActive(v);
-        view.SetSkyboxType(v ? ViewNightsky.SkyboxType.ATMOSPHERE_LOCAL : ViewNightsky.SkyboxType.DARK);
+        view.SetSkyboxType(v ? ViewNightsky.SkyboxType.Atmosphere : ViewNightsky.SkyboxType.DefaultStars);
         UpdateGridAzimutal();
     }
 

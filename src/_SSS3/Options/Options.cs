@@ -176,7 +176,7 @@ public class Options : MonoBehaviour {
 
 		static bool 	freeze;
 
-		public OptionsOnlyOne(Options.Value[] _values)
+		public OptionsOnlyOne(params Options.Value[] _values)
 		{
 			values = _values;
 			foreach(Options.Value v in values) {
@@ -211,7 +211,7 @@ public class Options : MonoBehaviour {
 
 		bool 		freeze;
 
-		public OptionsListWithMaster(Options.Value _master, bool _autoEnableMaster, bool _autoDisableMaster, Options.Value[] _values)
+		public OptionsListWithMaster(Options.Value _master, bool _autoEnableMaster, bool _autoDisableMaster, params Options.Value[] _values)
 		{
 			master		= _master;
 			master.change	+= delegate{OnMasterValueChange(master);};

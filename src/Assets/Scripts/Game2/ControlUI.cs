@@ -611,7 +611,7 @@ public class ControlUI : MonoBehaviour
             if (view.bodyUpdated || bodyPivot != bodyPivotNew)
             {
                 view.cameraActionZoomMotion = ViewPlanetSystem.CameraActionZoomMotion.Short;
-                view.cameraActionZoom = bodyPivotNew ? ViewPlanetSystem.CameraActionZoom.Near : ViewPlanetSystem.CameraActionZoom.FarSystem;
+                view.cameraActionZoom = bodyPivotNew ? ViewPlanetSystem.CameraActionZoom.Near : ViewPlanetSystem.CameraActionZoom.Far;
                 view.cameraActionRotate = true;
             }
             if (!view.bodyUpdated && bodyPivot == bodyPivotNew)

@@ -264,7 +264,8 @@ public class DateControl : MonoBehaviour, ISerializationCallbackReceiver
 	{
 		Pause,
 		Play,
-		Actual
+		Actual,
+		OneTime
 	}
 
     #endregion

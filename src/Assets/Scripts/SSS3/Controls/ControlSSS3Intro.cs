@@ -1003,7 +1003,7 @@ public class ControlSSS3Intro : MonoBehaviour {
         UpdateTopicLocalizedText();
         topicTimer.HideOnTime = 2;
         topicTimer.Recreate();
-        topicTimer.Show(SkipAnim:false);
+        topicTimer.Show(immediate:false);
         timeTopicNext += 4;
 
       } else if(topicKey == 0 && diffTime >= timeTopicNext) {
@@ -1013,7 +1013,7 @@ public class ControlSSS3Intro : MonoBehaviour {
         UpdateTopicLocalizedText();
         topicTimer.HideOnTime = 6;
         topicTimer.Recreate();
-        topicTimer.Show(SkipAnim:false);
+        topicTimer.Show(immediate:false);
         timeTopicNext += 8;
 
       } else if(topicKey == 1 && diffTime >= timeTopicNext && step_EarthDawn.isPlaying) {
@@ -1023,7 +1023,7 @@ public class ControlSSS3Intro : MonoBehaviour {
         UpdateTopicLocalizedText();
         topicTimer.HideOnTime = 6;
         topicTimer.Recreate();
-        topicTimer.Show(SkipAnim:false);
+        topicTimer.Show(immediate:false);
         timeTopicNext += 8;
 
       } else if(topicKey == 2 && diffTime >= timeTopicNext) {
@@ -1034,7 +1034,7 @@ public class ControlSSS3Intro : MonoBehaviour {
         UpdateTopicLocalizedText();
         topicTimer.HideOnTime = float.MaxValue;
         topicTimer.Recreate();
-        topicTimer.Show(SkipAnim:false);
+        topicTimer.Show(immediate:false);
         timeTopicNext = float.MaxValue;
         
       }

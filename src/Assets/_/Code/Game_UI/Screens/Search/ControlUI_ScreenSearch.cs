@@ -50,7 +50,7 @@ public class ControlUI_ScreenSearch : MonoBehaviour {
 	}
 	ControlUI_SearchList CreateSearchList(ControlUI_SearchList.Type type)
 	{
-		if(type == ControlUI_SearchList.Type.Empty)
+		if(type == ControlUI_SearchList.Type.None)
 			return null;
 		
 		var l = Instantiate(searchListPrefab);
@@ -289,8 +289,8 @@ public class ControlUI_ScreenSearch : MonoBehaviour {
 					switch(body.type)
 					{
 						case SolarBody.Type.Planet:
-						case SolarBody.Type.DwarfPlanet:
-						case SolarBody.Type.Satellite:
+						case SolarBody.Type.Dwarf:
+						case SolarBody.Type.Moon:
 						case SolarBody.Type.Comet:
 							ControlSSS3.A.ui.SetViewPlanetMenu(body);
 							break;

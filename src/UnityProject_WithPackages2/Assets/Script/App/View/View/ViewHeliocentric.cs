@@ -97,17 +97,17 @@ public class ViewHeliocentric : ViewConstruct
 		Control.A.solarSystem.Sun.Quad.SetScreenSize(16.0f);
 		foreach (SolarBody bod in Control.A.solarSystem.Planets)
 		{
-			bod.Calc.OverridePosition = this.OverridePlanetPosition;
+			bod.Calc.OverridePosition = OverridePlanetPosition;
 			bod.Calc.OverrideScale = this.OverrideBodyScale;
 		}
 		foreach (SolarBody bod in Control.A.solarSystem.Dwarfs)
 		{
-			bod.Calc.OverridePosition = this.OverridePlanetPosition;
+			bod.Calc.OverridePosition = OverridePlanetPosition;
 			bod.Calc.OverrideScale = this.OverrideBodyScale;
 		}
 		foreach (SolarBody bod in Control.A.solarSystem.Comets)
 		{
-			bod.Calc.OverridePosition = this.OverridePlanetPosition;
+			bod.Calc.OverridePosition = OverridePlanetPosition;
 			bod.Calc.OverrideScale = this.OverrideCometScale;
 		}
 
