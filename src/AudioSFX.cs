@@ -13,7 +13,8 @@ public class AudioSFX : MonoBehaviour
 		ButtonClickDisabled,
 		WindowOpen,
 		WindowClose,
-		Notification
+		Notification,
+		SwipeIn
 	}
 	static string PrefKey_Volume = "sfx_volume";
     static string PrefKey_Mute = "sfx_mute";
