@@ -30,7 +30,7 @@ namespace Player
 		{
 			Type t = field.FieldType;
 			if (!typeof(MonoBehaviour).IsAssignableFrom(t) || t.Assembly != typeof(DrariFen.View).Assembly || t.IsAbstract) return null;
-			if (t == typeof(DrariFen.Element) || typeof(DrariFen.Body).IsAssignableFrom(t) || typeof(DrariFen.DeepSpace.DSO).IsAssignableFrom(t) || typeof(DrariFen.ElementGroup).IsAssignableFrom(t)
+			if (t == typeof(DrariFen.Element) || typeof(DrariFen.Body).IsAssignableFrom(t) || typeof(DrariFen.SchematicAsteroidField).IsAssignableFrom(t) || typeof(DrariFen.DeepSpace.DSO).IsAssignableFrom(t) || typeof(DrariFen.ElementGroup).IsAssignableFrom(t)
 				|| typeof(DrariFen.ProxyElement).IsAssignableFrom(t) || typeof(DrariFen.View).IsAssignableFrom(t) || typeof(DrariFen.Engine).IsAssignableFrom(t)) return null;
 			if (t.Namespace == null || !(t.Namespace.StartsWith("DrariFen") || t.Namespace == "TMPro")) return null;
 			foreach (Component held in root.GetComponentsInChildren(t, true))

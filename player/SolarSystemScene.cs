@@ -51,6 +51,8 @@ namespace Player
 			scene.stars = BuildStars(scene.elements);
 			BuildBodies(scene);
 			BuildDSOs(scene);
+			scene.view.addons.schematizer.asteroidBelt = Belt(scene, "asteroidBelt", 2.2f, 3.3f);
+			scene.view.addons.schematizer.kuiperBelt = Belt(scene, "kuiperBelt", 30f, 50f);
 
 			scene.satellitesMaker = Child<SatellitesMaker>(engineGo, "SatellitesMaker");
 			scene.engine.satellitesMaker = scene.satellitesMaker;
@@ -300,6 +302,24 @@ namespace Player
 			c.radius = radiusKm / Kepler.AU; c.smAxis = a0; c.axialTilt = axialTilt;
 			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return c;
+		}
+
+		// an asteroid belt around the Sun (radii in AU): its element over the belt that Space Graphics Toolkit draws
+		static SchematicAsteroidField Belt(SolarSystemScene scene, string id, float innerAU, float outerAU)
+		{
+			GameObject go = new GameObject(id);
+			go.transform.SetParent(scene.elements, false);
+			SgtSimpleBelt sgt = go.AddComponent<SgtSimpleBelt>();
+			SchematicAsteroidField belt = go.AddComponent<SchematicAsteroidField>();
+			belt.id = id;
+			belt.sgtBelt = sgt;
+			belt.radiusRealisticInner.CopyFrom(MDist.CreateAU(innerAU));
+			belt.radiusRealisticOuter.CopyFrom(MDist.CreateAU(outerAU));
+			belt.radiusSchematicInner.CopyFrom(belt.radiusRealisticInner);
+			belt.radiusSchematicOuter.CopyFrom(belt.radiusRealisticOuter);
+			belt.radius.CopyFrom(belt.radiusRealisticOuter);
+			belt.parentTarget.SetElement(scene.stars, 0);
+			return belt;
 		}
 
 		// deep-space objects by right ascension, declination and distance from the Sun

@@ -231,7 +231,7 @@ public class Engine : MonoBehaviour {
 	}
 
 	protected Element.Target FindUnavailableJDateTargetInHierarchy(double jd, Element.Target target) {
-		while(target != null && target.GetTypeValue() != Element.Target.Type.Element) {
+		while(target != null && target.GetTypeValue() != Element.Target.Type.None) {
 			Element targetElement = target.GetElementOrCreatedGroupKeyElement();
 			if(targetElement != null) {
 				Body body = targetElement.body;

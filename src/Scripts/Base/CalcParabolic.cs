@@ -37,6 +37,13 @@ namespace DrariFen
 			if (jd_available_max > jd_max) jd_available_max = jd_max;
 		}
 
+		// positions are given within the available dates only
+		public override bool IsJDAllowed(double jd)
+		{
+			double d = jd + jdPlus;
+			return d >= jd_available_min && d <= jd_available_max;
+		}
+
 		public void UpdateKEQ()
 		{
 			keq = k * Mathf.Sqrt((1f + e) / (q * q * q));
