@@ -61,6 +61,9 @@ namespace Player
 			scene.satellitesMaker.parentTarget = new Element.Target(Find(scene, "earth"));
 
 			scene.view.target.focus.CopyFrom(Find(scene, "earth").selfTarget);
+
+			// the scene's event system, which tells the view's pointer whether it is over the UI
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 			return scene;
 		}
 
@@ -105,6 +108,7 @@ namespace Player
 			addons.interactLook = Child<ViewInteractLook>(a, "InteractLook");
 			addons.interactOrbit = Child<ViewInteractOrbit>(a, "InteractOrbit");
 			addons.interactFirstPerson = Child<ViewInteractFirstPerson>(a, "InteractFirstPerson");
+			addons.interactFirstPerson.characterController = Child<CharacterController>(addons.interactFirstPerson.gameObject, "Character");
 			addons.interactMove = Child<ViewInteractMove>(a, "InteractMove");
 			addons.bodiesEnabler = Child<BodiesEnabler>(a, "BodiesEnabler");
 			addons.dsoEnabler = Child<DSOEnabler>(a, "DSOEnabler");

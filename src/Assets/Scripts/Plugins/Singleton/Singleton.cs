@@ -13,7 +13,7 @@ namespace com.kleberswf.lib.core
 			get
 			{
 				if (_instance != null) return _instance;
-				_instance = FindObjectOfType<T>();
+				_instance = Exact(FindObjectsOfType<T>());
 				if (_instance != null) return _instance;
 
 				PrefabAttribute prefab = (PrefabAttribute)Attribute.GetCustomAttribute(typeof(T), typeof(PrefabAttribute));
@@ -21,11 +21,18 @@ namespace com.kleberswf.lib.core
 				GameObject original = Resources.Load<GameObject>(name);
 				GameObject go = original != null ? Instantiate(original) : new GameObject(name);
 				go.name = name;
-				_instance = go.GetComponent<T>();
+				_instance = Exact(go.GetComponents<T>());
 				if (_instance == null) _instance = go.AddComponent<T>();
 				if (prefab != null && prefab.Persistent) DontDestroyOnLoad(go);
 				return _instance;
 			}
+		}
+
+		// a component of T itself before one of a derived type (CalcTLEUpdaterISS beside its CalcTLEUpdater)
+		private static T Exact(T[] found)
+		{
+			foreach (T t in found) if (t.GetType() == typeof(T)) return t;
+			return found.Length > 0 ? found[0] : null;
 		}
 	}
 
