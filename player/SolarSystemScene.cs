@@ -51,6 +51,8 @@ namespace Player
 			scene.stars = BuildStars(scene.elements);
 			BuildBodies(scene);
 			BuildDSOs(scene);
+			scene.view.addons.schematizer.asteroidBelt = Belt(scene, "asteroidBelt", 2.2f, 3.3f);
+			scene.view.addons.schematizer.kuiperBelt = Belt(scene, "kuiperBelt", 30f, 50f);
 
 			scene.satellitesMaker = Child<SatellitesMaker>(engineGo, "SatellitesMaker");
 			scene.engine.satellitesMaker = scene.satellitesMaker;
@@ -59,6 +61,9 @@ namespace Player
 			scene.satellitesMaker.parentTarget = new Element.Target(Find(scene, "earth"));
 
 			scene.view.target.focus.CopyFrom(Find(scene, "earth").selfTarget);
+
+			// the scene's event system, which tells the view's pointer whether it is over the UI
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 			return scene;
 		}
 
@@ -103,6 +108,7 @@ namespace Player
 			addons.interactLook = Child<ViewInteractLook>(a, "InteractLook");
 			addons.interactOrbit = Child<ViewInteractOrbit>(a, "InteractOrbit");
 			addons.interactFirstPerson = Child<ViewInteractFirstPerson>(a, "InteractFirstPerson");
+			addons.interactFirstPerson.characterController = Child<CharacterController>(addons.interactFirstPerson.gameObject, "Character");
 			addons.interactMove = Child<ViewInteractMove>(a, "InteractMove");
 			addons.bodiesEnabler = Child<BodiesEnabler>(a, "BodiesEnabler");
 			addons.dsoEnabler = Child<DSOEnabler>(a, "DSOEnabler");
@@ -300,6 +306,24 @@ namespace Player
 			c.radius = radiusKm / Kepler.AU; c.smAxis = a0; c.axialTilt = axialTilt;
 			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return c;
+		}
+
+		// an asteroid belt around the Sun (radii in AU): its element over the belt that Space Graphics Toolkit draws
+		static SchematicAsteroidField Belt(SolarSystemScene scene, string id, float innerAU, float outerAU)
+		{
+			GameObject go = new GameObject(id);
+			go.transform.SetParent(scene.elements, false);
+			SgtSimpleBelt sgt = go.AddComponent<SgtSimpleBelt>();
+			SchematicAsteroidField belt = go.AddComponent<SchematicAsteroidField>();
+			belt.id = id;
+			belt.sgtBelt = sgt;
+			belt.radiusRealisticInner.CopyFrom(MDist.CreateAU(innerAU));
+			belt.radiusRealisticOuter.CopyFrom(MDist.CreateAU(outerAU));
+			belt.radiusSchematicInner.CopyFrom(belt.radiusRealisticInner);
+			belt.radiusSchematicOuter.CopyFrom(belt.radiusRealisticOuter);
+			belt.radius.CopyFrom(belt.radiusRealisticOuter);
+			belt.parentTarget.SetElement(scene.stars, 0);
+			return belt;
 		}
 
 		// deep-space objects by right ascension, declination and distance from the Sun
