@@ -17,7 +17,7 @@ namespace Player
 		// edition → the scene builder; null while the edition's files are not in the build yet
 		public static readonly Dictionary<string, Action> Editions = new Dictionary<string, Action>
 		{
-			{ "sss3", null },
+			{ "sss3", () => Sss3Scene.Start() },
 			{ "vr", null },
 			{ "vrorbiter", null },
 			{ "proxy", () => ProxyScene.Start() },

@@ -151,7 +151,7 @@ namespace DrariFen.Stars
                     var key = keysWithCreatedKeyChilds[i];
 
                     if (!IsGroupKeyInTargetHierarchy(key, __view.target.focus) && !HasKeyChildCaller(key))
-                        RemoveKeyChild(key, view);
+                        RemoveKeyChild(key, __view);
                 }
             }
         }
