@@ -3,7 +3,6 @@
 // parts as child objects named after their fields); activated as EngineSwitcher does for ProjectSwitcher.Project.SSS3.
 // The canvas is one of the engine's specials: the engine's activation switches it on.
 using System;
-using System.Collections;
 using System.Reflection;
 using com.kleberswf.lib.core;
 using DrariFen;
@@ -20,7 +19,8 @@ namespace Player
 {
 	public static class Sss3Scene
 	{
-		public const string CanvasPath = "Canvas";
+		// the screens by their hierarchy path: ScreensPath + the screen's field name (mainMenu, search, timePlay, ...)
+		public const string ScreensPath = "Canvas/canvasOffset/";
 
 		public static SolarSystemScene Build()
 		{

@@ -8,7 +8,7 @@ using Xunit;
 // The SSS3 edition through its start (Sss3Scene.Start): SSS3Engine active, the intro, the licence prompt, the main menu.
 public class Sss3Tests : SceneTest
 {
-	const string Screens = "Canvas/canvasOffset/";
+	const string Screens = Sss3Scene.ScreensPath;
 
 	[Fact]
 	public void StartsWithTheIntroAndTheMainMenuOpensFromItsButton()
