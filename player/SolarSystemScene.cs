@@ -329,9 +329,9 @@ namespace Player
 		// deep-space objects by right ascension, declination and distance from the Sun
 		static void BuildDSOs(SolarSystemScene scene)
 		{
-			Galaxy m31 = DSO<Galaxy>(scene, "m31", 10.6847f, 41.2687f, MDist.CreatePC(778000f), MDist.CreatePC(33700f));
+			Galaxy m31 = DSO<Galaxy>(scene, "m31", 0.7124f, 41.2687f, MDist.CreatePC(778000f), MDist.CreatePC(33700f));
 			m31.gameObject.AddComponent<MessierObject>().messierID = 31;
-			GlobularCluster m13 = DSO<GlobularCluster>(scene, "m13", 250.4235f, 36.4613f, MDist.CreatePC(6800f), MDist.CreatePC(25f));
+			GlobularCluster m13 = DSO<GlobularCluster>(scene, "m13", 16.6949f, 36.4613f, MDist.CreatePC(6800f), MDist.CreatePC(25f));
 			MessierObject messier = m13.gameObject.AddComponent<MessierObject>();
 			messier.messierID = 13;
 			messier.isMajor = true;
