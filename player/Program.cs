@@ -21,7 +21,7 @@ namespace Player
 			{ "vr", null },
 			{ "vrorbiter", null },
 			{ "proxy", () => ProxyScene.Start() },
-			{ "legacy", null },
+			{ "legacy", () => LegacyScene.Start() },
 		};
 
 		public static int Main(string[] args)

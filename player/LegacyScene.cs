@@ -1,0 +1,580 @@
+// The older edition's scenes, built in code as the Unity scenes hold them: the preloader's scene (ControlPreloader with
+// its loading bar), which loads the scene of Control (its solar system of SolarBody with the older Calc classes, stars,
+// planet structure, cameras, date, geo and selection) with ControlSSS3 on it, its views and ControlUI with its screens.
+// Both are registered with the SceneManager, so that ControlPreloader's scene load builds the Control scene.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class LegacyScene
+	{
+		public const string PreloaderScene = "SceneSSS3Preloader";
+		public const string ControlScene = "SceneSSS3";
+
+		// the older edition's layers (its TagManager), after the engine's LayerSpace0..11
+		static readonly string[] Layers = { "Skybox", "Stars", "SolarSystem", "PlanetSystem", "Body", "Observer", "Selection" };
+
+		// the host's start: the local server and Resources' prefabs, the scenes registered in build order, then the first one
+		public static void Start()
+		{
+			Host.Start();
+			SolarSystemScene.DefineLayers();
+			for (int i = 0; i < Layers.Length; i++) LayerMask.SetLayerName(20 + i, Layers[i]);
+			LayerMask.SetLayerName(5, "UI");
+			SceneManager.RegisterScene(PreloaderScene, BuildPreloader);
+			SceneManager.RegisterScene(ControlScene, BuildControl);
+			BuildPreloader();
+		}
+
+		// ---- the preloader's scene: a canvas with the loading bar, and ControlPreloader that loads the Control scene ----
+		public static void BuildPreloader()
+		{
+			GameObject camera = new GameObject("Camera");
+			camera.AddComponent<Camera>();
+			camera.tag = "MainCamera";
+
+			GameObject canvas = Root("Canvas");
+			canvas.AddComponent<Canvas>();
+			canvas.AddComponent<CanvasScaler>();
+			LoaderBar bar = Child<LoaderBar>(canvas, "LoaderBar");
+			bar.gameObject.AddComponent<HorizontalLayoutGroup>();
+			bar.part0Done = BarPart(bar, "Part0Done");
+			bar.part1Act = BarPart(bar, "Part1Act");
+			bar.part2Pending = BarPart(bar, "Part2Pending");
+			bar.topicPercent = Child<TMPro.TextMeshProUGUI>(bar.gameObject, "TopicPercent");
+
+			GameObject go = Root("ControlPreloader");
+			ControlPreloader preloader = go.AddComponent<ControlPreloader>();
+			preloader.sceneName = ControlScene;
+			preloader.loaderBar = bar;
+			preloader.loadOnStart = true;
+
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			canvas.SetActive(true);
+			go.SetActive(true);
+		}
+
+		static GameObject BarPart(LoaderBar bar, string name)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(bar.transform, false);
+			go.AddComponent<LayoutElement>();
+			go.AddComponent<CanvasGroup>();
+			((RectTransform)go.transform).sizeDelta = new Vector2(100f, 20f);
+			return go;
+		}
+
+		// ---- the Control scene ----
+		public class ControlParts
+		{
+			public Control control;
+			public ControlSSS3 sss3;
+			public ControlUI ui;
+			public CometDatesCreator cometDates;
+		}
+
+		public static ControlParts Scene;
+
+		public static void BuildControl()
+		{
+			ControlParts scene = Scene = new ControlParts();
+			Wirer wirer = new Wirer(Root("Prefabs").transform);
+
+			// Control and its parts
+			GameObject controlGo = Root("Control");
+			Control control = scene.control = controlGo.AddComponent<Control>();
+			control.camera = BuildCameras(controlGo);
+			control.date = Child<DateControl>(controlGo, "DateControl");
+			control.geo = Child<GeoControl>(controlGo, "GeoControl");
+			control.sel = Child<SelControl>(controlGo, "SelControl");
+			control.stars = BuildStars(controlGo);
+			control.solarSystem = BuildSolarSystem(controlGo);
+			control.planetStructure = Child<SC_PlanetStructure>(controlGo, "PlanetStructure");
+			scene.cometDates = control.solarSystem.gameObject.AddComponent<CometDatesCreator>();
+
+			// ControlSSS3 with its views, and the UI canvas with ControlUI
+			GameObject sss3Go = Root("ControlSSS3");
+			ControlSSS3 sss3 = scene.sss3 = sss3Go.AddComponent<ControlSSS3>();
+			sss3.view_heliocentric = View<ViewHeliocentric>(sss3Go, "ViewHeliocentric");
+			sss3.view_nightsky = View<ViewNightsky>(sss3Go, "ViewNightsky");
+			sss3.view_planetSystem = View<ViewPlanetSystem>(sss3Go, "ViewPlanetSystem");
+			sss3.view_planetStructure = View<ViewPlanetStructure>(sss3Go, "ViewPlanetStructure");
+			sss3.view_planetList = View<ViewPlanetList>(sss3Go, "ViewPlanetList");
+			sss3.view_starsNear = View<ViewStarsNear>(sss3Go, "ViewStarsNear");
+
+			GameObject uiGo = Root("UI");
+			uiGo.layer = 5;
+			uiGo.AddComponent<RectTransform>();
+			uiGo.AddComponent<Canvas>();
+			uiGo.AddComponent<CanvasScaler>();
+			ControlUI ui = scene.ui = sss3.ui = uiGo.AddComponent<ControlUI>();
+
+			// the scene's shared parts: one of each, that every part naming its type refers to
+			foreach (Component part in new Component[] { control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
+				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection })
+				wirer.Share(part);
+			foreach (ViewConstruct view in new ViewConstruct[] { sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear })
+				wirer.Share(view);
+			// the parts of the UI and of Control first, so that the views' references to them find them
+			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
+			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
+			wirer.Run();
+			WireSolarSystem(control.solarSystem);
+			// the zoom bar sliders' handles, which their sliders hold
+			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
+			{
+				GameObject handle = new GameObject("Handle", typeof(RectTransform));
+				handle.transform.SetParent(slider.transform, false);
+				handle.AddComponent<UI_Stats_Element>();
+				slider.slider.handleRect = (RectTransform)handle.transform;
+			}
+
+			// what the editor made and the scene holds serialized: the solar system's lists and the comets' dates
+			control.solarSystem.UpdateLists();
+			scene.cometDates.CreateDates();
+
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+
+			// the scene wakes: Control and its parts, the UI, then ControlSSS3 (its views stay inactive until one is shown)
+			controlGo.SetActive(true);
+			uiGo.SetActive(true);
+			sss3Go.SetActive(true);
+		}
+
+		// what the solar system's parts hold of it: the Sun of the flare, the topic types (one a SolarBodyTopicList.Type)
+		static void WireSolarSystem(SCSolarSystem ss)
+		{
+			// the bodies' spheres as the editor made them (their sides and materials)
+			foreach (SolarBody body in ss.GetComponentsInChildren<SolarBody>(true))
+				if (body.ModelSphere != null) body.ModelSphere.CreateSphere();
+			ss.SunFlare.Sun = ss.Sun;
+			ss.Topics.types = new SolarBodyTopicList.SolarTopicsType[Enum.GetValues(typeof(SolarBodyTopicList.Type)).Length];
+			for (int i = 0; i < ss.Topics.types.Length; i++)
+				ss.Topics.types[i] = new SolarBodyTopicList.SolarTopicsType { name = ((SolarBodyTopicList.Type)i).ToString() };
+		}
+
+		static T View<T>(GameObject parent, string name) where T : ViewConstruct
+		{
+			T view = Child<T>(parent, name);
+			view.gameObject.SetActive(false);
+			return view;
+		}
+
+		// the cameras, each drawing its layer; the UI camera is the main one
+		static CameraControl BuildCameras(GameObject controlGo)
+		{
+			CameraControl cc = Child<CameraControl>(controlGo, "CameraControl");
+			cc.Camera_UI = Cam(cc, "Camera_UI", 5);
+			cc.Camera_UI.gameObject.tag = "MainCamera";
+			cc.Camera_Skybox = Cam(cc, "Camera_Skybox", LayerMask.NameToLayer("Skybox"));
+			cc.Camera_Stars = Cam(cc, "Camera_Stars", LayerMask.NameToLayer("Stars"));
+			cc.Camera_SolarSystem = Cam(cc, "Camera_SolarSystem", LayerMask.NameToLayer("SolarSystem"));
+			cc.Camera_PlanetSystem = Cam(cc, "Camera_PlanetSystem", LayerMask.NameToLayer("PlanetSystem"));
+			cc.Camera_Body = Cam(cc, "Camera_Body", LayerMask.NameToLayer("Body"));
+			cc.Camera_Observer = Cam(cc, "Camera_Observer", LayerMask.NameToLayer("Observer"));
+			return cc;
+		}
+
+		static Camera Cam(CameraControl cc, string name, int layer)
+		{
+			Camera camera = Child<Camera>(cc.gameObject, name);
+			camera.cullingMask = 1 << layer;
+			camera.fieldOfView = 60f;
+			return camera;
+		}
+
+		// ---- stars: the catalogue that StarsList holds serialized, read from the small catalogue that ships ----
+		static SCStars BuildStars(GameObject controlGo)
+		{
+			SCStars stars = Child<SCStars>(controlGo, "Stars");
+			stars.gameObject.layer = LayerMask.NameToLayer("Stars");
+			StarsList list = stars.gameObject.AddComponent<StarsList>();
+			LoadCatalogue(list);
+			stars.particles = Child<StarsParticles>(stars.gameObject, "Particles");
+			stars.particles.particleSystem = stars.particles.gameObject.AddComponent<ParticleSystem>();
+			stars.particles.gameObject.AddComponent<ParticleSystemRenderer>().sharedMaterial = new Material(Shader.Find("Blank"));
+			stars.starsTopics = Child<StarsTopics>(stars.gameObject, "StarsTopics");
+			stars.constLines = Child<ConstellationLines>(stars.gameObject, "ConstellationLines");
+			stars.constTopics = Child<ConstellationTopics>(stars.gameObject, "ConstellationTopics");
+			stars.selection = Child<StarsSelection>(stars.gameObject, "StarsSelection");
+			return stars;
+		}
+
+		// LegacyStars.txt: the stars, one a line as StarInfo.CreateFromLine reads them (the Sun first);
+		// LegacyConstellations.txt: a constellation a line, "abbreviation|Latin name|genitive|lines" (lines: HYG ids, empty between strokes)
+		public static void LoadCatalogue(StarsList list)
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			try
+			{
+				List<StarInfo> stars = new List<StarInfo>();
+				foreach (string line in Lines("LegacyStars")) stars.Add(StarInfo.CreateFromLine(line, stars.Count));
+				list.stars = stars.ToArray();
+				List<int> named = new List<int>(), main = new List<int>(), bayer = new List<int>(), indi = new List<int>();
+				foreach (StarInfo star in list.stars)
+				{
+					indi.Add(star.key);
+					if (star.VMag < 2.5f) main.Add(star.key);
+					if (!string.IsNullOrEmpty(star.Name)) named.Add(star.key);
+					if (star.ID_Bayer != -1) bayer.Add(star.key);
+				}
+				list.starKeysIndi = indi.ToArray();
+				list.starKeysMain = main.ToArray();
+				list.starKeysNamed = named.ToArray();
+				list.starKeysNamedBayer = bayer.ToArray();
+
+				List<ConstellationInfo> constellations = new List<ConstellationInfo>();
+				List<string> lines = new List<string>();
+				foreach (string line in Lines("LegacyConstellations"))
+				{
+					string[] parts = line.Split(new[] { '|' }, 4);
+					ConstellationInfo c = new ConstellationInfo(constellations.Count);
+					c.CreateConstNamesFromLine(parts[0] + "|" + parts[1] + "|" + parts[2]);
+					c.nameLocalized = c.nameActual = c.nameLatin;
+					constellations.Add(c);
+					lines.Add(parts[3]);
+				}
+				list.constellations = constellations.ToArray();
+				StarsList.A = list;
+				for (int i = 0; i < constellations.Count; i++)
+				{
+					constellations[i].CreateDataFromStars();
+					constellations[i].CreateConstLineDataFromLine(lines[i]);
+				}
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		static IEnumerable<string> Lines(string resource)
+		{
+			foreach (string line in Resources.Load<TextAsset>(resource).text.Split('\n'))
+			{
+				string l = line.TrimEnd('\r');
+				if (l.Length > 0 && !l.StartsWith("#")) yield return l;
+			}
+		}
+
+		// ---- the solar system: the Sun, planets and their moons (children of their planet), dwarf planets, comets ----
+		static SCSolarSystem BuildSolarSystem(GameObject controlGo)
+		{
+			SCSolarSystem ss = Child<SCSolarSystem>(controlGo, "SolarSystem");
+			ss.gameObject.layer = LayerMask.NameToLayer("SolarSystem");
+			Transform h = ss.transform;
+			ss.Sun = Body<CalcSun, SphereSun>(h, "Sun");
+
+			// Mercury, the Earth, Mars and Jupiter: the older edition's files hold no Calc class of their own; an elliptic
+			// orbit with Schlyter's elements (the source of CalcVenus' and the others' values)
+			ss.Mercury = Schlyter(h, "Mercury", 48.3313f, 3.24587E-5f, 7.0047f, 5.00E-8f, 29.1241f, 1.01444E-5f, 0.387098f, 0.205635f, 5.59E-10f, 168.6562f, 4.0923344368f, 2439.7f, 0.034f, 58.646f, 0.2408467f);
+			ss.Venus = Body<CalcVenus, SphereVenus>(h, "Venus");
+			ss.Earth = Schlyter(h, "Earth", 0f, 0f, 0f, 0f, 102.9404f, 4.70935E-5f, 1f, 0.016709f, -1.151E-9f, 356.0470f, 0.9856002585f, 6378.14f, 23.4393f, 0.99726968f, 1.0000174f);
+			ss.Mars = Schlyter(h, "Mars", 49.5574f, 2.11081E-5f, 1.8497f, -1.78E-8f, 286.5016f, 2.92961E-5f, 1.523688f, 0.093405f, 2.516E-9f, 18.6021f, 0.5240207766f, 3389.5f, 25.19f, 1.02596f, 1.8808476f);
+			ss.Jupiter = Schlyter(h, "Jupiter", 100.4542f, 2.76854E-5f, 1.3030f, -1.557E-7f, 273.8777f, 1.64505E-5f, 5.20256f, 0.048498f, 4.469E-9f, 19.8950f, 0.0830853001f, 69911f, 3.13f, 0.41354f, 11.862615f);
+			ss.Saturn = Body<CalcSaturn, SphereSaturn>(h, "Saturn");
+			ss.Uranus = Body<CalcUranus, SphereUranus>(h, "Uranus");
+			ss.Neptune = Body<CalcNeptune>(h, "Neptune");
+
+			ss.Moon = Body<CalcMoon>(ss.Earth.transform, "Moon");
+			ss.Phobos = Body<CalcPhobos>(ss.Mars.transform, "Phobos");
+			ss.Deimos = Body<CalcDeimos>(ss.Mars.transform, "Deimos");
+			ss.Io = Body<CalcIo>(ss.Jupiter.transform, "Io");
+			ss.Europa = Body<CalcEuropa>(ss.Jupiter.transform, "Europa");
+			ss.Ganymede = Body<CalcGanymede>(ss.Jupiter.transform, "Ganymede");
+			ss.Callisto = Body<CalcCallisto>(ss.Jupiter.transform, "Callisto");
+			Transform s = ss.Saturn.transform;
+			ss.Mimas = Body<CalcMimas>(s, "Mimas");
+			ss.Enceladus = Body<CalcEnceladus>(s, "Enceladus");
+			ss.Tethys = Body<CalcTethys>(s, "Tethys");
+			ss.Dione = Body<CalcDione>(s, "Dione");
+			ss.Rhea = Body<CalcRhea>(s, "Rhea");
+			ss.Titan = Body<CalcTitan>(s, "Titan");
+			ss.Hyperion = Body<CalcHyperion>(s, "Hyperion");
+			ss.Iapetus = Body<CalcIapetus>(s, "Iapetus");
+			Transform u = ss.Uranus.transform;
+			ss.Miranda = Body<CalcMiranda>(u, "Miranda");
+			ss.Ariel = Body<CalcAriel>(u, "Ariel");
+			ss.Umbriel = Body<CalcUmbriel>(u, "Umbriel");
+			ss.Titania = Body<CalcTitania>(u, "Titania");
+			ss.Oberon = Body<CalcOberon>(u, "Oberon");
+			ss.Puck = Body<CalcPuck>(u, "Puck");
+			ss.Triton = Body<CalcTriton>(ss.Neptune.transform, "Triton");
+			ss.Proteus = Body<CalcProteus>(ss.Neptune.transform, "Proteus");
+			ss.Earth.PlanetSystem = new[] { ss.Moon };
+			ss.Mars.PlanetSystem = new[] { ss.Phobos, ss.Deimos };
+			ss.Jupiter.PlanetSystem = new[] { ss.Io, ss.Europa, ss.Ganymede, ss.Callisto };
+			ss.Saturn.PlanetSystem = new[] { ss.Mimas, ss.Enceladus, ss.Tethys, ss.Dione, ss.Rhea, ss.Titan, ss.Hyperion, ss.Iapetus };
+			ss.Uranus.PlanetSystem = new[] { ss.Miranda, ss.Ariel, ss.Umbriel, ss.Titania, ss.Oberon, ss.Puck };
+			ss.Neptune.PlanetSystem = new[] { ss.Triton, ss.Proteus };
+
+			ss.Ceres = Body<CalcCeres>(h, "Ceres");
+			ss.Eris = Body<CalcEris>(h, "Eris");
+			ss.Haumea = Body<CalcHaumea>(h, "Haumea");
+			ss.Makemake = Body<CalcMakemake>(h, "Makemake");
+			ss.Pluto = Body<CalcPluto>(h, "Pluto");
+
+			ss.Comet67P = Comet<Calc67P>(h, "Comet67P");
+			ss.CometEncke = Comet<CalcEncke>(h, "CometEncke");
+			ss.CometHalley = Comet<CalcHalley>(h, "CometHalley");
+			ss.CometISON = Comet<CalcISON>(h, "CometISON");
+			ss.CometLinear209p = Comet<CalcLinear209p>(h, "CometLinear209p");
+			ss.CometLovejoy2011 = Comet<CalcLovejoy2011>(h, "CometLovejoy2011");
+			ss.CometLovejoy2013 = Comet<CalcLovejoy2013>(h, "CometLovejoy2013");
+			ss.CometPanStarrs = Comet<CalcPanStarrs>(h, "CometPanStarrs");
+			ss.CometSidingSpring = Comet<CalcSidingSpring>(h, "CometSidingSpring");
+
+			ss.SunLight = Child<Light>(ss.gameObject, "SunLight");
+			return ss;
+		}
+
+		static SolarBody Body<TCalc>(Transform parent, string name) where TCalc : CalcOrbital
+		{
+			return Body<TCalc, SphereBody>(parent, name);
+		}
+
+		// a body: its Calc and its orbit line on it, its model (a sphere of the body's kind, with its quad) as child
+		static SolarBody Body<TCalc, TSphere>(Transform parent, string name) where TCalc : CalcOrbital where TSphere : SphereBody
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			go.layer = parent.gameObject.layer;
+			SolarBody body = go.AddComponent<SolarBody>();
+			body.Calc = go.AddComponent<TCalc>();
+			body.PlanetSystem = new SolarBody[0];
+			body.Model = new GameObject("Model").transform;
+			body.Model.SetParent(go.transform, false);
+			body.Model.gameObject.layer = go.layer;
+			body.Orbit = go.AddComponent<OrbitalLine>();
+			body.ModelSphere = Child<TSphere>(body.Model.gameObject, "Sphere");
+			body.ModelSphere.originalBody = body;
+			// the effects that the sphere of the body's kind finds beside it
+			GameObject sphere = body.ModelSphere.gameObject;
+			if (body.ModelSphere is SphereEarth) { sphere.AddComponent<SgtAtmosphere>(); sphere.AddComponent<SgtCloudsphere>(); }
+			if (body.ModelSphere is SphereSun) { sphere.AddComponent<SgtCorona>(); sphere.AddComponent<SgtProminence>(); }
+			if (body.ModelSphere is SphereUranus) Child<SgtRing>(sphere, "Ring");
+			body.Quad = Child<QuadParticle>(body.Model.gameObject, "Quad");
+			return body;
+		}
+
+		static SolarBody Comet<TCalc>(Transform parent, string name) where TCalc : CalcOrbital
+		{
+			SolarBody body = Body<TCalc>(parent, name);
+			UnityEngine.Object.DestroyImmediate(body.ModelSphere.gameObject);
+			UnityEngine.Object.DestroyImmediate(body.Quad.gameObject);
+			body.ModelSphere = null;
+			body.Quad = null;
+			body.ModelComet = Child<CometModel>(body.Model.gameObject, "Comet");
+			return body;
+		}
+
+		// a planet on an elliptic orbit of the given elements (rates a day), with its size and rotation
+		static SolarBody Schlyter(Transform parent, string name, float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
+		{
+			SolarBody body = name == "Earth" ? Body<CalcElliptic, SphereEarth>(parent, name) : Body<CalcElliptic>(parent, name);
+			CalcElliptic c = (CalcElliptic)body.Calc;
+			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
+			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
+			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
+			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
+			return body;
+		}
+
+		// ---- helpers ----
+		static GameObject Root(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			return go;
+		}
+
+		static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			go.layer = parent.layer;
+			return go.AddComponent<T>();
+		}
+
+		// Fills what a scene holds serialized and the code expects set: references to the component's parts are child
+		// objects holding them (a part of a type the scene holds once is that one), a prefab an inactive template,
+		// strings empty, arrays and lists empty, [Serializable] classes made, art blank. Breadth first, to a depth.
+		class Wirer
+		{
+			const int MaxDepth = 5;
+			readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
+			readonly HashSet<Component> sharing = new HashSet<Component>();
+			readonly Queue<(Component, int)> queue = new Queue<(Component, int)>();
+			readonly HashSet<Component> seen = new HashSet<Component>();
+			readonly Transform templates;
+
+			public Wirer(Transform templates) { this.templates = templates; }
+
+			public void Share(Component c) { shared[c.GetType()] = c; }
+
+			// the parts of a sharing component are the scene's shared ones: the one of their type that others refer to
+			public void Wire(Component[] components, bool share)
+			{
+				foreach (Component c in components)
+				{
+					if (share) sharing.Add(c);
+					Enqueue(c, 0);
+				}
+			}
+
+			void Enqueue(Component c, int depth)
+			{
+				if (c != null && seen.Add(c)) queue.Enqueue((c, depth));
+			}
+
+			public void Run()
+			{
+				while (queue.Count > 0)
+				{
+					(Component c, int depth) = queue.Dequeue();
+					if (c is SolarBody) continue; // the bodies are built whole
+					Fill(c, c, depth);
+				}
+			}
+
+			void Fill(object target, Component owner, int depth)
+			{
+				for (Type type = target.GetType(); type != null && type != typeof(object) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+				{
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (field.IsInitOnly || field.IsLiteral) continue;
+						bool serialized = field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
+						if (!serialized) continue;
+						object value = field.GetValue(target);
+						if (value != null && !(value is UnityEngine.Object) && Serializable(value.GetType()) && depth < MaxDepth) Fill(value, owner, depth + 1);
+						if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
+						object made = Make(field, owner, depth);
+						if (made != null) field.SetValue(target, made);
+					}
+				}
+			}
+
+			static bool Serializable(Type t)
+			{
+				return t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SerializableAttribute>() != null && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly == typeof(Control).Assembly;
+			}
+
+			object Make(FieldInfo field, Component owner, int depth)
+			{
+				Type t = field.FieldType;
+				if (t == typeof(string)) return "";
+				if (t.IsArray) return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
+				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+				if (!typeof(UnityEngine.Object).IsAssignableFrom(t))
+				{
+					if (Serializable(t) && t.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object o = Activator.CreateInstance(t);
+						if (depth < MaxDepth) Fill(o, owner, depth + 1);
+						return o;
+					}
+					return null;
+				}
+				if (t == typeof(Material)) return new Material(Shader.Find("Blank"));
+				if (t == typeof(Shader)) return Shader.Find("Blank");
+				if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
+				if (t == typeof(Mesh)) return new Mesh();
+				if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+				if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
+				if (depth >= MaxDepth) return null;
+				bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+				if (t == typeof(GameObject))
+				{
+					Transform go = NewChild(owner, field.Name, prefab);
+					if (owner.transform is RectTransform) go.gameObject.AddComponent<RectTransform>();
+					// a quad it draws with: a blank mesh and material
+					if (field.Name.StartsWith("quad"))
+					{
+						go.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+						go.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Blank"));
+					}
+					return go.gameObject;
+				}
+				if (t == typeof(Transform)) return NewChild(owner, field.Name, prefab);
+				if (t == typeof(RectTransform))
+				{
+					Transform tr = NewChild(owner, field.Name, prefab);
+					return tr.gameObject.AddComponent<RectTransform>();
+				}
+				if (!typeof(Component).IsAssignableFrom(t)) return null;
+				Type concrete = Concrete(t);
+				if (concrete == null) return null;
+				// a view's parts refer to their view
+				if (typeof(ViewConstruct).IsAssignableFrom(concrete))
+					for (Transform p = owner.transform; p != null; p = p.parent)
+						if (p.GetComponent(concrete) != null) return p.GetComponent(concrete);
+				if (Excluded(concrete)) return null;
+				Component found;
+				bool ofShared = sharing.Contains(owner);
+				if (!prefab && !ofShared && shared.TryGetValue(concrete, out found)) return found;
+				Transform holder = NewChild(owner, field.Name, prefab);
+				if (typeof(UIBehaviour).IsAssignableFrom(concrete) || owner.transform is RectTransform) holder.gameObject.AddComponent<RectTransform>();
+				Component part = holder.gameObject.AddComponent(concrete);
+				if (part == null) return null;
+				Type companion;
+				if (Companions.TryGetValue(concrete, out companion) && part.GetComponent(companion) == null) part.gameObject.AddComponent(companion);
+				if (!prefab && ofShared && !IsEngineType(concrete) && !shared.ContainsKey(concrete)) shared[concrete] = part;
+				Enqueue(part, depth + 1);
+				return part;
+			}
+
+			// the components that a part's object holds beside it in the scene, where the part asks for them
+			static readonly Dictionary<Type, Type> Companions = new Dictionary<Type, Type>
+			{
+				{ typeof(ControlUI_Zoombar_TopicList), typeof(VerticalLayoutGroup) },
+			};
+
+			// types of the stand-ins that a part may be, for an abstract one
+			static Type Concrete(Type t)
+			{
+				if (!t.IsAbstract) return t;
+				if (t == typeof(Graphic) || t == typeof(MaskableGraphic)) return typeof(Image);
+				if (t == typeof(TMPro.TMP_Text)) return typeof(TMPro.TextMeshProUGUI);
+				if (t == typeof(Selectable)) return typeof(Button);
+				return null;
+			}
+
+			// bodies, their orbits and the scene's controls are never made as a part: the scene holds them where they are
+			static bool Excluded(Type t)
+			{
+				return typeof(SolarBody).IsAssignableFrom(t) || typeof(CalcOrbital).IsAssignableFrom(t) || typeof(ViewConstruct).IsAssignableFrom(t)
+					|| t == typeof(Control) || t == typeof(ControlSSS3) || t == typeof(ControlUI) || t == typeof(EventSystem) || t == typeof(Canvas)
+					|| t.Namespace != null && t.Namespace.StartsWith("DrariFen");
+			}
+
+			// the Unity stand-ins' own components are never shared: a part of theirs is the owner's own
+			static bool IsEngineType(Type t)
+			{
+				return t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("TMPro"));
+			}
+
+			Transform NewChild(Component owner, string name, bool prefab)
+			{
+				GameObject go = new GameObject(name);
+				if (prefab)
+				{
+					go.SetActive(false);
+					go.transform.SetParent(templates, false);
+				}
+				else
+				{
+					go.transform.SetParent(owner.transform, false);
+					go.layer = owner.gameObject.layer;
+				}
+				return go.transform;
+			}
+		}
+	}
+}
