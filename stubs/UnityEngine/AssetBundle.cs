@@ -8,7 +8,8 @@ namespace UnityEngine
 {
     // Assets are read as Resources reads its folder: images are Texture2D (blank pixels, real size), .prefab files are
     // GameObjects from the factory the host registers under that name (else an empty object), .wav files AudioClips (the
-    // length from the header), .ttf/.otf files Fonts, other files TextAssets.
+    // length from the header), .ttf/.otf files Fonts, other files TextAssets. An image whose import settings (its .meta file
+    // beside it, as Unity keeps them) say "textureShape: 2" is a Cubemap (a 2:1 image in the latitude-longitude layout).
     public class AssetBundle : Object
     {
         private static readonly Dictionary<string, Func<GameObject>> s_Prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
@@ -60,12 +61,12 @@ namespace UnityEngine
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(() => LoadFromFile(path));
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => new AssetBundleCreateRequest(() => LoadFromMemory(binary));
 
-        public string[] GetAllAssetNames() => new List<string>(m_Files.Keys).ToArray();
+        public string[] GetAllAssetNames() => new List<string>(m_Files.Keys).FindAll(k => !k.EndsWith(".meta")).ToArray();
 
         public Object[] LoadAllAssets()
         {
             var list = new List<Object>();
-            foreach (var key in m_Files.Keys) list.Add(Load(key));
+            foreach (var key in GetAllAssetNames()) list.Add(Load(key));
             return list.ToArray();
         }
 
@@ -74,7 +75,7 @@ namespace UnityEngine
         public Object LoadAsset(string name, Type type)
         {
             string n = (name ?? "").Replace('\\', '/').ToLowerInvariant();
-            foreach (var key in m_Files.Keys)
+            foreach (var key in GetAllAssetNames())
                 if (key == n || Path.GetFileNameWithoutExtension(key) == n || Path.GetFileName(key) == n)
                 {
                     var o = Load(key);
@@ -97,6 +98,8 @@ namespace UnityEngine
                 var tex = new Texture2D(1, 1);
                 tex.LoadImage(m_Files[key]);
                 o = tex;
+                if (m_Files.TryGetValue(key + ".meta", out var meta) && System.Text.Encoding.UTF8.GetString(meta).Contains("textureShape: 2"))
+                    o = new Cubemap(tex.width == 2 * tex.height ? tex.width / 4 : tex.height, TextureFormat.RGBA32, false);
             }
             else if (ext == ".prefab")
                 o = Resources.BuildPrefab(s_Prefabs.TryGetValue(assetName, out var factory) ? factory : () => new GameObject(assetName));
