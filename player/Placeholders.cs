@@ -26,6 +26,37 @@ namespace Player
 			}
 		}
 
+		// what Unity's deserialization gives a scene's components: a serialized field of a [Serializable] class, an array or a
+		// list is never null (an instance with its defaults, an empty array or list); for the components under root
+		public static void SerializedDefaults(GameObject root)
+		{
+			foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
+				if (component.GetType().Assembly == typeof(DrariFen.View).Assembly) SerializedDefaults(component, 0);
+		}
+
+		static void SerializedDefaults(object owner, int depth)
+		{
+			for (Type type = owner.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					bool serialized = field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
+					if (!serialized || field.IsInitOnly || field.GetValue(owner) != null) continue;
+					Type t = field.FieldType;
+					object value = null;
+					if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) value = Activator.CreateInstance(t);
+					else if (t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+						&& (t.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) && t.GetConstructor(Type.EmptyTypes) != null && depth < 4)
+					{
+						value = Activator.CreateInstance(t);
+						SerializedDefaults(value, depth + 1);
+					}
+					if (value != null) field.SetValue(owner, value);
+				}
+			}
+		}
+
 		static object Part(Component owner, FieldInfo field, Transform templates, Transform root, int depth)
 		{
 			Type t = field.FieldType;

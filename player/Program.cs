@@ -18,8 +18,8 @@ namespace Player
 		public static readonly Dictionary<string, Action> Editions = new Dictionary<string, Action>
 		{
 			{ "sss3", null },
-			{ "vr", null },
-			{ "vrorbiter", null },
+			{ "vr", () => VrScene.Start(DrariFen.ProjectSwitcher.Project.VR) },
+			{ "vrorbiter", () => VrScene.Start(DrariFen.ProjectSwitcher.Project.VROrbiter) },
 			{ "proxy", () => ProxyScene.Start() },
 			{ "legacy", null },
 		};

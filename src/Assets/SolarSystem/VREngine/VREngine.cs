@@ -378,6 +378,10 @@ namespace DrariFen.VR {
     #endregion VRInteract
 
     protected override void Update() {
+      if(!engineStarted) { return; }
+      ui.Frame();
+      if(intro.isActiveAndEnabled) { intro.Frame(); }
+      base.Update();
     }
 
     #region utilities
