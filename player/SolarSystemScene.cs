@@ -170,6 +170,9 @@ namespace Player
 			Body body = star.AddComponent<Body>();
 			body.type = Body.BodyType.Star;
 			body.model = body.modelPlanet = Child<ModelStar>(star, "Model");
+			// the star's shader colours it by a gradient map of its temperature
+			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
 			return group;
 		}

@@ -48,6 +48,15 @@ namespace UnityEngine
         public bool isSupported => true;
         public int renderQueue => 2000;
 
+        // the properties that the shader asset declares (the art is not here: the host names them)
+        internal readonly HashSet<string> m_Properties = new HashSet<string>();
+        public static Shader Declare(string name, params string[] properties)
+        {
+            Shader shader = Find(name);
+            shader.m_Properties.UnionWith(properties);
+            return shader;
+        }
+
         public static Shader Find(string name)
         {
             if (name == null) return null;
@@ -140,7 +149,7 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) => Get(name + "_ST_offset", Vector2.zero);
         public void SetTextureScale(string name, Vector2 value) => m_Values[name + "_ST_scale"] = value;
         public Vector2 GetTextureScale(string name) => Get(name + "_ST_scale", Vector2.one);
-        public bool HasProperty(string name) => m_Values.ContainsKey(name) || name == "_Color" || name == "_MainTex";
+        public bool HasProperty(string name) => m_Values.ContainsKey(name) || name == "_Color" || name == "_MainTex" || (shader != null && shader.m_Properties.Contains(name));
         public bool HasProperty(int nameID) => HasProperty(Shader.NameOf(nameID));
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
