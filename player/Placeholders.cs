@@ -97,6 +97,8 @@ namespace Player
 				go.SetActive(false);
 				go.transform.SetParent(templates, false);
 				if (t == typeof(Transform)) return go.transform;
+				// a topic prefab is a text: its component reads the TextMeshPro beside it
+				if (typeof(DrariFen.ViewAddons.ScreenTopics.ElementTopic).IsAssignableFrom(t)) go.AddComponent<TMPro.TextMeshPro>();
 				Component prefab = go.AddComponent(t);
 				Fill(prefab, templates, go.transform, 1);
 				return prefab;

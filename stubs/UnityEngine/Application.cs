@@ -20,7 +20,9 @@ namespace UnityEngine
         {
             string prefix = type == LogType.Log ? "" : (type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : type == LogType.Assert ? "Assert: " : "Error: ");
             var w = Writer ?? Console.Error;
-            lock (w) w.WriteLine(prefix + message);
+            // an exception shows where it was thrown, as Unity's console does
+            string at = type == LogType.Exception && !string.IsNullOrEmpty(stackTrace) ? "\n" + stackTrace.Split('\n')[0] : "";
+            lock (w) w.WriteLine(prefix + message + at);
             Application.RaiseLog(message, stackTrace ?? "", type);
         }
         private static string Str(object message) => message == null ? "Null" : (message is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : message.ToString());
