@@ -14,7 +14,7 @@ namespace Player
 {
 	public static class Program
 	{
-		// edition → the scene builder; null while the edition's files are not in the build yet
+		// edition → the host's start of its scene
 		public static readonly Dictionary<string, Action> Editions = new Dictionary<string, Action>
 		{
 			{ "sss3", () => Sss3Scene.Start() },
@@ -32,11 +32,6 @@ namespace Player
 			{
 				Console.Error.WriteLine("unknown edition '" + edition + "': one of " + string.Join(", ", Editions.Keys));
 				return 2;
-			}
-			if (build == null)
-			{
-				Console.Error.WriteLine("edition '" + edition + "': its files are not in the build yet");
-				return 3;
 			}
 			build();
 			Run(Console.In, Console.Out);
