@@ -11,6 +11,12 @@ namespace I2.Loc
 		private static List<LanguageSourceData> _sources;
 		private static string _currentLanguage = "English";
 
+		// a new run starts in the start language, with no listener of the last run
+		static LocalizationManager()
+		{
+			PlayerLoop.AfterReset += () => { _currentLanguage = "English"; OnLocalizeEvent = null; };
+		}
+
 		public static List<LanguageSourceData> Sources
 		{
 			get

@@ -62,6 +62,8 @@ namespace UnityEngine
 
         internal static void Register(MonoBehaviour mb) => s_Behaviours.Add(mb);
 
+        static PlayerLoop() => StaticState.Record();
+
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++) Frame();
@@ -118,6 +120,7 @@ namespace UnityEngine
         public static void Reset()
         {
             s_Phase = 0;
+            var behaviours = s_Behaviours.ToArray();
             foreach (var go in GameObject.s_All.ToArray())
                 if (Object.IsAlive(go) && go.transform.parent == null) Object.DestroyImmediate(go);
             foreach (var go in GameObject.s_All.ToArray()) Object.DestroyImmediate(go);
@@ -140,6 +143,7 @@ namespace UnityEngine
             Resources.ResetCache();
             PlayerPrefs.ResetCache();
             Application.ResetState();
+            StaticState.Restore(behaviours);
             AfterReset?.Invoke();
         }
 
