@@ -287,7 +287,6 @@ public class BodyMetricsTests : SceneTest
 	public void TableGivesTheRowsOfABody()
 	{
 		BodyMetricsTable table = Add<BodyMetricsTable>();
-		BodyMetricsTable.A = table;
 		JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("BodyMetricsTable").text, table);
 
 		Assert.Equal(9.81f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceGravity>("earth").GetSize(), 2);
