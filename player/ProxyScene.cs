@@ -36,28 +36,8 @@ namespace Player
 		{
 			Host.Start();
 			SolarSystemScene scene = Build();
-			EngineSwitcherOf(scene);
+			SolarSystemScene.WakeEngineSwitcher(scene);
 			return scene;
-		}
-
-		// the switcher holds the scene's three engines; the two that this project does not run stay inactive
-		public static EngineSwitcher EngineSwitcherOf(SolarSystemScene scene)
-		{
-			GameObject go = new GameObject("EngineSwitcher");
-			go.SetActive(false);
-			EngineSwitcher switcher = go.AddComponent<EngineSwitcher>();
-			switcher.sss3 = InactiveEngine<DrariFen.SSS3.SSS3Engine>("SSS3Engine");
-			switcher.vr = InactiveEngine<DrariFen.VR.VREngine>("VREngine");
-			switcher.proxyEngine = (ProxyProjectEngine)scene.engine;
-			go.SetActive(true);
-			return switcher;
-		}
-
-		static T InactiveEngine<T>(string name) where T : Engine
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go.AddComponent<T>();
 		}
 	}
 }

@@ -67,6 +67,27 @@ namespace Player
 			return scene;
 		}
 
+		// the scene's EngineSwitcher holds its three engines: the built one in its slot, the two that the project does not run
+		// inactive; it wakes up (Awake) and activates the engine of ProjectSwitcher.project
+		public static EngineSwitcher WakeEngineSwitcher(SolarSystemScene scene)
+		{
+			GameObject go = new GameObject("EngineSwitcher");
+			go.SetActive(false);
+			EngineSwitcher switcher = go.AddComponent<EngineSwitcher>();
+			switcher.sss3 = scene.engine as DrariFen.SSS3.SSS3Engine ?? InactiveEngine<DrariFen.SSS3.SSS3Engine>("SSS3Engine");
+			switcher.vr = scene.engine as DrariFen.VR.VREngine ?? InactiveEngine<DrariFen.VR.VREngine>("VREngine");
+			switcher.proxyEngine = scene.engine as DrariFen.ProxyProject.ProxyProjectEngine ?? InactiveEngine<DrariFen.ProxyProject.ProxyProjectEngine>("ProxyProjectEngine");
+			go.SetActive(true);
+			return switcher;
+		}
+
+		static T InactiveEngine<T>(string name) where T : Engine
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			return go.AddComponent<T>();
+		}
+
 		public static Element Find(SolarSystemScene scene, string id)
 		{
 			foreach (Element element in scene.elements.GetComponentsInChildren<Element>(true))

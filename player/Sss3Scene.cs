@@ -74,27 +74,8 @@ namespace Player
 		{
 			Host.Start();
 			SolarSystemScene scene = Build();
-			EngineSwitcherOf(scene);
+			SolarSystemScene.WakeEngineSwitcher(scene);
 			return scene;
-		}
-
-		public static EngineSwitcher EngineSwitcherOf(SolarSystemScene scene)
-		{
-			GameObject go = new GameObject("EngineSwitcher");
-			go.SetActive(false);
-			EngineSwitcher switcher = go.AddComponent<EngineSwitcher>();
-			switcher.sss3 = (SSS3Engine)scene.engine;
-			switcher.vr = InactiveEngine<DrariFen.VR.VREngine>("VREngine");
-			switcher.proxyEngine = InactiveEngine<DrariFen.ProxyProject.ProxyProjectEngine>("ProxyProjectEngine");
-			go.SetActive(true);
-			return switcher;
-		}
-
-		static T InactiveEngine<T>(string name) where T : Engine
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go.AddComponent<T>();
 		}
 
 		// the canvas (inactive until the engine activates it): the control, its canvas utils and scaler, a screen a child

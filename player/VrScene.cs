@@ -60,21 +60,8 @@ namespace Player
 		{
 			Host.Start();
 			SolarSystemScene scene = Build(project);
-			GameObject go = new GameObject("EngineSwitcher");
-			go.SetActive(false);
-			EngineSwitcher switcher = go.AddComponent<EngineSwitcher>();
-			switcher.sss3 = InactiveEngine<DrariFen.SSS3.SSS3Engine>("SSS3Engine");
-			switcher.vr = (VREngine)scene.engine;
-			switcher.proxyEngine = InactiveEngine<DrariFen.ProxyProject.ProxyProjectEngine>("ProxyProjectEngine");
-			go.SetActive(true);
+			SolarSystemScene.WakeEngineSwitcher(scene);
 			return scene;
-		}
-
-		static T InactiveEngine<T>(string name) where T : Engine
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go.AddComponent<T>();
 		}
 
 		static T Child<T>(GameObject parent, string name) where T : Component
