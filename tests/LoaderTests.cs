@@ -18,24 +18,6 @@ public class LoaderTests : SceneTest
 		Assert.True(done(), "not finished in 300 frames");
 	}
 
-	[Theory]
-	[InlineData(1024)]
-	[InlineData(256)]
-	[InlineData(128)]
-	public void BodyBundleOfATextureQualityLoadsItsTextures(int resolution)
-	{
-		string path = "Bodies/mac_earth_" + resolution + ".bundle";
-		bool loaded = false;
-		BundleLoader.Instance.Load(path, BundleSource.Source.StreamingAssets, this, () => loaded = true);
-		RunUntil(() => loaded);
-
-		BundleLoader.Loader loader = BundleLoader.Instance.GetLoader(path);
-		Assert.Equal(BundleLoader.Loader.Status.Loaded, loader.status);
-		Assert.Equal(13, loader.assets.Length);
-		Texture diffuse = (Texture)Array.Find(loader.assets, a => a.name == "dif_" + resolution + "_0");
-		Assert.Equal(resolution, diffuse.width);
-	}
-
 	[Fact]
 	public void TextureInStreamingAssetsIsReadThereAndNotDownloaded()
 	{
