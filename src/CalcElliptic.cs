@@ -22,13 +22,7 @@ public class CalcElliptic : CalcOrbital
 		float e = e0 + e1 * d;
 		float M = Deg.normalize(M0 + M1 * d);
 
-		float E = M + Mathf.Rad2Deg * e * Deg.sin(M) * (1f + e * Deg.cos(M));
-		for (int k = 0; k < 50; k++)
-		{
-			float dE = (E - Mathf.Rad2Deg * e * Deg.sin(E) - M) / (1f - e * Deg.cos(E));
-			E -= dE;
-			if (Mathf.Abs(dE) < 0.0001f) break;
-		}
+		float E = EccentricAnomaly(M, e);
 
 		float xv = a * (Deg.cos(E) - e);
 		float yv = a * Mathf.Sqrt(1f - e * e) * Deg.sin(E);
@@ -50,6 +44,19 @@ public class CalcElliptic : CalcOrbital
 		} else {
 			return _orbital.V;
 		}
+	}
+
+	// Kepler's equation M = E - e sin E solved for E by Newton's method (degrees)
+	public static float EccentricAnomaly(float M, float e)
+	{
+		float E = M + Mathf.Rad2Deg * e * Deg.sin(M) * (1f + e * Deg.cos(M));
+		for (int k = 0; k < 50; k++)
+		{
+			float dE = (E - Mathf.Rad2Deg * e * Deg.sin(E) - M) / (1f - e * Deg.cos(E));
+			E -= dE;
+			if (Mathf.Abs(dE) < 0.0001f) break;
+		}
+		return E;
 	}
 
 	protected virtual Vector3 ToParent(Vector3 _v)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The shared cube sphere meshes of all LODs (0 ~ MaxLOD), made once on first use:
+/// The shared cube sphere meshes of all LODs (0 ~ MaxLOD), made once on first use (the sides by CubeSphereCreateFull):
 ///  - CubeSideMeshLODs: the six sides with tangents, CubeSideMeshLODsNormalSame: the six sides without tangents,
 ///  - CubeSideMeshHalf1/2LODs: half spheres cut by the plane x + z = 0 (Half1 keeps x + z &lt; 0, Half2 the other half):
 ///    sides Top, Bottom, the two whole sides (Half1: Right, Back; Half2: Left, Front) and the Cut disc,
@@ -28,8 +28,7 @@ public class CubeSphereSource : MonoBehaviour
         }
     }
 
-    public const int MaxLODValue = 5;
-    public int MaxLOD { get { return MaxLODValue; } }
+    public int MaxLOD { get { return 5; } }
 
     public Shader defaultSphereShader;
     public Shader DefaultSphereShader
@@ -44,8 +43,8 @@ public class CubeSphereSource : MonoBehaviour
     private CubeMeshSides[] _sides, _sidesNormalSame, _half1, _half2, _half1FromFull, _half2FromFull;
     private Mesh[] _single, _singleHalf1, _singleHalf2;
 
-    public CubeMeshSides[] CubeSideMeshLODs { get { if (_sides == null) _sides = CreateLODs(false); return _sides; } }
-    public CubeMeshSides[] CubeSideMeshLODsNormalSame { get { if (_sidesNormalSame == null) _sidesNormalSame = CreateLODs(true); return _sidesNormalSame; } }
+    public CubeMeshSides[] CubeSideMeshLODs { get { if (_sides == null) _sides = CubeSphereCreateFull.CreateLODs(false); return _sides; } }
+    public CubeMeshSides[] CubeSideMeshLODsNormalSame { get { if (_sidesNormalSame == null) _sidesNormalSame = CubeSphereCreateFull.CreateLODs(true); return _sidesNormalSame; } }
     public CubeMeshSides[] CubeSideMeshHalf1LODs { get { if (_half1 == null) _half1 = CreateHalfLODs(CubeSideMeshLODsNormalSame, false); return _half1; } }
     public CubeMeshSides[] CubeSideMeshHalf2LODs { get { if (_half2 == null) _half2 = CreateHalfLODs(CubeSideMeshLODsNormalSame, true); return _half2; } }
     public CubeMeshSides[] CubeSideMeshHalf1FromFullLODs { get { if (_half1FromFull == null) _half1FromFull = CreateHalfLODs(CubeSideMeshLODs, false); return _half1FromFull; } }
@@ -61,96 +60,8 @@ public class CubeSphereSource : MonoBehaviour
 
     //-------------------------------------------------------------------
 
-    public static int GetGridSize(int lod)
-    {
-        switch (lod)
-        {
-            case 0: return 1;
-            case 1: return 4;
-            case 2: return 12;
-            case 3: return 16;
-            case 4: return 24;
-            default: return 32;
-        }
-    }
-
-    private static CubeMeshSides[] CreateLODs(bool normalSame)
-    {
-        CubeMeshSides[] lods = new CubeMeshSides[MaxLODValue + 1];
-        for (int lod = 0; lod <= MaxLODValue; lod++)
-        {
-            lods[lod] = new CubeMeshSides();
-            lods[lod].sides = new Mesh[6];
-            for (int side = 0; side < 6; side++)
-            {
-                lods[lod].sides[side] = CreateSide(side, GetGridSize(lod), normalSame);
-                lods[lod].sides[side].name += "_LOD" + lod;
-            }
-        }
-        return lods;
-    }
-
-    // a side's grid, vertex index = ix + (gridSize + 1) * iy (the corners and edges that ModelCubeSphere maps)
-    private static Mesh CreateSide(int side, int gridSize, bool normalSame)
-    {
-        int vertSize = gridSize + 1;
-        Vector3[] vertices = new Vector3[vertSize * vertSize];
-        Vector3[] normals  = new Vector3[vertices.Length];
-        Vector2[] uvs      = new Vector2[vertices.Length];
-        int[] triangles    = new int[gridSize * gridSize * 6];
-
-        int index = 0;
-        for (int ix = 0; ix < gridSize; ix++)
-        {
-            for (int iy = 0; iy < gridSize; iy++)
-            {
-                int tl = ix + vertSize * iy;
-                int br = tl + 1;
-                int tr = br + vertSize;
-                int bl = tl + vertSize;
-                triangles[index++] = tl; triangles[index++] = br; triangles[index++] = bl;
-                triangles[index++] = bl; triangles[index++] = br; triangles[index++] = tr;
-            }
-        }
-
-        index = 0;
-        for (int iy = 0; iy < vertSize; iy++)
-        {
-            for (int ix = 0; ix < vertSize; ix++)
-            {
-                float a = iy / (float)gridSize * 2 - 1;  // -1 ~ 1 along iy
-                float b = ix / (float)gridSize * 2 - 1;  // -1 ~ 1 along ix
-                Vector3 dir;
-                Vector2 uv;
-                switch (side)
-                {
-                    case 0:  dir = new Vector3(a, 1, b);   uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Top
-                    case 1:  dir = new Vector3(1, a, -b);  uv = new Vector2(1 - ix / (float)gridSize, iy / (float)gridSize);     break; // Left
-                    case 2:  dir = new Vector3(a, -b, 1);  uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Front
-                    case 3:  dir = new Vector3(-1, a, b);  uv = new Vector2(1 - ix / (float)gridSize, iy / (float)gridSize);     break; // Right
-                    case 4:  dir = new Vector3(a, -1, -b); uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Bottom
-                    default: dir = new Vector3(a, b, -1);  uv = new Vector2(1 - iy / (float)gridSize, 1 - ix / (float)gridSize); break; // Back
-                }
-                normals[index]  = dir.normalized;
-                vertices[index] = normals[index];
-                uvs[index++]    = uv;
-            }
-        }
-
-        Mesh mesh = new Mesh();
-        mesh.name = "CubeSideMesh" + side + (normalSame ? "_NormalsSame" : "");
-        mesh.vertices = vertices;
-        mesh.normals = normals;
-        mesh.uv = uvs;
-        mesh.triangles = triangles;
-        if (!normalSame)
-        {
-            TangentSolver.Solve(mesh, false);
-            mesh.normals = normals;
-        }
-        mesh.RecalculateBounds();
-        return mesh;
-    }
+    // the grid size of a LOD in CubeSphereCreateFull.CreateMeshSides
+    private static readonly int[] GridSizes = { 1, 4, 12, 16, 24, 32 };
 
     //-------------------------------------------------------------------
 
@@ -167,7 +78,7 @@ public class CubeSphereSource : MonoBehaviour
                 CreateHalfSide(s[4], second),
                 CopyMesh(second ? s[1] : s[3]),
                 CopyMesh(second ? s[2] : s[5]),
-                CreateCut(GetGridSize(lod) * 4, second),
+                CreateCut(GridSizes[lod] * 4, second),
             };
             string half = second ? "_Half2" : "_Half1";
             for (int n = 0; n < 4; n++) lods[lod].sides[n].name = s[new int[] { 0, 4, second ? 1 : 3, second ? 2 : 5 }[n]].name + half;

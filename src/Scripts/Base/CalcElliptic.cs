@@ -55,13 +55,7 @@ namespace DrariFen
 			M = Deg.normalize(M0 + M1 * d);
 			L = Deg.normalize(M + w);
 
-			E = M + Mathf.Rad2Deg * e * Deg.sin(M) * (1f + e * Deg.cos(M));
-			for (int k = 0; k < 50; k++)
-			{
-				float dE = (E - Mathf.Rad2Deg * e * Deg.sin(E) - M) / (1f - e * Deg.cos(E));
-				E -= dE;
-				if (Mathf.Abs(dE) < 0.0001f) break;
-			}
+			E = global::CalcElliptic.EccentricAnomaly(M, e);
 			xx = a * (Deg.cos(E) - e);
 			yy = a * Mathf.Sqrt(1f - e * e) * Deg.sin(E);
 			v = Deg.normalize(Deg.atan2(yy, xx));

@@ -70,16 +70,6 @@ namespace DrariFen.ViewAddons {
 			this.MoveFromCurrent();
 		}
 
-		/// <summary>
-		/// Moves to nextView (set by the caller; its focus becomes the view's focus)
-		/// </summary>
-		public void MoveFromCurrentToNextView () {
-			this.prevView.CopyFrom(this.view.target);
-			this.moveFrom.CopyFrom(this.view.target);
-			this.moveFrom.ReFocus(this.nextView.focus);
-			this.MoveFromCurrent();
-		}
-
 		private void MoveFromCurrent () {
 			this.moveLogDistanceFull = (this.moveFrom.position.size == 0f || this.nextView.position.size == 0f) ? 0f
 				: UnityEngine.Mathf.Abs(Metrics.GetDeltaLogSize(this.moveFrom.position, this.nextView.position));

@@ -5,7 +5,6 @@ namespace DrariFen.ViewAddons {
 	/// </summary>
 	public class ViewInteractOrbit : ViewInteract {
 		public enum RotateTowardsCenter {
-			None,
 			DeltaOnly,
 			Full
 		}
@@ -141,42 +140,13 @@ namespace DrariFen.ViewAddons {
 			this.ClampDistance();
 
 			// rotation around the focus
-			UnityEngine.Vector2 delta = UnityEngine.Vector2.zero;
 			if (downChange) {
 				this.downAndRotating = (down && !downWasOverUI);
 			}
-			if (this.downAndRotating) {
-				if (moveFOV.magnitude > 0f) {
-					this.rotating = false;
-					this.rotationRemain += moveFOV * this.rotationSpeed;
-				}
-				if (this.rotationRemain.magnitude > 0.01f) {
-					float rotationStep = 1440f * UnityEngine.Time.deltaTime * UnityEngine.Mathf.Clamp01(this.rotationRemain.magnitude / 45f);
-					if (rotationStep > this.rotationRemain.magnitude) {
-						rotationStep = this.rotationRemain.magnitude;
-					}
-					delta = this.rotationRemain.normalized * rotationStep;
-					this.rotationRemain -= delta;
-					this.rotationPS = delta / UnityEngine.Time.deltaTime;
-				}
-				else {
-					delta = this.rotationRemain;
-					this.rotationRemain = UnityEngine.Vector2.zero;
-					this.rotationPS = UnityEngine.Vector2.zero;
-				}
+			if (this.downAndRotating && moveFOV.magnitude > 0f) {
+				this.rotating = false;
 			}
-			else if (this.rotationPS.magnitude > 0f) {
-				if (this.rotationPS.magnitude > 0.01f) {
-					float deceleration = 2880f * UnityEngine.Time.deltaTime * UnityEngine.Mathf.Clamp01(this.rotationPS.magnitude / 180f);
-					float speed = UnityEngine.Mathf.Max(0f, this.rotationPS.magnitude - deceleration);
-					this.rotationPS = this.rotationPS.normalized * speed;
-					delta = this.rotationPS * UnityEngine.Time.deltaTime;
-				}
-				else {
-					this.rotationPS = UnityEngine.Vector2.zero;
-				}
-				this.rotationRemain = UnityEngine.Vector2.zero;
-			}
+			UnityEngine.Vector2 delta = DragRotationStep(this.downAndRotating, moveFOV, this.rotationSpeed, ref this.rotationRemain, ref this.rotationPS);
 			RotateTowardsCenter rotateTowardsCenter = this.linkSplit ? RotateTowardsCenter.DeltaOnly : RotateTowardsCenter.Full;
 			if (delta != UnityEngine.Vector2.zero) {
 				AppendSpherePositionToView(this.view.target, new UnityEngine.Vector3(-delta.x, -delta.y, 0f), rotateTowardsCenter);
@@ -223,7 +193,7 @@ namespace DrariFen.ViewAddons {
 
 		/// <summary>
 		/// Moves the view position on the sphere around the focus by deltaValue (x: longitude, y: latitude in degrees; z is left to the caller).
-		/// DeltaOnly turns the view rotation by the same turn as the position, Full looks at the center, None keeps the rotation.
+		/// DeltaOnly turns the view rotation by the same turn as the position, Full looks at the center.
 		/// </summary>
 		public static void AppendSpherePositionToView (View.Target viewTarget, UnityEngine.Vector3 deltaValue, RotateTowardsCenter rotateTowardsCenter) {
 			if (viewTarget.position.size == 0f || (deltaValue.x == 0f && deltaValue.y == 0f)) {
@@ -320,10 +290,6 @@ namespace DrariFen.ViewAddons {
 				return;
 			}
 			this.RotateToSphere(MSpace.GetSphereFromVector(direction), tween);
-		}
-
-		public bool IsLookAtPlaying () {
-			return this.lookAt.playing;
 		}
 	}
 }
