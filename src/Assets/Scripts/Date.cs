@@ -7,8 +7,6 @@ namespace DrariFen
 	// (1999-12-31 00:00) that the orbits' elements count. The engine moves it each frame through Frame().
 	public class Date : MonoBehaviour
 	{
-		public static DateTime EpochStart = DateTime.SpecifyKind(new DateTime(1970, 1, 1, 0, 0, 0), DateTimeKind.Utc);
-
 		public enum PlayType { Pause, Play, Actual, Stop }
 		public enum GMTType { Manual, Auto }
 
@@ -35,19 +33,20 @@ namespace DrariFen
 		private DateTime dateOnKeepSameDayTime;
 		private bool changed;
 
+		// the same jd as the older edition's DateControl
 		public static double CalcJDDateFromDate(DateTime date)
 		{
-			return (date - EpochStart).TotalDays - Kepler.J2K_DAYS;
+			return DateControl.CalcJDDateFromDate(date);
 		}
 
 		public static DateTime CalcDateFromJDDate(double jd)
 		{
-			return EpochStart.AddDays(jd + Kepler.J2K_DAYS);
+			return DateControl.CalcDateFromJDDate(jd);
 		}
 
 		public static double JDNow()
 		{
-			return CalcJDDateFromDate(DateTime.UtcNow);
+			return DateControl.JDNow();
 		}
 
 		public bool GetAndResetChanged()
