@@ -27,7 +27,7 @@ namespace Player
 			{
 				GameObject go = new GameObject("BodyBundleLoader");
 				BodyBundleLoader loader = go.AddComponent<BodyBundleLoader>();
-				foreach (string file in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Bodies"), "*.bundle"))
+				foreach (string file in Bundles("Bodies"))
 				{
 					BodyBundleLoader.BodyBundleSource source = new BodyBundleLoader.BodyBundleSource("Bodies/" + Path.GetFileName(file),
 						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets);
@@ -36,6 +36,38 @@ namespace Player
 				}
 				return go;
 			});
+			// the audio bundles (songs, sound effects) and the font bundles that ship in StreamingAssets, as the prefabs' lists
+			Resources.RegisterPrefab("AudioBundleLoader", () =>
+			{
+				GameObject go = new GameObject("AudioBundleLoader");
+				AudioBundleLoader loader = go.AddComponent<AudioBundleLoader>();
+				foreach (string file in Bundles(AudioBundleLoader.PathMusic))
+					loader.sourcesMusic.Add(new AudioBundleLoader.AudioBundleSource(AudioBundleLoader.PathMusic + "/" + Path.GetFileName(file),
+						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
+				foreach (string file in Bundles(AudioBundleLoader.PathSFX))
+					loader.sourcesSFX.Add(new AudioBundleLoader.AudioBundleSource(AudioBundleLoader.PathSFX + "/" + Path.GetFileName(file),
+						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
+				return go;
+			});
+			Resources.RegisterPrefab("FontBundleLoader", () =>
+			{
+				GameObject go = new GameObject("FontBundleLoader");
+				FontBundleLoader loader = go.AddComponent<FontBundleLoader>();
+				foreach (string file in Bundles(FontBundleLoader.PathFonts))
+					loader.sources.Add(new FontBundleLoader.FontBundleSource(FontBundleLoader.PathFonts + "/" + Path.GetFileName(file),
+						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
+				return go;
+			});
+		}
+
+		// the bundle files in a folder of StreamingAssets, in name order
+		static string[] Bundles(string folder)
+		{
+			string path = Path.Combine(Application.streamingAssetsPath, folder);
+			if (!Directory.Exists(path)) return new string[0];
+			string[] files = Directory.GetFiles(path, "*.bundle");
+			System.Array.Sort(files, System.StringComparer.Ordinal);
+			return files;
 		}
 	}
 }

@@ -1,15 +1,16 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using com.kleberswf.lib.core;
 
 // The audio bundles: songs (a bundle a song, its clip first) and the sound effects (one bundle of named clips),
-// loaded through BundleLoader like the body bundles.
+// loaded through BundleLoader like the body bundles. The lists are the prefab's (the player's Host fills them from StreamingAssets).
 [Prefab("AudioBundleLoader", true)]
 public class AudioBundleLoader : Singleton<AudioBundleLoader>
 {
+    // invented folders: the first commit names no place for the audio bundles
     public const string PathMusic = "Audio/Music";
     public const string PathSFX = "Audio/SFX";
+    // the standalone bundles' ending, as SolarBundleExternal's (Models/iss_mac.bundle)
     const string PostFix = "_mac.bundle";
 
     [System.Serializable]
@@ -22,9 +23,7 @@ public class AudioBundleLoader : Singleton<AudioBundleLoader>
 
         public AudioBundleSource(string _filePath, long _fileSizeBytes = 0, Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source)
         {
-            baseName = fileName;
-            if (baseName.EndsWith(PostFix)) baseName = baseName.Remove(baseName.Length - PostFix.Length);
-            else if (baseName.EndsWith(".bundle")) baseName = baseName.Remove(baseName.Length - ".bundle".Length);
+            baseName = fileName.EndsWith(PostFix) ? fileName.Remove(fileName.Length - PostFix.Length) : fileName;
         }
 
         public AudioClip SearchInClips(string clipName)
@@ -57,27 +56,6 @@ public class AudioBundleLoader : Singleton<AudioBundleLoader>
         }
     }
 
-    // set in the inspector; left empty, the bundles found in StreamingAssets under Audio/Music and Audio/SFX
     public List<AudioBundleSource> sourcesMusic = new List<AudioBundleSource>();
     public List<AudioBundleSource> sourcesSFX = new List<AudioBundleSource>();
-
-    void Awake()
-    {
-        if (sourcesMusic.Count == 0) sourcesMusic = FindSources(PathMusic);
-        if (sourcesSFX.Count == 0) sourcesSFX = FindSources(PathSFX);
-    }
-
-    static List<AudioBundleSource> FindSources(string folder)
-    {
-        List<AudioBundleSource> sources = new List<AudioBundleSource>();
-        string path = Path.Combine(Application.streamingAssetsPath, folder);
-        if (!Directory.Exists(path)) return sources;
-        string[] files = Directory.GetFiles(path, "*.bundle");
-        System.Array.Sort(files, System.StringComparer.Ordinal);
-        foreach (string file in files)
-        {
-            sources.Add(new AudioBundleSource(folder + "/" + Path.GetFileName(file), new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
-        }
-        return sources;
-    }
 }

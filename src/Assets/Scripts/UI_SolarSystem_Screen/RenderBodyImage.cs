@@ -17,8 +17,6 @@ namespace SolarBodyRendering
 		private Camera renderCamera;
 		private RenderTexture renderTexture;
 
-		public SolarBody Body { get { return body; } }
-
 		public void SetBody(SolarBody _body)
 		{
 			body = _body;

@@ -1,15 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using com.kleberswf.lib.core;
 
 // The fonts that some languages need beyond the shipped ones, a bundle a language code (Fonts/<code>_mac.bundle),
 // loaded through BundleLoader: the current language's bundle is kept loaded, and a language changes only once its fonts are in.
+// The list is the prefab's (the player's Host fills it from StreamingAssets).
 [Prefab("FontBundleLoader", true)]
 public class FontBundleLoader : Singleton<FontBundleLoader>
 {
+    // an invented folder: the first commit names no place for the font bundles
     public const string PathFonts = "Fonts";
+    // the standalone bundles' ending, as SolarBundleExternal's (Models/iss_mac.bundle)
     const string PostFix = "_mac.bundle";
 
     [Serializable]
@@ -17,40 +19,15 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
     {
         public string languageCode;
 
-        [NonSerialized]
-        public Font[] fonts = new Font[0];
-
         public FontBundleSource(string _filePath, long _fileSizeBytes = 0, Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source)
         {
-            languageCode = fileName;
-            if (languageCode.EndsWith(PostFix)) languageCode = languageCode.Remove(languageCode.Length - PostFix.Length);
-            else if (languageCode.EndsWith(".bundle")) languageCode = languageCode.Remove(languageCode.Length - ".bundle".Length);
+            languageCode = fileName.EndsWith(PostFix) ? fileName.Remove(fileName.Length - PostFix.Length) : fileName;
         }
 
         public bool IsFor(string code)
         {
             if (string.IsNullOrEmpty(code)) return false;
             return code == languageCode || code.StartsWith(languageCode + "-");
-        }
-
-        protected override void ProccessAssets(BundleLoader.Loader _loader)
-        {
-            base.ProccessAssets(_loader);
-            List<Font> list = new List<Font>();
-            if (loader.assets != null)
-            {
-                foreach (UnityEngine.Object asset in loader.assets)
-                {
-                    if (asset is Font) list.Add((Font)asset);
-                }
-            }
-            fonts = list.ToArray();
-        }
-
-        protected override void ProcessClearComplete(BundleLoader.Loader _loader)
-        {
-            base.ProcessClearComplete(_loader);
-            fonts = new Font[0];
         }
     }
 
@@ -149,22 +126,8 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
         }
     }
 
-    // set in the inspector; left empty, the bundles found in StreamingAssets under Fonts
     public List<FontBundleSource> sources = new List<FontBundleSource>();
     public FontBundleAuto auto = new FontBundleAuto();
-
-    void Awake()
-    {
-        if (sources.Count > 0) return;
-        string path = Path.Combine(Application.streamingAssetsPath, PathFonts);
-        if (!Directory.Exists(path)) return;
-        string[] files = Directory.GetFiles(path, "*.bundle");
-        Array.Sort(files, StringComparer.Ordinal);
-        foreach (string file in files)
-        {
-            sources.Add(new FontBundleSource(PathFonts + "/" + Path.GetFileName(file), new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
-        }
-    }
 
     public FontBundleSource GetSource(string languageCode)
     {

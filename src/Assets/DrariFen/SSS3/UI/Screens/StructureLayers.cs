@@ -9,8 +9,6 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView
 	// outermost first, in the current language.
 	public class StructureLayers : UITweenScreen
 	{
-		SSS3UIControl ui;
-
 		public TextMeshProUGUI prefabLayer;
 		public Transform layersParent;
 
@@ -21,7 +19,6 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView
 
 		public void Init(SSS3UIControl _ui)
 		{
-			ui = _ui;
 			InitTweenScreen();
 			if (prefabLayer != null)
 				prefabLayer.gameObject.SetActive(false);

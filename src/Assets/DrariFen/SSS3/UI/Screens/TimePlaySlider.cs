@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,10 +13,10 @@ namespace DrariFen.UI
 		public Date date;
 		public Scrollbar slider;
 
-		[NonSerialized] public Preset preset = Preset.Default;
-		[NonSerialized] public float playSpeedMin;
-		[NonSerialized] public float playSpeedMax = YearSeconds;
-		[NonSerialized] public float playSpeedPow = 5;
+		Preset preset = Preset.Default;
+		float playSpeedMin;
+		float playSpeedMax = YearSeconds;
+		float playSpeedPow = 5;
 
 		const float DaySeconds = 24f * 60f * 60f;
 		const float YearSeconds = 31556924f;

@@ -6,21 +6,19 @@ using UnityEngine.UI;
 
 namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
 {
-	// The page of a Messier object: its picture from the Messier gallery and its names.
+	// The page of a Messier object: its picture from the Messier gallery and its names (MessierObject keeps them
+	// for the current language).
 	public class ContentMessier : MonoBehaviour
 	{
-		SSS3UIControl ui;
-
 		public Image image;
 		public TextMeshProUGUI fieldName;
 
 		Element.Target target = new Element.Target();
 		MessierObject messier;
-		string localizedLang = "";
 
+		// PlanetMenu hands its UI over; the page needs nothing from it
 		public void Init(SSS3UIControl _ui)
 		{
-			ui = _ui;
 		}
 
 		public void SetTarget(Element.Target _target)
@@ -32,20 +30,11 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
 			messier = (element != null && element.dso != null) ? element.dso.messier : null;
 			if (messier != null)
 				Messier.Instance.Load(messier.messierID, image);
-			localizedLang = "";
-			UpdateLanguage();
+			LateUpdate();
 		}
 
 		void LateUpdate()
 		{
-			UpdateLanguage();
-		}
-
-		void UpdateLanguage()
-		{
-			if (localizedLang == I2.Loc.LocalizationManager.CurrentLanguageCode)
-				return;
-			localizedLang = I2.Loc.LocalizationManager.CurrentLanguageCode;
 			if (fieldName != null)
 				fieldName.text = messier != null ? messier.GetLocalizedNameCombined() : "";
 		}

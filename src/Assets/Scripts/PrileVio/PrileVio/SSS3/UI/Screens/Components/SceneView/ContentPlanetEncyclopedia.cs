@@ -3,20 +3,21 @@ using DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons.Encyclopedi
 namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
 {
 	// The encyclopedia page of a planet, moon, dwarf planet or the sun: the table of its figures, then its topics
-	// and texts, looked up in the language source as encyclopedia/<id>/topic_<n> and encyclopedia/<id>/text_<n>
-	// (text_0 is the opening text; a body without it has no encyclopedia page).
+	// and texts, under the terms that the older edition reads them from (UIEncyclopediaTexts):
+	// enc_planet_basics/<id>/array<n>/topic and .../text (array0's text is the opening text; a body without it has no
+	// encyclopedia page).
 	public class ContentPlanetEncyclopedia : DictionaryTopicsAndTextsInstancer
 	{
 		public Table paramsTable;
 
 		protected override bool TryAndGetLocalizedTopic(string targetID, int key, out string topic)
 		{
-			return TryTranslate("encyclopedia/" + targetID + "/topic_" + key, out topic);
+			return TryTranslate("enc_planet_basics/" + targetID + "/array" + key + "/topic", out topic);
 		}
 
 		protected override bool TryAndGetLocalizedText(string targetID, int key, out string text)
 		{
-			return TryTranslate("encyclopedia/" + targetID + "/text_" + key, out text);
+			return TryTranslate("enc_planet_basics/" + targetID + "/array" + key + "/text", out text);
 		}
 
 		static bool TryTranslate(string term, out string text)

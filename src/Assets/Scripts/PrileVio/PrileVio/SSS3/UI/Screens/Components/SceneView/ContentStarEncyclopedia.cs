@@ -10,17 +10,15 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
 	// or, inside the star's system, the encyclopedia field in its place.
 	public class ContentStarEncyclopedia : MonoBehaviour
 	{
-		SSS3UIControl ui;
-
 		public UIButton buttonVisit;
 		public TextMeshProUGUI fieldEncyclopedia;
 		public StarNodeTable starTable;
 
 		Element.Target target = new Element.Target();
 
+		// PlanetMenu hands its UI over; the page needs nothing from it
 		public void Init(SSS3UIControl _ui)
 		{
-			ui = _ui;
 		}
 
 		public void SetTarget(Element.Target _target)
