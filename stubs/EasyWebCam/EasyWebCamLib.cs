@@ -1,7 +1,5 @@
-// Stand-in for the EasyWebCam plug-in: the project only imports its namespace.
+// Stand-in for the EasyWebCam plug-in: the project only imports its namespace; this marker makes it exist.
 namespace EasyWebCamLib
 {
-	internal static class EasyWebCam
-	{
-	}
+	internal static class NamespaceMarker { }
 }

@@ -1,7 +1,5 @@
-// Stand-in for the HeavyDutyInspector editor attributes: the project only imports their namespace.
+// Stand-in for the HeavyDutyInspector editor attributes: the project only imports their namespace; this marker makes it exist.
 namespace HeavyDutyInspector
 {
-	internal static class HeavyDutyInspectorMarker
-	{
-	}
+	internal static class NamespaceMarker { }
 }

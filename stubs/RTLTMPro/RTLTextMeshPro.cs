@@ -1,5 +1,5 @@
 // Stand-in for RTLTMPro: TextMeshPro texts for right-to-left languages; the text set is kept as the original and shown fixed
-// (its characters in reverse order for the right-to-left drawing, numbers kept in their order); letters are not reshaped.
+// (its characters in reverse order for the right-to-left drawing, numbers kept in their order); letters are not reshaped, tags not fixed.
 using TMPro;
 
 namespace RTLTMPro
@@ -9,10 +9,9 @@ namespace RTLTMPro
 		readonly RTLText rtl = new RTLText();
 		public string archivedText;
 		public bool PreserveNumbers { get => rtl.preserveNumbers; set => rtl.preserveNumbers = value; }
-		public bool FixTags { get => rtl.fixTags; set => rtl.fixTags = value; }
-		public bool ForceFix { get => rtl.forceFix; set => rtl.forceFix = value; }
-		public override string text { get => base.text; set { if (rtl.original == value) return; rtl.original = value; UpdateText(); } }
-		public void SetForceFix(bool forceFix) => ForceFix = forceFix;
+		public bool FixTags { get; set; } = true;
+		public override string text { get => base.text; set { if (rtl.SetOriginal(value)) UpdateText(); } }
+		public void SetForceFix(bool forceFix) => rtl.forceFix = forceFix;
 		public void UpdateSupport() => rtl.UpdateSupport();
 		public void UpdateText() { base.text = rtl.Shown(); isRightToLeftText = rtl.fix; }
 	}
@@ -22,19 +21,21 @@ namespace RTLTMPro
 		readonly RTLText rtl = new RTLText();
 		public string archivedText;
 		public bool PreserveNumbers { get => rtl.preserveNumbers; set => rtl.preserveNumbers = value; }
-		public bool FixTags { get => rtl.fixTags; set => rtl.fixTags = value; }
-		public bool ForceFix { get => rtl.forceFix; set => rtl.forceFix = value; }
-		public override string text { get => base.text; set { if (rtl.original == value) return; rtl.original = value; UpdateText(); } }
-		public void SetForceFix(bool forceFix) => ForceFix = forceFix;
+		public bool FixTags { get; set; } = true;
+		public override string text { get => base.text; set { if (rtl.SetOriginal(value)) UpdateText(); } }
+		public void SetForceFix(bool forceFix) => rtl.forceFix = forceFix;
 		public void UpdateSupport() => rtl.UpdateSupport();
 		public void UpdateText() { base.text = rtl.Shown(); isRightToLeftText = rtl.fix; }
 	}
 
-	// the original text and how it is shown
+	// what the two texts share: the original text and how it is shown
 	class RTLText
 	{
-		public string original = "";
-		public bool preserveNumbers, fixTags = true, forceFix, fix;
+		string original = "";
+		public bool preserveNumbers, forceFix, fix;
+
+		// false when the text is the same
+		public bool SetOriginal(string value) { if (original == value) return false; original = value; return true; }
 
 		// a text is fixed when forced or when it holds right-to-left letters (Hebrew, Arabic, Persian)
 		public void UpdateSupport()

@@ -6,25 +6,18 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-	public enum TextAlignmentOptions
-	{
-		TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264,
-		Left = 513, Center = 514, Right = 516, Justified = 520, CenterGeoAligned = 544,
-		BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
-		BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052,
-		MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100,
-		CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196,
-	}
+	public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, CenterGeoAligned = 544, Bottom = 1026, Midline = 4098 }
 
 	public class TMP_FontAsset : ScriptableObject { }
 	public class TMP_ColorGradient : ScriptableObject { }
-	public struct VertexGradient { public Color topLeft, topRight, bottomLeft, bottomRight; }
-	[System.Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-	public enum FontWeight { Thin = 100, ExtraLight = 200, Light = 300, Regular = 400, Medium = 500, SemiBold = 600, Bold = 700, Heavy = 800, Black = 900 }
-	public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
-	public enum TextureMappingOptions { Character = 0, Line = 1, Paragraph = 2, MatchAspect = 3 }
-	public enum TextRenderFlags { DontRender = 0, Render = 255 }
-	public enum VertexSortingOrder { Normal, Reverse }
+	// the settings' types, with the values that are named (the defaults)
+	public struct VertexGradient { }
+	[System.Flags] public enum FontStyles { Normal = 0 }
+	public enum FontWeight { Regular = 400 }
+	public enum TextOverflowModes { Overflow = 0 }
+	public enum TextureMappingOptions { Character = 0 }
+	public enum TextRenderFlags { Render = 255 }
+	public enum VertexSortingOrder { Normal }
 
 	public abstract class TMP_Text : MaskableGraphic
 	{
@@ -92,36 +85,10 @@ namespace TMPro
 	public class TextMeshProUGUI : TMP_Text { }
 	public class TextMeshPro : TMP_Text { }
 
-	public class TMP_InputField : Selectable, IPointerClickHandler
+	public class TMP_InputField : TextInput
 	{
-		public class OnChangeEvent : UnityEvent<string> { }
-		public class SubmitEvent : UnityEvent<string> { }
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
 		public SubmitEvent onSubmit = new SubmitEvent();
 		public TMP_Text textComponent;
-		public Graphic placeholder;
-		public int characterLimit;
-		[SerializeField] string m_Text = "";
-		public bool isFocused { get; private set; }
-
-		public string text { get => m_Text; set => Set(value, true); }
-		public void SetTextWithoutNotify(string value) => Set(value, false);
-		void Set(string value, bool notify)
-		{
-			value ??= "";
-			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
-			if (m_Text == value) return;
-			m_Text = value;
-			if (textComponent != null) textComponent.text = value;
-			if (notify) onValueChanged.Invoke(value);
-		}
-
-		public void ActivateInputField() { if (IsActive() && IsInteractable()) isFocused = true; }
-		// leaving the field ends the edit
-		public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_Text); }
-		// Enter in the field: submit, then leave it
-		public void OnSubmit(BaseEventData eventData) { if (!isFocused) return; onSubmit.Invoke(m_Text); DeactivateInputField(); }
-		public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
+		protected override void Show(string value) { if (textComponent != null) textComponent.text = value; }
 	}
 }

@@ -1,7 +1,5 @@
-// Stand-in for the YKUnityAddittions helper library: the project only imports its namespace.
+// Stand-in for the YKUnityAddittions helper library: the project only imports its namespace; this marker makes it exist.
 namespace YKUnityAddittions
 {
-	internal static class YKUnityAddittions
-	{
-	}
+	internal static class NamespaceMarker { }
 }
