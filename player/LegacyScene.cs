@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Player.SolarSystemScene;
 
 namespace Player
 {
@@ -41,7 +42,7 @@ namespace Player
 			camera.AddComponent<Camera>();
 			camera.tag = "MainCamera";
 
-			GameObject canvas = Root("Canvas");
+			GameObject canvas = Inactive("Canvas");
 			canvas.AddComponent<Canvas>();
 			canvas.AddComponent<CanvasScaler>();
 			LoaderBar bar = Child<LoaderBar>(canvas, "LoaderBar");
@@ -51,7 +52,7 @@ namespace Player
 			bar.part2Pending = BarPart(bar, "Part2Pending");
 			bar.topicPercent = Child<TMPro.TextMeshProUGUI>(bar.gameObject, "TopicPercent");
 
-			GameObject go = Root("ControlPreloader");
+			GameObject go = Inactive("ControlPreloader");
 			ControlPreloader preloader = go.AddComponent<ControlPreloader>();
 			preloader.sceneName = ControlScene;
 			preloader.loaderBar = bar;
@@ -75,10 +76,7 @@ namespace Player
 		// ---- the Control scene ----
 		public class ControlParts
 		{
-			public Control control;
 			public ControlSSS3 sss3;
-			public ControlUI ui;
-			public CometDatesCreator cometDates;
 		}
 
 		public static ControlParts Scene;
@@ -86,11 +84,11 @@ namespace Player
 		public static void BuildControl()
 		{
 			ControlParts scene = Scene = new ControlParts();
-			Wirer wirer = new Wirer(Root("Prefabs").transform);
+			Wirer wirer = new Wirer(Inactive("Prefabs").transform);
 
 			// Control and its parts
-			GameObject controlGo = Root("Control");
-			Control control = scene.control = controlGo.AddComponent<Control>();
+			GameObject controlGo = Inactive("Control");
+			Control control = controlGo.AddComponent<Control>();
 			control.camera = BuildCameras(controlGo);
 			control.date = Child<DateControl>(controlGo, "DateControl");
 			control.geo = Child<GeoControl>(controlGo, "GeoControl");
@@ -98,10 +96,10 @@ namespace Player
 			control.stars = BuildStars(controlGo);
 			control.solarSystem = BuildSolarSystem(controlGo);
 			control.planetStructure = Child<SC_PlanetStructure>(controlGo, "PlanetStructure");
-			scene.cometDates = control.solarSystem.gameObject.AddComponent<CometDatesCreator>();
+			CometDatesCreator cometDates = control.solarSystem.gameObject.AddComponent<CometDatesCreator>();
 
 			// ControlSSS3 with its views, and the UI canvas with ControlUI
-			GameObject sss3Go = Root("ControlSSS3");
+			GameObject sss3Go = Inactive("ControlSSS3");
 			ControlSSS3 sss3 = scene.sss3 = sss3Go.AddComponent<ControlSSS3>();
 			sss3.view_heliocentric = View<ViewHeliocentric>(sss3Go, "ViewHeliocentric");
 			sss3.view_nightsky = View<ViewNightsky>(sss3Go, "ViewNightsky");
@@ -110,12 +108,12 @@ namespace Player
 			sss3.view_planetList = View<ViewPlanetList>(sss3Go, "ViewPlanetList");
 			sss3.view_starsNear = View<ViewStarsNear>(sss3Go, "ViewStarsNear");
 
-			GameObject uiGo = Root("UI");
+			GameObject uiGo = Inactive("UI");
 			uiGo.layer = 5;
 			uiGo.AddComponent<RectTransform>();
 			uiGo.AddComponent<Canvas>();
 			uiGo.AddComponent<CanvasScaler>();
-			ControlUI ui = scene.ui = sss3.ui = uiGo.AddComponent<ControlUI>();
+			ControlUI ui = sss3.ui = uiGo.AddComponent<ControlUI>();
 
 			// the scene's shared parts: one of each, that every part naming its type refers to
 			foreach (Component part in new Component[] { control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
@@ -139,7 +137,7 @@ namespace Player
 
 			// what the editor made and the scene holds serialized: the solar system's lists and the comets' dates
 			control.solarSystem.UpdateLists();
-			scene.cometDates.CreateDates();
+			cometDates.CreateDates();
 
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -384,22 +382,6 @@ namespace Player
 			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
 			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
-		}
-
-		// ---- helpers ----
-		static GameObject Root(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			go.layer = parent.layer;
-			return go.AddComponent<T>();
 		}
 
 		// Fills what a scene holds serialized and the code expects set: references to the component's parts are child

@@ -9,8 +9,6 @@ namespace Player
 {
 	public static class ProxyScene
 	{
-		public const string BaseElementPath = "Engine/Elements/proxyBase";
-
 		public static SolarSystemScene Build()
 		{
 			Singleton<ProjectSwitcher>.Instance.project = ProjectSwitcher.Project.ProxyProject;

@@ -15,6 +15,7 @@ using DrariFen.VR.UI.Screens.Components.ViewSelect;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.SolarSystemScene;
 
 namespace Player
 {
@@ -64,13 +65,6 @@ namespace Player
 			return scene;
 		}
 
-		static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go.AddComponent<T>();
-		}
-
 		// the observer's place on the Earth (from Geo) with the ground terrain of the night sky, and the landing sites
 		static void BuildTerrains(SolarSystemScene scene, VRPoints points)
 		{
@@ -106,42 +100,6 @@ namespace Player
 			return terrain;
 		}
 
-		// the brightest stars around the sky beside the Sun (star 0), as the star catalogue holds them: Hipparcos ID,
-		// right ascension and declination (degrees), distance (pc), absolute magnitude and B-V colour index
-		static readonly float[,] Stars =
-		{
-			{ 32349, 101.2872f, -16.7161f, 2.64f, 1.42f, 0.01f },     // Sirius
-			{ 30438, 95.9880f, -52.6957f, 95f, -5.53f, 0.16f },      // Canopus
-			{ 69673, 213.9153f, 19.1824f, 11.26f, -0.30f, 1.24f },   // Arcturus
-			{ 91262, 279.2347f, 38.7837f, 7.68f, 0.58f, 0.00f },     // Vega
-			{ 24608, 79.1723f, 45.9980f, 13.12f, -0.48f, 0.80f },    // Capella
-			{ 24436, 78.6345f, -8.2016f, 264f, -7.84f, -0.03f },     // Rigel
-			{ 37279, 114.8255f, 5.2250f, 3.51f, 2.66f, 0.42f },      // Procyon
-			{ 27989, 88.7929f, 7.4071f, 168f, -5.85f, 1.85f },       // Betelgeuse
-			{ 97649, 297.6958f, 8.8683f, 5.13f, 2.22f, 0.22f },      // Altair
-			{ 21421, 68.9802f, 16.5093f, 20.4f, -0.64f, 1.54f },     // Aldebaran
-			{ 80763, 247.3519f, -26.4320f, 170f, -5.28f, 1.83f },    // Antares
-			{ 65474, 201.2983f, -11.1613f, 77f, -3.55f, -0.23f },    // Spica
-			{ 37826, 116.3290f, 28.0262f, 10.36f, 1.08f, 1.00f },    // Pollux
-			{ 113368, 344.4127f, -29.6222f, 7.70f, 1.72f, 0.09f },   // Fomalhaut
-			{ 102098, 310.3580f, 45.2803f, 802f, -8.38f, 0.09f },    // Deneb
-			{ 11767, 37.9546f, 89.2641f, 133f, -3.64f, 0.64f },      // Polaris
-			{ 60718, 186.6496f, -63.0991f, 99f, -4.19f, -0.24f },    // Acrux
-		};
-
-		static void BrightStars(StarsData data)
-		{
-			MSpace position = new MSpace();
-			for (int i = 0; i < Stars.GetLength(0); i++)
-			{
-				StarsData.ConvertRaDeToPosition3D(Stars[i, 1], Stars[i, 2], MDist.CreatePC(Stars[i, 3]), ref position);
-				data.starPositions.Add(position.GetVector(DrariFen.Stars.StarsGroup.StarPositionSpace));
-				data.starHIPIDs.Add((int)Stars[i, 0]);
-				data.starAbsMags.Add(Stars[i, 4]);
-				data.starColorIndices.Add(Stars[i, 5]);
-			}
-		}
-
 		// the scene's components that name the stars group (the constellation topics, ...) hold the one stars group
 		static void StarsGroupReferences(GameObject root, StarsGroup stars)
 		{
@@ -149,23 +107,6 @@ namespace Player
 				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
 					if (field.FieldType == typeof(StarsGroup) && !field.IsNotSerialized && field.GetValue(component) as StarsGroup == null)
 						field.SetValue(component, stars);
-		}
-
-		// the Milky Way, the galaxy the intro flies out to: centre at Sagittarius A* (8.2 kpc), 15 kpc across its radius
-		static void MilkyWay(SolarSystemScene scene)
-		{
-			GameObject go = new GameObject("milkyWay");
-			go.transform.SetParent(scene.elements, false);
-			DrariFen.DeepSpace.Galaxy galaxy = go.AddComponent<DrariFen.DeepSpace.Galaxy>();
-			galaxy.id = "milkyWay";
-			galaxy.ra = 266.4168f;
-			galaxy.de = -29.0078f;
-			MSpace position = galaxy.position;
-			StarsData.ConvertRaDeToPosition3D(galaxy.ra, galaxy.de, MDist.CreatePC(8200f), ref position);
-			galaxy.radius.CopyFrom(MDist.CreatePC(15000f));
-			galaxy.possibleDistanceMin = MDist.CreatePC(8200f);
-			galaxy.possibleDistanceMax = MDist.CreatePC(8200f);
-			galaxy.parentTarget.SetElement(scene.stars, 0);
 		}
 
 		// the lens flares' holder and their ProFlare batch, which draws them through its flare camera
@@ -180,8 +121,7 @@ namespace Player
 
 		static VRUIControl BuildUI(VREngine engine, Camera camera, Transform templates)
 		{
-			GameObject root = new GameObject(UIPath);
-			root.SetActive(false);
+			GameObject root = Inactive(UIPath);
 			root.AddComponent<RectTransform>();
 			Canvas canvas = root.AddComponent<Canvas>();
 			canvas.renderMode = RenderMode.WorldSpace;
@@ -250,14 +190,6 @@ namespace Player
 			Placeholders.SerializedDefaults(root);
 			root.SetActive(true);
 			return ui;
-		}
-
-		static T UI<T>(Transform parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.AddComponent<RectTransform>();
-			go.transform.SetParent(parent, false);
-			return go.AddComponent<T>();
 		}
 
 		static void OnClick(UIButton button, UnityEngine.Events.UnityAction action)
