@@ -431,9 +431,7 @@ namespace Player
 				{
 					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (field.IsInitOnly || field.IsLiteral) continue;
-						bool serialized = field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
-						if (!serialized) continue;
+						if (!Placeholders.Serialized(field)) continue;
 						object value = field.GetValue(target);
 						if (value != null && !(value is UnityEngine.Object) && Serializable(value.GetType()) && depth < MaxDepth) Fill(value, owner, depth + 1);
 						if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
@@ -464,11 +462,8 @@ namespace Player
 					}
 					return null;
 				}
-				if (t == typeof(Material)) return new Material(Shader.Find("Blank"));
-				if (t == typeof(Shader)) return Shader.Find("Blank");
-				if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
-				if (t == typeof(Mesh)) return new Mesh();
-				if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+				UnityEngine.Object art = Placeholders.Art(t);
+				if (art != null) return art;
 				if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
 				if (depth >= MaxDepth) return null;
 				bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -477,11 +472,7 @@ namespace Player
 					Transform go = NewChild(owner, field.Name, prefab);
 					if (owner.transform is RectTransform) go.gameObject.AddComponent<RectTransform>();
 					// a quad it draws with: a blank mesh and material
-					if (field.Name.StartsWith("quad"))
-					{
-						go.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-						go.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Blank"));
-					}
+					if (field.Name.StartsWith("quad")) Placeholders.Quad(go.gameObject);
 					return go.gameObject;
 				}
 				if (t == typeof(Transform)) return NewChild(owner, field.Name, prefab);

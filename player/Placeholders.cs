@@ -16,11 +16,15 @@ namespace Player
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
-					if (!serialized || field.GetValue(component) as UnityEngine.Object != null) continue;
+					if (!Serialized(field) || field.GetValue(component) as UnityEngine.Object != null) continue;
 					object blank = Blank(field, templates);
 					if (blank == null && root != null && depth < 3) blank = Part(component, field, templates, root, depth);
-					if (blank == null && field.FieldType == typeof(GameObject) && field.Name.StartsWith("quad")) blank = Quad(component, field.Name);
+					if (blank == null && field.FieldType == typeof(GameObject) && field.Name.StartsWith("quad"))
+					{
+						GameObject quad = new GameObject(field.Name);
+						quad.transform.SetParent(component.transform, false);
+						blank = Quad(quad);
+					}
 					if (blank != null) field.SetValue(component, blank);
 				}
 			}
@@ -40,8 +44,7 @@ namespace Player
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
-					if (!serialized || field.IsInitOnly || field.GetValue(owner) != null) continue;
+					if (!Serialized(field) || field.GetValue(owner) != null) continue;
 					Type t = field.FieldType;
 					object value = null;
 					if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
@@ -74,11 +77,27 @@ namespace Player
 			return part;
 		}
 
-		// a quad the component draws with: a child with a blank mesh and material
-		static GameObject Quad(Component owner, string name)
+		// a field that Unity's serializer writes: public and not [NonSerialized], or private with [SerializeField]
+		public static bool Serialized(FieldInfo field)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(owner.transform, false);
+			if (field.IsStatic || field.IsInitOnly) return false;
+			return field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
+		}
+
+		// blank art for a field of an art type (null: not art)
+		public static UnityEngine.Object Art(Type t)
+		{
+			if (t == typeof(Material)) return new Material(Shader.Find("Blank"));
+			if (t == typeof(Shader)) return Shader.Find("Blank");
+			if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
+			if (t == typeof(Mesh)) return new Mesh();
+			if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+			return null;
+		}
+
+		// a quad a component draws with: the object with a blank mesh and material
+		public static GameObject Quad(GameObject go)
+		{
 			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
 			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Blank"));
 			return go;
@@ -87,10 +106,8 @@ namespace Player
 		static object Blank(FieldInfo field, Transform templates)
 		{
 			Type t = field.FieldType;
-			if (t == typeof(Material)) return new Material(Shader.Find("Blank"));
-			if (t == typeof(Shader)) return Shader.Find("Blank");
-			if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
-			if (t == typeof(Mesh)) return new Mesh();
+			UnityEngine.Object art = Art(t);
+			if (art != null) return art;
 			if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 			{
 				GameObject go = new GameObject(field.Name);

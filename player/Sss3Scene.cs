@@ -65,8 +65,7 @@ namespace Player
 			WireViewAddons(scene, engine.ui);
 
 			// as the scene's deserializer gives them: the engine's components' serialized classes made, lists empty
-			Wiring plain = new Wiring { scene = scene };
-			foreach (MonoBehaviour behaviour in engineGo.GetComponentsInChildren<MonoBehaviour>(true)) plain.Plain(behaviour);
+			Placeholders.SerializedDefaults(engineGo);
 			return scene;
 		}
 
@@ -166,29 +165,11 @@ namespace Player
 				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
 					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (!Serialized(field)) continue;
+						if (!Placeholders.Serialized(field)) continue;
 						object value = field.GetValue(component);
 						object made = Make(component, field.FieldType, field.Name, value, depth);
 						if (made != null) field.SetValue(component, made);
 					}
-			}
-
-			// only the values that are no objects: serialized classes, arrays, lists and strings
-			public void Plain(Component component)
-			{
-				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (!Serialized(field) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) continue;
-						object made = Make(component, field.FieldType, field.Name, field.GetValue(component), 0);
-						if (made != null) field.SetValue(component, made);
-					}
-			}
-
-			static bool Serialized(FieldInfo field)
-			{
-				if (field.IsStatic || field.IsInitOnly) return false;
-				return field.IsPublic ? !field.IsNotSerialized : field.GetCustomAttribute<SerializeField>() != null;
 			}
 
 			// the value for an empty field (null: leave it)
@@ -220,7 +201,7 @@ namespace Player
 			{
 				foreach (FieldInfo field in plain.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
-					if (!Serialized(field) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) continue;
+					if (!Placeholders.Serialized(field) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) continue;
 					object made = Make(owner, field.FieldType, field.Name, field.GetValue(plain), depth);
 					if (made != null) field.SetValue(plain, made);
 				}
@@ -234,12 +215,8 @@ namespace Player
 
 			object Reference(Component owner, Type t, string name, int depth)
 			{
-				// art
-				if (t == typeof(Material)) return new Material(Shader.Find("Blank"));
-				if (t == typeof(Shader)) return Shader.Find("Blank");
-				if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(4, 4);
-				if (t == typeof(Mesh)) return new Mesh();
-				if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+				UnityEngine.Object art = Placeholders.Art(t);
+				if (art != null) return art;
 				// the scene's own objects
 				Component held = Held(t);
 				if (held != null) return held;
