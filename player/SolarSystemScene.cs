@@ -3,6 +3,7 @@
 // the stars group (the Sun is its key 0), the planets, moons, a dwarf planet, comets and deep-space objects, each
 // with its orbit's Calc. Orbit elements come from the older edition's Calc classes (src/Calc*.cs).
 using System;
+using System.Reflection;
 using DrariFen;
 using DrariFen.DeepSpace;
 using DrariFen.Stars;
@@ -450,6 +451,21 @@ namespace Player
 			galaxy.possibleDistanceMin = new MDist(); galaxy.possibleDistanceMin.CopyFrom(distance);
 			galaxy.possibleDistanceMax = new MDist(); galaxy.possibleDistanceMax.CopyFrom(distance);
 			galaxy.parentTarget.SetElement(scene.stars, 0);
+		}
+
+		// the scene's one stars group, its stars and constellations, where the engine's components name them
+		internal static void HoldStars(SolarSystemScene scene)
+		{
+			foreach (MonoBehaviour behaviour in scene.engine.GetComponentsInChildren<MonoBehaviour>(true))
+				for (Type type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+					{
+						if (field.IsNotSerialized || field.GetValue(behaviour) as UnityEngine.Object != null) continue;
+						if (field.FieldType == typeof(StarsGroup)) field.SetValue(behaviour, scene.stars);
+						else if (field.FieldType == typeof(ConstellationsControl)) field.SetValue(behaviour, scene.stars.constellations);
+						else if (field.FieldType == typeof(StarsData)) field.SetValue(behaviour, scene.stars.stars.data);
+					}
+			scene.stars.stars.data.view = scene.view;
 		}
 
 		// ---- what every edition's scene is built with ----

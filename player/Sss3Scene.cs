@@ -123,17 +123,7 @@ namespace Player
 			addons.searchPointer.pointerArea = ui.sceneView.sceneRect;
 			addons.searchPointer.canvasArea = (RectTransform)ui.transform;
 
-			// the scene's one stars group, its stars and constellations, where the addons' parts name them
-			foreach (MonoBehaviour behaviour in scene.engine.GetComponentsInChildren<MonoBehaviour>(true))
-				for (Type type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-					{
-						if (field.IsNotSerialized || field.GetValue(behaviour) as UnityEngine.Object != null) continue;
-						if (field.FieldType == typeof(StarsGroup)) field.SetValue(behaviour, scene.stars);
-						else if (field.FieldType == typeof(ConstellationsControl)) field.SetValue(behaviour, scene.stars.constellations);
-						else if (field.FieldType == typeof(StarsData)) field.SetValue(behaviour, scene.stars.stars.data);
-					}
-			scene.stars.stars.data.view = scene.view;
+			SolarSystemScene.HoldStars(scene);
 		}
 
 		// the stage that the UI's body images are rendered on: its camera, light, materials and render texture

@@ -48,8 +48,7 @@ namespace Player
 			BuildLensFlares(scene.view.addons.lensFlares);
 			BrightStars(scene.stars.stars.data);
 			scene.stars.constellations.starsGroup = scene.stars;
-			scene.stars.stars.data.view = scene.view;
-			StarsGroupReferences(engineGo, scene.stars);
+			SolarSystemScene.HoldStars(scene);
 			MilkyWay(scene);
 			Placeholders.SerializedDefaults(engineGo);
 			engine.ui = BuildUI(engine, scene.view.backgroundCamera, templates);
@@ -98,15 +97,6 @@ namespace Player
 			terrain.radius.CopyFrom(MDist.CreateKm(1f));
 			terrain.proxySpace = terrain.radius.space;
 			return terrain;
-		}
-
-		// the scene's components that name the stars group (the constellation topics, ...) hold the one stars group
-		static void StarsGroupReferences(GameObject root, StarsGroup stars)
-		{
-			foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
-				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
-					if (field.FieldType == typeof(StarsGroup) && !field.IsNotSerialized && field.GetValue(component) as StarsGroup == null)
-						field.SetValue(component, stars);
 		}
 
 		// the lens flares' holder and their ProFlare batch, which draws them through its flare camera
