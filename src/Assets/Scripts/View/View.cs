@@ -10,7 +10,7 @@ namespace DrariFen
 {
     public class View : MonoBehaviour
     {
-        public static class Space { public const int Unit = DrariFen.Space.Unit, Observer = DrariFen.Space.Observer; }
+        public static class Space { public const int Unit = DrariFen.Space.Unit; }
         public Engine engine;
         public PointerEvents pointerEvents;
         public UnityEngine.Camera backgroundCamera;
@@ -441,11 +441,10 @@ namespace DrariFen
                 return SphereDistanceTan(radius, screenSizePer, tan);
             }
 
-            public static float SphereDistance(float radius, float screenSizePer, float fov = 60f)
+            public static float SphereDistance(float radius, float screenSizePer = 0.1f, float fov = 60f)
             {
                 return SphereDistanceTan(radius, screenSizePer, fov == 60f ? Camera.tan60 : Mathf.Tan(0.5f * fov * Mathf.Deg2Rad));
             }
-            public static float SphereDistance(float radius) { return SphereDistance(radius, 0.1f, 60f); } // at a tenth of the screen, fov 60
 
             private static float SphereDistanceTan(float radius, float screenSizePer, float tan)
             {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DrariFen;
+using static DrariFen.Element;
 
 namespace DrariFen.UI
 {

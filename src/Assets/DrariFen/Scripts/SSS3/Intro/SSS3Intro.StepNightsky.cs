@@ -21,7 +21,7 @@ namespace SSS3 {
 
 				// set position and base params
 				view.target.includeFocusRotation = true;
-				view.target.position.space = 0;
+				view.target.position.space = Space.Observer;
 				view.target.position.vector = Vector3.up * 1.6f;
 				view.target.rotation = Quaternion.identity;
 				view.target.rotation *= Quaternion.AngleAxis(-10.0f, Vector3.right);
@@ -32,7 +32,7 @@ namespace SSS3 {
 				date.Play(30 * 60);
 
 				// position near Bratislava to show Polaris
-				geo.SetLocation (48.1486f, 17.1077f, false);
+				geo.SetLocation (48.1486f, 17.1077f);
 
 
 				// schema sizes of night sky

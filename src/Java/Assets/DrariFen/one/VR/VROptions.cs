@@ -1,5 +1,5 @@
 using UnityEngine;
-using DrariFen;
+using static DrariFen.Model;
 using DrariFen.Stars;
 using DrariFen.ViewAddons;
 //----------------------------------------------------

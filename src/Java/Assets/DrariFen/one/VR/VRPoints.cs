@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using DrariFen;
+using static DrariFen.Model;
 
 //----------------------------------------------------
 // Base class for Viewpoint collection (use with VRPoint).

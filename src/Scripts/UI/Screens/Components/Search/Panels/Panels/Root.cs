@@ -271,7 +271,6 @@ namespace DrariFen.SSS3.UI.Screens.Components.Search.Panels.Data
 
                     case Type.NearStars:
                     case Type.StarSystem:
-                    case Type.PlanetSystem:
                     case Type.Galaxy:
                         AddCell(cellSolarSystem);
                         AddCell(cellMajorStars);
