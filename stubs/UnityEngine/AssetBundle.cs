@@ -59,7 +59,6 @@ namespace UnityEngine
         }
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(() => LoadFromFile(path));
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => new AssetBundleCreateRequest(() => LoadFromMemory(binary));
 
         public string[] GetAllAssetNames() => new List<string>(m_Files.Keys).FindAll(k => !k.EndsWith(".meta")).ToArray();
 
@@ -69,22 +68,6 @@ namespace UnityEngine
             foreach (var key in GetAllAssetNames()) list.Add(Load(key));
             return list.ToArray();
         }
-
-        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public Object LoadAsset(string name, Type type)
-        {
-            string n = (name ?? "").Replace('\\', '/').ToLowerInvariant();
-            foreach (var key in GetAllAssetNames())
-                if (key == n || Path.GetFileNameWithoutExtension(key) == n || Path.GetFileName(key) == n)
-                {
-                    var o = Load(key);
-                    if (type.IsInstanceOfType(o)) return o;
-                }
-            return null;
-        }
-
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => new AssetBundleRequest(() => new Object[] { LoadAsset<T>(name) });
         public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest(LoadAllAssets);
 
         private Object Load(string key)
@@ -133,7 +116,6 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         private Object[] m_Assets = new Object[0];
-        public Object asset => m_Assets.Length > 0 ? m_Assets[0] : null;
         public Object[] allAssets => m_Assets;
         internal AssetBundleRequest(Func<Object[]> load) { NextFrame.Do(() => { m_Assets = load(); Complete(); }); }
     }

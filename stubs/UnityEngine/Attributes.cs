@@ -13,17 +13,10 @@ namespace UnityEngine
     public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeReference : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class NonReorderableAttribute : Attribute { }
 
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -40,20 +33,6 @@ namespace UnityEngine
         public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MinAttribute : PropertyAttribute
-    {
-        public readonly float min;
-        public MinAttribute(float min) { this.min = min; }
-    }
-
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true)]
     public class SpaceAttribute : PropertyAttribute
     {
@@ -62,75 +41,24 @@ namespace UnityEngine
         public SpaceAttribute(float height) { this.height = height; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public readonly int minLines, maxLines;
-        public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public readonly int lines;
-        public MultilineAttribute() { lines = 3; }
-        public MultilineAttribute(int lines) { this.lines = lines; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class ColorUsageAttribute : PropertyAttribute
-    {
-        public readonly bool showAlpha = true, hdr;
-        public ColorUsageAttribute(bool showAlpha) { this.showAlpha = showAlpha; }
-        public ColorUsageAttribute(bool showAlpha, bool hdr) { this.showAlpha = showAlpha; this.hdr = hdr; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class GradientUsageAttribute : PropertyAttribute
-    {
-        public readonly bool hdr;
-        public GradientUsageAttribute(bool hdr) { this.hdr = hdr; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class DelayedAttribute : PropertyAttribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class ContextMenuItemAttribute : PropertyAttribute
-    {
-        public readonly string name, function;
-        public ContextMenuItemAttribute(string name, string function) { this.name = name; this.function = function; }
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteAlways : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class DisallowMultipleComponent : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class SelectionBaseAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
         public string componentMenu { get; }
-        public int componentOrder { get; }
         public AddComponentMenu(string menuName) { componentMenu = menuName; }
-        public AddComponentMenu(string menuName, int order) { componentMenu = menuName; componentOrder = order; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -141,53 +69,11 @@ namespace UnityEngine
         public int order { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute
-    {
-        public readonly string menuItem;
-        public readonly bool validate;
-        public readonly int priority;
-        public ContextMenu(string itemName) { menuItem = itemName; }
-        public ContextMenu(string itemName, bool isValidateFunction) { menuItem = itemName; validate = isValidateFunction; }
-        public ContextMenu(string itemName, bool isValidateFunction, int priority) { menuItem = itemName; validate = isValidateFunction; this.priority = priority; }
-    }
-
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DefaultExecutionOrder : Attribute
     {
         public int order { get; }
-        public DefaultExecutionOrder(int order) { this.order = order; }
     }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class HelpURLAttribute : Attribute
-    {
-        public string URL { get; }
-        public HelpURLAttribute(string url) { URL = url; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class IconAttribute : Attribute
-    {
-        public string path { get; }
-        public IconAttribute(string path) { this.path = path; }
-    }
-
-    public enum RuntimeInitializeLoadType
-    {
-        AfterSceneLoad = 0, BeforeSceneLoad = 1, AfterAssembliesLoaded = 2, BeforeSplashScreen = 3, SubsystemRegistration = 4
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
-    {
-        public RuntimeInitializeLoadType loadType { get; set; }
-        public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class PreserveAttribute : Attribute { }
 }
 
 namespace UnityEngine.Serialization
@@ -196,12 +82,9 @@ namespace UnityEngine.Serialization
     public sealed class FormerlySerializedAsAttribute : Attribute
     {
         public string oldName { get; }
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
     }
 }
 
 namespace UnityEngine.Scripting
 {
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute { }
 }

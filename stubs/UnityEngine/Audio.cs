@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+	public enum FFTWindow { Blackman = 4 }
 
 	public sealed class AudioClip : Object
 	{
@@ -68,7 +68,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 
 		public AudioClip clip
@@ -119,7 +118,6 @@ namespace UnityEngine
 		}
 
 		// one shots play beside the clip without touching its time; the source counts as playing while the longest lasts
-		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
 			Advance();
@@ -130,11 +128,6 @@ namespace UnityEngine
 
 		// nothing is heard: the spectrum is silence
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
-		{
-			Array.Clear(samples, 0, samples.Length);
-		}
-
-		public void GetOutputData(float[] samples, int channel)
 		{
 			Array.Clear(samples, 0, samples.Length);
 		}

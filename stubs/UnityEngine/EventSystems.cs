@@ -19,24 +19,18 @@ namespace UnityEngine.EventSystems
 	public class BaseEventData
 	{
 		public EventSystem currentInputModule;
-		public GameObject selectedObject;
-		public bool used { get; private set; }
-		public void Use() { used = true; }
 		public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
+		public enum InputButton { Left }
 
 		public Vector2 position;
 		public Vector2 pressPosition;
-		public Vector2 delta;
 		public Vector2 scrollDelta;
 		public InputButton button;
 		public int pointerId;
-		public int clickCount;
-		public GameObject pointerEnter;
 		public GameObject pointerPress;
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
@@ -80,8 +74,7 @@ namespace UnityEngine.EventSystems
 
 	public enum EventTriggerType
 	{
-		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
-		UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
+		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Scroll = 7, BeginDrag = 13, EndDrag = 14
 	}
 
 	// calls the callbacks of its entries for the events that reach its object
@@ -134,9 +127,6 @@ namespace UnityEngine.EventSystems
 			foreach (T handler in handlers) functor(handler, eventData);
 			return handlers.Count > 0;
 		}
-
-		public static readonly Action<IPointerEnterHandler, BaseEventData> pointerEnterHandler = (h, e) => h.OnPointerEnter((PointerEventData)e);
-		public static readonly Action<IPointerExitHandler, BaseEventData> pointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
 		public static readonly Action<IPointerDownHandler, BaseEventData> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
 		public static readonly Action<IPointerUpHandler, BaseEventData> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
 		public static readonly Action<IPointerClickHandler, BaseEventData> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);

@@ -9,12 +9,7 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
-        public bool IsDestroyed() => this == null;
         protected virtual void OnRectTransformDimensionsChange() { }
-        protected virtual void OnBeforeTransformParentChanged() { }
         protected virtual void OnTransformParentChanged() { }
-        protected virtual void OnDidApplyAnimationProperties() { }
-        protected virtual void OnCanvasGroupChanged() { }
-        protected virtual void OnCanvasHierarchyChanged() { }
     }
 }

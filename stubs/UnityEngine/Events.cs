@@ -7,10 +7,8 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
+    public enum UnityEventCallState { RuntimeOnly = 2 }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -21,7 +19,6 @@ namespace UnityEngine.Events
         {
             throw new ArgumentOutOfRangeException(nameof(index), "no persistent listener " + index);
         }
-        public void RemoveAllListeners() => m_Calls.Clear();
         internal void Add(Delegate d) { if (d != null) m_Calls.Add(d); }
         internal void Remove(Delegate d) { m_Calls.Remove(d); }
         internal Delegate[] Calls => m_Calls.ToArray();
@@ -31,7 +28,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction a in Calls) a(); }
     }
 
@@ -41,21 +37,5 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => Add(call);
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Calls) a(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Calls) a(arg0, arg1); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Calls) a(arg0, arg1, arg2); }
     }
 }

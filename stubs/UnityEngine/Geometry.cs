@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine: Rect, RectInt, RectOffset, Bounds, Ray, Plane and Random.
+// Stand-in for Unity's UnityEngine: Rect, RectOffset, Bounds, Ray, Plane and Random.
 using System;
 using System.Globalization;
 
@@ -17,36 +17,17 @@ namespace UnityEngine
         private float m_XMin, m_YMin, m_Width, m_Height;
 
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-        public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public float x { get => m_XMin; set => m_XMin = value; }
         public float y { get => m_YMin; set => m_YMin = value; }
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
         public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center
-        {
-            get => new Vector2(x + m_Width / 2f, y + m_Height / 2f);
-            set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-        }
-        public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-        public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
         public float xMin { get => m_XMin; set { float old = xMax; m_XMin = value; m_Width = old - m_XMin; } }
         public float yMin { get => m_YMin; set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; } }
         public float xMax { get => m_Width + m_XMin; set => m_Width = value - m_XMin; }
         public float yMax { get => m_Height + m_YMin; set => m_Height = value - m_YMin; }
-
-        public void Set(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        public bool Contains(Vector3 point) => Contains((Vector2)point);
-        public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        public static Vector2 NormalizedToPoint(Rect r, Vector2 n) => new Vector2(Mathf.Lerp(r.x, r.xMax, n.x), Mathf.Lerp(r.y, r.yMax, n.y));
-        public static Vector2 PointToNormalized(Rect r, Vector2 p) => new Vector2(Mathf.InverseLerp(r.x, r.xMax, p.x), Mathf.InverseLerp(r.y, r.yMax, p.y));
 
         public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
         public static bool operator !=(Rect a, Rect b) => !(a == b);
@@ -58,26 +39,6 @@ namespace UnityEngine
             var ci = CultureInfo.InvariantCulture;
             return "(x:" + x.ToString("F2", ci) + ", y:" + y.ToString("F2", ci) + ", width:" + width.ToString("F2", ci) + ", height:" + height.ToString("F2", ci) + ")";
         }
-    }
-
-    [Serializable]
-    public struct RectInt : IEquatable<RectInt>
-    {
-        public int x, y, width, height;
-        public RectInt(int x, int y, int width, int height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public RectInt(Vector2Int position, Vector2Int size) : this(position.x, position.y, size.x, size.y) { }
-        public int xMin => Math.Min(x, x + width);
-        public int yMin => Math.Min(y, y + height);
-        public int xMax => Math.Max(x, x + width);
-        public int yMax => Math.Max(y, y + height);
-        public Vector2Int position => new Vector2Int(x, y);
-        public Vector2Int size => new Vector2Int(width, height);
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public bool Contains(Vector2Int p) => p.x >= xMin && p.y >= yMin && p.x < xMax && p.y < yMax;
-        public bool Equals(RectInt o) => x == o.x && y == o.y && width == o.width && height == o.height;
-        public override bool Equals(object o) => o is RectInt r && Equals(r);
-        public override int GetHashCode() => x ^ (y << 8) ^ (width << 16) ^ (height << 24);
-        public override string ToString() => "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")";
     }
 
     [Serializable]
@@ -96,21 +57,11 @@ namespace UnityEngine
         public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         public void Encapsulate(Bounds bounds) { Encapsulate(bounds.center - bounds.extents); Encapsulate(bounds.center + bounds.extents); }
-        public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
         public bool Contains(Vector3 p)
         {
             Vector3 a = min, b = max;
             return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z;
         }
-        public bool Intersects(Bounds other)
-        {
-            Vector3 a = min, b = max, c = other.min, d = other.max;
-            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
-        }
-        public Vector3 ClosestPoint(Vector3 point) => Vector3.Max(min, Vector3.Min(max, point));
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
         public bool IntersectRay(Ray ray, out float distance)
         {
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
@@ -134,9 +85,6 @@ namespace UnityEngine
             distance = tmin >= 0f ? tmin : 0f;
             return true;
         }
-
-        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
         public bool Equals(Bounds o) => m_Center.Equals(o.m_Center) && m_Extents.Equals(o.m_Extents);
         public override bool Equals(object o) => o is Bounds b && Equals(b);
         public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
@@ -164,15 +112,12 @@ namespace UnityEngine
 
         public Vector3 normal { get => m_Normal; set => m_Normal = value; }
         public float distance { get => m_Distance; set => m_Distance = value; }
-        public Plane flipped => new Plane(-m_Normal, -m_Distance);
 
         public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
         public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
-        public void Flip() { m_Normal = -m_Normal; m_Distance = -m_Distance; }
         public Vector3 ClosestPointOnPlane(Vector3 point) => point - m_Normal * GetDistanceToPoint(point);
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
         public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
-        public bool SameSide(Vector3 a, Vector3 b) => GetSide(a) == GetSide(b);
         public bool Raycast(Ray ray, out float enter)
         {
             float vdot = Vector3.Dot(ray.direction, m_Normal);
@@ -191,13 +136,11 @@ namespace UnityEngine
         public struct State { internal uint s0, s1, s2, s3; }
 
         private static State s_State;
-        private static int s_Seed;
 
         static Random() { InitState(0); }
 
         public static void InitState(int seed)
         {
-            s_Seed = seed;
             unchecked
             {
                 s_State.s0 = (uint)seed;
@@ -206,9 +149,6 @@ namespace UnityEngine
                 s_State.s3 = s_State.s2 * 1812433253u + 1u;
             }
         }
-
-        [Obsolete("Use InitState")]
-        public static int seed { get => s_Seed; set => InitState(value); }
         public static State state { get => s_State; set => s_State = value; }
 
         private static uint NextUInt()
@@ -232,58 +172,6 @@ namespace UnityEngine
             if (maxExclusive > minInclusive) return minInclusive + (int)(NextUInt() % (uint)(maxExclusive - minInclusive));
             if (maxExclusive < minInclusive) return minInclusive - (int)(NextUInt() % (uint)(minInclusive - maxExclusive));
             return minInclusive;
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f) return v;
-                }
-            }
-        }
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    float sq = v.sqrMagnitude;
-                    if (sq <= 1f && sq > 1e-6f) return v / MathF.Sqrt(sq);
-                }
-            }
-        }
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f) return v;
-                }
-            }
-        }
-        public static Quaternion rotation => Quaternion.Normalize(new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)));
-        public static Quaternion rotationUniform
-        {
-            get
-            {
-                float u1 = value, u2 = value * Mathf.PI * 2f, u3 = value * Mathf.PI * 2f;
-                float a = MathF.Sqrt(1f - u1), b = MathF.Sqrt(u1);
-                return new Quaternion(a * MathF.Sin(u2), a * MathF.Cos(u2), b * MathF.Sin(u3), b * MathF.Cos(u3));
-            }
-        }
-        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            Color c = Color.HSVToRGB(Range(hueMin, hueMax), Range(saturationMin, saturationMax), Range(valueMin, valueMax), true);
-            c.a = Range(alphaMin, alphaMax);
-            return c;
         }
     }
 }

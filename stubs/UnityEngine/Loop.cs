@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine: the player loop (fixed-step frames), Time, coroutines, yield instructions and Invoke.
+// Stand-in for Unity's UnityEngine: the player loop (fixed-step frames), Time, coroutines and yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,26 +8,16 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double s_Time, s_UnscaledTime, s_TimeSinceLevelLoad, s_FixedTime;
+        internal static double s_Time, s_UnscaledTime;
         public static float time => (float)s_Time;
-        public static double timeAsDouble => s_Time;
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime => (float)s_UnscaledTime;
         public static double unscaledTimeAsDouble => s_UnscaledTime;
         public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static int renderedFrameCount => frameCount;
         public static float realtimeSinceStartup => (float)s_UnscaledTime;
-        public static double realtimeSinceStartupAsDouble => s_UnscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float fixedTime => (float)s_FixedTime;
         public static float smoothDeltaTime { get; internal set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float timeSinceLevelLoad => (float)s_TimeSinceLevelLoad;
-        public static int captureFramerate { get; set; }
-        public static bool inFixedTimeStep => false;
     }
 
     // The host drives the game through this: one call to Frame() is one frame at a fixed step.
@@ -35,23 +25,13 @@ namespace UnityEngine
     {
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<(Object obj, double due)> s_PendingDestroy = new List<(Object, double)>();
         private static readonly Dictionary<Type, int> s_OrderCache = new Dictionary<Type, int>();
         internal static int s_Phase; // 0 outside a frame, 1 before end of frame, 2 in end of frame
         private static double s_FixedAccumulator;
 
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public double due;
-            public float repeat;
-        }
-
         // Length of one frame in seconds (unscaled); Time.deltaTime = deltaTime * Time.timeScale.
         public static float deltaTime { get; set; } = 1f / 60f;
-        public static bool InFrame => s_Phase != 0;
 
         // Hooks for other stand-ins (event system, tweens, networking) that run inside the frame.
         public static event Action EarlyUpdate;
@@ -82,7 +62,6 @@ namespace UnityEngine
                 Time.smoothDeltaTime = Time.deltaTime;
                 Time.s_UnscaledTime += step;
                 Time.s_Time += Time.deltaTime;
-                Time.s_TimeSinceLevelLoad += Time.deltaTime;
 
                 SceneManagement.SceneManager.ProcessPending();
                 EarlyUpdate?.Invoke();
@@ -93,13 +72,11 @@ namespace UnityEngine
                 while (Time.fixedDeltaTime > 0f && s_FixedAccumulator >= Time.fixedDeltaTime - 1e-7 && guard++ < 10)
                 {
                     s_FixedAccumulator -= Time.fixedDeltaTime;
-                    Time.s_FixedTime += Time.fixedDeltaTime;
                     RunMessage("FixedUpdate");
                 }
 
                 RunStarts();
                 RunMessage("Update");
-                RunInvokes();
                 RunCoroutines(false);
                 PreLateUpdate?.Invoke();
                 RunMessage("LateUpdate");
@@ -129,11 +106,10 @@ namespace UnityEngine
             ScriptableObject.s_All.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_PendingDestroy.Clear();
             s_FixedAccumulator = 0;
             Time.frameCount = 0;
-            Time.s_Time = Time.s_UnscaledTime = Time.s_TimeSinceLevelLoad = Time.s_FixedTime = 0;
+            Time.s_Time = Time.s_UnscaledTime = 0;
             Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
@@ -194,34 +170,6 @@ namespace UnityEngine
                 if (m != null) Messages.Invoke(m, mb, null);
             }
         }
-
-        // ---- invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
-        {
-            if (Messages.Find(owner.GetType(), method) == null)
-            {
-                Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
-                return;
-            }
-            s_Invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.s_Time + Math.Max(0f, delay), repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-            => s_Invokes.RemoveAll(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-            => s_Invokes.Exists(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-
-        private static void RunInvokes()
-        {
-            foreach (var e in s_Invokes.ToArray())
-            {
-                if (!s_Invokes.Contains(e)) continue;
-                if (!Object.IsAlive(e.owner)) { s_Invokes.Remove(e); continue; }
-                if (e.due > Time.s_Time + 1e-6) continue;
-                if (e.repeat > 0f) e.due += e.repeat; else s_Invokes.Remove(e);
-                Messages.Call(e.owner, e.method);
-            }
-        }
-
         // ---- coroutines ----
         internal static void AddCoroutine(Coroutine c) => s_Coroutines.Add(c);
         internal static void RemoveCoroutine(Coroutine c) => s_Coroutines.Remove(c);
@@ -268,7 +216,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -278,55 +225,15 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double m_WaitUntil = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0) m_WaitUntil = Time.s_UnscaledTime + waitTime;
-                bool wait = Time.s_UnscaledTime < m_WaitUntil - 1e-6;
-                if (!wait) m_WaitUntil = -1;
-                return wait;
-            }
-        }
-        public override void Reset() { m_WaitUntil = -1; }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool m_IsDone;
         private float m_Progress;
         public bool isDone => m_IsDone;
         public float progress => m_IsDone ? 1f : m_Progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_IsDone) value?.Invoke(this); else m_Completed += value; }
-            remove { m_Completed -= value; }
-        }
-        private Action<AsyncOperation> m_Completed;
 
         public AsyncOperation() { }
-        internal AsyncOperation(bool done) { m_IsDone = done; }
 
         internal void SetProgress(float p) { m_Progress = p; }
         internal void Complete()
@@ -334,9 +241,6 @@ namespace UnityEngine
             if (m_IsDone) return;
             m_IsDone = true;
             m_Progress = 1f;
-            var c = m_Completed;
-            m_Completed = null;
-            c?.Invoke(this);
         }
     }
 

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 1f / Deg2Rad;
         public static readonly float Epsilon = float.Epsilon;
@@ -23,21 +22,7 @@ namespace UnityEngine
         public static float Abs(float f) => MathF.Abs(f);
         public static int Abs(int v) => Math.Abs(v);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
         public static int Min(int a, int b) => a < b ? a : b;
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Max(params float[] values)
         {
@@ -86,127 +71,19 @@ namespace UnityEngine
             if (delta > 180f) delta -= 360f;
             return a + delta * Clamp01(t);
         }
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Abs(target - current) <= maxDelta) return target;
-            return current + Sign(target - current) * maxDelta;
-        }
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            target = current + delta;
-            return MoveTowards(current, target, maxDelta);
-        }
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);
             t = -2f * t * t * t + 3f * t * t;
             return to * t + from * (1f - t);
         }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-            => SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-            => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime);
-        }
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
         public static float InverseLerp(float a, float b, float value)
         {
             if (a != b) return Clamp01((value - a) / (b - a));
             return 0f;
         }
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f) delta -= 360f;
-            return delta;
-        }
         public static bool Approximately(float a, float b)
             => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        public static int NextPowerOfTwo(int value)
-        {
-            if (value <= 0) return 0;
-            value--;
-            value |= value >> 1; value |= value >> 2; value |= value >> 4; value |= value >> 8; value |= value >> 16;
-            return value + 1;
-        }
-        public static int ClosestPowerOfTwo(int value)
-        {
-            if (value <= 0) return 0;
-            int next = NextPowerOfTwo(value);
-            int prev = next >> 1;
-            return (value - prev) < (next - value) ? prev : next;
-        }
-        public static bool IsPowerOfTwo(int value) => value > 0 && (value & (value - 1)) == 0;
-        public static float GammaToLinearSpace(float value)
-        {
-            if (value <= 0.04045f) return value / 12.92f;
-            return Pow((value + 0.055f) / 1.055f, 2.4f);
-        }
-        public static float LinearToGammaSpace(float value)
-        {
-            if (value <= 0.0031308f) return value * 12.92f;
-            return 1.055f * Pow(value, 1f / 2.4f) - 0.055f;
-        }
-        public static float PerlinNoise(float x, float y)
-        {
-            // Classic 2D gradient noise, in [0,1].
-            int xi = FloorToInt(x), yi = FloorToInt(y);
-            float xf = x - xi, yf = y - yi;
-            float u = xf * xf * (3 - 2 * xf), v = yf * yf * (3 - 2 * yf);
-            float n00 = Grad(Hash(xi, yi), xf, yf), n10 = Grad(Hash(xi + 1, yi), xf - 1, yf);
-            float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1), n11 = Grad(Hash(xi + 1, yi + 1), xf - 1, yf - 1);
-            float nx0 = LerpUnclamped(n00, n10, u), nx1 = LerpUnclamped(n01, n11, u);
-            return Clamp01(0.5f + 0.5f * LerpUnclamped(nx0, nx1, v));
-        }
-        private static int Hash(int x, int y)
-        {
-            unchecked
-            {
-                int h = x * 374761393 + y * 668265263;
-                h = (h ^ (h >> 13)) * 1274126177;
-                return h ^ (h >> 16);
-            }
-        }
-        private static float Grad(int h, float x, float y)
-        {
-            switch (h & 3)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                default: return -x - y;
-            }
-        }
     }
 }

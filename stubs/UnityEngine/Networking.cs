@@ -90,7 +90,6 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly Networking.UnityWebRequest m_Request;
-        private Texture2D m_Texture;
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -101,22 +100,10 @@ namespace UnityEngine
             if (headers != null) foreach (var h in headers) m_Request.SetRequestHeader(h.Key, h.Value);
             m_Request.SendWebRequest();
         }
-
-        public string url => m_Request.url;
         public bool isDone => m_Request.isDone;
-        public float progress => m_Request.downloadProgress;
         public override bool keepWaiting => !isDone;
         public string error => isDone && m_Request.error != null ? m_Request.error.Replace("HTTP/1.1 ", "") : null;
-        public byte[] bytes => isDone ? m_Request.downloadHandler.data : new byte[0];
         public string text => isDone ? m_Request.downloadHandler.text : "";
-        public Texture2D texture
-        {
-            get
-            {
-                if (m_Texture == null && isDone) { m_Texture = new Texture2D(2, 2); m_Texture.LoadImage(bytes); }
-                return m_Texture;
-            }
-        }
         public void Dispose() => m_Request.Dispose();
     }
 
@@ -139,7 +126,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
+        public enum Result { Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
 
         internal byte[] m_Body;
         private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
@@ -217,7 +204,6 @@ namespace UnityEngine.Networking
         internal byte[] m_Data;
         public byte[] data => m_Data;
         public string text => m_Data == null ? "" : Encoding.UTF8.GetString(m_Data);
-        public bool isDone => m_Data != null;
         public string error { get; protected set; }
         // Turns the received bytes into the handler's content; false when they are not that content.
         internal virtual bool Receive() => true;

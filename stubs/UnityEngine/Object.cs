@@ -9,8 +9,7 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+        HideInHierarchy = 1, HideInInspector = 2
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
@@ -81,15 +80,9 @@ namespace UnityEngine
 
         // ---- instantiation ----
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
 
         // ---- finding ----
         internal static IEnumerable<Object> AllLive(Type type, bool includeInactive)
@@ -110,15 +103,11 @@ namespace UnityEngine
                 if (IsAlive(so) && type.IsInstanceOfType(so)) yield return so;
         }
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
             foreach (var o in AllLive(type, includeInactive)) return o;
             return null;
         }
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
@@ -126,9 +115,6 @@ namespace UnityEngine
             foreach (var o in AllLive(typeof(T), includeInactive)) list.Add((T)o);
             return list.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-            => new List<Object>(AllLive(type, includeInactive)).ToArray();
     }
 
     public sealed class GameObject : Object
@@ -173,8 +159,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public void SetActive(bool value)
         {
@@ -185,8 +169,6 @@ namespace UnityEngine
             if (before == after || m_IsAsset || m_Destroyed) return;
             if (after) Lifecycle.Activate(this); else Lifecycle.Deactivate(this);
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         // ---- components ----
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -227,17 +209,6 @@ namespace UnityEngine
                 if (IsAlive(c) && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components)
-                if (IsAlive(c) && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null && !(component is Object o && !IsAlive(o));
-        }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -250,17 +221,9 @@ namespace UnityEngine
             foreach (var c in m_Components)
                 if (IsAlive(c) && c is T t) results.Add(t);
         }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components)
-                if (IsAlive(c) && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (includeInactive || activeInHierarchy)
@@ -282,12 +245,6 @@ namespace UnityEngine
             CollectInChildren(list, includeInactive);
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(results, includeInactive);
-        }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var all = new List<Component>();
@@ -305,7 +262,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
@@ -317,7 +273,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -331,9 +286,6 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -341,23 +293,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && IsAlive(mb) && Messages.Send(mb, methodName, value)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                foreach (var c in t.m_GameObject.m_Components.ToArray())
-                    if (c is MonoBehaviour mb && IsAlive(mb) && Messages.Send(mb, methodName, value)) received = true;
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            foreach (var mb in GetComponentsInChildren<MonoBehaviour>(false))
-                if (Messages.Send(mb, methodName, parameter)) received = true;
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         // ---- finding ----
@@ -385,20 +320,6 @@ namespace UnityEngine
                 if (IsAlive(go) && go.activeInHierarchy && go.name == name) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in s_All.ToArray())
-                if (IsAlive(go) && go.activeInHierarchy && go.tag == tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in s_All.ToArray())
-                if (IsAlive(go) && go.activeInHierarchy && go.tag == tag) list.Add(go);
-            return list.ToArray();
-        }
     }
 
     public class Component : Object
@@ -412,41 +333,18 @@ namespace UnityEngine
             get => m_GameObject != null ? m_GameObject.name : base.name;
             set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; }
         }
-        public string tag
-        {
-            get => m_GameObject.tag;
-            set => m_GameObject.tag = value;
-        }
         public bool CompareTag(string tag) => m_GameObject.tag == tag;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type t) => m_GameObject.GetComponentInChildren(t);
-        public Component GetComponentInChildren(Type t, bool includeInactive) => m_GameObject.GetComponentInChildren(t, includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(List<T> results) => m_GameObject.GetComponentsInChildren(results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_GameObject.GetComponentsInChildren(includeInactive, results);
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => m_GameObject.GetComponentsInChildren(t, includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
-        public Component GetComponentInParent(Type t) => m_GameObject.GetComponentInParent(t);
-        public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>();
         public T[] GetComponentsInParent<T>(bool includeInactive) => m_GameObject.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.SendMessageUpwards(methodName, value, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.BroadcastMessage(methodName, parameter, options);
     }
 
     public class Behaviour : Component
@@ -476,11 +374,6 @@ namespace UnityEngine
         internal int m_Sequence;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
-
-        public static void print(object message) => Debug.Log(message);
-
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -492,40 +385,7 @@ namespace UnityEngine
             }
             return Coroutines.Start(this, routine, null);
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var routine = Messages.InvokeReturning(this, methodName, value) as IEnumerator;
-            if (routine == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            if (!IsAlive(this) || !m_GameObject.activeInHierarchy) return null;
-            return Coroutines.Start(this, routine, methodName);
-        }
-        [Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in m_Coroutines.ToArray()) if (c.m_Root == routine) Coroutines.Stop(c);
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) Coroutines.Stop(c);
-        }
-        public void StopAllCoroutines()
-        {
-            foreach (var c in m_Coroutines.ToArray()) Coroutines.Stop(c);
-        }
-
-        // ---- invoke ----
-        public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => PlayerLoop.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => PlayerLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking() => PlayerLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
     }
 
     public class ScriptableObject : Object
@@ -534,19 +394,6 @@ namespace UnityEngine
         private bool m_Awoken;
 
         public ScriptableObject() { }
-
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (var t in SafeTypes(asm))
-                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            return null;
-        }
-        private static Type[] SafeTypes(Assembly a)
-        {
-            try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
-        }
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -604,8 +451,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal static bool Has(object target, string name) => Find(target.GetType(), name) != null;
-
         // Calls a no-argument message; exceptions are logged like Unity does. Returns the method's result.
         internal static object Call(object target, string name)
         {
@@ -633,13 +478,6 @@ namespace UnityEngine
                 if (m != null) { Invoke(m, target, new object[] { null }); return true; }
             }
             return false;
-        }
-
-        internal static object InvokeReturning(object target, string name, object arg)
-        {
-            MethodInfo m = arg != null ? FindWithArg(target.GetType(), name, arg) : Find(target.GetType(), name);
-            if (m == null) return null;
-            return Invoke(m, target, arg != null ? new[] { arg } : null);
         }
     }
 
@@ -726,7 +564,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     foreach (var co in mb.m_Coroutines.ToArray()) Coroutines.Stop(co);
-                    PlayerLoop.CancelInvoke(mb, null);
                     if (mb.m_Awoken && !mb.m_Destroyed) Messages.Call(mb, "OnDestroy");
                 }
             }
@@ -747,7 +584,6 @@ namespace UnityEngine
             {
                 Disable(mb);
                 foreach (var co in mb.m_Coroutines.ToArray()) Coroutines.Stop(co);
-                PlayerLoop.CancelInvoke(mb, null);
                 if (mb.m_Awoken) Messages.Call(mb, "OnDestroy");
             }
             c.m_Destroyed = true;

@@ -6,10 +6,8 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public BaseRaycaster module;
         public float distance;
         public int depth;
-        public Vector2 screenPosition;
     }
 
     // A raycaster (the UI's GraphicRaycaster, say) appends the objects under the pointer while it is enabled.

@@ -12,15 +12,7 @@ namespace UnityEngine
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public float this[int index]
-        {
-            get { switch (index) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
-            set { switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
-        }
-
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
-
-        public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
             => new Quaternion(
@@ -126,7 +118,6 @@ namespace UnityEngine
             if (mag < Mathf.Epsilon) return identity;
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
-        public void Normalize() { this = Normalize(this); }
         public Quaternion normalized => Normalize(this);
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
@@ -144,8 +135,6 @@ namespace UnityEngine
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         // Rotation whose matrix has the columns r, u, f.
         internal static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
@@ -193,7 +182,6 @@ namespace UnityEngine
             Vector3 c = Vector3.Cross(a, b);
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
         }
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -212,12 +200,6 @@ namespace UnityEngine
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
         }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
-        }
 
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Quaternion q && Equals(q);
@@ -234,14 +216,6 @@ namespace UnityEngine
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
-
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m01 = column1.x; m02 = column2.x; m03 = column3.x;
-            m10 = column0.y; m11 = column1.y; m12 = column2.y; m13 = column3.y;
-            m20 = column0.z; m21 = column1.z; m22 = column2.z; m23 = column3.z;
-            m30 = column0.w; m31 = column1.w; m32 = column2.w; m33 = column3.w;
-        }
 
         public float this[int row, int column]
         {
@@ -274,18 +248,10 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity
         {
             get { var m = new Matrix4x4(); m.m00 = 1f; m.m11 = 1f; m.m22 = 1f; m.m33 = 1f; return m; }
         }
-
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        public void SetColumn(int index, Vector4 column) { this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w; }
-        public void SetRow(int index, Vector4 row) { this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w; }
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
@@ -327,11 +293,6 @@ namespace UnityEngine
                 m00 * v.x + m01 * v.y + m02 * v.z,
                 m10 * v.x + m11 * v.y + m12 * v.z,
                 m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            var m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m;
-        }
         public static Matrix4x4 Scale(Vector3 v)
         {
             var m = new Matrix4x4(); m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f; return m;
@@ -382,8 +343,6 @@ namespace UnityEngine
             m.m23 = -(zFar + zNear) / (zFar - zNear);
             return m;
         }
-        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
-            => TRS(from, Quaternion.LookRotation(to - from, up), Vector3.one);
 
         public Matrix4x4 transpose
         {
@@ -394,19 +353,8 @@ namespace UnityEngine
                 return r;
             }
         }
-        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
-
-        public float determinant
-        {
-            get
-            {
-                Invert(this, out float det);
-                return det;
-            }
-        }
 
         public Matrix4x4 inverse => Invert(this, out _);
-        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
 
         private static Matrix4x4 Invert(Matrix4x4 mat, out float det)
         {

@@ -7,23 +7,15 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene : IEquatable<Scene>
     {
         internal int m_Handle;
         internal string m_Name;
         internal int m_BuildIndex;
-
-        public int handle => m_Handle;
         public string name => m_Name ?? "";
-        public string path => string.IsNullOrEmpty(m_Name) ? "" : "Assets/Scenes/" + m_Name + ".unity";
-        public int buildIndex => m_BuildIndex;
         public bool isLoaded => m_Handle != 0 && SceneManager.IsLoaded(m_Handle);
-        public bool isDirty => false;
-        public int rootCount => GetRootGameObjects().Length;
-        public bool IsValid() => m_Handle != 0;
         public GameObject[] GetRootGameObjects()
         {
             var list = new List<GameObject>();
@@ -33,13 +25,6 @@ namespace UnityEngine.SceneManagement
                 if (go.transform.parent == null && !go.m_DontDestroyOnLoad && active) list.Add(go);
             return list.ToArray();
         }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
-        }
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
         public override bool Equals(object other) => other is Scene s && Equals(s);
         public override int GetHashCode() => m_Handle;
@@ -74,7 +59,6 @@ namespace UnityEngine.SceneManagement
             if (i >= 0) s_Registered[i] = (name, build);
             else s_Registered.Add((name, build));
         }
-        internal static bool IsRegistered(string name) => s_Registered.Exists(r => r.name == name);
         internal static bool IsLoaded(int handle) => s_Loaded.Exists(s => s.m_Handle == handle);
 
         internal static void ResetState()
@@ -91,44 +75,14 @@ namespace UnityEngine.SceneManagement
             s_Active = new Scene { m_Handle = s_NextHandle++, m_Name = first, m_BuildIndex = 0 };
             s_Loaded.Add(s_Active);
         }
-
-        public static int sceneCount { get { EnsureInitial(); return s_Loaded.Count; } }
-        public static int sceneCountInBuildSettings => s_Registered.Count;
         public static Scene GetActiveScene() { EnsureInitial(); return s_Active; }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = s_Active;
-            s_Active = scene;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) { EnsureInitial(); return s_Loaded[index]; }
-        public static Scene GetSceneByName(string name) { EnsureInitial(); return s_Loaded.Find(s => s.m_Name == name); }
-        public static Scene GetSceneByBuildIndex(int buildIndex) { EnsureInitial(); return s_Loaded.Find(s => s.m_BuildIndex == buildIndex); }
 
         private static int IndexOf(string name) => s_Registered.FindIndex(r => r.name == name || Path.GetFileNameWithoutExtension(name) == r.name);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(IndexOf(sceneName), sceneName, mode, null);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Queue(sceneBuildIndex, "#" + sceneBuildIndex, mode, null);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(IndexOf(sceneName), sceneName, mode, new AsyncOperation());
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Queue(sceneBuildIndex, "#" + sceneBuildIndex, mode, new AsyncOperation());
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => Unload(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Unload(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => Unload(scene);
-
-        private static AsyncOperation Unload(Scene scene)
-        {
-            if (!scene.isLoaded) return null;
-            s_Loaded.RemoveAll(s => s.m_Handle == scene.m_Handle);
-            sceneUnloaded?.Invoke(scene);
-            return new AsyncOperation(true);
-        }
 
         private static AsyncOperation Queue(int index, string label, LoadSceneMode mode, AsyncOperation op)
         {
@@ -173,7 +127,6 @@ namespace UnityEngine.SceneManagement
                 s_Loaded.Add(scene);
                 var previous = s_Active;
                 s_Active = scene;
-                Time.s_TimeSinceLevelLoad = 0;
                 build?.Invoke();
                 sceneLoaded?.Invoke(scene, mode);
                 activeSceneChanged?.Invoke(previous, scene);
@@ -204,16 +157,7 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
             }
         }
-        public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.LongLength;
         public override string ToString() => text;
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        internal ResourceRequest(Object asset) : base(true) { m_Asset = asset; }
-        public Object asset => m_Asset;
     }
 
     // Reads assets from a folder of files (UNITY_RESOURCES_PATH, else src/Assets/Resources in the repo);
@@ -261,7 +205,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             string key = systemTypeInstance.Name + ":" + Norm(path);
@@ -316,61 +259,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in LoadAll(path, typeof(T))) if (o is T t) list.Add(t);
-            return list.ToArray();
-        }
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string folder = Norm(path);
-            var result = new List<Object>();
-            if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object) || typeof(Component).IsAssignableFrom(systemTypeInstance))
-            {
-                var keys = new List<string>(s_Prefabs.Keys);
-                keys.Sort(StringComparer.Ordinal);
-                foreach (var k in keys)
-                    if (folder.Length == 0 || k == folder || k.StartsWith(folder + "/"))
-                    {
-                        var o = Load(k, systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance);
-                        if (o != null) result.Add(o);
-                    }
-            }
-            if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
-            {
-                string dir = Path.Combine(Folder, folder);
-                if (Directory.Exists(dir))
-                {
-                    var files = Directory.GetFiles(dir);
-                    Array.Sort(files, StringComparer.Ordinal);
-                    foreach (var f in files)
-                        if (Array.IndexOf(s_TextExtensions, Path.GetExtension(f).ToLowerInvariant()) >= 0)
-                        {
-                            string rel = (folder.Length > 0 ? folder + "/" : "") + Path.GetFileNameWithoutExtension(f);
-                            var o = Load(rel, typeof(TextAsset));
-                            if (o != null) result.Add(o);
-                        }
-                }
-                else if (File.Exists(dir) || FindFile(folder, s_TextExtensions) != null)
-                {
-                    var o = Load(folder, typeof(TextAsset));
-                    if (o != null) result.Add(o);
-                }
-            }
-            return result.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) => new ResourceRequest(Load(path));
-        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load(path, typeof(T)));
-
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation(true);
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static T GetBuiltinResource<T>(string path) where T : Object => Load<T>(path) ?? (T)Make(path, typeof(T));
-
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.FindObjectsOfType<T>(true);
-        public static Object[] FindObjectsOfTypeAll(Type type) => Object.FindObjectsOfType(type, true);
     }
 }

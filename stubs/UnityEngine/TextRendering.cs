@@ -1,8 +1,8 @@
 // Stand-in for Unity's UnityEngine text rendering: Font and the text layout enums; nothing is drawn.
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, MiddleCenter = 4 }
+	public enum FontStyle { Normal }
 
 	public sealed class Font : Object
 	{

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform m_Parent;
@@ -101,18 +99,12 @@ namespace UnityEngine
             }
             return cur;
         }
-        [Obsolete] public Transform FindChild(string n) => Find(n);
 
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true;
             return false;
         }
-        public void DetachChildren()
-        {
-            foreach (var c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-        public int GetSiblingIndex() => m_Parent != null ? m_Parent.m_Children.IndexOf(this) : SiblingsOfRoot().IndexOf(m_GameObject);
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -122,13 +114,11 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        private static List<GameObject> SiblingsOfRoot() => GameObject.s_All.FindAll(g => g.m_Transform.m_Parent == null);
 
         // ---- local ----
         public Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; hasChanged = true; } }
         public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = Quaternion.Normalize(value); hasChanged = true; } }
         public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         // ---- world ----
         public Matrix4x4 localToWorldMatrix
@@ -159,69 +149,15 @@ namespace UnityEngine
                 return Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
             }
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-        public void GetPositionAndRotation(out Vector3 position, out Quaternion rotation) { position = this.position; rotation = this.rotation; }
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { this.localPosition = localPosition; this.localRotation = localRotation; }
-
         // ---- conversions ----
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 TransformVector(float x, float y, float z) => TransformVector(new Vector3(x, y, z));
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
-
         // ---- motion ----
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            if (relativeTo == Space.World) position += translation;
-            else position += TransformDirection(translation);
-        }
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if (relativeTo != null) position += relativeTo.TransformDirection(translation);
-            else position += translation;
-        }
-
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 dir = worldPosition - position;
@@ -231,7 +167,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         public enum Axis { Horizontal = 0, Vertical = 1 }
 
         private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
@@ -300,7 +235,6 @@ namespace UnityEngine
         }
 
         public void GetWorldCorners(Vector3[] fourCornersArray) => GetCorners(fourCornersArray, true);
-        public void GetLocalCorners(Vector3[] fourCornersArray) => GetCorners(fourCornersArray, false);
         private void GetCorners(Vector3[] c, bool world)
         {
             if (c == null || c.Length < 4) return;
