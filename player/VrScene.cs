@@ -42,6 +42,8 @@ namespace Player
 			engine.interact = Child<VRInteract>(engineGo, "VRInteract");
 			engine.interact.engine = engine;
 			engine.intro = Child<VRIntro>(engineGo, "VRIntro");
+			// the tap that ends the intro: the builder's choice puts MouseScreenClick on the intro's object, which is active only while the intro plays
+			engine.intro.gameObject.AddComponent<MouseScreenClick>();
 			engine.vrRotation = Child<VRRotation>(engineGo, "VRRotation");
 			Placeholders.Fill(engine, templates);
 			Placeholders.Fill(Prefabs.A.pathLine, templates); // the path lines' blank art, which the VR points show
@@ -133,19 +135,24 @@ namespace Player
 			ui.screenSelectMode.fieldUpgraded.gameObject.SetActive(false);
 			ui.screenSelectMode.buttonAboutApp_AfterUpgrade.gameObject.SetActive(false);
 			ui.screenSelectMode.buttonRunDebugConsole.gameObject.SetActive(false);
-			// the select mode's buttons call the engine as the scene's click events do
+			// the select mode's buttons call the engine and the UI as the scene's click events do: VR mode first asks for the
+			// interact mode (its help screens' close starts VR mode); no code opens the upgrade prompt (SetPopup takes an enum,
+			// which a scene's click event can't pass), so the Upgrade button keeps no action
 			OnClick(ui.screenSelectMode.buttonNonVRMode, engine.StartModeNonVR);
-			OnClick(ui.screenSelectMode.buttonVRMode, engine.StartModeVR);
+			OnClick(ui.screenSelectMode.buttonVRMode, () => ui.SetScreen(ui.screenChooseVRInteractMode));
 			OnClick(ui.screenSelectMode.buttonAboutApp_BeforeUpgrade, engine.SetScreenAbout);
 			OnClick(ui.screenSelectMode.buttonAboutApp_AfterUpgrade, engine.SetScreenAbout);
-			OnClick(ui.screenSelectMode.buttonUpgrade, () => ui.SetPopup(VRUIScreen_Popup.PopupType.UpgradePrompt));
+			// a background click goes back (VRUIControl.SetScreenBack) on the screens that SetScreenBack names: choose interact
+			// mode, the VR helps, about, view select and the popup; the others keep the default (no back)
 			ui.screenChooseVRInteractMode = Screen<VRUIScreen_ChooseVRInteractMode>(t, "ChooseVRInteractMode", 1f, true, templates);
 			ui.screenAbout = Screen<VRUIScreen_About>(t, "About", 1f, true, templates);
 			FillRects(ui.screenAbout.contentPrileVioVR);
 			FillRects(ui.screenAbout.contentPlanetOrbiterVR);
-			ui.screenHelpVRClick = Screen<VRUIScreen_HelpVRClick>(t, "HelpVRClick", 1f, false, templates);
-			ui.screenHelpVRGaze = Screen<VRUIScreen_HelpVRGaze>(t, "HelpVRGaze", 1f, false, templates);
-			ui.screenHelpNonVR = Screen<VRUIScreen_HelpNonVR>(t, "HelpNonVR", 0.5f, true, templates);
+			OwnButtons(ui.screenAbout.contentPrileVioVR);
+			OwnButtons(ui.screenAbout.contentPlanetOrbiterVR);
+			ui.screenHelpVRClick = Screen<VRUIScreen_HelpVRClick>(t, "HelpVRClick", 1f, true, templates);
+			ui.screenHelpVRGaze = Screen<VRUIScreen_HelpVRGaze>(t, "HelpVRGaze", 1f, true, templates);
+			ui.screenHelpNonVR = Screen<VRUIScreen_HelpNonVR>(t, "HelpNonVR", 0.5f, false, templates);
 			ui.screenControlsNonVR = Screen<VRUIScreen_ControlsNonVR>(t, "ControlsNonVR", 0f, false, templates);
 			ui.screenViewSelect = ViewSelect(t, "ViewSelect", templates);
 			ui.screenViewSelectVR = ViewSelect(t, "ViewSelectVR", templates);
@@ -223,6 +230,16 @@ namespace Player
 			Type(popup.contentMessage, VRUIScreen_Popup.PopupType.Message);
 			foreach (string sub in new[] { "subcontentInput", "subcontentConnecting", "subcontentResultConnectionError", "subcontentResultInvalidCode" })
 				typeof(ContentActivationCode).GetField(sub).SetValue(popup.contentActivationCode, UI<RectTransform>(popup.contentActivationCode.transform, sub).gameObject);
+			foreach (PopupContent content in popup.GetComponentsInChildren<PopupContent>(true))
+				OwnButtons(content);
+		}
+
+		// each part's own buttons, under it (a button found elsewhere by its name, another part's, is replaced)
+		static void OwnButtons(Component component)
+		{
+			foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
+				if (field.FieldType == typeof(UIButton) && field.GetValue(component) is UIButton button && button.transform.parent != component.transform)
+					field.SetValue(component, UI<UIButton>(component.transform, field.Name));
 		}
 
 		static void Type(PopupContent content, VRUIScreen_Popup.PopupType type)

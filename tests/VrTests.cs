@@ -56,4 +56,39 @@ public class VrTests : SceneTest
 		Assert.InRange(scene.view.target.position.GetSize(0), 1.6f, 1.8f);
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
 	}
+
+	// the player's own commands (key Mouse0 is a tap: the mouse button down for a frame)
+	static void Player(string commands)
+	{
+		Program.Run(new System.IO.StringReader(commands), System.IO.TextWriter.Null);
+	}
+
+	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
+	{
+		scene = VrScene.Start(project);
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(UI + "SelectMode/buttonNonVRMode"));
+		PlayerLoop.Frames(300);
+		return (VREngine)scene.engine;
+	}
+
+	[Fact]
+	public void TheIntroPlaysItsStepsAndATapEndsIt()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		// the first step circles the solar system, closing in from 5 AU; after its 9 s the Earth's orbit, on 2018 June 22
+		Assert.True(engine.intro.isActiveAndEnabled);
+		Assert.InRange(scene.view.target.position.GetSize(11) / MDist.AuToM11, 4f, 4.9f);
+		PlayerLoop.Frames(420);
+		Assert.Equal("earth", scene.view.target.focus.GetElement().id);
+		Assert.Equal(new System.DateTime(2018, 6, 22), engine.date.date.Date);
+
+		// a tap ends it: the pending view point (the solar system) starts, with the help first
+		Player("key Mouse0\nframes 300\n");
+		Assert.False(engine.intro.isActiveAndEnabled);
+		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
+		Assert.Same(engine.ui.screenHelpNonVR, engine.ui.screen);
+		Assert.Equal(3f, scene.view.target.position.GetSize(11) / MDist.AuToM11, 2);
+		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
+	}
 }

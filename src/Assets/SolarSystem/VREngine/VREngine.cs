@@ -140,6 +140,7 @@ namespace DrariFen.VR {
       
       interact.enabled = false;
       intro.Init(this);
+      MouseScreenClick.A.onClick = StartView_AfterIntro;
       intro.gameObject.SetActive(false);
 
       view.pointerEvents.enablePointerElements = false;
@@ -379,8 +380,12 @@ namespace DrariFen.VR {
 
     protected override void Update() {
       if(!engineStarted) { return; }
+      vrSwitcher.Frame();
+      if(Input.GetKeyDown(KeyCode.Escape)) { ui.SetScreenBack(); }
       ui.Frame();
+      if(interact.enabled) { interact.Frame(); }
       if(intro.isActiveAndEnabled) { intro.Frame(); }
+      vrRotation.Frame(ref view.target.rotation);
       base.Update();
     }
 
