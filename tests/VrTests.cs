@@ -91,4 +91,117 @@ public class VrTests : SceneTest
 		Assert.Equal(3f, scene.view.target.position.GetSize(11) / MDist.AuToM11, 2);
 		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
 	}
+
+	[Fact]
+	public void SelectModeVRGoesThroughTheInteractModeAndItsHelpToTheVRNotAvailablePopup()
+	{
+		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(UI + "SelectMode/buttonVRMode"));
+		Assert.Same(engine.ui.screenChooseVRInteractMode, engine.ui.screen);
+		Program.Click(Program.Find(UI + "ChooseVRInteractMode/buttonVRInteractClick"));
+		Assert.Same(engine.ui.screenHelpVRClick, engine.ui.screen);
+		// its close starts VR mode: no headset, so the popup says so and its button leads back to the select mode
+		Program.Click(Program.Find(UI + "HelpVRClick/buttonClose"));
+		Assert.Same(engine.ui.screenPopup, engine.ui.screen);
+		Assert.True(Program.Find(UI + "Popup/contentVRModeNotAvailable").activeInHierarchy);
+		Assert.False(UnityEngine.XR.XRSettings.enabled);
+		Program.Click(Program.Find(UI + "Popup/contentVRModeNotAvailable/buttonConfirm"));
+		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
+	}
+
+	[Fact]
+	public void EachViewPointPlacesTheViewerWithItsDateAndWhatItShows()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VROrbiter, out SolarSystemScene scene);
+		Program.Click(Program.Find(UI + "ControlsNonVR/buttonSwitchView"));
+		// Curiosity and Apollo 11 are locked while unpaid
+		foreach (string locked in new[] { "buttonCuriosityRover", "buttonApollo11" })
+		{
+			Assert.True(Program.Find(UI + "ViewSelect/" + locked + "/Locked").activeInHierarchy);
+			Program.Click(Program.Find(UI + "ViewSelect/" + locked));
+			PlayerLoop.Frames(60);
+			Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
+		}
+		// the night sky: on the Earth's ground at eye height, now, the constellations drawn, no path lines
+		Program.Click(Program.Find(UI + "ViewSelect/buttonNightSky"));
+		PlayerLoop.Frames(120);
+		Assert.Same(engine.points.terrainEarth, scene.view.target.focus.GetElement());
+		Assert.True(engine.points.terrainEarth.enableElement);
+		Assert.Equal(1.7f, scene.view.target.position.GetSize(0), 3);
+		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
+		Assert.InRange((engine.date.date - System.DateTime.UtcNow).TotalMinutes, -5, 5);
+		Assert.True(scene.stars.constellations.enableAsterismLines);
+		Assert.True(scene.view.addons.screenTopics.constellationTopics.isActiveAndEnabled);
+		Assert.False(scene.view.addons.schematizer.isActiveAndEnabled);
+		Assert.False(SolarSystemScene.Find(scene, "mars").GetComponent<Body>().enablePathLine);
+
+		// the solar system: 3 AU from the Sun, now, the path lines and schematic sizes and belts, no ground
+		Program.Click(Program.Find(UI + "ControlsNonVR/buttonSwitchView"));
+		Program.Click(Program.Find(UI + "ViewSelect/buttonSolarSystem"));
+		PlayerLoop.Frames(120);
+		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
+		Assert.Equal(3f, scene.view.target.position.GetSize(11) / MDist.AuToM11, 2);
+		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
+		Assert.False(engine.points.terrainEarth.enableElement);
+		Assert.False(scene.stars.constellations.enableAsterismLines);
+		Assert.True(SolarSystemScene.Find(scene, "mars").GetComponent<Body>().enablePathLine);
+		Assert.True(scene.view.addons.schematizer.isActiveAndEnabled);
+		Assert.True(scene.view.addons.schematizer.enableAsteroidBelt);
+	}
+
+	[Fact]
+	public void TheHelpAboutControlsAndViewSelectOpenAndTheirButtonsAct()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		Player("key Mouse0\nframes 300\n");
+		Assert.Same(engine.ui.screenHelpNonVR, engine.ui.screen);
+		Program.Click(Program.Find(UI + "HelpNonVR/buttonClose"));
+		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
+		// the logo opens about, whose homepage button opens the homepage; a background click goes back
+		Program.Click(Program.Find(UI + "ControlsNonVR/buttonLogo"));
+		Assert.Same(engine.ui.screenAbout, engine.ui.screen);
+		Program.Click(Program.Find(UI + "About/contentPrileVioVR/buttonSolarHomepage"));
+		Assert.Equal(VREngine.Link_SSS_Homepage, Application.LastOpenedURL);
+		Program.Click(Program.Find(UI + "Background"));
+		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
+		// the device orientation is asked for: none here, its popup's own button leads back
+		Program.Click(Program.Find(UI + "ControlsNonVR/buttonOrientationAuto"));
+		Assert.True(Program.Find(UI + "Popup/contentDeviceOrientationNotAvailable").activeInHierarchy);
+		Program.Click(Program.Find(UI + "Popup/contentDeviceOrientationNotAvailable/buttonConfirm"));
+		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
+		Program.Click(Program.Find(UI + "ControlsNonVR/buttonSwitchView"));
+		Assert.Same(engine.ui.screenViewSelect, engine.ui.screen);
+		Program.Click(Program.Find(UI + "Background"));
+		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
+		Program.Click(Program.Find(UI + "ControlsNonVR/buttonBack"));
+		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
+	}
+
+	[Fact]
+	public void VROrbitersAboutHasItsOwnButtons()
+	{
+		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VROrbiter).engine;
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(UI + "SelectMode/buttonAboutApp_BeforeUpgrade"));
+		Assert.Same(engine.ui.screenAbout, engine.ui.screen);
+		Assert.False(Program.Find(UI + "About/contentPrileVioVR").activeInHierarchy);
+		Program.Click(Program.Find(UI + "About/contentPlanetOrbiterVR/buttonSolarHomepage"));
+		Assert.Equal(VREngine.Link_SSS_Homepage, Application.LastOpenedURL);
+	}
+
+	[Fact]
+	public void EscapeOpensTheExitPopup()
+	{
+		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
+		PlayerLoop.Frames(60);
+		Player("key Escape\n");
+		Assert.Same(engine.ui.screenPopup, engine.ui.screen);
+		Assert.True(Program.Find(UI + "Popup/contentExitApp").activeInHierarchy);
+		Program.Click(Program.Find(UI + "Popup/contentExitApp/buttonCancel"));
+		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
+		Player("key Escape\n");
+		Program.Click(Program.Find(UI + "Popup/contentExitApp/buttonExit"));
+		Assert.True(Application.QuitRequested);
+	}
 }
