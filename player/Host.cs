@@ -9,6 +9,8 @@ namespace Player
 	{
 		// the TLE list that CalcTLEUpdater's prefab downloads (the address its comment names), served by LocalServer
 		public const string TLEUrl = "http://www.celestrak.com/NORAD/elements/active.txt";
+		// the builder's choice: the first commit names no place for the audio and font bundles
+		const string PathMusic = "Audio/Music", PathSFX = "Audio/SFX", PathFonts = "Fonts";
 
 		public static void Start()
 		{
@@ -41,11 +43,11 @@ namespace Player
 			{
 				GameObject go = new GameObject("AudioBundleLoader");
 				AudioBundleLoader loader = go.AddComponent<AudioBundleLoader>();
-				foreach (string file in Bundles(AudioBundleLoader.PathMusic))
-					loader.sourcesMusic.Add(new AudioBundleLoader.AudioBundleSource(AudioBundleLoader.PathMusic + "/" + Path.GetFileName(file),
+				foreach (string file in Bundles(PathMusic))
+					loader.sourcesMusic.Add(new AudioBundleLoader.AudioBundleSource(PathMusic + "/" + Path.GetFileName(file),
 						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
-				foreach (string file in Bundles(AudioBundleLoader.PathSFX))
-					loader.sourcesSFX.Add(new AudioBundleLoader.AudioBundleSource(AudioBundleLoader.PathSFX + "/" + Path.GetFileName(file),
+				foreach (string file in Bundles(PathSFX))
+					loader.sourcesSFX.Add(new AudioBundleLoader.AudioBundleSource(PathSFX + "/" + Path.GetFileName(file),
 						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
 				return go;
 			});
@@ -53,8 +55,8 @@ namespace Player
 			{
 				GameObject go = new GameObject("FontBundleLoader");
 				FontBundleLoader loader = go.AddComponent<FontBundleLoader>();
-				foreach (string file in Bundles(FontBundleLoader.PathFonts))
-					loader.sources.Add(new FontBundleLoader.FontBundleSource(FontBundleLoader.PathFonts + "/" + Path.GetFileName(file),
+				foreach (string file in Bundles(PathFonts))
+					loader.sources.Add(new FontBundleLoader.FontBundleSource(PathFonts + "/" + Path.GetFileName(file),
 						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
 				return go;
 			});

@@ -7,12 +7,6 @@ using com.kleberswf.lib.core;
 [Prefab("AudioBundleLoader", true)]
 public class AudioBundleLoader : Singleton<AudioBundleLoader>
 {
-    // invented folders: the first commit names no place for the audio bundles
-    public const string PathMusic = "Audio/Music";
-    public const string PathSFX = "Audio/SFX";
-    // the standalone bundles' ending, as SolarBundleExternal's (Models/iss_mac.bundle)
-    const string PostFix = "_mac.bundle";
-
     [System.Serializable]
     public class AudioBundleSource : BundleLoader.BundleSource
     {
@@ -23,7 +17,7 @@ public class AudioBundleLoader : Singleton<AudioBundleLoader>
 
         public AudioBundleSource(string _filePath, long _fileSizeBytes = 0, Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source)
         {
-            baseName = fileName.EndsWith(PostFix) ? fileName.Remove(fileName.Length - PostFix.Length) : fileName;
+            baseName = global::BundleSource.NameWithoutPostFix(fileName);
         }
 
         public AudioClip SearchInClips(string clipName)

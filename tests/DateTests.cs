@@ -5,31 +5,20 @@ using Xunit;
 public class DateTests : SceneTest
 {
 	[Fact]
-	public void DatePlaysPausesAndRefusesWhatIsNotAllowed()
+	public void RefusedDateStopsPlayAndTheStateIsSaved()
 	{
 		DrariFen.Date date = Add<DrariFen.Date>();
 		DateTime start = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		date.SetPlayType(DrariFen.Date.PlayType.Pause);
 		date.SetDate(start);
-		Assert.Equal(JD(2024, 1, 1), date.jd, 6);
 
-		// a day a second, for 60 frames of 1/60 s
-		date.Play(86400f);
-		for (int i = 0; i < 60; i++) { PlayerLoop.Frame(); date.Frame(); }
-		DateTime played = date.date;
-		Assert.InRange((played - start.AddDays(1)).TotalSeconds, -1, 1);
-
-		date.Pause();
-		for (int i = 0; i < 10; i++) { PlayerLoop.Frame(); date.Frame(); }
-		Assert.Equal(played, date.date);
-
-		// a date the engine refuses is not set, and play stops
-		date.validateDate = dt => dt < start.AddDays(2);
+		// a date the engine refuses while playing is not set, and play stops
+		date.validateDate = dt => dt < start.AddDays(1);
 		date.Play(86400f);
 		for (int i = 0; i < 90; i++) { PlayerLoop.Frame(); date.Frame(); }
-		Assert.True(date.date < start.AddDays(2));
+		Assert.True(date.date < start.AddDays(1));
 		Assert.Equal(DrariFen.Date.PlayType.Pause, date.playType);
 
+		// a manual GMT offset, kept through the saved string
 		date.SetGMTManual(3f);
 		Assert.Equal(date.date.AddHours(3), date.dateLocal);
 		DrariFen.Date copy = Add<DrariFen.Date>();

@@ -10,19 +10,27 @@ public class EngineTests : SceneTest
 {
 	static readonly DateTime Day2020 = new DateTime(2020, 3, 1, 0, 0, 0, DateTimeKind.Utc);
 
-	[Fact]
-	public void EngineStartsPlacesTheBodiesAndPlaysTheDate()
+	static SolarSystemScene Start()
 	{
 		SolarSystemScene scene = ProxyScene.Start();
 		PlayerLoop.Frames(5);
-		Assert.Same(scene.engine, Engine.Instance);
-		foreach (string id in new[] { "earth", "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune", "ceres", "moon", "io", "phobos", "halley", "ison", "m31", "m13" })
-			Assert.NotNull(SolarSystemScene.Find(scene, id));
+		return scene;
+	}
 
-		// placed by its calc for the date
-		Element earth = SolarSystemScene.Find(scene, "earth");
-		Assert.InRange(earth.position.GetSize(11) / MDist.AuToM11, 0.98f, 1.02f);
+	[Fact]
+	public void EngineStartsAndPlacesTheBodiesByTheirCalcs()
+	{
+		SolarSystemScene scene = Start();
+		Assert.Same(scene.engine, Engine.Instance);
+		Assert.InRange(SolarSystemScene.Find(scene, "earth").position.GetSize(11) / MDist.AuToM11, 0.98f, 1.02f);
 		Assert.InRange(SolarSystemScene.Find(scene, "moon").position.GetSize(3), 356000f, 407000f);
+	}
+
+	[Fact]
+	public void PlayMovesTheBodiesWithTheDate()
+	{
+		SolarSystemScene scene = Start();
+		Element earth = SolarSystemScene.Find(scene, "earth");
 		scene.date.Play(86400f); // a day a second
 		scene.date.SetDate(Day2020);
 		PlayerLoop.Frames(1);
@@ -32,19 +40,31 @@ public class EngineTests : SceneTest
 		Vector3 before = earth.position.vector;
 		PlayerLoop.Frames(60);
 		Assert.InRange(Vector3.Angle(before, earth.position.vector), 0.9f, 1.1f);
+	}
 
+	[Fact]
+	public void PauseHoldsTheDateAndTheBodies()
+	{
+		SolarSystemScene scene = Start();
+		Element earth = SolarSystemScene.Find(scene, "earth");
+		scene.date.Play(86400f);
+		PlayerLoop.Frames(2);
 		scene.date.Pause();
 		Vector3 paused = earth.position.vector;
 		DateTime pausedDate = scene.date.date;
 		PlayerLoop.Frames(30);
 		Assert.Equal(pausedDate, scene.date.date);
 		Assert.Equal(paused, earth.position.vector);
+	}
 
+	[Fact]
+	public void IsonSelectedRefusesADatePastItsPerihelion()
+	{
 		// ISON's orbit ends at its perihelion (2013-11-28): with ISON selected a date past it is refused
-		Element ison = SolarSystemScene.Find(scene, "ison");
+		SolarSystemScene scene = Start();
 		DateTime beforePerihelion = new DateTime(2013, 6, 1, 0, 0, 0, DateTimeKind.Utc);
 		scene.date.SetDate(beforePerihelion);
-		scene.view.Select(ison.selfTarget);
+		scene.view.Select(SolarSystemScene.Find(scene, "ison").selfTarget);
 		scene.date.SetDate(new DateTime(2014, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 		Assert.Equal(beforePerihelion, scene.date.date);
 		scene.view.pointerEvents.Deselect();
@@ -53,12 +73,9 @@ public class EngineTests : SceneTest
 	}
 
 	[Fact]
-	public void ViewFocusesABodyAndTheInteractionsMoveTheCamera()
+	public void FirstPersonMovesForward()
 	{
-		SolarSystemScene scene = ProxyScene.Start();
-		PlayerLoop.Frames(5);
-		View view = scene.view;
-		// first person, by the proxy base: moving forward moves the position
+		View view = Start().view;
 		view.addons.SetInteract(view.addons.interactFirstPerson);
 		PlayerLoop.Frames(2);
 		Vector3 position = view.target.position.vector;
@@ -67,49 +84,70 @@ public class EngineTests : SceneTest
 		view.addons.interactFirstPerson.MoveStop();
 		// about 0.3 m: half a second at up to 1 m/s, after a 0.3 s start
 		Assert.InRange(MSpace.ConvertVector(view.target.position.vector - position, view.target.position.space, 0).magnitude, 0.2f, 0.5f);
+	}
 
+	[Fact]
+	public void MoveToABodyFocusesItThenOrbitsIt()
+	{
+		SolarSystemScene scene = Start();
+		View view = scene.view;
 		Element earth = SolarSystemScene.Find(scene, "earth");
 		view.addons.SetInteract(view.addons.interactMove);
 		view.addons.interactMove.MoveFromCurrentToElementScreenSize(earth.selfTarget, 0.5f);
 		PlayerLoop.Frames(600);
-		// focus moved to the Earth, then the view orbits it
 		Assert.True(view.target.focus.Equals(earth));
 		Assert.True(view.addons.interactOrbit.gameObject.activeSelf);
+	}
 
-		// orbit: a drag turns the position around the focus at the same distance
-		position = view.target.position.vector;
+	[Fact]
+	public void OrbitDragTurnsThePositionAroundTheFocus()
+	{
+		View view = Start().view; // the proxy edition orbits its base
+		Vector3 position = view.target.position.vector;
 		float distance = view.target.position.size;
 		Drag(new Vector2(400f, 300f), new Vector2(700f, 300f));
 		PlayerLoop.Frames(60);
 		Assert.InRange(view.target.position.size / distance, 0.999f, 1.001f);
 		Assert.InRange(Vector3.Angle(position, view.target.position.vector), 5f, 180f);
+	}
 
-		// zoom: the scroll wheel changes the distance
+	[Fact]
+	public void ScrollWheelChangesTheOrbitDistance()
+	{
+		View view = Start().view;
 		float logBefore = view.target.position.GetLogSize();
-		Input.SetMousePosition(new Vector3(400f, 300f, 0f));
+		Drag(new Vector2(400f, 300f), new Vector2(400f, 300f)); // a click: the view listens to the pointer from the first one
 		Input.SetAxis("Mouse ScrollWheel", -0.1f);
 		PlayerLoop.Frames(3);
 		Input.SetAxis("Mouse ScrollWheel", 0f);
 		PlayerLoop.Frames(60);
 		Assert.True(view.target.position.GetLogSize() > logBefore + 0.05f);
+	}
 
-		// look: a drag turns the rotation, the position stays
+	[Fact]
+	public void LookDragTurnsTheRotationAndKeepsThePosition()
+	{
+		View view = Start().view;
 		view.addons.SetInteract(view.addons.interactLook);
 		PlayerLoop.Frames(2);
-		position = view.target.position.vector;
+		Vector3 position = view.target.position.vector;
 		Quaternion rotation = view.target.rotation;
 		Drag(new Vector2(400f, 300f), new Vector2(400f, 400f));
 		PlayerLoop.Frames(60);
 		Assert.InRange(Quaternion.Angle(rotation, view.target.rotation), 5f, 180f);
 		Assert.Equal(position, view.target.position.vector);
+	}
 
-		// select and look at the Moon: it is the selection and the view turns to it
-		rotation = view.target.rotation;
+	[Fact]
+	public void SelectAndLookAtTurnsTheViewToTheMoon()
+	{
+		SolarSystemScene scene = Start();
+		Quaternion rotation = scene.view.target.rotation;
 		Element moon = SolarSystemScene.Find(scene, "moon");
-		view.SelectAndLookAt(moon.selfTarget);
+		scene.view.SelectAndLookAt(moon.selfTarget);
 		PlayerLoop.Frames(120);
-		Assert.True(view.pointerEvents.GetElementSel().Equals(moon));
-		Assert.InRange(Quaternion.Angle(rotation, view.target.rotation), 1f, 180f);
+		Assert.True(scene.view.pointerEvents.GetElementSel().Equals(moon));
+		Assert.InRange(Quaternion.Angle(rotation, scene.view.target.rotation), 1f, 180f);
 	}
 
 	static void Drag(Vector2 from, Vector2 to)

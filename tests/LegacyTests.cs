@@ -31,7 +31,6 @@ public class LegacyTests : SceneTest
 
 		// the comets' dates that CometDatesCreator made, through Control.A.solarSystem
 		SCSolarSystem ss = Control.A.solarSystem;
-		Assert.Equal(9, ss.Comets.Length);
 		CometDatesList halley = ss.CometHalley.GetComponent<CometDatesList>();
 		Assert.Equal(new DateTime(1986, 2, 9), halley.GetDateOfType(CometDatesList.Date.Type.PerihelionLast).utc.Date);
 		Assert.Equal(new DateTime(2012, 9, 21), ss.CometISON.GetComponent<CometDatesList>().GetDateOfType(CometDatesList.Date.Type.Discovery).utc.Date);

@@ -9,12 +9,10 @@ public class VrTests : SceneTest
 {
 	const string UI = VrScene.UIPath + "/CanvasOffset/";
 
-	[Theory]
-	[InlineData(ProjectSwitcher.Project.VR)]
-	[InlineData(ProjectSwitcher.Project.VROrbiter)]
-	public void StartsInNonVRModeAndTheUserChoosesTheView(ProjectSwitcher.Project project)
+	[Fact]
+	public void StartsInNonVRModeAndTheUserChoosesTheView()
 	{
-		SolarSystemScene scene = VrScene.Start(project);
+		SolarSystemScene scene = VrScene.Start(ProjectSwitcher.Project.VROrbiter);
 		VREngine engine = (VREngine)scene.engine;
 		PlayerLoop.Frames(60);
 		// VREngine runs, the other two engines of the switcher do not; the select mode screen asks for the mode
@@ -27,19 +25,13 @@ public class VrTests : SceneTest
 		Element earth = SolarSystemScene.Find(scene, "earth");
 		Assert.True(scene.view.target.focus.Equals(earth));
 
-		// non-VR mode: VR opens with its intro over the solar system, VROrbiter at the solar system view point;
-		// either way the view leaves the Earth for the Sun's system, seen from a few AU
+		// non-VR mode: VROrbiter opens at the solar system view point: the view leaves the Earth for the Sun's system, seen from a few AU
 		Program.Click(Program.Find(UI + "SelectMode/buttonNonVRMode"));
 		PlayerLoop.Frames(300);
 		Assert.False(UnityEngine.XR.XRSettings.enabled);
 		Element focus = scene.view.target.focus.GetElementOrCreatedGroupKeyElement();
 		Assert.True(focus == scene.stars || focus.keyElementGroup == scene.stars); // the stars group or its Sun
 		Assert.InRange(scene.view.target.position.GetSize(11) / MDist.AuToM11, 2.5f, 6f);
-		if (project == ProjectSwitcher.Project.VR)
-		{
-			Assert.True(engine.intro.isActiveAndEnabled);
-			return;
-		}
 		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
 
@@ -55,5 +47,15 @@ public class VrTests : SceneTest
 		Assert.Same(engine.points.terrainEarth, scene.view.target.focus.GetElement());
 		Assert.InRange(scene.view.target.position.GetSize(0), 1.6f, 1.8f);
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
+	}
+
+	[Fact]
+	public void VrOpensItsIntroInNonVRMode()
+	{
+		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(UI + "SelectMode/buttonNonVRMode"));
+		PlayerLoop.Frames(300);
+		Assert.True(engine.intro.isActiveAndEnabled);
 	}
 }

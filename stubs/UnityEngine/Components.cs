@@ -11,31 +11,16 @@ namespace UnityEngine
         private Vector3[] m_Normals = new Vector3[0];
         private Vector4[] m_Tangents = new Vector4[0];
         private Vector2[] m_UV = new Vector2[0];
-        private readonly List<int[]> m_Indices = new List<int[]> { new int[0] };
-        private readonly List<MeshTopology> m_Topology = new List<MeshTopology> { MeshTopology.Triangles };
+        private int[] m_Triangles = new int[0];
         private Bounds m_Bounds;
-        public int subMeshCount
-        {
-            get => m_Indices.Count;
-            set
-            {
-                while (m_Indices.Count < value) { m_Indices.Add(new int[0]); m_Topology.Add(MeshTopology.Triangles); }
-                while (m_Indices.Count > Math.Max(1, value)) { m_Indices.RemoveAt(m_Indices.Count - 1); m_Topology.RemoveAt(m_Topology.Count - 1); }
-            }
-        }
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector4[] tangents { get => (Vector4[])m_Tangents.Clone(); set => m_Tangents = (Vector4[])(value ?? new Vector4[0]).Clone(); }
         public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = (Vector2[])(value ?? new Vector2[0]).Clone(); }
         public int[] triangles
         {
-            get
-            {
-                var all = new List<int>();
-                for (int i = 0; i < m_Indices.Count; i++) if (m_Topology[i] == MeshTopology.Triangles) all.AddRange(m_Indices[i]);
-                return all.ToArray();
-            }
-            set { subMeshCount = 1; m_Indices[0] = (int[])(value ?? new int[0]).Clone(); m_Topology[0] = MeshTopology.Triangles; RecalculateBounds(); }
+            get => (int[])m_Triangles.Clone();
+            set { m_Triangles = (int[])(value ?? new int[0]).Clone(); RecalculateBounds(); }
         }
         public Bounds bounds { get => m_Bounds; set => m_Bounds = value; }
 
@@ -44,7 +29,7 @@ namespace UnityEngine
         {
             m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];
             m_UV = new Vector2[0];
-            m_Indices.Clear(); m_Indices.Add(new int[0]); m_Topology.Clear(); m_Topology.Add(MeshTopology.Triangles);
+            m_Triangles = new int[0];
             m_Bounds = default;
         }
 
@@ -58,16 +43,12 @@ namespace UnityEngine
         public void RecalculateNormals()
         {
             var n = new Vector3[m_Vertices.Length];
-            for (int s = 0; s < m_Indices.Count; s++)
+            var idx = m_Triangles;
+            for (int i = 0; i + 2 < idx.Length; i += 3)
             {
-                if (m_Topology[s] != MeshTopology.Triangles) continue;
-                var idx = m_Indices[s];
-                for (int i = 0; i + 2 < idx.Length; i += 3)
-                {
-                    Vector3 a = m_Vertices[idx[i]], b = m_Vertices[idx[i + 1]], c = m_Vertices[idx[i + 2]];
-                    Vector3 fn = Vector3.Cross(b - a, c - a);
-                    n[idx[i]] += fn; n[idx[i + 1]] += fn; n[idx[i + 2]] += fn;
-                }
+                Vector3 a = m_Vertices[idx[i]], b = m_Vertices[idx[i + 1]], c = m_Vertices[idx[i + 2]];
+                Vector3 fn = Vector3.Cross(b - a, c - a);
+                n[idx[i]] += fn; n[idx[i + 1]] += fn; n[idx[i + 2]] += fn;
             }
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             m_Normals = n;
@@ -128,8 +109,6 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
@@ -142,9 +121,9 @@ namespace UnityEngine
         private float m_Aspect = -1f;
         public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)pixelWidth / Math.Max(1, pixelHeight); set => m_Aspect = value; }
 
-        public int pixelWidth => (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width));
-        public int pixelHeight => (int)(rect.height * (targetTexture != null ? targetTexture.height : Screen.height));
-        public Rect pixelRect => new Rect(rect.x * (targetTexture != null ? targetTexture.width : Screen.width), rect.y * (targetTexture != null ? targetTexture.height : Screen.height), pixelWidth, pixelHeight);
+        private int pixelWidth => (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width));
+        private int pixelHeight => (int)(rect.height * (targetTexture != null ? targetTexture.height : Screen.height));
+        private Rect pixelRect => new Rect(rect.x * (targetTexture != null ? targetTexture.width : Screen.width), rect.y * (targetTexture != null ? targetTexture.height : Screen.height), pixelWidth, pixelHeight);
 
         public static Camera main
         {
@@ -170,11 +149,6 @@ namespace UnityEngine
             get
             {
                 if (m_Projection.HasValue) return m_Projection.Value;
-                if (orthographic)
-                {
-                    float h = orthographicSize, w = h * aspect;
-                    return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane);
-                }
                 return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
             }
             set => m_Projection = value;
@@ -186,9 +160,9 @@ namespace UnityEngine
             get => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
             set { }
         }
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
+        private Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
-        public Vector3 WorldToViewportPoint(Vector3 position)
+        private Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 cam = worldToCameraMatrix.MultiplyPoint3x4(position);
             Vector4 clip = projectionMatrix * new Vector4(cam.x, cam.y, cam.z, 1f);
@@ -201,28 +175,22 @@ namespace UnityEngine
             Rect pr = pixelRect;
             return new Vector3(pr.x + v.x * pr.width, pr.y + v.y * pr.height, v.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 position)
+        private Vector3 ViewportToWorldPoint(Vector3 position)
         {
             // position.z is the distance in front of the camera
             float ndcX = position.x * 2f - 1f, ndcY = position.y * 2f - 1f;
             Matrix4x4 invProj = projectionMatrix.inverse;
             Vector3 near = invProj.MultiplyPoint(new Vector3(ndcX, ndcY, -1f));
-            Vector3 cam;
-            if (orthographic) cam = new Vector3(near.x, near.y, -position.z);
-            else
-            {
-                Vector3 dir = near / -near.z; // at camera-space depth 1
-                cam = dir * position.z;
-            }
-            return cameraToWorldMatrix.MultiplyPoint3x4(cam);
+            Vector3 dir = near / -near.z; // at camera-space depth 1
+            return cameraToWorldMatrix.MultiplyPoint3x4(dir * position.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 position)
+        private Vector3 ScreenToViewportPoint(Vector3 position)
         {
             Rect pr = pixelRect;
             return new Vector3((position.x - pr.x) / pr.width, (position.y - pr.y) / pr.height, position.z);
         }
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-        public Ray ViewportPointToRay(Vector3 position)
+        private Ray ViewportPointToRay(Vector3 position)
         {
             Vector3 a = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
             Vector3 b = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
@@ -305,7 +273,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         // Ray against this collider in world space; false when missed.
         internal virtual bool RaycastWorld(Ray ray, float maxDistance, out RaycastHit hit) { hit = default; return false; }
@@ -376,8 +343,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
-        public static bool queriesHitTriggers { get; set; } = true;
+        internal const int DefaultRaycastLayers = ~4;
         private static readonly HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
 
         public static void SyncTransforms() { }
@@ -393,7 +359,6 @@ namespace UnityEngine
             foreach (var c in Object.FindObjectsOfType<Collider>())
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && (q == QueryTriggerInteraction.Ignore || (q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers))) continue;
                 if (c.RaycastWorld(ray, maxDistance, out var h)) hits.Add(h);
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));

@@ -10,7 +10,6 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine
 {
-    public enum MeshTopology { Triangles = 0 }
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
     public enum FilterMode { Bilinear = 1, Trilinear = 2 }

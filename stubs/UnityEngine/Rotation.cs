@@ -7,7 +7,7 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 1E-06f;
+        private const float kEpsilon = 1E-06f;
         public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -167,7 +167,7 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        internal static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             Vector3 a = fromDirection.normalized, b = toDirection.normalized;
             if (a.sqrMagnitude == 0f || b.sqrMagnitude == 0f) return identity;
@@ -195,7 +195,7 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
@@ -212,10 +212,11 @@ namespace UnityEngine
     [Serializable]
     public struct Matrix4x4 : IEquatable<Matrix4x4>
     {
-        public float m00, m10, m20, m30;
+        public float m00, m10, m20;
         public float m01, m11, m21, m31;
-        public float m02, m12, m22, m32;
-        public float m03, m13, m23, m33;
+        public float m02, m12, m22;
+        public float m03, m13, m23;
+        internal float m30, m32, m33;
 
         public float this[int row, int column]
         {
@@ -297,7 +298,7 @@ namespace UnityEngine
         {
             var m = new Matrix4x4(); m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f; return m;
         }
-        public static Matrix4x4 Rotate(Quaternion q)
+        private static Matrix4x4 Rotate(Quaternion q)
         {
             float x2 = q.x * 2f, y2 = q.y * 2f, z2 = q.z * 2f;
             float xx = q.x * x2, yy = q.y * y2, zz = q.z * z2;
@@ -321,7 +322,7 @@ namespace UnityEngine
         }
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+        internal static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
             float cot = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
             var m = new Matrix4x4();
@@ -332,19 +333,8 @@ namespace UnityEngine
             m.m32 = -1f;
             return m;
         }
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            var m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
 
-        public Matrix4x4 transpose
+        internal Matrix4x4 transpose
         {
             get
             {

@@ -49,8 +49,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         // ---- host side ----
         public static void RegisterScene(string name, Action build)
@@ -121,15 +119,11 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (var go in GameObject.s_All.ToArray())
                     if (Object.IsAlive(go) && go.transform.parent == null && !go.m_DontDestroyOnLoad) Object.DestroyImmediate(go);
-                var old = s_Loaded.ToArray();
                 s_Loaded.Clear();
-                foreach (var s in old) sceneUnloaded?.Invoke(s);
                 s_Loaded.Add(scene);
-                var previous = s_Active;
                 s_Active = scene;
                 build?.Invoke();
                 sceneLoaded?.Invoke(scene, mode);
-                activeSceneChanged?.Invoke(previous, scene);
             }
             else
             {

@@ -1,15 +1,15 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): no store is reached. Nothing here initializes a listener by itself, so the
-// store answers unpaid; a test that wants a store passes its own StoreController (products with receipts) to the listener.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): no store is reached. Nothing here initializes a listener, so the
+// store answers unpaid.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Complete }
 
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum PurchaseFailureReason { ProductUnavailable }
 
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum InitializationFailureReason { }
 
 	public class ProductDefinition
 	{
@@ -101,27 +101,5 @@ namespace UnityEngine.Purchasing
 		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
-	}
-
-	// A store that a test sets up: the products it holds, with receipts only where the test says they are paid.
-	public class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
-	{
-		public ProductCollection products { get; }
-
-		public StoreController(params Product[] products)
-		{
-			this.products = new ProductCollection(products);
-		}
-
-		public T GetExtension<T>() where T : IStoreExtension
-		{
-			return this is T extension ? extension : default(T);
-		}
-
-		// Restoring finds nothing new: the receipts are what the test gave.
-		public void RestoreTransactions(Action<bool> callback)
-		{
-			if (callback != null) callback(false);
-		}
 	}
 }

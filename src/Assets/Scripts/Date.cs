@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
 
-namespace DrariFen
-{
+namespace DrariFen {
 	// The time that the engine plays: UTC date, local date by GMT offset, and jd, the days from 2000 Jan 0.0 UT
 	// (1999-12-31 00:00) that the orbits' elements count. The engine moves it each frame through Frame().
-	public class Date : MonoBehaviour
-	{
+	public class Date : MonoBehaviour {
 		public enum PlayType { Pause, Play, Actual, Stop }
 		public enum GMTType { Manual, Auto }
 
@@ -34,41 +32,34 @@ namespace DrariFen
 		private bool changed;
 
 		// the same jd as the older edition's DateControl
-		public static double CalcJDDateFromDate(DateTime date)
-		{
+		public static double CalcJDDateFromDate(DateTime date) {
 			return DateControl.CalcJDDateFromDate(date);
 		}
 
-		public static DateTime CalcDateFromJDDate(double jd)
-		{
+		public static DateTime CalcDateFromJDDate(double jd) {
 			return DateControl.CalcDateFromJDDate(jd);
 		}
 
-		public static double JDNow()
-		{
+		public static double JDNow() {
 			return DateControl.JDNow();
 		}
 
-		public bool GetAndResetChanged()
-		{
+		public bool GetAndResetChanged() {
 			bool wasChanged = changed;
 			changed = false;
 			return wasChanged;
 		}
 
-		public void Pause()
-		{
+		public void Pause() {
 			SetPlayType(PlayType.Pause);
 		}
 
-		public void KeepActual()
-		{
+		public void KeepActual() {
 			SetPlayType(PlayType.Actual);
 		}
 
 		// seconds of the date a second of play; negative plays backwards
-		public void Play(float seconds)
-		{
+		public void Play(float seconds) {
 			SetPlayType(seconds != 0 ? PlayType.Play : PlayType.Pause);
 			if (playSpeed == seconds) return;
 			playSpeed = seconds;
@@ -76,8 +67,7 @@ namespace DrariFen
 			if (OnUpdatePlaySpeed != null) OnUpdatePlaySpeed();
 		}
 
-		public void SetPlayType(PlayType _playType)
-		{
+		public void SetPlayType(PlayType _playType) {
 			if (playType == _playType) return;
 			playType = _playType;
 			changed = true;
@@ -85,22 +75,19 @@ namespace DrariFen
 			if (playType == PlayType.Actual) SetDateNow();
 		}
 
-		public void SetKeepSameDayTime(bool _keepSameDayTime)
-		{
+		public void SetKeepSameDayTime(bool _keepSameDayTime) {
 			if (keepSameDayTime == _keepSameDayTime) return;
 			keepSameDayTime = _keepSameDayTime;
 			if (keepSameDayTime) dateOnKeepSameDayTime = date;
 			if (OnUpdateKeepSameDayTime != null) OnUpdateKeepSameDayTime();
 		}
 
-		public float GetGMTOffset()
-		{
+		public float GetGMTOffset() {
 			if (gmtType == GMTType.Manual) return gmtManualOffset;
 			return (float)TimeZoneInfo.Local.GetUtcOffset(date).TotalHours;
 		}
 
-		public void SetGMTManual(float gmtOffset)
-		{
+		public void SetGMTManual(float gmtOffset) {
 			gmtType = GMTType.Manual;
 			gmtManualOffset = gmtOffset;
 			UpdateDateLocal();
@@ -108,30 +95,25 @@ namespace DrariFen
 			SendDateUpdates();
 		}
 
-		public void SetGMTManual()
-		{
+		public void SetGMTManual() {
 			SetGMTManual(GetGMTOffset());
 		}
 
-		public void SetGMTAuto()
-		{
+		public void SetGMTAuto() {
 			gmtType = GMTType.Auto;
 			UpdateDateLocal();
 			if (OnUpdateGMTType != null) OnUpdateGMTType();
 			SendDateUpdates();
 		}
 
-		public void SetDateNow()
-		{
+		public void SetDateNow() {
 			SetDate(DateTime.UtcNow);
 		}
 
 		// UTC time; a date that validateDate refuses is not set, and play stops
-		public void SetDate(DateTime _date)
-		{
+		public void SetDate(DateTime _date) {
 			DateTime utc = _date.ToUniversalTime();
-			if (validateDate != null && !validateDate(utc))
-			{
+			if (validateDate != null && !validateDate(utc)) {
 				if (playType == PlayType.Play) SetPlayType(PlayType.Pause);
 				return;
 			}
@@ -142,25 +124,20 @@ namespace DrariFen
 		}
 
 		// the date as the user's local time, by the GMT offset in use
-		public void SetDateLocal(DateTime _dateLocal)
-		{
+		public void SetDateLocal(DateTime _dateLocal) {
 			if (gmtType == GMTType.Auto) SetDate(DateTime.SpecifyKind(_dateLocal, DateTimeKind.Local));
 			else SetDate(DateTime.SpecifyKind(_dateLocal, DateTimeKind.Utc).AddHours(-gmtManualOffset));
 		}
 
-		public void SetJDate(double _jd)
-		{
+		public void SetJDate(double _jd) {
 			SetDate(CalcDateFromJDDate(_jd));
 		}
 
-		public void Frame()
-		{
-			switch (playType)
-			{
+		public void Frame() {
+			switch (playType) {
 				case PlayType.Play:
 					DateTime dateNew = date.AddSeconds(playSpeed * Time.deltaTime);
-					if (keepSameDayTime)
-					{
+					if (keepSameDayTime) {
 						// the same time of day on the next (or previous) day
 						DateTime sameDayTime = dateNew.Date + dateOnKeepSameDayTime.TimeOfDay;
 						double diffHours = (sameDayTime - dateNew).TotalHours;
@@ -177,21 +154,18 @@ namespace DrariFen
 			}
 		}
 
-		public string SerializeString()
-		{
+		public string SerializeString() {
 			return date.Ticks + "|" + (int)playType + "|" + playSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|" +
 				(keepSameDayTime ? "1" : "0") + "|" + (int)gmtType + "|" + gmtManualOffset.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 
-		public void DeserializeString(string from)
-		{
+		public void DeserializeString(string from) {
 			string[] parts = string.IsNullOrEmpty(from) ? new string[0] : from.Split('|');
 			long ticks;
 			float speed, offset;
 			if (parts.Length != 6 || !long.TryParse(parts[0], out ticks) ||
 				!float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out speed) ||
-				!float.TryParse(parts[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out offset))
-			{
+				!float.TryParse(parts[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out offset)) {
 				Debug.LogError("Date DeserializeString Error : [" + from + "]");
 				return;
 			}
@@ -202,13 +176,11 @@ namespace DrariFen
 			SetDate(new DateTime(ticks, DateTimeKind.Utc));
 		}
 
-		private void UpdateDateLocal()
-		{
+		private void UpdateDateLocal() {
 			dateLocal = gmtType == GMTType.Auto ? date.ToLocalTime() : date.AddHours(gmtManualOffset);
 		}
 
-		private void SendDateUpdates()
-		{
+		private void SendDateUpdates() {
 			changed = true;
 			if (OnUpdateDateFirst != null) OnUpdateDateFirst();
 			if (OnUpdateDate != null) OnUpdateDate();

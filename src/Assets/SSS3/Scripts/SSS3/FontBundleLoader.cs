@@ -3,37 +3,27 @@ using System.Collections.Generic;
 using UnityEngine;
 using com.kleberswf.lib.core;
 
-// The fonts that some languages need beyond the shipped ones, a bundle a language code (Fonts/<code>_mac.bundle),
+// The fonts that some languages need beyond the shipped ones, a bundle a language code (<code>_mac.bundle),
 // loaded through BundleLoader: the current language's bundle is kept loaded, and a language changes only once its fonts are in.
 // The list is the prefab's (the player's Host fills it from StreamingAssets).
 [Prefab("FontBundleLoader", true)]
-public class FontBundleLoader : Singleton<FontBundleLoader>
-{
-    // an invented folder: the first commit names no place for the font bundles
-    public const string PathFonts = "Fonts";
-    // the standalone bundles' ending, as SolarBundleExternal's (Models/iss_mac.bundle)
-    const string PostFix = "_mac.bundle";
-
+public class FontBundleLoader : Singleton<FontBundleLoader> {
     [Serializable]
-    public class FontBundleSource : BundleLoader.BundleSource
-    {
+    public class FontBundleSource : BundleLoader.BundleSource {
         public string languageCode;
 
-        public FontBundleSource(string _filePath, long _fileSizeBytes = 0, Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source)
-        {
-            languageCode = fileName.EndsWith(PostFix) ? fileName.Remove(fileName.Length - PostFix.Length) : fileName;
+        public FontBundleSource(string _filePath, long _fileSizeBytes = 0, Source _source = Source.Default) : base(_filePath, _fileSizeBytes, _source) {
+            languageCode = global::BundleSource.NameWithoutPostFix(fileName);
         }
 
-        public bool IsFor(string code)
-        {
+        public bool IsFor(string code) {
             if (string.IsNullOrEmpty(code)) return false;
             return code == languageCode || code.StartsWith(languageCode + "-");
         }
     }
 
     [Serializable]
-    public class FontBundleAuto
-    {
+    public class FontBundleAuto {
         public Action onFinish;
 
         [NonSerialized]
@@ -45,8 +35,7 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
         public bool loadFinished { get { return pending == null && (current == null || current.finished); } }
 
         // loads the fonts of the current language
-        public void LoadCurrent()
-        {
+        public void LoadCurrent() {
             FontBundleSource source = Singleton<FontBundleLoader>.Instance.GetSource(I2.Loc.LocalizationManager.CurrentLanguageCode);
             if (source == current) return;
             if (current != null) current.loader.Unload(this);
@@ -57,12 +46,10 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
         }
 
         // loads the fonts of the language, then changes to it; onFinish when done
-        public void PreloadAndChange(string language)
-        {
+        public void PreloadAndChange(string language) {
             ClearPending();
             FontBundleSource source = Singleton<FontBundleLoader>.Instance.GetSource(GetLanguageCode(language));
-            if (source == null || source == current)
-            {
+            if (source == null || source == current) {
                 Change(source, language);
                 return;
             }
@@ -73,22 +60,19 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
         }
 
         // gives up the pending change: the language stays
-        public void CancelPreload()
-        {
+        public void CancelPreload() {
             if (pending == null) return;
             ClearPending();
             if (onFinish != null) onFinish();
         }
 
-        void OnPendingLoad()
-        {
+        void OnPendingLoad() {
             if (pending == null) return;
             FontBundleSource source = pending;
             string language = pendingLanguage;
             pending = null;
             pendingLanguage = null;
-            if (source.loaded)
-            {
+            if (source.loaded) {
                 Change(source, language);
                 return;
             }
@@ -97,10 +81,8 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
             if (onFinish != null) onFinish();
         }
 
-        void Change(FontBundleSource source, string language)
-        {
-            if (current != source)
-            {
+        void Change(FontBundleSource source, string language) {
+            if (current != source) {
                 if (current != null) current.loader.Unload(this);
                 current = source;
             }
@@ -108,17 +90,14 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
             if (onFinish != null) onFinish();
         }
 
-        void ClearPending()
-        {
+        void ClearPending() {
             if (pending != null && pending != current) pending.loader.Unload(this);
             pending = null;
             pendingLanguage = null;
         }
 
-        static string GetLanguageCode(string language)
-        {
-            foreach (I2.Loc.LanguageSourceData source in I2.Loc.LocalizationManager.Sources)
-            {
+        static string GetLanguageCode(string language) {
+            foreach (I2.Loc.LanguageSourceData source in I2.Loc.LocalizationManager.Sources) {
                 int index = source.languages.IndexOf(language);
                 if (index >= 0) return source.codes[index];
             }
@@ -129,10 +108,8 @@ public class FontBundleLoader : Singleton<FontBundleLoader>
     public List<FontBundleSource> sources = new List<FontBundleSource>();
     public FontBundleAuto auto = new FontBundleAuto();
 
-    public FontBundleSource GetSource(string languageCode)
-    {
-        foreach (FontBundleSource source in sources)
-        {
+    public FontBundleSource GetSource(string languageCode) {
+        foreach (FontBundleSource source in sources) {
             if (source.IsFor(languageCode)) return source;
         }
         return null;

@@ -266,7 +266,41 @@ namespace DrariFen.ViewAddons {
 			if (downChange) {
 				this.downAndRotating = (downTryLookAtElement && !downWasOverUI);
 			}
-			zero = DragRotationStep(this.downAndRotating, moveFOV, this.rotationSpeed, ref this.rotationRemain, ref this.rotationPS);
+			if (this.downAndRotating) {
+				if (moveFOV.magnitude > 0f) {
+					this.rotationRemain += moveFOV * this.rotationSpeed;
+				}
+				this.rotationRemain.x = Deg.normalize180(this.rotationRemain.x);
+				if (this.rotationRemain.magnitude > 0.01f) {
+					float rotationStep = 1440f * UnityEngine.Time.deltaTime * UnityEngine.Mathf.Clamp01(this.rotationRemain.magnitude / 45f);
+					if (rotationStep > this.rotationRemain.magnitude) {
+						rotationStep = this.rotationRemain.magnitude;
+					}
+					zero = this.rotationRemain.normalized * rotationStep;
+					this.rotationRemain -= zero;
+					this.rotationPS = zero / UnityEngine.Time.deltaTime;
+				}
+				else {
+					zero = this.rotationRemain;
+					this.rotationRemain = UnityEngine.Vector2.zero;
+					this.rotationPS = UnityEngine.Vector2.zero;
+				}
+			}
+			else if (this.rotationPS.magnitude > 0f) {
+				if (this.rotationPS.magnitude > 0.01f) {
+					float deceleration = 2880f * UnityEngine.Time.deltaTime * UnityEngine.Mathf.Clamp01(this.rotationPS.magnitude / 180f);
+					float speed = this.rotationPS.magnitude - deceleration;
+					if (speed < 0f) {
+						speed = 0f;
+					}
+					this.rotationPS = this.rotationPS.normalized * speed;
+					zero = this.rotationPS * UnityEngine.Time.deltaTime;
+				}
+				else {
+					this.rotationPS = UnityEngine.Vector2.zero;
+				}
+				this.rotationRemain = UnityEngine.Vector2.zero;
+			}
 			UnityEngine.Vector3 vector = QuaternionToXYZRotation(this.view.target.rotation);
 			if (UnityEngine.Mathf.Abs(vector.z) < 0.01f) {
 				vector.z = 0f;

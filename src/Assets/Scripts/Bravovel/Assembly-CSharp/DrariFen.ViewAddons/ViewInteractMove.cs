@@ -21,14 +21,6 @@ namespace DrariFen.ViewAddons {
 
 		public View.Target nextView = new View.Target();
 
-		public float durationMin = 1f;
-
-		public float durationPerLogDistance = 0.5f;
-
-		public float durationMax = 6f;
-
-		public bool orbitWhenFinished = true;
-
 		private View.Target moveFrom = new View.Target();
 
 		private EaseOne.EaseLerp ease = new EaseOne.EaseLerp();
@@ -73,7 +65,8 @@ namespace DrariFen.ViewAddons {
 		private void MoveFromCurrent () {
 			this.moveLogDistanceFull = (this.moveFrom.position.size == 0f || this.nextView.position.size == 0f) ? 0f
 				: UnityEngine.Mathf.Abs(Metrics.GetDeltaLogSize(this.moveFrom.position, this.nextView.position));
-			float duration = UnityEngine.Mathf.Clamp(this.durationMin + this.moveLogDistanceFull * this.durationPerLogDistance, this.durationMin, this.durationMax);
+			// 1 s, half a second more a log step of distance, at most 6 s (own choice)
+			float duration = UnityEngine.Mathf.Min(1f + this.moveLogDistanceFull * 0.5f, 6f);
 			this.ease.percentPS = 1f / duration;
 			this.ease.easeIn = EaseOne.Base.Sine;
 			this.ease.easeInDuration = duration / 2f;
@@ -113,9 +106,7 @@ namespace DrariFen.ViewAddons {
 				this.easeReached = true;
 				this.moving = false;
 				target.CopyFrom(this.nextView);
-				if (this.orbitWhenFinished && this.view.addons != null && this.view.addons.interactOrbit != null) {
-					this.view.addons.SetInteract(this.view.addons.interactOrbit);
-				}
+				this.view.addons.SetInteract(this.view.addons.interactOrbit);
 			}
 		}
 	}

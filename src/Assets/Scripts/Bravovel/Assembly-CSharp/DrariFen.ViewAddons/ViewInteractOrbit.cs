@@ -23,12 +23,6 @@ namespace DrariFen.ViewAddons {
 
 		public MDist distMax = new MDist();
 
-		public float distMinFromSurfacePercent = 0.01f;
-
-		public bool enablePointerEvents = true;
-
-		public bool enablePointerEventsZoom = true;
-
 		private MDist _distFromSurface = new MDist();
 
 		public MDist distFromSurface {
@@ -37,10 +31,6 @@ namespace DrariFen.ViewAddons {
 				return this._distFromSurface;
 			}
 		}
-
-		private UnityEngine.Vector2 rotationPS = UnityEngine.Vector2.zero;
-
-		private UnityEngine.Vector2 rotationRemain = UnityEngine.Vector2.zero;
 
 		private bool downAndRotating;
 
@@ -74,8 +64,6 @@ namespace DrariFen.ViewAddons {
 		public void Stop () {
 			this.distLogRemain = 0f;
 			this.distLogAddMaxPSOverride = -1f;
-			this.rotationRemain = UnityEngine.Vector2.zero;
-			this.rotationPS = UnityEngine.Vector2.zero;
 			this.downAndRotating = false;
 			this.rotating = false;
 			this.lookAt.Stop();
@@ -92,22 +80,12 @@ namespace DrariFen.ViewAddons {
 
 		protected override void UpdateViewPosition () {
 			base.UpdateViewPosition();
-			bool down = false;
-			bool downWasOverUI = false;
-			bool downChange = false;
-			bool overUI = false;
-			float zoomDelta = 0f;
-			UnityEngine.Vector2 moveFOV = UnityEngine.Vector2.zero;
-			if (this.enablePointerEvents) {
-				down = this.pointerEvents.down;
-				downWasOverUI = this.pointerEvents.downWasOverUI;
-				downChange = this.pointerEvents.downChange;
-				overUI = this.pointerEvents.overUI;
-				if (this.enablePointerEventsZoom) {
-					zoomDelta = this.pointerEvents.zoomDelta;
-				}
-				moveFOV = this.pointerEvents.moveFOV;
-			}
+			bool down = this.pointerEvents.down;
+			bool downWasOverUI = this.pointerEvents.downWasOverUI;
+			bool downChange = this.pointerEvents.downChange;
+			bool overUI = this.pointerEvents.overUI;
+			float zoomDelta = this.pointerEvents.zoomDelta;
+			UnityEngine.Vector2 moveFOV = this.pointerEvents.moveFOV;
 			if (down && !downWasOverUI && downChange) {
 				this.lookAt.Stop();
 				this.rotating = false;
@@ -145,10 +123,8 @@ namespace DrariFen.ViewAddons {
 			}
 			if (this.downAndRotating && moveFOV.magnitude > 0f) {
 				this.rotating = false;
-			}
-			UnityEngine.Vector2 delta = DragRotationStep(this.downAndRotating, moveFOV, this.rotationSpeed, ref this.rotationRemain, ref this.rotationPS);
-			RotateTowardsCenter rotateTowardsCenter = this.linkSplit ? RotateTowardsCenter.DeltaOnly : RotateTowardsCenter.Full;
-			if (delta != UnityEngine.Vector2.zero) {
+				RotateTowardsCenter rotateTowardsCenter = this.linkSplit ? RotateTowardsCenter.DeltaOnly : RotateTowardsCenter.Full;
+				UnityEngine.Vector2 delta = moveFOV * this.rotationSpeed;
 				AppendSpherePositionToView(this.view.target, new UnityEngine.Vector3(-delta.x, -delta.y, 0f), rotateTowardsCenter);
 			}
 
@@ -175,7 +151,7 @@ namespace DrariFen.ViewAddons {
 			}
 			this.view.target.focus.GetRadius(ref this.tempDist);
 			if (this.tempDist.size > 0f) {
-				this.tempDist.size *= 1f + this.distMinFromSurfacePercent;
+				this.tempDist.size *= 1.01f; // 1% above the surface (own choice)
 				if (position < this.tempDist) {
 					position.size = this.tempDist.GetSize(position.space);
 					if (this.distLogRemain < 0f) {
@@ -245,8 +221,6 @@ namespace DrariFen.ViewAddons {
 		}
 
 		private void RotateToSphere (UnityEngine.Vector2 sphere, bool tween) {
-			this.rotationRemain = UnityEngine.Vector2.zero;
-			this.rotationPS = UnityEngine.Vector2.zero;
 			UnityEngine.Vector2 sphereNow = this.view.target.position.sphere;
 			UnityEngine.Vector2 delta = Deg.normalize180(sphere - sphereNow);
 			if (!tween || delta.magnitude < 0.01f) {
@@ -272,8 +246,6 @@ namespace DrariFen.ViewAddons {
 		/// </summary>
 		public void LookAt (Element.TargetIncludingConstellation target, bool keepLook, bool tween, bool splitLink) {
 			this.rotating = false;
-			this.rotationRemain = UnityEngine.Vector2.zero;
-			this.rotationPS = UnityEngine.Vector2.zero;
 			if (splitLink) {
 				this.linkSplit = true;
 				this.lookAt.Start(this, target, keepLook, tween);

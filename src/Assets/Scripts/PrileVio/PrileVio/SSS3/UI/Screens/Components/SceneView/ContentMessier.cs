@@ -35,8 +35,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
 
 		void LateUpdate()
 		{
-			if (fieldName != null)
-				fieldName.text = messier != null ? messier.GetLocalizedNameCombined() : "";
+			fieldName.text = messier != null ? messier.GetLocalizedNameCombined() : "";
 		}
 	}
 }
