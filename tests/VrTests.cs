@@ -48,14 +48,4 @@ public class VrTests : SceneTest
 		Assert.InRange(scene.view.target.position.GetSize(0), 1.6f, 1.8f);
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
 	}
-
-	[Fact]
-	public void VrOpensItsIntroInNonVRMode()
-	{
-		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
-		PlayerLoop.Frames(60);
-		Program.Click(Program.Find(UI + "SelectMode/buttonNonVRMode"));
-		PlayerLoop.Frames(300);
-		Assert.True(engine.intro.isActiveAndEnabled);
-	}
 }

@@ -24,8 +24,7 @@ namespace UnityEngine
         }
         public Bounds bounds { get => m_Bounds; set => m_Bounds = value; }
 
-        public void Clear() => Clear(true);
-        public void Clear(bool keepVertexLayout)
+        public void Clear()
         {
             m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];
             m_UV = new Vector2[0];
@@ -264,8 +263,6 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
     }
@@ -293,15 +290,7 @@ namespace UnityEngine
             Vector3 wp = l2w.MultiplyPoint3x4(lp);
             float dist = Vector3.Distance(ray.origin, wp);
             if (dist > maxDistance) return false;
-            Vector3 rel = lp - center, ext = size * 0.5f;
-            Vector3 ln = Vector3.zero;
-            float best = float.MaxValue;
-            for (int i = 0; i < 3; i++)
-            {
-                float diff = Mathf.Abs(Mathf.Abs(rel[i]) - ext[i]);
-                if (diff < best) { best = diff; ln = Vector3.zero; ln[i] = Mathf.Sign(rel[i]); }
-            }
-            hit = new RaycastHit { point = wp, distance = dist, collider = this, normal = l2w.inverse.transpose.MultiplyVector(ln).normalized };
+            hit = new RaycastHit { distance = dist, collider = this };
             return true;
         }
     }
@@ -327,8 +316,7 @@ namespace UnityEngine
             if (t < 0f) t = -b + sq;
             if (t < 0f || t > maxDistance) return false;
             if (cc < 0f) t = 0f; // origin inside: Unity reports no hit for inside; keep distance 0
-            Vector3 p = ray.GetPoint(t);
-            hit = new RaycastHit { point = p, distance = t, collider = this, normal = (p - c).normalized };
+            hit = new RaycastHit { distance = t, collider = this };
             return cc >= 0f;
         }
     }
@@ -380,10 +368,8 @@ namespace UnityEngine
     // ---- particles ----
     public struct ParticleSystemMinMaxGradient
     {
-        public Color color { get; set; }
         public Gradient gradient { get; set; }
-        public ParticleSystemMinMaxGradient(Color color) { this.color = color; gradient = null; }
-        public ParticleSystemMinMaxGradient(Gradient gradient) { color = Color.white; this.gradient = gradient; }
+        public ParticleSystemMinMaxGradient(Gradient gradient) { this.gradient = gradient; }
         public static implicit operator ParticleSystemMinMaxGradient(Gradient gradient) => new ParticleSystemMinMaxGradient(gradient);
     }
 
@@ -399,7 +385,7 @@ namespace UnityEngine
         internal sealed class State
         {
             public int maxParticles = 1000;
-            public ParticleSystemMinMaxGradient colorOverLifetime = new ParticleSystemMinMaxGradient(Color.white);
+            public ParticleSystemMinMaxGradient colorOverLifetime;
         }
         internal readonly State m_State = new State();
         private Particle[] m_Particles = new Particle[0];

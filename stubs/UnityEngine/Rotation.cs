@@ -37,7 +37,7 @@ namespace UnityEngine
         public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - kEpsilon;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        private static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static float Angle(Quaternion a, Quaternion b)
         {
@@ -112,7 +112,7 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static Quaternion Normalize(Quaternion q)
+        internal static Quaternion Normalize(Quaternion q)
         {
             float mag = MathF.Sqrt(Dot(q, q));
             if (mag < Mathf.Epsilon) return identity;
@@ -212,11 +212,10 @@ namespace UnityEngine
     [Serializable]
     public struct Matrix4x4 : IEquatable<Matrix4x4>
     {
-        public float m00, m10, m20;
+        public float m00, m10, m20, m30;
         public float m01, m11, m21, m31;
-        public float m02, m12, m22;
-        public float m03, m13, m23;
-        internal float m30, m32, m33;
+        public float m02, m12, m22, m32;
+        public float m03, m13, m23, m33;
 
         public float this[int row, int column]
         {
@@ -294,7 +293,7 @@ namespace UnityEngine
                 m00 * v.x + m01 * v.y + m02 * v.z,
                 m10 * v.x + m11 * v.y + m12 * v.z,
                 m20 * v.x + m21 * v.y + m22 * v.z);
-        public static Matrix4x4 Scale(Vector3 v)
+        internal static Matrix4x4 Scale(Vector3 v)
         {
             var m = new Matrix4x4(); m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f; return m;
         }
@@ -332,16 +331,6 @@ namespace UnityEngine
             m.m23 = 2f * zFar * zNear / (zNear - zFar);
             m.m32 = -1f;
             return m;
-        }
-
-        internal Matrix4x4 transpose
-        {
-            get
-            {
-                var r = new Matrix4x4();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
-                return r;
-            }
         }
 
         public Matrix4x4 inverse => Invert(this, out _);
