@@ -44,6 +44,7 @@ namespace Player
 
 			GameObject canvas = Inactive("Canvas");
 			canvas.AddComponent<Canvas>();
+			canvas.AddComponent<GraphicRaycaster>();
 			canvas.AddComponent<CanvasScaler>();
 			LoaderBar bar = Child<LoaderBar>(canvas, "LoaderBar");
 			bar.gameObject.AddComponent<HorizontalLayoutGroup>();
@@ -112,6 +113,7 @@ namespace Player
 			uiGo.layer = 5;
 			uiGo.AddComponent<RectTransform>();
 			uiGo.AddComponent<Canvas>();
+			uiGo.AddComponent<GraphicRaycaster>();
 			uiGo.AddComponent<CanvasScaler>();
 			ControlUI ui = sss3.ui = uiGo.AddComponent<ControlUI>();
 

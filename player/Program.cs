@@ -38,7 +38,8 @@ namespace Player
 			return 0;
 		}
 
-		// runs the commands of a user: frames N, click PATH, type PATH TEXT, key NAME, print PATH
+		// runs the commands of a user: frames N, click PATH, type PATH TEXT, key NAME, print PATH, and the mouse: pointer X Y,
+		// click X Y, drag X1 Y1 X2 Y2, scroll D, hold PATH N
 		public static void Run(TextReader input, TextWriter output)
 		{
 			string line;
@@ -48,26 +49,65 @@ namespace Player
 				if (line.Length == 0 || line.StartsWith("#")) continue;
 				string[] words = line.Split(new[] { ' ' }, 2);
 				string rest = words.Length > 1 ? words[1].Trim() : "";
+				string[] args = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 				try
 				{
 					switch (words[0])
 					{
-						case "frames": PlayerLoop.Frames(int.Parse(rest, CultureInfo.InvariantCulture)); break;
-						case "click": Click(Find(rest)); break;
+						case "frames": PlayerLoop.Frames((int)Number(rest)); break;
+						case "click":
+							if (args.Length == 2 && float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)) Click(new Vector2(x, Number(args[1])));
+							else Click(Find(rest));
+							break;
 						case "type":
 							int space = rest.IndexOf(' ');
 							Type(Find(space < 0 ? rest : rest.Substring(0, space)), space < 0 ? "" : rest.Substring(space + 1));
 							break;
-						case "key": Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); PlayerLoop.Frame(); break;
+						case "key":
+							if (!Enum.TryParse(rest, true, out KeyCode key)) throw new PlayerError("no key " + rest);
+							Input.SetKeyDown(key);
+							PlayerLoop.Frame();
+							break;
 						case "print": output.WriteLine(Print(Find(rest))); break;
+						case "pointer": Input.mousePosition = Point(args, 0); PlayerLoop.Frame(); break;
+						case "drag": Drag(Point(args, 0), Point(args, 2)); break;
+						case "scroll": Input.mouseScrollDelta = new Vector2(0f, Number(rest)); PlayerLoop.Frame(); break;
+						case "hold":
+							int last = rest.LastIndexOf(' ');
+							if (last < 0) throw new PlayerError("hold PATH N");
+							Hold(Find(rest.Substring(0, last)), (int)Number(rest.Substring(last + 1)));
+							break;
 						default: output.WriteLine("unknown command: " + words[0]); break;
 					}
 				}
-				catch (Exception e) when (e is ArgumentException || e is FormatException || e is KeyNotFoundException)
+				catch (PlayerError e)
 				{
 					output.WriteLine("error: " + e.Message);
 				}
+				catch (Exception e)
+				{
+					// the project's own exception: logged with its place, as any other
+					Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+				}
 			}
+		}
+
+		// an error of the player's own (no object at a path, a bad number), not of the project
+		public class PlayerError : Exception
+		{
+			public PlayerError(string message) : base(message) { }
+		}
+
+		static float Number(string text)
+		{
+			if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float value)) throw new PlayerError("not a number: '" + text + "'");
+			return value;
+		}
+
+		static Vector2 Point(string[] args, int index)
+		{
+			if (args.Length < index + 2) throw new PlayerError("a point needs X Y");
+			return new Vector2(Number(args[index]), Number(args[index + 1]));
 		}
 
 		// the object at a hierarchy path such as "Canvas/Menu/Button", active or not
@@ -81,19 +121,67 @@ namespace Player
 				Transform child = root.transform.Find(parts[1]);
 				if (child != null) return child.gameObject;
 			}
-			throw new KeyNotFoundException("no object at " + path);
+			throw new PlayerError("no object at " + path);
 		}
 
-		// pointer down, up and click on the object, through the event system
-		public static void Click(GameObject target)
+		// the object's point on the screen: for a UI object (under a canvas) the centre of its rect (or its parent's), else
+		// where the main camera sees it
+		public static Vector2 ScreenPoint(GameObject target)
 		{
-			PointerEventData data = new PointerEventData(EventSystem.current);
-			data.position = data.pressPosition = Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position) : Vector2.zero;
-			data.pointerPress = target;
-			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+			if (IsUI(target))
+			{
+				Transform t = target.transform;
+				while (!(t is RectTransform) && t.parent != null) t = t.parent;
+				Rect r = t is RectTransform rect ? RectTransformUtility.ScreenRect(rect) : new Rect();
+				return new Vector2(r.x + r.width / 2f, r.y + r.height / 2f);
+			}
+			return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position) : Vector2.zero;
+		}
+
+		static bool IsUI(GameObject target) => target.GetComponentInParent<Canvas>(true) != null;
+
+		// a click on the object: the pointer over it, the mouse button pressed for a frame, then released
+		public static void Click(GameObject target) => Hold(target, 1);
+
+		// the pointer over the object (a UI object is under it whatever covers it: the host aims at it), the mouse button
+		// held down for the frames, then released
+		public static void Hold(GameObject target, int frames)
+		{
+			EventSystem.hostTarget = IsUI(target) ? target : null;
+			Input.mousePosition = ScreenPoint(target);
+			try
+			{
+				Input.SetMouseButton(0, true);
+				PlayerLoop.Frames(Math.Max(1, frames));
+				Input.SetMouseButton(0, false);
+				PlayerLoop.Frame();
+			}
+			finally { EventSystem.hostTarget = null; }
+		}
+
+		// a click at a screen point
+		public static void Click(Vector2 point)
+		{
+			Input.mousePosition = point;
+			Input.SetMouseButton(0, true);
 			PlayerLoop.Frame();
-			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+			Input.SetMouseButton(0, false);
+			PlayerLoop.Frame();
+		}
+
+		// press at one point, move to the other over a few frames, release
+		public static void Drag(Vector2 from, Vector2 to)
+		{
+			const int Steps = 10; // the player's choice: a drag of ten frames
+			Input.mousePosition = from;
+			Input.SetMouseButton(0, true);
+			PlayerLoop.Frame();
+			for (int i = 1; i <= Steps; i++)
+			{
+				Input.mousePosition = Vector2.Lerp(from, to, i / (float)Steps);
+				PlayerLoop.Frame();
+			}
+			Input.SetMouseButton(0, false);
 			PlayerLoop.Frame();
 		}
 
@@ -111,10 +199,10 @@ namespace Player
 				PlayerLoop.Frame();
 				return;
 			}
-			throw new ArgumentException("no input field at " + target.name);
+			throw new PlayerError("no input field at " + target.name);
 		}
 
-		// the object's active state, position and the texts under it
+		// the object's active state, position, point on the screen and the texts under it
 		public static string Print(GameObject target)
 		{
 			List<string> texts = new List<string>();
@@ -128,8 +216,9 @@ namespace Player
 				}
 			}
 			Vector3 p = target.transform.position;
-			return string.Format(CultureInfo.InvariantCulture, "{0} active={1} position=({2:0.###}, {3:0.###}, {4:0.###}) texts=[{5}]",
-				target.name, target.activeInHierarchy, p.x, p.y, p.z, string.Join(" | ", texts));
+			Vector2 s = ScreenPoint(target);
+			return string.Format(CultureInfo.InvariantCulture, "{0} active={1} position=({2:0.###}, {3:0.###}, {4:0.###}) screen=({5:0}, {6:0}) texts=[{7}]",
+				target.name, target.activeInHierarchy, p.x, p.y, p.z, s.x, s.y, string.Join(" | ", texts));
 		}
 	}
 }

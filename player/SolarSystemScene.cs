@@ -486,12 +486,18 @@ namespace Player
 			return go.AddComponent<T>();
 		}
 
-		// a child object of the UI (a RectTransform) with the component
-		internal static T UI<T>(Transform parent, string name) where T : Component
+		// a child object of the UI (a RectTransform) with the component; stretched, it fills its parent (anchors at its corners)
+		internal static T UI<T>(Transform parent, string name, bool stretched = false) where T : Component
 		{
 			GameObject go = new GameObject(name);
-			go.AddComponent<RectTransform>();
+			RectTransform rect = go.AddComponent<RectTransform>();
 			go.transform.SetParent(parent, false);
+			if (stretched)
+			{
+				rect.anchorMin = Vector2.zero;
+				rect.anchorMax = Vector2.one;
+				rect.sizeDelta = Vector2.zero;
+			}
 			return go.AddComponent<T>();
 		}
 	}

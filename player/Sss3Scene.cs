@@ -84,6 +84,7 @@ namespace Player
 			GameObject canvas = Inactive("Canvas");
 			canvas.AddComponent<RectTransform>();
 			Canvas canvasComponent = canvas.AddComponent<Canvas>();
+			canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
 			canvasComponent.renderMode = RenderMode.ScreenSpaceCamera;
 			canvasComponent.worldCamera = Child<Camera>(canvas, "UICamera");
 			CanvasUtils utils = canvas.AddComponent<CanvasUtils>();
@@ -91,14 +92,14 @@ namespace Player
 			SSS3UIControl ui = canvas.AddComponent<SSS3UIControl>();
 			ui.engine = engine;
 			ui.canvasUtils = utils;
-			ui.canvasOffset = UI<RectTransform>(canvas.transform, "canvasOffset");
+			ui.canvasOffset = UI<RectTransform>(canvas.transform, "canvasOffset", true);
 
 			GameObject templates = Inactive("UITemplates");
 			Wiring wiring = new Wiring { scene = scene, ui = ui, templates = templates.transform };
 			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (!typeof(SSS3UIScreen).IsAssignableFrom(field.FieldType)) continue;
-				RectTransform rect = UI<RectTransform>(ui.canvasOffset, field.Name);
+				RectTransform rect = UI<RectTransform>(ui.canvasOffset, field.Name, true);
 				field.SetValue(ui, rect.gameObject.AddComponent(field.FieldType));
 			}
 			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))

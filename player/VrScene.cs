@@ -114,6 +114,7 @@ namespace Player
 			GameObject root = Inactive(UIPath);
 			root.AddComponent<RectTransform>();
 			Canvas canvas = root.AddComponent<Canvas>();
+			root.AddComponent<GraphicRaycaster>();
 			canvas.renderMode = RenderMode.WorldSpace;
 			canvas.worldCamera = camera;
 			CanvasUtils canvasUtils = root.AddComponent<CanvasUtils>();

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI: ScrollRect, LayoutElement, CanvasScaler and GraphicRaycaster keep their settings; CanvasScaler works out the canvas scale; ScrollRect scrolls by drag and wheel and drives its scrollbars; RectTransformUtility maps screen points.
+// Stand-in for Unity's UnityEngine.UI: ScrollRect, LayoutElement and CanvasScaler keep their settings; CanvasScaler works out the canvas scale; ScrollRect scrolls by drag and wheel and drives its scrollbars; GraphicRaycaster finds the graphics under a screen point; RectTransformUtility maps screen points.
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -86,9 +87,25 @@ namespace UnityEngine.UI
 		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
 	}
 
-	public class GraphicRaycaster : UIBehaviour
+	// finds the active graphics that are raycast targets of its canvas whose rect on the screen holds the point, front first
+	public class GraphicRaycaster : BaseRaycaster
 	{
 		public bool ignoreReversedGraphics = true;
+
+		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+		{
+			Canvas canvas = GetComponent<Canvas>();
+			if (canvas == null) return;
+			int depth = 0;
+			foreach (Graphic graphic in GetComponentsInChildren<Graphic>())
+			{
+				depth++; // drawn in hierarchy order: a later graphic is in front
+				if (!graphic.raycastTarget || !graphic.IsActive() || graphic.GetComponentInParent<GraphicRaycaster>() != this) continue;
+				if (!CanvasGroup.Allows(graphic.transform, g => g.blocksRaycasts)) continue;
+				if (!RectTransformUtility.ScreenRect(graphic.rectTransform).Contains(eventData.position)) continue;
+				resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject, depth = depth, sortingOrder = canvas.sortingOrder });
+			}
+		}
 	}
 
 	public class CanvasScaler : UIBehaviour
@@ -125,12 +142,48 @@ namespace UnityEngine
 {
 	public static class RectTransformUtility
 	{
-		// the point in the rect's local space under a screen point (on the rect's plane when a camera looks at it)
+		// The canvas of a screen space fills the screen, as Unity places it (its rect from the screen, its pixels scaled by its
+		// scale factor); a world space canvas is seen through its camera.
+		static Canvas RootCanvas(Transform t)
+		{
+			Canvas canvas = t.gameObject.GetComponentInParent<Canvas>(true);
+			return canvas != null ? canvas.rootCanvas : null;
+		}
+		static Camera WorldCamera(Canvas canvas) => canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+
+		// the screen point of a point in the rect's local space
+		static Vector2 ScreenPoint(RectTransform rect, Canvas canvas, Vector3 localPoint)
+		{
+			Vector3 world = rect.TransformPoint(localPoint);
+			if (canvas == null) return world;
+			if (canvas.renderMode == RenderMode.WorldSpace) return WorldCamera(canvas).WorldToScreenPoint(world);
+			RectTransform canvasRect = (RectTransform)canvas.transform;
+			Vector3 p = canvasRect.InverseTransformPoint(world);
+			return new Vector2(p.x - canvasRect.rect.x, p.y - canvasRect.rect.y) * canvas.scaleFactor;
+		}
+
+		// the rect on the screen (stand-in only: what the raycaster hits and the host points at)
+		public static Rect ScreenRect(RectTransform rect)
+		{
+			Canvas canvas = RootCanvas(rect);
+			Rect r = rect.rect;
+			Vector2 a = ScreenPoint(rect, canvas, new Vector2(r.x, r.y)), b = ScreenPoint(rect, canvas, new Vector2(r.xMax, r.yMax));
+			return new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
+		}
+
+		// the point in the rect's local space under a screen point (on the rect's plane when a camera looks at it); in a
+		// screen space canvas the camera sees the canvas fill the screen, so the canvas gives the point
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
 		{
 			localPoint = Vector2.zero;
 			Vector3 world = screenPoint;
-			if (cam != null)
+			Canvas canvas = RootCanvas(rect);
+			if (canvas != null && canvas.renderMode != RenderMode.WorldSpace)
+			{
+				RectTransform canvasRect = (RectTransform)canvas.transform;
+				world = canvasRect.TransformPoint(screenPoint / canvas.scaleFactor + new Vector2(canvasRect.rect.x, canvasRect.rect.y));
+			}
+			else if (cam != null)
 			{
 				Ray ray = cam.ScreenPointToRay(screenPoint);
 				Plane plane = new Plane(rect.rotation * Vector3.back, rect.position);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI: the controls (Button, Toggle, Slider, Scrollbar, InputField) keep their values and call their listeners as Unity does; a slider follows the pointer that presses or drags it.
+// Stand-in for Unity's UnityEngine.UI: the controls (Button, Toggle, Slider, Scrollbar, InputField) keep their values and call their listeners as Unity does; a slider or scrollbar follows the pointer that presses or drags it.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -20,6 +20,17 @@ namespace UnityEngine.UI
 		// interactable, and no enclosing CanvasGroup forbids it
 		public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(transform, g => g.interactable);
 		protected bool CanUse => IsActive() && IsInteractable();
+		// where the pointer is across the control's rect, from its left (0) to its right (1)
+		protected bool PointerPercent(PointerEventData eventData, out float percent)
+		{
+			percent = 0f;
+			RectTransform rt = GetComponent<RectTransform>();
+			Canvas canvas = GetComponentInParent<Canvas>();
+			Camera cam = canvas != null && canvas.renderMode == RenderMode.WorldSpace ? canvas.worldCamera : null;
+			if (rt == null || rt.rect.width <= 0f || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, cam, out Vector2 local)) return false;
+			percent = Mathf.Clamp01((local.x - rt.rect.x) / rt.rect.width);
+			return true;
+		}
 		// the pointer's state only tints the control in Unity; nothing is drawn
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -72,23 +83,12 @@ namespace UnityEngine.UI
 		// pressing or dragging sets the value at the pointer, left to right across the slider's rect
 		public override void OnPointerDown(PointerEventData eventData)
 		{
-			if (eventData.button == PointerEventData.InputButton.Left && CanUse) UpdateDrag(eventData);
+			if (eventData.button == PointerEventData.InputButton.Left && CanUse && PointerPercent(eventData, out float percent)) value = Mathf.Lerp(m_MinValue, m_MaxValue, percent);
 		}
-		public virtual void OnDrag(PointerEventData eventData)
-		{
-			if (eventData.button == PointerEventData.InputButton.Left && CanUse) UpdateDrag(eventData);
-		}
-		void UpdateDrag(PointerEventData eventData)
-		{
-			RectTransform rt = GetComponent<RectTransform>();
-			Canvas canvas = GetComponentInParent<Canvas>();
-			Camera cam = canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.worldCamera : null;
-			if (rt == null || rt.rect.width <= 0f || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, cam, out Vector2 local)) return;
-			value = Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.Clamp01((local.x - rt.rect.x) / rt.rect.width));
-		}
+		public virtual void OnDrag(PointerEventData eventData) => OnPointerDown(eventData);
 	}
 
-	public class Scrollbar : Selectable
+	public class Scrollbar : Selectable, IDragHandler
 	{
 		public class ScrollEvent : UnityEvent<float> { }
 		public ScrollEvent onValueChanged = new ScrollEvent();
@@ -102,6 +102,13 @@ namespace UnityEngine.UI
 			m_Value = v;
 			if (notify) onValueChanged.Invoke(v);
 		}
+
+		// pressing or dragging sets the value at the pointer, left to right across the scrollbar's rect
+		public override void OnPointerDown(PointerEventData eventData)
+		{
+			if (eventData.button == PointerEventData.InputButton.Left && CanUse && PointerPercent(eventData, out float percent)) value = percent;
+		}
+		public virtual void OnDrag(PointerEventData eventData) => OnPointerDown(eventData);
 	}
 
 	// what InputField and TMPro's TMP_InputField share (a base of the stand-ins): the text, focus and listeners

@@ -21,7 +21,6 @@ namespace UnityEngine
             // an exception shows where it was thrown, as Unity's console does
             string at = type == LogType.Exception && !string.IsNullOrEmpty(stackTrace) ? "\n" + stackTrace.Split('\n')[0] : "";
             lock (w) w.WriteLine(prefix + message + at);
-            Application.RaiseLog(message, stackTrace ?? "", type);
         }
         private static string Str(object message) => message == null ? "Null" : (message is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : message.ToString());
 
@@ -29,7 +28,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message), null);
         public static void LogError(object message) => Write(LogType.Error, Str(message), null);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
@@ -42,18 +40,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
-        {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
-        }
-
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
@@ -63,22 +49,10 @@ namespace UnityEngine
         public static string productName { get; set; } = "Program";
         public static string companyName { get; set; } = "DefaultCompany";
 
-        // The last URL passed to OpenURL, and whether Quit was called (hosts and tests read these).
-        public static string LastOpenedURL { get; private set; }
-        public static bool QuitRequested { get; private set; }
-        public static int QuitExitCode { get; private set; }
-
-        public static void OpenURL(string url) { LastOpenedURL = url; }
-        public static void Quit() => Quit(0);
-        public static void Quit(int exitCode)
-        {
-            if (wantsToQuit != null)
-                foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
-            QuitRequested = true;
-            QuitExitCode = exitCode;
-            quitting?.Invoke();
-        }
-        internal static void ResetState() { LastOpenedURL = null; QuitRequested = false; QuitExitCode = 0; }
+        // no browser here: the user sees where the link goes
+        public static void OpenURL(string url) => Debug.Log("open url: " + url);
+        // the host's run goes on (as in Unity's editor, where Quit does nothing)
+        public static void Quit() { }
 
         public static string persistentDataPath
         {

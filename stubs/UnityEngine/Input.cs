@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine: Input (driven by state that the host sets per frame), KeyCode, Touch, sensors and the Cursor (kept, not drawn).
+// Stand-in for Unity's UnityEngine: Input (driven by state that the host sets per frame: keys, the mouse's buttons, position and wheel), KeyCode, Touch, sensors and the Cursor (not drawn).
 using System;
 using System.Collections.Generic;
 
@@ -41,36 +41,36 @@ namespace UnityEngine
 
     public class LocationService
     {
-        public bool isEnabledByUser { get; set; }
         public LocationServiceStatus status { get; set; } = LocationServiceStatus.Stopped;
         public LocationInfo lastData { get; set; }
-        public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
+        // no location service here
+        public void Start() { status = LocationServiceStatus.Failed; }
         public void Stop() { status = LocationServiceStatus.Stopped; }
     }
 
-    // Reads state that the host sets. "Down" and "Up" last one frame: they are cleared at the end of PlayerLoop.Frame().
+    // Reads state that the host sets. "Down", "Up" and the wheel last one frame: they are cleared at the end of PlayerLoop.Frame().
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_ReleaseNextFrame = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         private static Touch[] s_Touches = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
-        public static string inputString { get; set; } = "";
         public static Vector3 acceleration { get; set; }
         public static Gyroscope gyro { get; } = new Gyroscope();
         public static Compass compass { get; } = new Compass();
         public static LocationService location { get; } = new LocationService();
 
         // ---- host side ----
-        // Holds or releases a key (or mouse button as KeyCode.Mouse0..6); a press gives Down for this frame.
+        // Holds or releases a key (or mouse button as KeyCode.Mouse0..6); a press gives Down, a release Up for this frame.
         public static void SetKey(KeyCode key, bool held)
         {
             if (held) { if (s_Held.Add(key)) s_Down.Add(key); }
-            else s_Held.Remove(key);
+            else if (s_Held.Remove(key)) s_Up.Add(key);
         }
         // Presses a key for one frame: down and held now, released on the next frame.
         public static void SetKeyDown(KeyCode key)
@@ -85,20 +85,19 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Down.Clear();
-            foreach (var k in s_ReleaseNextFrame) s_Held.Remove(k);
+            s_Up.Clear();
+            foreach (var k in s_ReleaseNextFrame) if (s_Held.Remove(k)) s_Up.Add(k);
             s_ReleaseNextFrame.Clear();
             mouseScrollDelta = Vector2.zero;
-            inputString = "";
         }
 
         public static void ResetAll()
         {
-            s_Held.Clear(); s_Down.Clear(); s_ReleaseNextFrame.Clear();
+            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ReleaseNextFrame.Clear();
             s_Axes.Clear();
             s_Touches = new Touch[0];
             mousePosition = Vector3.zero;
             mouseScrollDelta = Vector2.zero;
-            inputString = "";
             acceleration = Vector3.zero;
         }
 
@@ -108,8 +107,10 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => s_Up.Contains(KeyCode.Mouse0 + button);
 
-        public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+        // the wheel's axis follows mouseScrollDelta at Unity's default sensitivity (0.1 a notch)
+        public static float GetAxis(string axisName) => (s_Axes.TryGetValue(axisName, out var v) ? v : 0f) + (axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y * 0.1f : 0f);
 
         public static int touchCount => s_Touches.Length;
         public static Touch GetTouch(int index) => s_Touches[index];
@@ -117,12 +118,10 @@ namespace UnityEngine
 
     public enum CursorMode { Auto = 0 }
 
-    // the pointer's image and visibility are kept; nothing is drawn
+    // the pointer's visibility is kept; its image is not drawn
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static Texture2D texture { get; private set; }
-        public static Vector2 hotspot { get; private set; }
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; Cursor.hotspot = hotspot; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 }

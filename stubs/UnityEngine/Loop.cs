@@ -118,7 +118,6 @@ namespace UnityEngine
             SceneManagement.SceneManager.ResetState();
             Resources.ResetCache();
             PlayerPrefs.ResetCache();
-            Application.ResetState();
             StaticState.Restore(behaviours);
             AfterReset?.Invoke();
         }
@@ -311,7 +310,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, c.m_Owner);
+                    Debug.LogException(e);
                     Stop(c);
                     return;
                 }

@@ -462,7 +462,7 @@ namespace UnityEngine
         internal static object Invoke(MethodInfo m, object target, object[] args)
         {
             try { return m.Invoke(target, args); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target as Object); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             return null;
         }
 

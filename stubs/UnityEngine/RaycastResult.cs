@@ -8,6 +8,7 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject;
         public float distance;
         public int depth;
+        public int sortingOrder;
     }
 
     // A raycaster (the UI's GraphicRaycaster, say) appends the objects under the pointer while it is enabled.

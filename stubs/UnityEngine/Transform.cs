@@ -215,12 +215,16 @@ namespace UnityEngine
             return new Vector2(Screen.width, Screen.height);
         }
 
+        // stretched anchors take their part of the parent's size; the root canvas of a screen space takes the screen's, in its
+        // units (Unity drives its rect)
         public Rect rect
         {
             get
             {
                 Vector2 ps = ParentSize();
                 Vector2 size = m_SizeDelta + Vector2.Scale(m_AnchorMax - m_AnchorMin, ps);
+                if (m_Parent == null && m_GameObject.GetComponent<Canvas>() is Canvas canvas && canvas.renderMode != RenderMode.WorldSpace)
+                    size = new Vector2(Screen.width, Screen.height) / canvas.scaleFactor;
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
         }
