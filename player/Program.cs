@@ -125,7 +125,7 @@ namespace Player
 		}
 
 		// the object's point on the screen: for a UI object (under a canvas) the centre of its rect (or its parent's), else
-		// where the main camera sees it
+		// where the camera that draws its layer (the one drawn last) sees it
 		public static Vector2 ScreenPoint(GameObject target)
 		{
 			if (IsUI(target))
@@ -135,7 +135,10 @@ namespace Player
 				Rect r = t is RectTransform rect ? RectTransformUtility.ScreenRect(rect) : new Rect();
 				return new Vector2(r.x + r.width / 2f, r.y + r.height / 2f);
 			}
-			return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position) : Vector2.zero;
+			Camera camera = null;
+			foreach (Camera c in Camera.allCameras)
+				if ((c.cullingMask & (1 << target.layer)) != 0 && (camera == null || c.depth > camera.depth)) camera = c;
+			return camera != null ? (Vector2)camera.WorldToScreenPoint(target.transform.position) : Vector2.zero;
 		}
 
 		static bool IsUI(GameObject target) => target.GetComponentInParent<Canvas>(true) != null;
