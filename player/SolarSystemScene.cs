@@ -147,16 +147,15 @@ namespace Player
 			group.stars = Child<StarsControl>(go, "StarsControl");
 			group.stars.starsGroup = group;
 			group.stars.data = group.stars.gameObject.AddComponent<StarsData>();
+			// the star catalogue and the constellations, as the scene holds them serialized
 			StarsData data = group.stars.data;
-			data.starPositions.Add(Vector3.zero);
-			data.starAbsMags.Add(4.83f);
-			data.starHIPIDs.Add(0);
-			data.starColorIndices.Add(0.65f);
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarsData").text, data);
 			group.constellations = Child<ConstellationsControl>(go, "Constellations");
+			group.constellations.starsGroup = group;
 			data.constellations = group.constellations.data = group.constellations.gameObject.AddComponent<ConstellationsData>();
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("ConstellationsData").text, data.constellations);
 			data.constellations.stars = data;
-			for (int i = 0; i < data.constellations.constellations.Length; i++)
-				data.constellations.constellations[i] = new Constellation { id = i, data = data.constellations };
+			foreach (Constellation constellation in data.constellations.constellations) constellation.data = data.constellations;
 			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
 			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
@@ -361,77 +360,6 @@ namespace Player
 			dso.possibleDistanceMax = new MDist(); dso.possibleDistanceMax.CopyFrom(distance);
 			dso.parentTarget.SetElement(scene.stars, 0);
 			return dso;
-		}
-
-		// a part of the star catalogue that the scene's StarsData holds: the brightest stars, so that the night sky has stars
-		// in every direction (the group attaches to the view where stars are on screen). HIP number, right ascension and
-		// declination (degrees, J2000), distance (pc), absolute magnitude, B-V colour index; Hipparcos figures, rounded.
-		static readonly float[,] Brightest =
-		{
-			{ 32349, 101.287f, -16.716f, 2.64f, 1.42f, 0.00f },    // Sirius
-			{ 30438, 95.988f, -52.696f, 95f, -5.53f, 0.15f },      // Canopus
-			{ 69673, 213.915f, 19.182f, 11.26f, -0.30f, 1.23f },   // Arcturus
-			{ 71683, 219.902f, -60.834f, 1.34f, 4.38f, 0.71f },    // Alpha Centauri A
-			{ 91262, 279.235f, 38.784f, 7.68f, 0.58f, 0.00f },     // Vega
-			{ 24608, 79.172f, 45.998f, 13.1f, -0.48f, 0.80f },     // Capella
-			{ 24436, 78.634f, -8.202f, 264f, -7.84f, -0.03f },     // Rigel
-			{ 37279, 114.825f, 5.225f, 3.51f, 2.66f, 0.42f },      // Procyon
-			{ 7588, 24.429f, -57.237f, 42.8f, -2.77f, -0.16f },    // Achernar
-			{ 27989, 88.793f, 7.407f, 168f, -5.85f, 1.85f },       // Betelgeuse
-			{ 68702, 210.956f, -60.373f, 120f, -5.42f, -0.23f },   // Hadar
-			{ 97649, 297.696f, 8.868f, 5.13f, 2.21f, 0.22f },      // Altair
-			{ 60718, 186.650f, -63.099f, 99f, -4.19f, -0.24f },    // Acrux
-			{ 21421, 68.980f, 16.509f, 20.0f, -0.63f, 1.54f },     // Aldebaran
-			{ 80763, 247.352f, -26.432f, 170f, -5.28f, 1.83f },    // Antares
-			{ 65474, 201.298f, -11.161f, 77f, -3.55f, -0.23f },    // Spica
-			{ 37826, 116.329f, 28.026f, 10.4f, 1.08f, 1.00f },     // Pollux
-			{ 113368, 344.413f, -29.622f, 7.70f, 1.72f, 0.09f },   // Fomalhaut
-			{ 102098, 310.358f, 45.280f, 802f, -8.4f, 0.09f },     // Deneb
-			{ 62434, 191.930f, -59.689f, 86f, -3.92f, -0.24f },    // Mimosa
-			{ 49669, 152.093f, 11.967f, 24.3f, -0.52f, -0.11f },   // Regulus
-			{ 33579, 104.656f, -28.972f, 124f, -4.10f, -0.21f },   // Adhara
-			{ 36850, 113.650f, 31.888f, 15.6f, 0.59f, 0.03f },     // Castor
-			{ 85927, 263.402f, -37.104f, 175f, -5.05f, -0.22f },   // Shaula
-			{ 25336, 81.283f, 6.350f, 77f, -2.78f, -0.22f },       // Bellatrix
-			{ 25428, 81.573f, 28.608f, 41f, -1.37f, -0.13f },      // Elnath
-			{ 26311, 84.053f, -1.202f, 600f, -6.4f, -0.18f },      // Alnilam
-			{ 109268, 332.058f, -46.961f, 31f, -0.73f, -0.07f },   // Alnair
-			{ 62956, 193.507f, 55.960f, 25.3f, -0.21f, -0.02f },   // Alioth
-			{ 54061, 165.932f, 61.751f, 37.7f, -1.10f, 1.07f },    // Dubhe
-			{ 15863, 51.081f, 49.861f, 155f, -5.1f, 0.48f },       // Mirfak
-			{ 11767, 37.955f, 89.264f, 133f, -3.6f, 0.60f },       // Polaris
-			{ 46390, 141.897f, -8.659f, 55f, -1.69f, 1.44f },      // Alphard
-			{ 9884, 31.793f, 23.462f, 20.2f, 0.48f, 1.15f },       // Hamal
-			{ 3419, 10.897f, -17.987f, 29.5f, -0.30f, 1.02f },     // Diphda
-			{ 92855, 283.816f, -26.297f, 69f, -2.14f, -0.13f },    // Nunki
-			{ 68933, 211.671f, -36.370f, 18f, 0.70f, 1.01f },      // Menkent
-			{ 677, 2.097f, 29.090f, 29.8f, -0.30f, -0.11f },       // Alpheratz
-			{ 5447, 17.433f, 35.621f, 61f, -1.86f, 1.58f },        // Mirach
-			{ 72607, 222.676f, 74.156f, 40f, -0.87f, 1.47f },      // Kochab
-			{ 86032, 263.734f, 12.560f, 14.9f, 1.30f, 0.16f },     // Rasalhague
-			{ 14576, 47.042f, 40.956f, 28f, -0.07f, -0.05f },      // Algol
-			{ 57632, 177.265f, 14.572f, 11f, 1.92f, 0.09f },       // Denebola
-			{ 100751, 306.412f, -56.735f, 54.7f, -1.81f, -0.20f }, // Peacock
-			{ 113963, 346.190f, 15.205f, 40f, -0.67f, -0.04f },    // Markab
-			{ 2081, 6.571f, -42.306f, 25.9f, 0.52f, 1.09f },       // Ankaa
-			{ 3179, 10.127f, 56.537f, 70f, -1.99f, 1.17f },        // Schedar
-			{ 87833, 269.152f, 51.489f, 47f, -1.04f, 1.52f },      // Eltanin
-			{ 105199, 319.645f, 62.586f, 15f, 1.58f, 0.22f },      // Alderamin
-			{ 107315, 326.046f, 9.875f, 211f, -4.19f, 1.52f },     // Enif
-			{ 100453, 305.557f, 40.257f, 560f, -6.1f, 0.67f },     // Sadr
-		};
-
-		internal static void BrightStars(StarsData data)
-		{
-			MSpace position = new MSpace();
-			for (int i = 0; i < Brightest.GetLength(0); i++)
-			{
-				StarsData.ConvertRaDeToPosition3D(Brightest[i, 1] / 15f, Brightest[i, 2], MDist.CreatePC(Brightest[i, 3]), ref position);
-				data.starPositions.Add(position.GetVector(StarsGroup.StarPositionSpace));
-				data.starAbsMags.Add(Brightest[i, 4]);
-				data.starHIPIDs.Add((int)Brightest[i, 0]);
-				data.starColorIndices.Add(Brightest[i, 5]);
-			}
 		}
 
 		// the Milky Way: the galaxy whose centre (Sgr A*) is at RA 266.4168, Dec -29.0078, 8178 pc from the Sun, 15330 pc

@@ -49,7 +49,6 @@ namespace Player
 			earth.model = earth.modelPlanet = earthModel.AddComponent<ModelEarth>();
 
 			MilkyWay(scene);
-			BrightStars(scene.stars.stars.data);
 			RenderBodyStageOf();
 
 			engine.viewPresets = Child<ViewPresets>(engineGo, "ViewPresets");

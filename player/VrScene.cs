@@ -46,7 +46,6 @@ namespace Player
 			Placeholders.Fill(engine, templates);
 			Placeholders.Fill(Prefabs.A.pathLine, templates); // the path lines' blank art, which the VR points show
 			BuildLensFlares(scene.view.addons.lensFlares);
-			BrightStars(scene.stars.stars.data);
 			scene.stars.constellations.starsGroup = scene.stars;
 			SolarSystemScene.HoldStars(scene);
 			MilkyWay(scene);
