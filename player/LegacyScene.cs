@@ -269,13 +269,13 @@ namespace Player
 			Transform h = ss.transform;
 			ss.Sun = Body<CalcSun, SphereSun>(h, "Sun");
 
-			// Mercury, the Earth, Mars and Jupiter: the older edition's files hold no Calc class of their own; an elliptic
-			// orbit with Schlyter's elements (the source of CalcVenus' and the others' values)
-			ss.Mercury = Schlyter(h, "Mercury", 48.3313f, 3.24587E-5f, 7.0047f, 5.00E-8f, 29.1241f, 1.01444E-5f, 0.387098f, 0.205635f, 5.59E-10f, 168.6562f, 4.0923344368f, 2439.7f, 0.034f, 58.646f, 0.2408467f);
+			// Mercury, the Earth, Mars and Jupiter: the older edition's files hold no Calc class of their own; the scene holds
+			// their CalcElliptic values serialized (LegacyOrbits)
+			ss.Mercury = Orbit(h, "Mercury");
 			ss.Venus = Body<CalcVenus, SphereVenus>(h, "Venus");
-			ss.Earth = Schlyter(h, "Earth", 0f, 0f, 0f, 0f, 102.9404f, 4.70935E-5f, 1f, 0.016709f, -1.151E-9f, 356.0470f, 0.9856002585f, 6378.14f, 23.4393f, 0.99726968f, 1.0000174f);
-			ss.Mars = Schlyter(h, "Mars", 49.5574f, 2.11081E-5f, 1.8497f, -1.78E-8f, 286.5016f, 2.92961E-5f, 1.523688f, 0.093405f, 2.516E-9f, 18.6021f, 0.5240207766f, 3389.5f, 25.19f, 1.02596f, 1.8808476f);
-			ss.Jupiter = Schlyter(h, "Jupiter", 100.4542f, 2.76854E-5f, 1.3030f, -1.557E-7f, 273.8777f, 1.64505E-5f, 5.20256f, 0.048498f, 4.469E-9f, 19.8950f, 0.0830853001f, 69911f, 3.13f, 0.41354f, 11.862615f);
+			ss.Earth = Orbit(h, "Earth");
+			ss.Mars = Orbit(h, "Mars");
+			ss.Jupiter = Orbit(h, "Jupiter");
 			ss.Saturn = Body<CalcSaturn, SphereSaturn>(h, "Saturn");
 			ss.Uranus = Body<CalcUranus, SphereUranus>(h, "Uranus");
 			ss.Neptune = Body<CalcNeptune>(h, "Neptune");
@@ -328,6 +328,10 @@ namespace Player
 			ss.CometPanStarrs = Comet<CalcPanStarrs>(h, "CometPanStarrs");
 			ss.CometSidingSpring = Comet<CalcSidingSpring>(h, "CometSidingSpring");
 
+			// the belts, in the scene's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt 2.2-3.3 AU, the Kuiper belt 30-50 AU
+			ss.asteroidBelt = Belt(ss, "AsteroidBelt", 2.2f, 3.3f);
+			ss.kuiperBelt = Belt(ss, "KuiperBelt", 30f, 50f);
+
 			ss.SunLight = Child<Light>(ss.gameObject, "SunLight");
 			return ss;
 		}
@@ -372,16 +376,20 @@ namespace Player
 			return body;
 		}
 
-		// a planet on an elliptic orbit of the given elements (rates a day), with its size and rotation
-		static SolarBody Schlyter(Transform parent, string name, float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
+		// a planet on an elliptic orbit, its CalcElliptic's values as the scene holds them serialized
+		static SolarBody Orbit(Transform parent, string name)
 		{
 			SolarBody body = name == "Earth" ? Body<CalcElliptic, SphereEarth>(parent, name) : Body<CalcElliptic>(parent, name);
-			CalcElliptic c = (CalcElliptic)body.Calc;
-			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
-			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
-			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
-			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("LegacyOrbits/" + name).text, body.Calc);
 			return body;
+		}
+
+		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
+		{
+			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
+			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
+			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
+			return belt;
 		}
 
 		// Fills what a scene holds serialized and the code expects set: references to the component's parts are child

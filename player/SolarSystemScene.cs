@@ -276,16 +276,19 @@ namespace Player
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
 			ce.rotationPeriod = 1.0;
 
-			// Mercury, Mars and Jupiter: the older edition has no Calc class for them; Schlyter's elements
-			// ("How to compute planetary positions", the source of CalcVenus' and the others' values)
-			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Schlyter(48.3313f, 3.24587E-5f, 7.0047f, 5.00E-8f, 29.1241f, 1.01444E-5f, 0.387098f, 0.205635f, 5.59E-10f, 168.6562f, 4.0923344368f, 2439.7f, 0.034f, 58.646f, 0.2408467f), 0f, null, sun);
+			// Mercury, Mars and Jupiter: the older edition's scene holds their CalcElliptic values serialized (LegacyOrbits)
+			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, LegacyOrbit("Mercury"), 0f, null, sun);
 			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);
-			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Schlyter(49.5574f, 2.11081E-5f, 1.8497f, -1.78E-8f, 286.5016f, 2.92961E-5f, 1.523688f, 0.093405f, 2.516E-9f, 18.6021f, 0.5240207766f, 3389.5f, 25.19f, 1.02596f, 1.8808476f), 0f, null, sun);
-			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Schlyter(100.4542f, 2.76854E-5f, 1.3030f, -1.557E-7f, 273.8777f, 1.64505E-5f, 5.20256f, 0.048498f, 4.469E-9f, 19.8950f, 0.0830853001f, 69911f, 3.13f, 0.41354f, 11.862615f), 0f, null, sun);
+			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, LegacyOrbit("Mars"), 0f, null, sun);
+			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, LegacyOrbit("Jupiter"), 0f, null, sun);
 			Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
 			Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
 			Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
 			Elliptic(h, "ceres", Body.BodyType.Dwarf, Legacy<CalcCeres>(), 0f, null, sun);
+			// Pluto: CalcPluto's size and rotation, its positions as CalcPluto gives them (its series' years, 1885-2099)
+			Body pluto = AddBody<CalcEphemeris>(h, "pluto", Body.BodyType.Dwarf, null, sun);
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("LegacyOrbits/PlutoEphemeris").text, pluto.calc);
+			CopyBase(Legacy<CalcPluto>(), pluto.calc);
 
 			// moons: distances in their planet's radii
 			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
@@ -303,16 +306,17 @@ namespace Player
 			CopyBase(from, cp);
 			cp.UpdateKEQ();
 			cp.UpdateJDAvailables();
+
+			// the comets' dates, as CometDatesCreator makes them for Halley and ISON
+			CometDatesTable dates = Child<CometDatesTable>(scene.engine.gameObject, "CometDatesTable");
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("CometDatesTable").text, dates);
 		}
 
-		// an older-edition elliptic calc holding the given elements (rates a day), for the planets it has no class of
-		static CalcElliptic Schlyter(float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
+		// an older-edition elliptic calc with the values that its scene holds serialized, for the planets it has no class of
+		static CalcElliptic LegacyOrbit(string body)
 		{
 			CalcElliptic c = Legacy<CalcElliptic>();
-			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
-			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
-			c.radius = radiusKm / Kepler.AU; c.smAxis = a0; c.axialTilt = axialTilt;
-			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("LegacyOrbits/" + body).text, c);
 			return c;
 		}
 
