@@ -269,13 +269,13 @@ namespace Player
 			Transform h = ss.transform;
 			ss.Sun = Body<CalcSun, SphereSun>(h, "Sun");
 
-			// Mercury, the Earth, Mars and Jupiter: the older edition's files hold no Calc class of their own; the scene holds
-			// their CalcElliptic values serialized (LegacyOrbits)
-			ss.Mercury = Orbit(h, "Mercury");
+			ss.Mercury = Body<CalcMercury>(h, "Mercury");
 			ss.Venus = Body<CalcVenus, SphereVenus>(h, "Venus");
-			ss.Earth = Orbit(h, "Earth");
-			ss.Mars = Orbit(h, "Mars");
-			ss.Jupiter = Orbit(h, "Jupiter");
+			// the Earth: the older edition's files hold no Calc class of its own; an elliptic orbit with Schlyter's elements
+			// (the source of CalcVenus' and the others' values)
+			ss.Earth = Schlyter(h, "Earth", 0f, 0f, 0f, 0f, 102.9404f, 4.70935E-5f, 1f, 0.016709f, -1.151E-9f, 356.0470f, 0.9856002585f, 6378.14f, 23.4393f, 0.99726968f, 1.0000174f);
+			ss.Mars = Body<CalcMars>(h, "Mars");
+			ss.Jupiter = Body<CalcJupiter>(h, "Jupiter");
 			ss.Saturn = Body<CalcSaturn, SphereSaturn>(h, "Saturn");
 			ss.Uranus = Body<CalcUranus, SphereUranus>(h, "Uranus");
 			ss.Neptune = Body<CalcNeptune>(h, "Neptune");
@@ -376,11 +376,15 @@ namespace Player
 			return body;
 		}
 
-		// a planet on an elliptic orbit, its CalcElliptic's values as the scene holds them serialized
-		static SolarBody Orbit(Transform parent, string name)
+		// a planet on an elliptic orbit of the given elements (rates a day), with its size and rotation
+		static SolarBody Schlyter(Transform parent, string name, float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
 		{
 			SolarBody body = name == "Earth" ? Body<CalcElliptic, SphereEarth>(parent, name) : Body<CalcElliptic>(parent, name);
-			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("LegacyOrbits/" + name).text, body.Calc);
+			CalcElliptic c = (CalcElliptic)body.Calc;
+			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
+			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
+			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
+			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
 		}
 

@@ -161,6 +161,14 @@ namespace Player
 			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
 			Placeholders.Fill(group.stars, GameObject.Find("Prefabs").transform, go.transform);
 			Placeholders.Fill(group.constellations, GameObject.Find("Prefabs").transform, go.transform);
+			// the constellations' lines are elements under the stars group, drawing its constellations
+			ConstellationsControl lines = group.constellations;
+			lines.asterismLinesSphere.constellations = lines.asterismLines3D.constellations = lines.boundaryLines.constellations = lines;
+			lines.asterismLinesSphere.parentTarget.SetElement(group);
+			lines.asterismLines3D.parentTarget.SetElement(group);
+			lines.boundaryLines.parentTarget.SetElement(group);
+			// the builder's choice: the lines on the sky's sphere within 1 pc of the Sun (nearer than any star), in 3D beyond
+			lines.linesAsterisSwitch2DTo3DDistance = MDist.CreatePC(1f);
 			group.genericStarSystem = Child<GenericStarSystem>(go, "GenericStarSystem");
 			group.genericStarSystem.starsGroup = group;
 
@@ -276,18 +284,17 @@ namespace Player
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
 			ce.rotationPeriod = 1.0;
 
-			// Mercury, Mars and Jupiter: the older edition's scene holds their CalcElliptic values serialized (LegacyOrbits)
-			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, LegacyOrbit("Mercury"), 0f, null, sun);
+			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Legacy<CalcMercury>(), 0f, null, sun);
 			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);
-			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, LegacyOrbit("Mars"), 0f, null, sun);
-			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, LegacyOrbit("Jupiter"), 0f, null, sun);
+			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Legacy<CalcMars>(), 0f, null, sun);
+			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Legacy<CalcJupiter>(), 0f, null, sun);
 			Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
 			Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
 			Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
 			Elliptic(h, "ceres", Body.BodyType.Dwarf, Legacy<CalcCeres>(), 0f, null, sun);
 			// Pluto: CalcPluto's size and rotation, its positions as CalcPluto gives them (its series' years, 1885-2099)
 			Body pluto = AddBody<CalcEphemeris>(h, "pluto", Body.BodyType.Dwarf, null, sun);
-			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("LegacyOrbits/PlutoEphemeris").text, pluto.calc);
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("PlutoEphemeris").text, pluto.calc);
 			CopyBase(Legacy<CalcPluto>(), pluto.calc);
 
 			// moons: distances in their planet's radii
@@ -310,14 +317,6 @@ namespace Player
 			// the comets' dates, as CometDatesCreator makes them for Halley and ISON
 			CometDatesTable dates = Child<CometDatesTable>(scene.engine.gameObject, "CometDatesTable");
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("CometDatesTable").text, dates);
-		}
-
-		// an older-edition elliptic calc with the values that its scene holds serialized, for the planets it has no class of
-		static CalcElliptic LegacyOrbit(string body)
-		{
-			CalcElliptic c = Legacy<CalcElliptic>();
-			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("LegacyOrbits/" + body).text, c);
-			return c;
 		}
 
 		// an asteroid belt around the Sun (radii in AU): its element over the belt that Space Graphics Toolkit draws
