@@ -1,0 +1,82 @@
+using System.Linq;
+using DrariFen;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The data that the scenes hold (src/Assets/Resources): the stars and their systems, the constellations, the comets' dates,
+// the bodies; through the SSS3 edition's start (Sss3Scene.Start) and the user's clicks, past the app's trial.
+public class DataTests : SceneTest
+{
+	const string Screens = Sss3Scene.ScreensPath;
+
+	static SolarSystemScene StartTrial()
+	{
+		SolarSystemScene scene = Sss3Scene.Start();
+		PlayerLoop.Frames(30);
+		Program.Click(Program.Find(Screens + "intro/backgroundCloser"));
+		PlayerLoop.Frames(10);
+		Program.Click(Program.Find(Screens + "desktopLogin/contentFirstSelect/buttonTryIt"));
+		Program.Click(Program.Find(Screens + "desktopLogin/contentTryStart/buttonTryIt"));
+		PlayerLoop.Frames(30);
+		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonView"));
+		PlayerLoop.Frames(20);
+		return scene;
+	}
+
+	[Fact]
+	public void StarExploreShowsTheStarsTypesAndSystems()
+	{
+		StartTrial();
+		Program.Click(Program.Find(Screens + "viewSelectList/viewsList/buttonStarExplore"));
+		PlayerLoop.Frames(30);
+		// the brightest first, each with its type; Sirius and Alpha Centauri are binary systems
+		string list = Program.Print(Program.Find(Screens + "viewSelectList/starList"));
+		Assert.Contains("[Sirius | Binary star system | Canopus | Bright giant | Alpha Centauri | Binary star system", list);
+		Program.Click(Program.Find(Screens + "viewSelectList/starList/enhancedScroller/Container/rowPrefab(Clone)/buttonsParent/ButtonStar_Sirius"));
+		PlayerLoop.Frames(200);
+		Assert.Contains("[Sirius | Binary star system]", Program.Print(Program.Find(Screens + "sceneView")));
+	}
+
+	[Fact]
+	public void NightSkyDrawsTheConstellationsLinesAndBoundaries()
+	{
+		SolarSystemScene scene = StartTrial();
+		Program.Click(Program.Find(Screens + "viewSelectList/viewsList/buttonNightsky"));
+		PlayerLoop.Frames(200);
+		// 88 constellations' stick figures on the sky's sphere (a line a stroke, named after the constellation) and their borders
+		DrariFen.Stars.ConstellationsControl constellations = scene.stars.constellations;
+		Assert.Equal(150, constellations.asterismLinesSphere.lines.Count);
+		Assert.NotNull(constellations.asterismLinesSphere.transform.Find("Con_Line_Orion[0]"));
+		Assert.Equal(257, constellations.boundaryLines.lines.Count);
+		// the point under Betelgeuse is in Orion (Roman's boundaries)
+		Assert.Equal("Orion", scene.stars.constellations.data.constellations[scene.stars.constellations.data.FindConstellationIDFromRaDe(new Vector2(5.9195f, 7.4071f))].GetCurrentName());
+	}
+
+	[Fact]
+	public void ACometsDatesAreListed()
+	{
+		SolarSystemScene scene = StartTrial();
+		Program.Click(Program.Find(Screens + "viewSelectList/buttonBack"));
+		PlayerLoop.Frames(20);
+		// Halley selected (as a click on it), its panel's button opens its dates: the last perihelion, 1986 February 9
+		scene.view.Select(SolarSystemScene.Find(scene, "halley").selfTarget);
+		PlayerLoop.Frames(30);
+		Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
+		PlayerLoop.Frames(30);
+		Assert.True(Program.Find(Screens + "bodyDates").activeInHierarchy);
+		Assert.Contains("1986", Program.Print(Program.Find(Screens + "bodyDates")));
+	}
+
+	[Fact]
+	public void PlanetExploreOpensWithPlutoAmongTheDwarfPlanets()
+	{
+		StartTrial();
+		Program.Click(Program.Find(Screens + "viewSelectList/viewsList/buttonPlanetExplore"));
+		PlayerLoop.Frames(30);
+		// the dwarf planets' cell beside the Sun opens their list
+		Program.Click(Program.Find(Screens + "viewSelectList/planetsList/Cell_Row0_Col1/prefab(Clone)/buttonMain"));
+		PlayerLoop.Frames(30);
+		Assert.Contains("pluto", Program.Print(Program.Find(Screens + "viewSelectList/planetsList")));
+	}
+}
