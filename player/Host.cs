@@ -60,6 +60,16 @@ namespace Player
 			});
 		}
 
+		// the start of an engine edition: the host's part, the edition's scene, then the scene's EngineSwitcher wakes up and
+		// activates the engine of ProjectSwitcher.project
+		public static SolarSystemScene StartEngine(System.Func<SolarSystemScene> build)
+		{
+			Start();
+			SolarSystemScene scene = build();
+			SolarSystemScene.WakeEngineSwitcher(scene);
+			return scene;
+		}
+
 		// the bundle files in a folder of StreamingAssets, in name order
 		static string[] Bundles(string folder)
 		{

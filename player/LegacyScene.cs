@@ -84,7 +84,7 @@ namespace Player
 		public static void BuildControl()
 		{
 			ControlParts scene = Scene = new ControlParts();
-			Wirer wirer = new Wirer(Inactive("Prefabs").transform);
+			SceneBuilder builder = new SceneBuilder(Inactive("Prefabs").transform);
 
 			// Control and its parts
 			GameObject controlGo = Inactive("Control");
@@ -116,15 +116,13 @@ namespace Player
 			ControlUI ui = sss3.ui = uiGo.AddComponent<ControlUI>();
 
 			// the scene's shared parts: one of each, that every part naming its type refers to
-			foreach (Component part in new Component[] { control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
-				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection })
-				wirer.Share(part);
-			foreach (ViewConstruct view in new ViewConstruct[] { sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear })
-				wirer.Share(view);
-			// the parts of the UI and of Control first, so that the views' references to them find them
-			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
-			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
-			wirer.Run();
+			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
+				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection);
+			builder.Hold(sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear);
+			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
+			builder.Fill(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
+			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go })
+				builder.Fill(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), c => !(c is SolarBody)));
 			WireSolarSystem(control.solarSystem);
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
@@ -382,172 +380,6 @@ namespace Player
 			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
 			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
-		}
-
-		// Fills what a scene holds serialized and the code expects set: references to the component's parts are child
-		// objects holding them (a part of a type the scene holds once is that one), a prefab an inactive template,
-		// strings empty, arrays and lists empty, [Serializable] classes made, art blank. Breadth first, to a depth.
-		class Wirer
-		{
-			const int MaxDepth = 5;
-			readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
-			readonly HashSet<Component> sharing = new HashSet<Component>();
-			readonly Queue<(Component, int)> queue = new Queue<(Component, int)>();
-			readonly HashSet<Component> seen = new HashSet<Component>();
-			readonly Transform templates;
-
-			public Wirer(Transform templates) { this.templates = templates; }
-
-			public void Share(Component c) { shared[c.GetType()] = c; }
-
-			// the parts of a sharing component are the scene's shared ones: the one of their type that others refer to
-			public void Wire(Component[] components, bool share)
-			{
-				foreach (Component c in components)
-				{
-					if (share) sharing.Add(c);
-					Enqueue(c, 0);
-				}
-			}
-
-			void Enqueue(Component c, int depth)
-			{
-				if (c != null && seen.Add(c)) queue.Enqueue((c, depth));
-			}
-
-			public void Run()
-			{
-				while (queue.Count > 0)
-				{
-					(Component c, int depth) = queue.Dequeue();
-					if (c is SolarBody) continue; // the bodies are built whole
-					Fill(c, c, depth);
-				}
-			}
-
-			void Fill(object target, Component owner, int depth)
-			{
-				for (Type type = target.GetType(); type != null && type != typeof(object) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
-				{
-					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (!Placeholders.Serialized(field)) continue;
-						object value = field.GetValue(target);
-						if (value != null && !(value is UnityEngine.Object) && Serializable(value.GetType()) && depth < MaxDepth) Fill(value, owner, depth + 1);
-						if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
-						object made = Make(field, owner, depth);
-						if (made != null) field.SetValue(target, made);
-					}
-				}
-			}
-
-			static bool Serializable(Type t)
-			{
-				return t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SerializableAttribute>() != null && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly == typeof(Control).Assembly;
-			}
-
-			object Make(FieldInfo field, Component owner, int depth)
-			{
-				Type t = field.FieldType;
-				if (t == typeof(string)) return "";
-				if (t.IsArray) return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
-				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-				if (!typeof(UnityEngine.Object).IsAssignableFrom(t))
-				{
-					if (Serializable(t) && t.GetConstructor(Type.EmptyTypes) != null)
-					{
-						object o = Activator.CreateInstance(t);
-						if (depth < MaxDepth) Fill(o, owner, depth + 1);
-						return o;
-					}
-					return null;
-				}
-				UnityEngine.Object art = Placeholders.Art(t);
-				if (art != null) return art;
-				if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
-				if (depth >= MaxDepth) return null;
-				bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-				if (t == typeof(GameObject))
-				{
-					Transform go = NewChild(owner, field.Name, prefab);
-					if (owner.transform is RectTransform) go.gameObject.AddComponent<RectTransform>();
-					// a quad it draws with: a blank mesh and material
-					if (field.Name.StartsWith("quad")) Placeholders.Quad(go.gameObject);
-					return go.gameObject;
-				}
-				if (t == typeof(Transform)) return NewChild(owner, field.Name, prefab);
-				if (t == typeof(RectTransform))
-				{
-					Transform tr = NewChild(owner, field.Name, prefab);
-					return tr.gameObject.AddComponent<RectTransform>();
-				}
-				if (!typeof(Component).IsAssignableFrom(t)) return null;
-				Type concrete = Concrete(t);
-				if (concrete == null) return null;
-				// a view's parts refer to their view
-				if (typeof(ViewConstruct).IsAssignableFrom(concrete))
-					for (Transform p = owner.transform; p != null; p = p.parent)
-						if (p.GetComponent(concrete) != null) return p.GetComponent(concrete);
-				if (Excluded(concrete)) return null;
-				Component found;
-				bool ofShared = sharing.Contains(owner);
-				if (!prefab && !ofShared && shared.TryGetValue(concrete, out found)) return found;
-				Transform holder = NewChild(owner, field.Name, prefab);
-				if (typeof(UIBehaviour).IsAssignableFrom(concrete) || owner.transform is RectTransform) holder.gameObject.AddComponent<RectTransform>();
-				Component part = holder.gameObject.AddComponent(concrete);
-				if (part == null) return null;
-				Type companion;
-				if (Companions.TryGetValue(concrete, out companion) && part.GetComponent(companion) == null) part.gameObject.AddComponent(companion);
-				if (!prefab && ofShared && !IsEngineType(concrete) && !shared.ContainsKey(concrete)) shared[concrete] = part;
-				Enqueue(part, depth + 1);
-				return part;
-			}
-
-			// the components that a part's object holds beside it in the scene, where the part asks for them
-			static readonly Dictionary<Type, Type> Companions = new Dictionary<Type, Type>
-			{
-				{ typeof(ControlUI_Zoombar_TopicList), typeof(VerticalLayoutGroup) },
-			};
-
-			// types of the stand-ins that a part may be, for an abstract one
-			static Type Concrete(Type t)
-			{
-				if (!t.IsAbstract) return t;
-				if (t == typeof(Graphic) || t == typeof(MaskableGraphic)) return typeof(Image);
-				if (t == typeof(TMPro.TMP_Text)) return typeof(TMPro.TextMeshProUGUI);
-				if (t == typeof(Selectable)) return typeof(Button);
-				return null;
-			}
-
-			// bodies, their orbits and the scene's controls are never made as a part: the scene holds them where they are
-			static bool Excluded(Type t)
-			{
-				return typeof(SolarBody).IsAssignableFrom(t) || typeof(CalcOrbital).IsAssignableFrom(t) || typeof(ViewConstruct).IsAssignableFrom(t)
-					|| t == typeof(Control) || t == typeof(ControlSSS3) || t == typeof(ControlUI) || t == typeof(EventSystem) || t == typeof(Canvas)
-					|| t.Namespace != null && t.Namespace.StartsWith("DrariFen");
-			}
-
-			// the Unity stand-ins' own components are never shared: a part of theirs is the owner's own
-			static bool IsEngineType(Type t)
-			{
-				return t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("TMPro"));
-			}
-
-			Transform NewChild(Component owner, string name, bool prefab)
-			{
-				GameObject go = new GameObject(name);
-				if (prefab)
-				{
-					go.SetActive(false);
-					go.transform.SetParent(templates, false);
-				}
-				else
-				{
-					go.transform.SetParent(owner.transform, false);
-					go.layer = owner.gameObject.layer;
-				}
-				return go.transform;
-			}
 		}
 	}
 }

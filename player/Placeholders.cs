@@ -1,5 +1,5 @@
 // Blank art for what a scene's components hold and the art files would give: materials, textures, meshes and
-// shaders that are left empty, and component prefabs (fields named ...Prefab) as inactive template objects.
+// shaders that are left empty; and the serialized defaults of the components that the editions make themselves.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -8,28 +8,6 @@ namespace Player
 {
 	public static class Placeholders
 	{
-		// parts: the component's own parts (a field of a project component type, as BodyTopics on ScreenTopicsAddon)
-		// are child objects of it, filled the same way; a part that the scene already holds under root is that one
-		public static void Fill(Component component, Transform templates, Transform root = null, int depth = 0)
-		{
-			for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!Serialized(field) || field.GetValue(component) as UnityEngine.Object != null) continue;
-					object blank = Blank(field, templates);
-					if (blank == null && root != null && depth < 3) blank = Part(component, field, templates, root, depth);
-					if (blank == null && field.FieldType == typeof(GameObject) && field.Name.StartsWith("quad"))
-					{
-						GameObject quad = new GameObject(field.Name);
-						quad.transform.SetParent(component.transform, false);
-						blank = Quad(quad);
-					}
-					if (blank != null) field.SetValue(component, blank);
-				}
-			}
-		}
-
 		// what Unity's deserialization gives a scene's components: a serialized field of a [Serializable] class, an array or a
 		// list is never null (an instance with its defaults, an empty array or list); for the components under root
 		public static void SerializedDefaults(GameObject root)
@@ -60,23 +38,6 @@ namespace Player
 			}
 		}
 
-		static object Part(Component owner, FieldInfo field, Transform templates, Transform root, int depth)
-		{
-			Type t = field.FieldType;
-			if (!typeof(MonoBehaviour).IsAssignableFrom(t) || t.Assembly != typeof(DrariFen.View).Assembly || t.IsAbstract) return null;
-			if (t == typeof(DrariFen.Element) || typeof(DrariFen.Body).IsAssignableFrom(t) || typeof(DrariFen.SchematicAsteroidField).IsAssignableFrom(t) || typeof(DrariFen.DeepSpace.DSO).IsAssignableFrom(t) || typeof(DrariFen.ElementGroup).IsAssignableFrom(t)
-				|| typeof(DrariFen.ProxyElement).IsAssignableFrom(t) || typeof(DrariFen.View).IsAssignableFrom(t) || typeof(DrariFen.Engine).IsAssignableFrom(t)) return null;
-			if (t.Namespace == null || !(t.Namespace.StartsWith("DrariFen") || t.Namespace == "TMPro")) return null;
-			foreach (Component held in root.GetComponentsInChildren(t, true))
-				if (typeof(DrariFen.ViewAddons.ViewAddon).IsAssignableFrom(t) || held.name == field.Name) return held;
-			GameObject go = new GameObject(field.Name);
-			go.transform.SetParent(owner.transform, false);
-			Component part = go.AddComponent(t);
-			if (part is DrariFen.Element) ((DrariFen.Element)part).id = root.name + "_" + field.Name;
-			Fill(part, templates, root, depth + 1);
-			return part;
-		}
-
 		// a field that Unity's serializer writes: public and not [NonSerialized], or private with [SerializeField]
 		public static bool Serialized(FieldInfo field)
 		{
@@ -101,26 +62,6 @@ namespace Player
 			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
 			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Blank"));
 			return go;
-		}
-
-		static object Blank(FieldInfo field, Transform templates)
-		{
-			Type t = field.FieldType;
-			UnityEngine.Object art = Art(t);
-			if (art != null) return art;
-			if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
-			{
-				GameObject go = new GameObject(field.Name);
-				go.SetActive(false);
-				go.transform.SetParent(templates, false);
-				if (t == typeof(Transform)) return go.transform;
-				// a topic prefab is a text: its component reads the TextMeshPro beside it
-				if (typeof(DrariFen.ViewAddons.ScreenTopics.ElementTopic).IsAssignableFrom(t)) go.AddComponent<TMPro.TextMeshPro>();
-				Component prefab = go.AddComponent(t);
-				Fill(prefab, templates, go.transform, 1);
-				return prefab;
-			}
-			return null;
 		}
 	}
 }

@@ -32,10 +32,7 @@ namespace Player
 		// the host's start of the proxy edition: the scene's EngineSwitcher wakes up and activates the engine of the project
 		public static SolarSystemScene Start()
 		{
-			Host.Start();
-			SolarSystemScene scene = Build();
-			SolarSystemScene.WakeEngineSwitcher(scene);
-			return scene;
+			return Host.StartEngine(Build);
 		}
 	}
 }

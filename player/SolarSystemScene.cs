@@ -133,7 +133,7 @@ namespace Player
 			addons.bodyTopicsVisibility = Child<BodyTopicsVisibility>(a, "BodyTopicsVisibility");
 			addons.planetStructure = Child<DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon>(a, "PlanetStructure");
 			addons.bodyDrag = Child<BodyDrag>(a, "BodyDrag");
-			foreach (ViewAddon addon in a.GetComponentsInChildren<ViewAddon>(true)) Placeholders.Fill(addon, templates, view.transform);
+			new SceneBuilder(templates).HoldUnder(view.gameObject).Fill(a.GetComponentsInChildren<ViewAddon>(true));
 			return view;
 		}
 
@@ -159,9 +159,6 @@ namespace Player
 				data.constellations.constellations[i] = new Constellation { id = i, data = data.constellations };
 			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
-			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
-			Placeholders.Fill(group.stars, GameObject.Find("Prefabs").transform, go.transform);
-			Placeholders.Fill(group.constellations, GameObject.Find("Prefabs").transform, go.transform);
 			group.genericStarSystem = Child<GenericStarSystem>(go, "GenericStarSystem");
 			group.genericStarSystem.starsGroup = group;
 
@@ -180,6 +177,7 @@ namespace Player
 			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
+			new SceneBuilder(GameObject.Find("Prefabs").transform).HoldUnder(go).Fill(group, group.stars, group.constellations);
 			return group;
 		}
 

@@ -39,8 +39,7 @@ namespace Player
 			latLon.parentTarget.SetElement(SolarSystemScene.Find(scene, "earth"));
 
 			// the prefabs' art: the path line's material, the particles'
-			foreach (Component prefab in new Component[] { Prefabs.A.pathLine, Prefabs.A.particle, Prefabs.A.particleComet })
-				Placeholders.Fill(prefab, Prefabs.A.transform);
+			new SceneBuilder(Prefabs.A.transform).Fill(Prefabs.A.pathLine, Prefabs.A.particle, Prefabs.A.particleComet);
 
 			// the Earth's model is the Earth's own (night lights, specular map, its atmosphere)
 			Body earth = SolarSystemScene.Find(scene, "earth").body;
@@ -72,10 +71,7 @@ namespace Player
 		// the host's start of the SSS3 edition: the scene's EngineSwitcher wakes up and activates SSS3Engine
 		public static SolarSystemScene Start()
 		{
-			Host.Start();
-			SolarSystemScene scene = Build();
-			SolarSystemScene.WakeEngineSwitcher(scene);
-			return scene;
+			return Host.StartEngine(Build);
 		}
 
 		// the canvas (inactive until the engine activates it): the control, its canvas utils and scaler, a screen a child
@@ -94,15 +90,16 @@ namespace Player
 			ui.canvasOffset = UI<RectTransform>(canvas.transform, "canvasOffset");
 
 			GameObject templates = Inactive("UITemplates");
-			Wiring wiring = new Wiring { scene = scene, ui = ui, templates = templates.transform };
+			SceneBuilder builder = new SceneBuilder(templates.transform).HoldUnder(engine.gameObject);
+			System.Collections.Generic.List<Component> screens = new System.Collections.Generic.List<Component>();
 			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (!typeof(SSS3UIScreen).IsAssignableFrom(field.FieldType)) continue;
 				RectTransform rect = UI<RectTransform>(ui.canvasOffset, field.Name);
-				field.SetValue(ui, rect.gameObject.AddComponent(field.FieldType));
+				screens.Add(rect.gameObject.AddComponent(field.FieldType));
+				field.SetValue(ui, screens[screens.Count - 1]);
 			}
-			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))
-				if (typeof(SSS3UIScreen).IsAssignableFrom(field.FieldType)) wiring.Fill((Component)field.GetValue(ui), 0);
+			builder.Fill(screens);
 			return ui;
 		}
 
@@ -138,104 +135,6 @@ namespace Player
 			stage.renderMaterialAdditive = new Material(Shader.Find("Blank"));
 			stage.renderTexture = new RenderTexture(256, 256, 24);
 			return stage;
-		}
-
-		// the serialized fields of the canvas' components, as the scene holds them: the scene's own objects where the
-		// field names one (date, view, its addons), else a child object named after the field with the component;
-		// serialized classes made, arrays and lists empty, strings empty, art blank
-		class Wiring
-		{
-			public SolarSystemScene scene;
-			public SSS3UIControl ui;
-			public Transform templates;
-			const int MaxDepth = 8;
-
-			public void Fill(Component component, int depth)
-			{
-				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
-					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (!Placeholders.Serialized(field)) continue;
-						object value = field.GetValue(component);
-						object made = Make(component, field.FieldType, field.Name, value, depth);
-						if (made != null) field.SetValue(component, made);
-					}
-			}
-
-			// the value for an empty field (null: leave it)
-			object Make(Component owner, Type t, string name, object value, int depth)
-			{
-				if (typeof(UnityEngine.Object).IsAssignableFrom(t))
-				{
-					if (value as UnityEngine.Object != null) return null;
-					return Reference(owner, t, name, depth);
-				}
-				if (value != null)
-				{
-					if (Own(t) && t.IsClass && t.GetCustomAttribute<SerializableAttribute>() != null && depth < MaxDepth) FillPlain(owner, value, depth + 1);
-					return null;
-				}
-				if (t == typeof(string)) return "";
-				if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) return Activator.CreateInstance(t);
-				if (t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SerializableAttribute>() != null && t.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
-				{
-					object plain = Activator.CreateInstance(t);
-					FillPlain(owner, plain, depth + 1);
-					return plain;
-				}
-				return null;
-			}
-
-			void FillPlain(Component owner, object plain, int depth)
-			{
-				foreach (FieldInfo field in plain.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (!Placeholders.Serialized(field) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) continue;
-					object made = Make(owner, field.FieldType, field.Name, field.GetValue(plain), depth);
-					if (made != null) field.SetValue(plain, made);
-				}
-			}
-
-			static bool Own(Type t)
-			{
-				string ns = t.Namespace ?? "";
-				return t.Assembly == typeof(Engine).Assembly && (ns == "" || ns.StartsWith("DrariFen") || ns.StartsWith("SSS3") || ns.StartsWith("TurboEngine") || ns.StartsWith("SolmeRix") || ns.StartsWith("com.kleberswf"));
-			}
-
-			object Reference(Component owner, Type t, string name, int depth)
-			{
-				UnityEngine.Object art = Placeholders.Art(t);
-				if (art != null) return art;
-				// the scene's own objects
-				Component held = Held(t);
-				if (held != null) return held;
-				if (typeof(Engine).IsAssignableFrom(t) || typeof(View).IsAssignableFrom(t) || typeof(Element).IsAssignableFrom(t)
-					|| typeof(DrariFen.ViewAddons.ViewAddon).IsAssignableFrom(t) || typeof(SSS3UIControl).IsAssignableFrom(t) || typeof(SSS3UIScreen).IsAssignableFrom(t))
-					return null;
-				if (depth >= MaxDepth) return null;
-				bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-				Transform parent = prefab ? templates : owner.transform;
-				if (t == typeof(GameObject)) return UI<RectTransform>(parent, name).gameObject;
-				if (t == typeof(RectTransform) || t == typeof(Transform)) return UI<RectTransform>(parent, name);
-				if (t.IsAbstract && t.IsAssignableFrom(typeof(TextMeshProUGUI))) t = typeof(TextMeshProUGUI);
-				if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) return null;
-				RectTransform rect = UI<RectTransform>(parent, name);
-				Component part = rect.gameObject.AddComponent(t);
-				if (part == null) return null;
-				if (Own(t) || t.Namespace == "TMPro" || t.Namespace == "UnityEngine.UI") Fill(part, depth + 1);
-				return part;
-			}
-
-			// a component of exactly this type under the engine (date, geo, view, its pointer events and addons)
-			Component Held(Type t)
-			{
-				if (t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject)) return null;
-				if (!typeof(Component).IsAssignableFrom(t)) return null;
-				foreach (Component c in scene.engine.GetComponentsInChildren(t, true))
-					if (c.GetType() == t) return c;
-				return null;
-			}
 		}
 	}
 }

@@ -43,8 +43,7 @@ namespace Player
 			engine.interact.engine = engine;
 			engine.intro = Child<VRIntro>(engineGo, "VRIntro");
 			engine.vrRotation = Child<VRRotation>(engineGo, "VRRotation");
-			Placeholders.Fill(engine, templates);
-			Placeholders.Fill(Prefabs.A.pathLine, templates); // the path lines' blank art, which the VR points show
+			new SceneBuilder(templates).HoldUnder(engineGo).Fill(engine, Prefabs.A.pathLine); // with the path lines' blank art, which the VR points show
 			BuildLensFlares(scene.view.addons.lensFlares);
 			BrightStars(scene.stars.stars.data);
 			scene.stars.constellations.starsGroup = scene.stars;
@@ -58,10 +57,7 @@ namespace Player
 		// the host's start of a VR edition: the scene's EngineSwitcher wakes up and activates VREngine for the project
 		public static SolarSystemScene Start(ProjectSwitcher.Project project)
 		{
-			Host.Start();
-			SolarSystemScene scene = Build(project);
-			SolarSystemScene.WakeEngineSwitcher(scene);
-			return scene;
+			return Host.StartEngine(() => Build(project));
 		}
 
 		// the observer's place on the Earth (from Geo) with the ground terrain of the night sky, and the landing sites
@@ -175,7 +171,7 @@ namespace Player
 			ui.uiBlackScreen.image.color = Color.black;
 
 			ui.tempVRStatus = UI<VRUITempVRStatus>(t, "TempVRStatus");
-			Placeholders.Fill(ui.tempVRStatus, templates, ui.tempVRStatus.transform);
+			new SceneBuilder(templates).Fill(ui.tempVRStatus);
 			ui.tempVRStatus.gameObject.SetActive(false);
 			Placeholders.SerializedDefaults(root);
 			root.SetActive(true);
@@ -192,7 +188,7 @@ namespace Player
 			T screen = UI<T>(parent, name);
 			screen.backgroundOpacity = backgroundOpacity;
 			screen.enableBackOnBackgroundClick = backOnBackground;
-			Placeholders.Fill(screen, templates, screen.transform);
+			new SceneBuilder(templates).Fill(screen);
 			return screen;
 		}
 
