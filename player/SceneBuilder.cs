@@ -173,9 +173,12 @@ namespace Player
 			return part;
 		}
 
-		// a sibling part (a component in another field of the owner) whose object holds or requires this type
+		// the owner's own component, where the owner requires this type; or a sibling part (a component in another field of
+		// the owner) whose object holds or requires it
 		Component Beside(Component owner, Type t)
 		{
+			if (typeof(Transform).IsAssignableFrom(t)) return null; // a required rect only makes its object a UI one
+			if (Requires(owner.GetType(), t)) return owner.GetComponent(t);
 			for (Type type = owner.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -261,10 +264,14 @@ namespace Player
 			if (part is DrariFen.UI.UIButton button && Code.ReadsDown(field)) button.enableDown = true;
 		}
 
-		// the parts that the code tests for null and that a job needs: a click on the intro ends it (the user's way in)
+		// the parts that the code tests for null and that a job needs: a click on the intro ends it (the user's way in); the
+		// planet menu's star and Messier pages show the star's table, the object's name and image
 		static readonly HashSet<string> Needed = new HashSet<string>
 		{
 			"SSS3UIScreen_Intro.backgroundCloser",
+			"ContentStarEncyclopedia.starTable",
+			"ContentMessier.fieldName",
+			"MessierListButton.image",
 		};
 
 		// the components that a part's object holds beside it in the scene, where the part asks for them

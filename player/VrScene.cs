@@ -125,7 +125,6 @@ namespace Player
 			ui.uiBackground.images = new[] { ui.uiBackground.gameObject.AddComponent<Image>() };
 
 			ui.screenSelectMode = Screen<VRUIScreen_SelectMode>(t, "SelectMode", 1f, false, templates);
-			ui.screenSelectMode.imageLogo = UI<Image>(ui.screenSelectMode.transform, "imageLogo");
 			ui.screenSelectMode.fieldUpgraded.gameObject.SetActive(false);
 			ui.screenSelectMode.buttonAboutApp_AfterUpgrade.gameObject.SetActive(false);
 			ui.screenSelectMode.buttonRunDebugConsole.gameObject.SetActive(false);
@@ -137,8 +136,6 @@ namespace Player
 			OnClick(ui.screenSelectMode.buttonUpgrade, () => ui.SetPopup(VRUIScreen_Popup.PopupType.UpgradePrompt));
 			ui.screenChooseVRInteractMode = Screen<VRUIScreen_ChooseVRInteractMode>(t, "ChooseVRInteractMode", 1f, true, templates);
 			ui.screenAbout = Screen<VRUIScreen_About>(t, "About", 1f, true, templates);
-			FillRects(ui.screenAbout.contentPrileVioVR);
-			FillRects(ui.screenAbout.contentPlanetOrbiterVR);
 			ui.screenHelpVRClick = Screen<VRUIScreen_HelpVRClick>(t, "HelpVRClick", 1f, false, templates);
 			ui.screenHelpVRGaze = Screen<VRUIScreen_HelpVRGaze>(t, "HelpVRGaze", 1f, false, templates);
 			ui.screenHelpNonVR = Screen<VRUIScreen_HelpNonVR>(t, "HelpNonVR", 0.5f, true, templates);
@@ -150,8 +147,6 @@ namespace Player
 			ui.screenVRPointerMenu = Screen<VRUIScreen_VRPointerMenu>(t, "VRPointerMenu", 0f, false, templates);
 			foreach (VRUIButton button in new[] { ui.screenVRPointerMenu.buttonMoveForward, ui.screenVRPointerMenu.buttonMoveBackward, ui.screenVRPointerMenu.buttonOpenViewSelectMenu })
 				button.gameObject.AddComponent<Image>();
-			foreach (string icon in new[] { "iconMoveForward", "iconMoveForwardStop", "iconMoveBackward", "iconMoveBackwardStop" })
-				typeof(VRUIScreen_VRPointerMenu).GetField(icon).SetValue(ui.screenVRPointerMenu, UI<RectTransform>(ui.screenVRPointerMenu.transform, icon).gameObject);
 			ui.loadingLabel = Screen<VRUIScreen_LoadingLabel>(t, "LoadingLabel", 1f, false, templates);
 			ui.introLabel = Screen<VRUIScreen_IntroLabel>(t, "IntroLabel", 0f, false, templates);
 
@@ -217,8 +212,6 @@ namespace Player
 			Type(popup.contentUpgradeSuccessful, VRUIScreen_Popup.PopupType.UpgradeSuccessful);
 			Type(popup.contentDebugConsole, VRUIScreen_Popup.PopupType.DebugConsole);
 			Type(popup.contentMessage, VRUIScreen_Popup.PopupType.Message);
-			foreach (string sub in new[] { "subcontentInput", "subcontentConnecting", "subcontentResultConnectionError", "subcontentResultInvalidCode" })
-				typeof(ContentActivationCode).GetField(sub).SetValue(popup.contentActivationCode, UI<RectTransform>(popup.contentActivationCode.transform, sub).gameObject);
 		}
 
 		static void Type(PopupContent content, VRUIScreen_Popup.PopupType type)
@@ -227,14 +220,6 @@ namespace Player
 			content.backgroundOpacity = 0.8f;
 			content.enableBackOnBackgroundClick = type != VRUIScreen_Popup.PopupType.Message;
 			content.gameObject.SetActive(false);
-		}
-
-		// RectTransform fields of a component: child objects of the same name
-		static void FillRects(Component component)
-		{
-			foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
-				if (field.FieldType == typeof(RectTransform) && field.GetValue(component) as RectTransform == null)
-					field.SetValue(component, UI<RectTransform>(component.transform, field.Name));
 		}
 	}
 }
