@@ -26,6 +26,7 @@ namespace Player
 		readonly Transform templates;
 		readonly Dictionary<Type, Component> held = new Dictionary<Type, Component>();
 		readonly HashSet<Component> sharing = new HashSet<Component>();
+		readonly HashSet<Component> sharedParts = new HashSet<Component>();
 		readonly Queue<(Component, int)> queue = new Queue<(Component, int)>();
 		readonly HashSet<Component> seen = new HashSet<Component>();
 
@@ -94,8 +95,8 @@ namespace Player
 					object value = field.GetValue(target);
 					if (value != null && !(value is UnityEngine.Object) && Plain(value.GetType()) && depth < MaxDepth) FillFields(value, owner, depth + 1);
 					if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
-					object made = Make(field, owner, depth);
-					if (Trace) Console.Error.WriteLine("TRACE " + Path(owner.transform) + " " + type.Name + "." + field.Name + " = " + (made is UnityEngine.Object mo ? mo.GetType().Name + "@" + (mo is Component mc ? Path(mc.transform) : mo is GameObject mg ? Path(mg.transform) : "") : made == null ? (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) && Code.TestsForNull(owner.GetType(), field) ? "NULLTESTED" : "null") : "plain"));
+					object made = Make(target, field, owner, depth);
+					if (Trace) Console.Error.WriteLine("TRACE " + Path(owner.transform) + " " + type.Name + "." + field.Name + " = " + (made is UnityEngine.Object mo ? mo.GetType().Name + "@" + (mo is Component mc ? Path(mc.transform) : mo is GameObject mg ? Path(mg.transform) : "") : made == null ? (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) && Code.TestsForNull(target.GetType(), field) ? "NULLTESTED" : "null") : "plain"));
 					if (made != null) field.SetValue(target, made);
 				}
 		}
@@ -107,7 +108,7 @@ namespace Player
 				&& (t.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
-		object Make(FieldInfo field, Component owner, int depth)
+		object Make(object target, FieldInfo field, Component owner, int depth)
 		{
 			Type t = field.FieldType;
 			if (t == typeof(string)) return "";
@@ -122,19 +123,20 @@ namespace Player
 			}
 			// a prefab is an asset that the scene names: always there (the topics' prefabs are read through other classes)
 			bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-			if (!prefab && !Needed.Contains(owner.GetType().Name + "." + field.Name) && Code.TestsForNull(owner.GetType(), field)) return null;
+			if (!prefab && !Needed.Contains(target.GetType().Name + "." + field.Name) && Code.TestsForNull(target.GetType(), field)) return null;
 			UnityEngine.Object art = Placeholders.Art(t);
 			if (art != null) return art;
 			if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
 			Component found;
-			if (!prefab && held.TryGetValue(t, out found)) return found;
+			// (a sharing component's own parts are its own: two fields of one type are two parts)
+			if (!prefab && held.TryGetValue(t, out found) && !(sharing.Contains(owner) && sharedParts.Contains(found))) return found;
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return null;
 			Type concrete = Concrete(t);
 			if (concrete == null || depth >= MaxDepth) return null;
 			// a part refers to the control that holds it (a view's parts to their view); no other control is made here
 			if (Control(concrete))
 			{
-				for (Transform p = owner.transform; p != null; p = p.parent)
+				for (Transform p = target == owner ? owner.transform : null; p != null; p = p.parent)
 					if (p.GetComponent(concrete) != null) return p.GetComponent(concrete);
 				return null;
 			}
@@ -168,7 +170,11 @@ namespace Player
 			Found(part, field);
 			// an element made as a part has an id of its own (the builder's choice: its owner's and its field's names)
 			if (part is DrariFen.Element element && string.IsNullOrEmpty(element.id)) element.id = owner.name + "_" + field.Name;
-			if (sharing.Contains(owner) && !held.ContainsKey(concrete) && Own(concrete)) held[concrete] = part;
+			if (sharing.Contains(owner) && !held.ContainsKey(concrete) && Own(concrete))
+			{
+				held[concrete] = part;
+				sharedParts.Add(part);
+			}
 			EnqueueObject(part.gameObject, depth + 1);
 			return part;
 		}

@@ -103,20 +103,16 @@ namespace Player
 			return ui;
 		}
 
-		// the view addons' parts that the SSS3 view uses: the lens flares' holder and batch, the search pointer's element
+		// the view addons' parts that the SSS3 view uses: the lens flares' flare camera, the search pointer's arrow
 		// and its areas on the canvas (the scene view's area, the whole canvas)
 		static void WireViewAddons(SolarSystemScene scene, SSS3UIControl ui)
 		{
 			DrariFen.ViewAddons.ViewAddonsList addons = scene.view.addons;
-			GameObject holder = new GameObject("FlareHolderMain");
-			holder.transform.SetParent(addons.lensFlares.transform, false);
-			addons.lensFlares.flareHolderMain = holder.transform;
-			addons.lensFlares.flareBatchMain = holder.AddComponent<ProFlareBatch>();
 			addons.lensFlares.flareBatchMain.GameCamera = scene.view.backgroundCamera;
-			addons.lensFlares.flareBatchMain.FlareCamera = Child<Camera>(holder, "FlareCamera");
+			addons.lensFlares.flareBatchMain.FlareCamera = Child<Camera>(addons.lensFlares.flareBatchMain.gameObject, "FlareCamera");
 
 			DrariFen.ViewAddons.SearchPointer.SearchPointerElement element = addons.searchPointer.pointerElement;
-			element.arrowMesh = Child<MeshFilter>(element.gameObject, "Arrow").gameObject;
+			element.arrowMesh.AddComponent<MeshFilter>();
 			addons.searchPointer.pointerArea = ui.sceneView.sceneRect;
 			addons.searchPointer.canvasArea = (RectTransform)ui.transform;
 

@@ -95,11 +95,9 @@ namespace Player
 			return terrain;
 		}
 
-		// the lens flares' holder and their ProFlare batch, which draws them through its flare camera
+		// the lens flares' ProFlare batch draws them through its flare camera
 		static void BuildLensFlares(DrariFen.ViewAddons.LensFlares.LensFlaresAddon flares)
 		{
-			flares.flareHolderMain = Child<Transform>(flares.gameObject, "FlareHolderMain");
-			flares.flareBatchMain = Child<ProFlareBatch>(flares.flareHolderMain.gameObject, "FlareBatch");
 			flares.flareBatchMain.FlareCamera = Child<Camera>(flares.flareBatchMain.gameObject, "FlareCamera");
 		}
 
