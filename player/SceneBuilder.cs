@@ -140,7 +140,7 @@ namespace Player
 					if (p.GetComponent(concrete) != null) return p.GetComponent(concrete);
 				return null;
 			}
-			if (prefab) return Template(field.Name, concrete, depth);
+			if (prefab) return Template(owner, field.Name, concrete, depth);
 
 			// on a sibling part's object, where the code reads one beside the other
 			Component beside = Beside(owner, concrete);
@@ -204,15 +204,16 @@ namespace Player
 			return false;
 		}
 
-		Component Template(string name, Type t, int depth)
+		// a prefab of a UI part is a UI object too
+		object Template(Component owner, string name, Type t, int depth)
 		{
 			GameObject go = new GameObject(name);
+			if (owner.transform is RectTransform) go.AddComponent<RectTransform>();
 			go.SetActive(false);
 			go.transform.SetParent(templates, false);
-			if (t == typeof(GameObject)) return null;
-			if (t == typeof(Transform)) return go.transform;
-			if (t == typeof(RectTransform)) return go.AddComponent<RectTransform>();
-			if (typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(t)) go.AddComponent<RectTransform>();
+			if (t == typeof(RectTransform) || typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(t)) go.AddComponent<RectTransform>();
+			if (t == typeof(GameObject)) return go;
+			if (t == typeof(Transform) || t == typeof(RectTransform)) return go.transform;
 			// a topic prefab is a text: its component reads the TextMeshPro beside it
 			if (typeof(DrariFen.ViewAddons.ScreenTopics.ElementTopic).IsAssignableFrom(t)) go.AddComponent<TMPro.TextMeshPro>();
 			Component part = go.AddComponent(t);
