@@ -30,9 +30,6 @@ namespace Player
 		readonly Queue<(Component, int)> queue = new Queue<(Component, int)>();
 		readonly HashSet<Component> seen = new HashSet<Component>();
 
-		static readonly bool Trace = Environment.GetEnvironmentVariable("HB_TRACE") != null;
-		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
-
 		public SceneBuilder(Transform templates)
 		{
 			this.templates = templates;
@@ -62,6 +59,9 @@ namespace Player
 				if (c == null) continue;
 				if (share) sharing.Add(c);
 				Enqueue(c, 0);
+				// and what [RequireComponent] added beside it
+				foreach (Component beside in c.GetComponents<Component>())
+					if (Requires(c.GetType(), beside.GetType()) && !(beside is Transform)) Enqueue(beside, 0);
 			}
 			while (queue.Count > 0)
 			{
@@ -96,7 +96,6 @@ namespace Player
 					if (value != null && !(value is UnityEngine.Object) && Plain(value.GetType()) && depth < MaxDepth) FillFields(value, owner, depth + 1);
 					if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
 					object made = Make(target, field, owner, depth);
-					if (Trace) Console.Error.WriteLine("TRACE " + Path(owner.transform) + " " + type.Name + "." + field.Name + " = " + (made is UnityEngine.Object mo ? mo.GetType().Name + "@" + (mo is Component mc ? Path(mc.transform) : mo is GameObject mg ? Path(mg.transform) : "") : made == null ? (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) && Code.TestsForNull(target.GetType(), field) ? "NULLTESTED" : "null") : "plain"));
 					if (made != null) field.SetValue(target, made);
 				}
 		}
@@ -327,7 +326,7 @@ namespace Player
 			return !(ns.StartsWith("UnityEngine") || ns.StartsWith("TMPro"));
 		}
 
-		// what the code says of a field, read from the project's sources (the files that declare the field's class)
+		// what the code says of a field, read from the project's sources (the files that declare the owner's class and its bases)
 		static class Code
 		{
 			static Dictionary<string, List<string>> files;
@@ -338,9 +337,9 @@ namespace Player
 				if (files == null)
 				{
 					files = new Dictionary<string, List<string>>();
-					string src = System.IO.Path.GetDirectoryName(Application.dataPath);
+					string src = Path.GetDirectoryName(Application.dataPath);
 					if (Directory.Exists(src))
-						foreach (string file in System.IO.Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
+						foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
 						{
 							string text = File.ReadAllText(file);
 							foreach (Match m in Regex.Matches(text, @"\b(?:class|struct)\s+(\w+)"))
