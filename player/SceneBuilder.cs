@@ -247,12 +247,14 @@ namespace Player
 		};
 
 		// the values that the scene held, where the code needs one: the intro's welcome lines are the texts that it types out
-		// letter by letter (SSS3UIScreen_Intro.UpdateWelcomeTextShow); no data file holds them, the words are the fields' names
-		// (the builder's choice)
+		// letter by letter (SSS3UIScreen_Intro.UpdateWelcomeTextShow), then it fades in its prompt to run; no data file holds
+		// them, the words are the fields' names (the builder's choice)
 		static readonly Dictionary<string, string> Texts = new Dictionary<string, string>
 		{
 			{ "SSS3UIScreen_Intro.fieldWelcomeHolder", "Welcome" },
 			{ "SSS3UIScreen_Intro.fieldToTheSolarSystemHolder", "to the Solar System" },
+			{ "SSS3UIScreen_Intro.fieldClickToRun", "Click to run" },
+			{ "SSS3UIScreen_Intro.fieldTapToStart", "Tap to start" },
 		};
 
 		void Found(Component part, FieldInfo field)

@@ -2,7 +2,6 @@
 // Earth), options and intro, and the SSS3 canvas (SSS3UIControl and its screens, each screen's buttons, texts and
 // parts as child objects named after their fields); activated as EngineSwitcher does for ProjectSwitcher.Project.SSS3.
 // The canvas is one of the engine's specials: the engine's activation switches it on.
-using System;
 using System.Reflection;
 using com.kleberswf.lib.core;
 using DrariFen;
