@@ -89,16 +89,13 @@ namespace Player
 			ui.canvasOffset = UI<RectTransform>(canvas.transform, "canvasOffset");
 
 			GameObject templates = Inactive("UITemplates");
-			SceneBuilder builder = new SceneBuilder(templates.transform).HoldUnder(engine.gameObject);
-			System.Collections.Generic.List<Component> screens = new System.Collections.Generic.List<Component>();
 			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (!typeof(SSS3UIScreen).IsAssignableFrom(field.FieldType)) continue;
 				RectTransform rect = UI<RectTransform>(ui.canvasOffset, field.Name);
-				screens.Add(rect.gameObject.AddComponent(field.FieldType));
-				field.SetValue(ui, screens[screens.Count - 1]);
+				field.SetValue(ui, rect.gameObject.AddComponent(field.FieldType));
 			}
-			builder.Fill(screens);
+			new SceneBuilder(templates.transform).HoldUnder(engine.gameObject).Fill(canvas.GetComponentsInChildren<SSS3UIScreen>(true));
 			return ui;
 		}
 
