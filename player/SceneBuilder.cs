@@ -366,15 +366,16 @@ namespace Player
 				return false;
 			}
 
-			// the code of the owner's class and its bases tests the field for null, and each line that reaches through it has
-			// such a test on it or in the few lines before (the field is optional: the scene may leave it empty)
+			// the code of the owner's class and its bases tests the field for null, and each line there that reaches through it
+			// (x.y, other.x.y, x[i]) has such a test on it or in the few lines before (the field is optional: the scene may
+			// leave it empty)
 			public static bool TestsForNull(Type ownerType, FieldInfo field)
 			{
 				bool tested;
 				if (nullTested.TryGetValue((ownerType, field), out tested)) return tested;
 				string n = Regex.Escape(field.Name);
 				Regex test = new Regex(@"\b" + n + @"\s*(?:!=|==)\s*null\b|\bnull\s*(?:!=|==)\s*(?:this\.)?" + n + @"\b|\b" + n + @"\s*\?\.");
-				Regex reach = new Regex(@"(?<![\w.])(?:this\.)?" + n + @"\s*(?:\.|\[)");
+				Regex reach = new Regex(@"(?<!\w)" + n + @"\s*(?:\.|\[)");
 				tested = false;
 				List<string> texts = new List<string>();
 				for (Type t = ownerType; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
