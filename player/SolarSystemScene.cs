@@ -133,7 +133,7 @@ namespace Player
 			addons.bodyTopicsVisibility = Child<BodyTopicsVisibility>(a, "BodyTopicsVisibility");
 			addons.planetStructure = Child<DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon>(a, "PlanetStructure");
 			addons.bodyDrag = Child<BodyDrag>(a, "BodyDrag");
-			foreach (ViewAddon addon in a.GetComponentsInChildren<ViewAddon>(true)) Placeholders.Fill(addon, templates, view.transform);
+			new SceneBuilder(templates).HoldUnder(view.gameObject).Fill(a.GetComponentsInChildren<ViewAddon>(true));
 			return view;
 		}
 
@@ -158,17 +158,6 @@ namespace Player
 			foreach (Constellation constellation in data.constellations.constellations) constellation.data = data.constellations;
 			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
-			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
-			Placeholders.Fill(group.stars, GameObject.Find("Prefabs").transform, go.transform);
-			Placeholders.Fill(group.constellations, GameObject.Find("Prefabs").transform, go.transform);
-			// the constellations' lines are elements under the stars group, drawing its constellations
-			ConstellationsControl lines = group.constellations;
-			lines.asterismLinesSphere.constellations = lines.asterismLines3D.constellations = lines.boundaryLines.constellations = lines;
-			lines.asterismLinesSphere.parentTarget.SetElement(group);
-			lines.asterismLines3D.parentTarget.SetElement(group);
-			lines.boundaryLines.parentTarget.SetElement(group);
-			// the builder's choice: the lines on the sky's sphere within 1 pc of the Sun (nearer than any star), in 3D beyond
-			lines.linesAsterisSwitch2DTo3DDistance = MDist.CreatePC(1f);
 			group.genericStarSystem = Child<GenericStarSystem>(go, "GenericStarSystem");
 			group.genericStarSystem.starsGroup = group;
 
@@ -187,6 +176,15 @@ namespace Player
 			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
+			new SceneBuilder(GameObject.Find("Prefabs").transform).HoldUnder(go).Fill(group, group.stars, group.constellations);
+			// the constellations' lines are elements under the stars group, drawing its constellations
+			ConstellationsControl lines = group.constellations;
+			lines.asterismLinesSphere.constellations = lines.asterismLines3D.constellations = lines.boundaryLines.constellations = lines;
+			lines.asterismLinesSphere.parentTarget.SetElement(group);
+			lines.asterismLines3D.parentTarget.SetElement(group);
+			lines.boundaryLines.parentTarget.SetElement(group);
+			// the builder's choice: the lines on the sky's sphere within 1 pc of the Sun (nearer than any star), in 3D beyond
+			lines.linesAsterisSwitch2DTo3DDistance = MDist.CreatePC(1f);
 			return group;
 		}
 

@@ -54,7 +54,7 @@ public class InputTests : SceneTest
 		PlayerLoop.Frames(30);
 		Assert.NotEqual(Date.PlayType.Play, scene.date.playType);
 		// from the middle (paused) to the right: forwards
-		Vector2 middle = Program.ScreenPoint(Program.Find(Screens + "timePlay/timePlaySlider/slider"));
+		Vector2 middle = Program.ScreenPoint(Program.Find(Screens + "timePlay/timePlaySlider"));
 		Program.Drag(middle, middle + new Vector2(30f, 0f));
 		Assert.Equal(Date.PlayType.Play, scene.date.playType);
 		Assert.True(scene.date.playSpeed > 0f);
