@@ -3,6 +3,7 @@
 // and the VR UI canvas (black screen, background, pointer, the screens and labels); activated as EngineSwitcher does.
 // No headset is present: XR stays disabled and the edition runs in its non-VR mode.
 using System;
+using System.Collections.Generic;
 using com.kleberswf.lib.core;
 using DrariFen;
 using DrariFen.Stars;
@@ -119,6 +120,12 @@ namespace Player
 			root.AddComponent<GraphicRaycaster>();
 			canvas.renderMode = RenderMode.WorldSpace;
 			canvas.worldCamera = camera;
+			// the world space canvas in front of its camera, at the distance that VRUIControl.SetCanvas3DRotation keeps; the
+			// builder's choice: 1 m away, 1000 x 600 canvas units (CanvasUtils_Scaler's reference screen) of 1 mm each
+			((RectTransform)root.transform).sizeDelta = new Vector2(1000f, 600f);
+			root.transform.localScale = Vector3.one * 0.001f;
+			root.transform.position = camera.transform.position + camera.transform.forward * 1f;
+			root.transform.rotation = camera.transform.rotation;
 			CanvasUtils canvasUtils = root.AddComponent<CanvasUtils>();
 			canvasUtils.canvasScaler = root.AddComponent<CanvasUtils_Scaler>();
 			VRUIControl ui = root.AddComponent<VRUIControl>();
@@ -176,8 +183,10 @@ namespace Player
 			ui.pointerGraphics.imageCirc = UI<Image>(ui.pointerGraphics.imageCircHolder, "Circ");
 			ui.pointerGraphics.imagesCircProgress = new[] { UI<Image>(ui.pointerGraphics.imageCircHolder, "CircProgress") };
 
-			// the black screen over everything, last
+			// the black screen behind the background, the screens and the labels, which show over it while it is black (the
+			// select mode, the loading label) and take the pointer
 			ui.uiBlackScreen = UI<VRUIBlackScreen>(t, "BlackScreen");
+			ui.uiBlackScreen.transform.SetAsFirstSibling();
 			ui.uiBlackScreen.engine = engine;
 			ui.uiBlackScreen.image = UI<Image>(ui.uiBlackScreen.transform, "Image");
 			ui.uiBlackScreen.image.color = Color.black;
@@ -185,9 +194,32 @@ namespace Player
 			ui.tempVRStatus = UI<VRUITempVRStatus>(t, "TempVRStatus");
 			Placeholders.Fill(ui.tempVRStatus, templates, ui.tempVRStatus.transform);
 			ui.tempVRStatus.gameObject.SetActive(false);
+			VRButtons(ui.screenPopup.gameObject);
 			Placeholders.SerializedDefaults(root);
 			root.SetActive(true);
 			return ui;
+		}
+
+		// the popups' buttons (shown in VR mode too) are VRUIButtons, which the pointer selects (the mouse, or the gaze after its
+		// time), each on a graphic that the raycaster finds; enableDown as the scene held it: without it VRUIButton's press never
+		// ends in a click
+		static void VRButtons(GameObject root)
+		{
+			Dictionary<UIButton, VRUIButton> made = new Dictionary<UIButton, VRUIButton>();
+			foreach (MonoBehaviour owner in root.GetComponentsInChildren<MonoBehaviour>(true))
+				foreach (System.Reflection.FieldInfo field in owner.GetType().GetFields())
+					if (field.FieldType == typeof(UIButton) && field.GetValue(owner) is UIButton button && button.GetType() == typeof(UIButton))
+					{
+						if (!made.TryGetValue(button, out VRUIButton vrButton))
+						{
+							GameObject go = button.gameObject;
+							UnityEngine.Object.DestroyImmediate(button);
+							made[button] = vrButton = go.AddComponent<VRUIButton>();
+							vrButton.enableDown = true;
+							if (go.GetComponent<Graphic>() == null) go.AddComponent<Image>();
+						}
+						field.SetValue(owner, vrButton);
+					}
 		}
 
 		static void OnClick(UIButton button, UnityEngine.Events.UnityAction action)

@@ -201,4 +201,20 @@ public class VrTests : SceneTest
 		Program.Click(Program.Find(UI + "Popup/contentExitApp/buttonCancel"));
 		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
 	}
+
+	[Fact]
+	public void InGazeModeThePointerHeldOverAButtonSelectsItAfterItsTime()
+	{
+		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(UI + "SelectMode/buttonVRMode"));
+		Program.Click(Program.Find(UI + "ChooseVRInteractMode/buttonVRInteractGaze"));
+		Program.Click(Program.Find(UI + "HelpVRGaze/buttonClose"));
+		Vector2 confirm = Program.ScreenPoint(Program.Find(UI + "Popup/contentVRModeNotAvailable/buttonConfirm"));
+		Player("pointer 5 5\nframes 60\npointer " + confirm.x + " " + confirm.y + "\nframes 50\n");
+		Assert.Same(engine.ui.screenPopup, engine.ui.screen);
+		Player("frames 20\n"); // past its second (VRUIButton.InteractGazeTimeTrigger) the gaze clicks it
+		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
+		DrariFen.VR.UI.VRUIButton.interactType = DrariFen.VR.UI.VRUIButton.InteractType.Click; // a static the next test would find
+	}
 }
