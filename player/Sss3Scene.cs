@@ -13,6 +13,15 @@ using DrariFen.SSS3.UI;
 using DrariFen.SSS3.UI.Screens;
 using DrariFen.Stars;
 using DrariFen.UI;
+using DrariFen.UI.Calendar;
+using DrariFen.UI.YearsList;
+using DrariFen.SSS3.UI.Screens.Components.AudioPlayer;
+using SelectLanguage = DrariFen.SSS3.UI.Screens.Components.OptionsVList.SelectLanguage;
+using SelectResolution = DrariFen.SSS3.UI.Screens.Components.OptionsVList.SelectResolution;
+using EnhancedUI.EnhancedScroller;
+using UnityEngine.UI;
+using CitiesList = DrariFen.SSS3.UI.Screens.Components.Geo.CitiesList;
+using SongsList = DrariFen.SSS3.UI.Screens.Components.AudioPlayer.SongsList;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -188,9 +197,202 @@ namespace Player
 				RectTransform rect = UI<RectTransform>(ui.canvasOffset, field.Name);
 				field.SetValue(ui, rect.gameObject.AddComponent(field.FieldType));
 			}
+			ScreenParts(scene, ui, templates.transform);
 			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))
 				if (typeof(SSS3UIScreen).IsAssignableFrom(field.FieldType)) wiring.Fill((Component)field.GetValue(ui), 0);
 			return ui;
+		}
+
+		// the screens' parts that the scene holds as objects of their own: the geo's cities and find button, the audio
+		// player's rows, songs and sliders, the date and time widgets, the language and resolution cells; the loading
+		// screen, which nothing in the UI's code shows or hides, is held off
+		static void ScreenParts(SolarSystemScene scene, SSS3UIControl ui, Transform templates)
+		{
+			GeoParts(scene, ui.geo, templates);
+			AudioPlayerParts(ui.audioPlayer, templates);
+			DateTimeParts(scene, ui.dateTime, templates);
+			OptionsVListParts(ui.optionsVList, templates);
+			ui.loading.gameObject.SetActive(false);
+			foreach (GameObject part in new[] { ui.geo.gameObject, ui.audioPlayer.gameObject, ui.dateTime.gameObject, ui.optionsVList.gameObject, templates.gameObject })
+				Placeholders.SerializedDefaults(part);
+		}
+
+		// the geo screen: the cities list and the button that finds the user's place (its texts a state each)
+		static void GeoParts(SolarSystemScene scene, SSS3UIScreen_Geo geo, Transform templates)
+		{
+			CitiesList.Control cities = UI<CitiesList.Control>(geo.transform, "citiesList");
+			cities.geo = scene.geo;
+			cities.enhancedScroller = Scroller(cities.transform);
+			cities.cellPrefab = Cell<CitiesList.Cell>(templates, "CityCell");
+			cities.cellPrefab.fieldCity = UI<TextMeshProUGUI>(cities.cellPrefab.transform, "fieldCity");
+			cities.cellPrefab.fieldCountry = UI<TextMeshProUGUI>(cities.cellPrefab.transform, "fieldCountry");
+
+			CitiesList.ButtonFindMyPlace find = UI<CitiesList.ButtonFindMyPlace>(geo.transform, "buttonFindMyPlace");
+			find.geo = scene.geo;
+			find.collider = UI<Image>(find.transform, "collider");
+			find.T_Find = UI<TextMeshProUGUI>(find.transform, "T_Find");
+			find.T_Finding = UI<TextMeshProUGUI>(find.transform, "T_Finding");
+			find.T_Found = UI<TextMeshProUGUI>(find.transform, "T_Found");
+			find.T_Error = UI<TextMeshProUGUI>(find.transform, "T_Error");
+		}
+
+		// the audio player: the main content's rows (song with its progress slider, buttons, playlist, volumes with their
+		// sliders and mute buttons) and the songs list
+		static void AudioPlayerParts(SSS3UIScreen_AudioPlayer audio, Transform templates)
+		{
+			audio.contentMain = UI<RectTransform>(audio.transform, "contentMain").gameObject;
+			Transform main = audio.contentMain.transform;
+			audio.rowSong = UI<RectTransform>(main, "rowSong").gameObject;
+			audio.titleSong = UI<TextMeshProUGUI>(audio.rowSong.transform, "titleSong");
+			audio.titleComposer = UI<TextMeshProUGUI>(audio.rowSong.transform, "titleComposer");
+			AudioSliderOf(audio.rowSong.transform, "songProgress", AudioSlider.OptionsType.SongProgress);
+			audio.rowButtons = UI<RectTransform>(main, "rowButtons").gameObject;
+			audio.buttonPlayPrev = UI<UIButton>(audio.rowButtons.transform, "buttonPlayPrev");
+			audio.buttonPlayPauseSwitch = UI<UIButton>(audio.rowButtons.transform, "buttonPlayPauseSwitch");
+			audio.buttonPlayPauseSwitch_iconPlay = UI<RectTransform>(audio.buttonPlayPauseSwitch.transform, "iconPlay").gameObject;
+			audio.buttonPlayPauseSwitch_iconPause = UI<RectTransform>(audio.buttonPlayPauseSwitch.transform, "iconPause").gameObject;
+			audio.buttonPlayNext = UI<UIButton>(audio.rowButtons.transform, "buttonPlayNext");
+			audio.rowPlaylist = UI<RectTransform>(main, "rowPlaylist").gameObject;
+			audio.buttonPlaylist = UI<UIButton>(audio.rowPlaylist.transform, "buttonPlaylist");
+			audio.rowVolume = UI<RectTransform>(main, "rowVolume").gameObject;
+			audio.rowVolumeMusic = UI<RectTransform>(audio.rowVolume.transform, "rowVolumeMusic").gameObject;
+			AudioSliderOf(audio.rowVolumeMusic.transform, "volume", AudioSlider.OptionsType.VolumeMusic);
+			audio.rowVolumeSFX = UI<RectTransform>(audio.rowVolume.transform, "rowVolumeSFX").gameObject;
+			AudioSliderOf(audio.rowVolumeSFX.transform, "volume", AudioSlider.OptionsType.VolumeSFX);
+
+			audio.contentSongs = UI<RectTransform>(audio.transform, "contentSongs").gameObject;
+			SongsList.Control songs = UI<SongsList.Control>(audio.contentSongs.transform, "songsList");
+			songs.enhancedScroller = Scroller(songs.transform);
+			songs.cellPrefab = Cell<SongsList.Cell>(templates, "SongCell");
+			songs.cellPrefab.buttonSelect = UI<UIButton>(songs.cellPrefab.transform, "buttonSelect");
+			songs.cellPrefab.fieldTitle = UI<TextMeshProUGUI>(songs.cellPrefab.buttonSelect.transform, "fieldTitle");
+			songs.cellPrefab.fieldComposer = UI<TextMeshProUGUI>(songs.cellPrefab.buttonSelect.transform, "fieldComposer");
+			songs.cellPrefab.buttonEnabled = UI<UIButton>(songs.cellPrefab.transform, "buttonEnabled");
+		}
+
+		static AudioSlider AudioSliderOf(Transform row, string name, AudioSlider.OptionsType type)
+		{
+			AudioSlider slider = UI<AudioSlider>(row, name);
+			slider.optionsType = type;
+			slider.actionType = AudioSlider.ActionType.OnDrag;
+			slider.buttonMute = UI<UIButton>(row, "buttonMute");
+			slider.buttonMute_iconOn = UI<RectTransform>(slider.buttonMute.transform, "iconOn").gameObject;
+			slider.buttonMute_iconOff = UI<RectTransform>(slider.buttonMute.transform, "iconOff").gameObject;
+			return slider;
+		}
+
+		// the date and time screen: the ui-kit's widgets on the engine's date (the calendar's days, the years list, the value
+		// arrows of month, hour and minute, the clock) and the texts of the date
+		static void DateTimeParts(SolarSystemScene scene, SSS3UIScreen_DateTime dateTime, Transform templates)
+		{
+			Transform screen = dateTime.transform;
+			DrariFen.UI.Calendar.UICalendar calendar = UI<DrariFen.UI.Calendar.UICalendar>(screen, "calendar");
+			calendar.date = scene.date;
+			CellName cellName = Template<CellName>(templates, "CellName");
+			cellName.text = UI<TextMeshProUGUI>(cellName.transform, "text");
+			CellDay cellDay = Template<CellDay>(templates, "CellDay");
+			Set(cellDay, "text", UI<TextMeshProUGUI>(cellDay.transform, "text"));
+			Set(cellDay, "background", cellDay.gameObject.AddComponent<Image>());
+			Set(calendar, "prefabCellName", cellName);
+			Set(calendar, "prefabCellDay", cellDay);
+
+			UIYearsList years = UI<UIYearsList>(screen, "yearsList");
+			years.date = scene.date;
+			CellYear cellYear = Template<CellYear>(templates, "CellYear");
+			Set(cellYear, "text", UI<TextMeshProUGUI>(cellYear.transform, "text"));
+			Set(years, "prefabCell", cellYear);
+
+			UIDateTimeValueArrows arrows = UI<UIDateTimeValueArrows>(screen, "valueArrows");
+			arrows.date = scene.date;
+			arrows.arrowMonth = ValueArrows(arrows.transform, "arrowMonth");
+			arrows.arrowHour = ValueArrows(arrows.transform, "arrowHour");
+			arrows.arrowMinute = ValueArrows(arrows.transform, "arrowMinute");
+
+			DrariFen.UI.UIClock clock = UI<DrariFen.UI.UIClock>(screen, "clock");
+			clock.date = scene.date;
+			clock.segmentSecond = UI<RectTransform>(clock.transform, "segmentSecond").gameObject;
+			clock.arrowMinute = UI<RectTransform>(clock.transform, "arrowMinute").gameObject;
+			clock.arrowHour = UI<RectTransform>(clock.transform, "arrowHour").gameObject;
+			clock.handleMinute = UI<UIButton>(clock.arrowMinute.transform, "handleMinute");
+			clock.handleHour = UI<UIButton>(clock.arrowHour.transform, "handleHour");
+			// the handles are dragged: their down state is on
+			clock.handleMinute.enableDown = clock.handleHour.enableDown = true;
+			clock.T_AmPm = UI<TextMeshProUGUI>(clock.transform, "T_AmPm");
+
+			UIDateTimeTexts texts = UI<UIDateTimeTexts>(screen, "texts");
+			texts.date = scene.date;
+			texts.T_Year.Add(UI<TextMeshProUGUI>(texts.transform, "T_Year"));
+			texts.T_Day.Add(UI<TextMeshProUGUI>(texts.transform, "T_Day"));
+			texts.T_Month.Add(Get<TextMeshProUGUI>(arrows.arrowMonth, "T_Value"));
+			texts.T_Hour.Add(Get<TextMeshProUGUI>(arrows.arrowHour, "T_Value"));
+			texts.T_Minute.Add(Get<TextMeshProUGUI>(arrows.arrowMinute, "T_Value"));
+			texts.T_GMT.Add(UI<TextMeshProUGUI>(texts.transform, "T_GMT"));
+		}
+
+		static UIValueArrows ValueArrows(Transform parent, string name)
+		{
+			UIValueArrows arrows = UI<UIValueArrows>(parent, name);
+			arrows.buttonLeft = UI<UIButton>(arrows.transform, "buttonLeft");
+			arrows.buttonRight = UI<UIButton>(arrows.transform, "buttonRight");
+			// an arrow triggers while it is held down
+			arrows.buttonLeft.enableDown = arrows.buttonRight.enableDown = true;
+			Set(arrows, "T_Value", UI<TextMeshProUGUI>(arrows.transform, "T_Value"));
+			return arrows;
+		}
+
+		// the options' lists: the languages' and the resolutions' scrollers and cells
+		static void OptionsVListParts(SSS3UIScreen_OptionsVList list, Transform templates)
+		{
+			list.contentSelectLanguage = UI<SelectLanguage.LanguagesList>(list.transform, "contentSelectLanguage");
+			list.contentSelectLanguage.enhancedScroller = Scroller(list.contentSelectLanguage.transform);
+			list.contentSelectLanguage.cellPrefab = Cell<SelectLanguage.LanguageCell>(templates, "LanguageCell");
+			list.contentSelectLanguage.cellPrefab.field = UI<TextMeshProUGUI>(list.contentSelectLanguage.cellPrefab.transform, "field");
+			list.contentSelectDesktopResolution = UI<SelectResolution.ResolutionsList>(list.transform, "contentSelectDesktopResolution");
+			list.contentSelectDesktopResolution.enhancedScroller = Scroller(list.contentSelectDesktopResolution.transform);
+			list.contentSelectDesktopResolution.cellPrefab = Cell<SelectResolution.ResolutionCell>(templates, "ResolutionCell");
+			list.contentSelectDesktopResolution.cellPrefab.field = UI<TextMeshProUGUI>(list.contentSelectDesktopResolution.cellPrefab.transform, "field");
+		}
+
+		// a list's scroller: the ScrollRect with the EnhancedScroller; its height the builder's choice (ten cells)
+		static EnhancedScroller Scroller(Transform parent)
+		{
+			RectTransform rect = UI<RectTransform>(parent, "enhancedScroller");
+			rect.sizeDelta = new Vector2(400f, 10 * CellHeight);
+			rect.gameObject.AddComponent<ScrollRect>();
+			return rect.gameObject.AddComponent<EnhancedScroller>();
+		}
+
+		// a list's cell, as its prefab (under the inactive templates), with its button; its height the builder's choice
+		const float CellHeight = 60f;
+		static T Cell<T>(Transform templates, string name) where T : EnhancedScrollerCellView
+		{
+			T cell = Template<T>(templates, name);
+			if (cell.GetComponent<UIButton>() == null) cell.gameObject.AddComponent<UIButton>();
+			cell.cellIdentifier = name;
+			return cell;
+		}
+
+		static T Template<T>(Transform templates, string name) where T : Component
+		{
+			T part = UI<T>(templates, name);
+			((RectTransform)part.transform).sizeDelta = new Vector2(400f, CellHeight);
+			return part;
+		}
+
+		// a serialized private field of a part, as the scene sets it
+		static void Set(Component part, string field, object value)
+		{
+			for (Type type = part.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (info != null) { info.SetValue(part, value); return; }
+			}
+			throw new MissingFieldException(part.GetType().Name, field);
+		}
+
+		static T Get<T>(Component part, string field)
+		{
+			return (T)part.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(part);
 		}
 
 		// the view addons' parts that the SSS3 view uses: the lens flares' holder and batch, the search pointer's element

@@ -2,7 +2,8 @@ using System;
 using System.Globalization;
 using com.kleberswf.lib.core;
 
-// Finds where the user is. No location service is reached: the country comes from the system's region settings.
+// Finds where the user is. No location service can be had here: a find ends in Error, with only the country that the
+// system's region settings name.
 public class GeoFind : Singleton<GeoFind>
 {
 	public enum Status { None, Finding, Found, Error }
@@ -32,13 +33,13 @@ public class GeoFind : Singleton<GeoFind>
 			RegionInfo region = new RegionInfo(CultureInfo.CurrentCulture.Name);
 			countryCodeBase = region.TwoLetterISORegionName;
 			country = region.EnglishName;
-			status = Status.Found;
 		}
 		catch (ArgumentException)
 		{
-			status = Status.Error;
+			countryCodeBase = "";
 		}
-		if (status == Status.Error) countryCodeBase = "";
+		// no location service answers: the place is not found
+		status = Status.Error;
 		if (onValuesChange != null) onValuesChange();
 	}
 }
