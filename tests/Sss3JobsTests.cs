@@ -102,4 +102,75 @@ public class Sss3JobsTests : SceneTest
 		Assert.True(engine.options.showComets.v);
 		Assert.True(Program.Find("Engine/Elements/mars").activeSelf);
 	}
+
+	[Fact]
+	public void ADateAndTimeEnteredBecomeTheEnginesDate()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/timePanel/buttonTime", 30);
+		System.DateTime start = engine.date.dateLocal;
+		string screen = Screens + "dateTime/";
+		Click(screen + "yearsList/CellYear" + (start.Year - 1));
+		Click(screen + "valueArrows/arrowHour/buttonRight");
+		Click(screen + "valueArrows/arrowMonth/buttonLeft");
+		Click(screen + "calendar/CellDay15");
+		System.DateTime entered = engine.date.dateLocal;
+		Assert.Equal(Date.PlayType.Pause, engine.date.playType);
+		Assert.Equal(start.AddYears(-1).AddHours(1).AddMonths(-1).Year, entered.Year);
+		Assert.Equal(start.AddYears(-1).AddHours(1).AddMonths(-1).Month, entered.Month);
+		Assert.Equal(15, entered.Day);
+		Assert.Equal(start.AddHours(1).Hour, entered.Hour);
+		Assert.Contains(entered.Year.ToString(), Program.Print(Program.Find(screen + "texts")));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void ACityChosenSetsTheObserversPlaceAndFindMyPlaceSaysNoneIsToBeHad()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/buttonGeoLocation", 30);
+		Click(Screens + "geo/citiesList/enhancedScroller/Container/Cell_Vancouver_Canada");
+		Assert.Equal(49.2505f, engine.geo.lat, 3);
+		Assert.Equal(-123.1119f, engine.geo.lon, 3);
+
+		// no location service here: the find ends in its error, which the button shows for a while, then it offers a find again
+		Program.Click(Program.Find(Screens + "geo/buttonFindMyPlace"));
+		Assert.Equal(GeoFind.Status.Error, Singleton<GeoFind>.Instance.status);
+		Assert.True(Program.Find(Screens + "geo/buttonFindMyPlace/T_Error").activeSelf);
+		Assert.False(Program.Find(Screens + "geo/buttonFindMyPlace/T_Found").activeSelf);
+		PlayerLoop.Frames(70);
+		Assert.True(Program.Find(Screens + "geo/buttonFindMyPlace/T_Find").activeSelf);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TheAudioPlayerListsItsSongsPlaysPausesSkipsAndMutes()
+	{
+		StartPastLogin();
+		AudioMusic music = Singleton<AudioManager>.Instance.music;
+		Click(Screens + "sceneView/trButtons/buttonAudio", 60);
+		string main = Screens + "audioPlayer/contentMain/";
+		string first = music.song.titleSong;
+		Assert.Contains(first, Program.Print(Program.Find(main + "rowSong")));
+		Click(main + "rowButtons/buttonPlayNext", 60);
+		Assert.NotEqual(first, music.song.titleSong);
+		Assert.Contains(music.song.titleSong, Program.Print(Program.Find(main + "rowSong")));
+		Click(main + "rowButtons/buttonPlayPrev", 60);
+		Assert.Equal(first, music.song.titleSong);
+
+		bool playing = music.isPlayingEnabled;
+		Click(main + "rowButtons/buttonPlayPauseSwitch");
+		Assert.NotEqual(playing, music.isPlayingEnabled);
+		Assert.Equal(!music.isPlayingEnabled, Program.Find(main + "rowButtons/buttonPlayPauseSwitch/iconPlay").activeSelf);
+
+		Click(main + "rowVolume/rowVolumeMusic/buttonMute");
+		Assert.True(music.mute);
+		Assert.Equal(0f, Program.Find(main + "rowVolume/rowVolumeMusic/volume").GetComponent<UnityEngine.UI.Slider>().value);
+
+		Click(main + "rowPlaylist/buttonPlaylist", 30);
+		string songs = Program.Print(Program.Find(Screens + "audioPlayer/contentSongs"));
+		foreach (var song in music.songs) Assert.Contains(song.titleSong, songs);
+		Assert.Empty(exceptions);
+	}
 }
