@@ -21,6 +21,8 @@ using SelectResolution = DrariFen.SSS3.UI.Screens.Components.OptionsVList.Select
 using EnhancedUI.EnhancedScroller;
 using UnityEngine.UI;
 using CitiesList = DrariFen.SSS3.UI.Screens.Components.Geo.CitiesList;
+using SearchInput = DrariFen.SSS3.UI.Screens.Components.Search.Input;
+using SearchPanels = DrariFen.SSS3.UI.Screens.Components.Search.Panels;
 using SongsList = DrariFen.SSS3.UI.Screens.Components.AudioPlayer.SongsList;
 using TMPro;
 using UnityEngine;
@@ -213,8 +215,9 @@ namespace Player
 			AudioPlayerParts(ui.audioPlayer, templates);
 			DateTimeParts(scene, ui.dateTime, templates);
 			OptionsVListParts(ui.optionsVList, templates);
+			SearchParts(scene, ui.search, templates);
 			ui.loading.gameObject.SetActive(false);
-			foreach (GameObject part in new[] { ui.geo.gameObject, ui.audioPlayer.gameObject, ui.dateTime.gameObject, ui.optionsVList.gameObject, templates.gameObject })
+			foreach (GameObject part in new[] { ui.geo.gameObject, ui.audioPlayer.gameObject, ui.dateTime.gameObject, ui.optionsVList.gameObject, ui.search.gameObject, templates.gameObject })
 				Placeholders.SerializedDefaults(part);
 		}
 
@@ -352,6 +355,32 @@ namespace Player
 			list.contentSelectDesktopResolution.enhancedScroller = Scroller(list.contentSelectDesktopResolution.transform);
 			list.contentSelectDesktopResolution.cellPrefab = Cell<SelectResolution.ResolutionCell>(templates, "ResolutionCell");
 			list.contentSelectDesktopResolution.cellPrefab.field = UI<TextMeshProUGUI>(list.contentSelectDesktopResolution.cellPrefab.transform, "field");
+		}
+
+		// the search screen: the name input with its result cells (its height the builder's choice: the input and seven
+		// results) and the panels, each a scroller with its vertical scrollbar, with their title and button cells
+		static void SearchParts(SolarSystemScene scene, SSS3UIScreen_Search search, Transform templates)
+		{
+			SearchInput.Control input = search.searchInput = UI<SearchInput.Control>(search.transform, "searchInput");
+			input.engine = (SSS3Engine)scene.engine;
+			((RectTransform)input.transform).sizeDelta = new Vector2(400f, 8 * 110f);
+			input.inputFieldCell = UI<LayoutElement>(input.transform, "inputFieldCell");
+			input.inputField = UI<TMP_InputField>(input.inputFieldCell.transform, "inputField");
+			input.infoHolder = UI<RectTransform>(input.transform, "infoHolder").gameObject;
+			input.prefab = Template<SearchInput.Cell>(templates, "SearchCell");
+			foreach (string text in new[] { "topic", "textType", "textAltNames" })
+				Set(input.prefab, text, UI<TextMeshProUGUI>(input.prefab.transform, text));
+
+			SearchPanels.Control panels = search.searchPanels = UI<SearchPanels.Control>(search.transform, "searchPanels");
+			panels.engine = (SSS3Engine)scene.engine;
+			SearchPanels.Panel panel = panels.prefab = Template<SearchPanels.Panel>(templates, "SearchPanel");
+			panel.enhancedScroller = Scroller(panel.transform);
+			panel.enhancedScroller.GetComponent<ScrollRect>().verticalScrollbar = UI<Scrollbar>(panel.enhancedScroller.transform, "scrollbar");
+			panel.cellButtonPrefab = Cell<SearchPanels.CellButton>(templates, "SearchPanelButton");
+			panel.cellButtonPrefab.topic = UI<TextMeshProUGUI>(panel.cellButtonPrefab.transform, "topic");
+			panel.cellTitlePrefab = Template<SearchPanels.CellText>(templates, "SearchPanelTitle");
+			panel.cellTitlePrefab.cellIdentifier = "SearchPanelTitle";
+			panel.cellTitlePrefab.topic = UI<TextMeshProUGUI>(panel.cellTitlePrefab.transform, "topic");
 		}
 
 		// a list's scroller: the ScrollRect with the EnhancedScroller; its height the builder's choice (ten cells)

@@ -173,4 +173,40 @@ public class Sss3JobsTests : SceneTest
 		foreach (var song in music.songs) Assert.Contains(song.titleSong, songs);
 		Assert.Empty(exceptions);
 	}
+
+	[Fact]
+	public void AResolutionChosenFromTheListApplies()
+	{
+		StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/buttonSystemSettings");
+		Click(Screens + "options/contentSystemSettings/buttonDesktopResolution", 20);
+		string list = Program.Print(Program.Find(Screens + "optionsVList"));
+		foreach (Resolution mode in Screen.resolutions) Assert.Contains(mode.width + " x " + mode.height, list);
+		Click(Screens + "optionsVList/contentSelectDesktopResolution/enhancedScroller/Container/Cell_1920x1080", 20);
+		Assert.Equal(1920, Screen.width);
+		Assert.True(Screen.fullScreen);
+		Assert.Contains("1920 x 1080", Program.Print(Program.Find(Screens + "options/contentSystemSettings")));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TypingANameListsTheMatchesAndPickingOneSelectsItOneLetterListsNothing()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
+		string input = Screens + "search/searchInput/";
+		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "M");
+		PlayerLoop.Frames(40);
+		Assert.Empty(engine.ui.search.searchInput.items);
+		Assert.True(Program.Find(input + "infoHolder").activeSelf);
+
+		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Mars");
+		PlayerLoop.Frames(40);
+		Assert.Contains("mars", Program.Print(Program.Find(input + "SearchCell(Clone)")).ToLower());
+		Click(input + "SearchCell(Clone)", 30);
+		Assert.Same(engine.ui.sceneView, engine.ui.screen);
+		Assert.Equal("mars", engine.view.pointerEvents.GetElementSel().GetElement().id);
+		Assert.Empty(exceptions);
+	}
 }

@@ -162,7 +162,13 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
+        // the stand-in display's full-screen modes, smallest first as Unity lists them
+        public static Resolution[] resolutions => new[]
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1600, height = 900, refreshRate = 60 },
+            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+        };
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width; Screen.height = height; fullScreen = fullscreen;

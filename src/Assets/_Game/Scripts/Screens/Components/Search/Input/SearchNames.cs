@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DrariFen.UI
 {
-	// The name search of the SSS3 edition: the bodies, Messier objects and named stars of a view, found by their names
+	// The name search of the SSS3 edition: the bodies, Messier objects, named stars and constellations of a view, found by their names
 	// in the current language and their other names, ranked by the distance and match of the older edition's
 	// SearchNames (its Levenshtein), nearest first.
 	public static class SearchNames
@@ -35,7 +35,7 @@ namespace DrariFen.UI
 
 		class Entry
 		{
-			public Element.Target target;
+			public Element.TargetIncludingConstellation target;
 			public string[] names;
 			public string nameType;
 		}
@@ -70,6 +70,14 @@ namespace DrariFen.UI
 					int starID = data.starNames.ids[i];
 					Add(new Element.Target(starsGroup, starID), data.GetStarTypeName(starID), data.starNames.values[i], data.GetStarNameCombined(starID));
 				}
+			}
+
+			if (starsGroup != null && starsGroup.constellations != null && starsGroup.constellations.data != null)
+			{
+				string constellationType = I2.Loc.LocalizationManager.GetTranslation("objects/types/constellation");
+				foreach (Constellation constellation in starsGroup.constellations.data.constellations)
+					if (constellation != null && constellation.id >= 0)
+						Add(new Element.TargetIncludingConstellation(starsGroup, constellation), constellationType, constellation.GetCurrentName(), constellation.nameLatin);
 			}
 		}
 
@@ -118,7 +126,7 @@ namespace DrariFen.UI
 					valid.Add(name);
 			if (valid.Count == 0)
 				return;
-			entries.Add(new Entry { target = target, names = valid.ToArray(), nameType = nameType ?? "" });
+			entries.Add(new Entry { target = new Element.TargetIncludingConstellation(target), names = valid.ToArray(), nameType = nameType ?? "" });
 		}
 	}
 }
