@@ -200,11 +200,28 @@ namespace Player
 			Body body = go.AddComponent<Body>();
 			body.id = id;
 			body.type = type;
-			if (type == Body.BodyType.Comet) body.model = body.modelComet = Child<ModelComet>(go, "Model");
+			if (type == Body.BodyType.Comet) body.model = body.modelComet = Comet(body);
 			else body.model = body.modelPlanet = Child<ModelPlanet>(go, "Model");
+			// the model's textures are the body's (its bundles by id)
+			if (body.modelPlanet != null) body.modelPlanet.id = id;
 			if (parentGroup != null) body.parentTarget.SetElement(parentGroup, 0);
 			else body.parentTarget.SetElement(parent);
 			return body;
+		}
+
+		// a comet's model and its parts: the head's circle, the ellipse and the tail that turn to the camera and the Sun, the
+		// tail's gas and dust particles
+		static ModelComet Comet(Body body)
+		{
+			ModelComet comet = Child<ModelComet>(body.gameObject, "Model");
+			comet.cometBody = body;
+			comet.cometCirc = new GameObject("cometCirc").transform;
+			comet.cometEllipse = new GameObject("cometEllipse").transform;
+			comet.cometTail = new GameObject("cometTail").transform;
+			foreach (Transform part in new[] { comet.cometCirc, comet.cometEllipse, comet.cometTail }) part.SetParent(comet.transform, false);
+			comet.particlesDust = Child<ParticleSystem>(comet.cometTail.gameObject, "particlesDust");
+			comet.particles = new[] { Child<ParticleSystem>(comet.cometTail.gameObject, "particlesGas"), comet.particlesDust };
+			return comet;
 		}
 
 		// a body on an elliptic orbit from the older edition's elements; unitKm: the size of the elements' distance unit

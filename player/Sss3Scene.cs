@@ -60,6 +60,7 @@ namespace Player
 			GameObject earthModel = earth.model.gameObject;
 			UnityEngine.Object.DestroyImmediate(earth.model);
 			earth.model = earth.modelPlanet = earthModel.AddComponent<ModelEarth>();
+			earth.modelPlanet.id = earth.id;
 
 			MilkyWay(scene);
 			BrightStars(scene.stars.stars.data);

@@ -209,4 +209,22 @@ public class Sss3JobsTests : SceneTest
 		Assert.Equal("mars", engine.view.pointerEvents.GetElementSel().GetElement().id);
 		Assert.Empty(exceptions);
 	}
+
+	[Fact]
+	public void CometsShownInTheNearStarsViewAndTheEarthsTexturesLoadedFromItsBundle()
+	{
+		SSS3Engine engine = StartPastLogin();
+		PlayerLoop.Frames(60);
+		ModelPlanet earth = Program.Find("Engine/Elements/earth").GetComponent<Body>().modelPlanet;
+		Assert.NotNull(earth.GetLoadQueue());
+		Assert.NotNull(earth.GetLoadQueue().GetTex6("earth", BodyBundleLoader.Tex6.Type.Diffuse));
+
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/contentViewSettings/buttonCometsShow");
+		Click(Screens + "options/buttonOK", 30);
+		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
+		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
+		Assert.Equal(ViewPresets.Type.NearStars, engine.viewPresets.current);
+		Assert.Empty(exceptions);
+	}
 }
