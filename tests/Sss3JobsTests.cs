@@ -31,6 +31,7 @@ public class Sss3JobsTests : SceneTest
 		PlayerLoop.Frames(30);
 		SSS3Engine engine = (SSS3Engine)Sss3Scene.Current.engine;
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
+		Assert.False(Program.Find(Screens + "loading").activeSelf);
 		return engine;
 	}
 
@@ -52,6 +53,7 @@ public class Sss3JobsTests : SceneTest
 		// the planet grows in while the bar advances; then the engine's scene replaces the preloader's
 		PlayerLoop.Frames(40);
 		Assert.True(Program.Find("Cameras/CameraScene").activeSelf);
+		Assert.NotNull(Program.Find("Cameras/CameraScene/PreloaderPlanet/Side0").GetComponent<Renderer>().sharedMaterial.mainTexture);
 		Assert.DoesNotContain("texts=[0%]", Program.Print(Program.Find("PreloaderCanvas")));
 		PlayerLoop.Frames(60);
 		Assert.Null(GameObject.Find("PreloaderCanvas"));
