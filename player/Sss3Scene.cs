@@ -279,7 +279,6 @@ namespace Player
 		{
 			AudioSlider slider = UI<AudioSlider>(row, name);
 			slider.optionsType = type;
-			slider.actionType = AudioSlider.ActionType.OnDrag;
 			slider.buttonMute = UI<UIButton>(row, "buttonMute");
 			slider.buttonMute_iconOn = UI<RectTransform>(slider.buttonMute.transform, "iconOn").gameObject;
 			slider.buttonMute_iconOff = UI<RectTransform>(slider.buttonMute.transform, "iconOff").gameObject;
@@ -384,7 +383,7 @@ namespace Player
 			panel.cellTitlePrefab.topic = UI<TextMeshProUGUI>(panel.cellTitlePrefab.transform, "topic");
 		}
 
-		// a list's scroller: the ScrollRect with the EnhancedScroller; its height the builder's choice (ten cells)
+		// a list's scroller: the ScrollRect with the EnhancedScroller; its size the builder's choice (ten cells high)
 		static EnhancedScroller Scroller(Transform parent)
 		{
 			RectTransform rect = UI<RectTransform>(parent, "enhancedScroller");
@@ -393,7 +392,7 @@ namespace Player
 			return rect.gameObject.AddComponent<EnhancedScroller>();
 		}
 
-		// a list's cell, as its prefab (under the inactive templates), with its button; its height the builder's choice
+		// a list's cell, as its prefab (under the inactive templates), with its button; its size the builder's choice
 		const float CellHeight = 60f;
 		static T Cell<T>(Transform templates, string name) where T : EnhancedScrollerCellView
 		{
