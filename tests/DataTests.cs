@@ -12,8 +12,8 @@ public class DataTests : SceneTest
 
 	static SolarSystemScene StartTrial()
 	{
-		SolarSystemScene scene = Sss3Scene.Start();
-		PlayerLoop.Frames(30);
+		Sss3Scene.Start();
+		PlayerLoop.Frames(150);
 		Program.Click(Program.Find(Screens + "intro/backgroundCloser"));
 		PlayerLoop.Frames(10);
 		Program.Click(Program.Find(Screens + "desktopLogin/contentFirstSelect/buttonTryIt"));
@@ -21,7 +21,7 @@ public class DataTests : SceneTest
 		PlayerLoop.Frames(30);
 		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonView"));
 		PlayerLoop.Frames(20);
-		return scene;
+		return Sss3Scene.Current;
 	}
 
 	[Fact]
@@ -44,11 +44,10 @@ public class DataTests : SceneTest
 		SolarSystemScene scene = StartTrial();
 		Program.Click(Program.Find(Screens + "viewSelectList/viewsList/buttonNightsky"));
 		PlayerLoop.Frames(200);
-		// 88 constellations' stick figures on the sky's sphere (a line a stroke, named after the constellation) and their borders
+		// 88 constellations' stick figures on the sky's sphere (a line a stroke, named after the constellation); their borders (an option, off by default)
 		DrariFen.Stars.ConstellationsControl constellations = scene.stars.constellations;
 		Assert.Equal(150, constellations.asterismLinesSphere.lines.Count);
 		Assert.NotNull(constellations.asterismLinesSphere.transform.Find("Con_Line_Orion[0]"));
-		Assert.Equal(257, constellations.boundaryLines.lines.Count);
 		// the point under Betelgeuse is in Orion (Roman's boundaries)
 		Assert.Equal("Orion", scene.stars.constellations.data.constellations[scene.stars.constellations.data.FindConstellationIDFromRaDe(new Vector2(5.9195f, 7.4071f))].GetCurrentName());
 	}

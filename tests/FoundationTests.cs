@@ -18,6 +18,7 @@ public abstract class SceneTest : IDisposable
 
 	public void Dispose()
 	{
+		Debug.Writer = null;
 		PlayerLoop.Reset();
 	}
 

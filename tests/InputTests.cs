@@ -11,14 +11,14 @@ public class InputTests : SceneTest
 
 	static SolarSystemScene StartTrial()
 	{
-		SolarSystemScene scene = Sss3Scene.Start();
-		PlayerLoop.Frames(30);
+		Sss3Scene.Start();
+		PlayerLoop.Frames(150);
 		Program.Click(Program.Find(Screens + "intro/backgroundCloser"));
 		PlayerLoop.Frames(10);
 		Program.Click(Program.Find(Screens + "desktopLogin/contentFirstSelect/buttonTryIt"));
 		Program.Click(Program.Find(Screens + "desktopLogin/contentTryStart/buttonTryIt"));
 		PlayerLoop.Frames(30);
-		return scene;
+		return Sss3Scene.Current;
 	}
 
 	[Fact]
