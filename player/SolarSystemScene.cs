@@ -59,6 +59,8 @@ namespace Player
 			scene.satellitesMaker.view = scene.view;
 			scene.satellitesMaker.elementsHolder = scene.elements.gameObject;
 			scene.satellitesMaker.parentTarget = new Element.Target(Find(scene, "earth"));
+			// the bodies' figures (BodyMetricsTable.A) that the planet menu's encyclopedia table reads
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("BodyMetricsTable").text, Child<BodyMetricsTable>(engineGo, "BodyMetricsTable"));
 
 			scene.view.target.focus.CopyFrom(Find(scene, "earth").selfTarget);
 

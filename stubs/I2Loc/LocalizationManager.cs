@@ -1,5 +1,5 @@
 // Stand-in for I2 Localization: terms are looked up in language sources read from the CSV resource "I2Languages"
-// (first column the term, then one column a language, its name in the header, optionally with its code: "English [en]").
+// (first column the term, then one column a language, its name and code in the header as I2's CSV carries them: "English [en]").
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -147,7 +147,7 @@ namespace I2.Loc
 				int open = name.LastIndexOf(" ["), close = name.LastIndexOf(']');
 				if (open > 0 && close > open) { code = name.Substring(open + 2, close - open - 2); name = name.Substring(0, open); }
 				data.languages.Add(name);
-				data.codes.Add(code ?? CodeOfLanguage(name));
+				data.codes.Add(code ?? "");
 			}
 			for (int l = 1; l < lines.Length; l++)
 			{
@@ -158,14 +158,6 @@ namespace I2.Loc
 				data.terms[cells[0]] = row;
 			}
 			return data;
-		}
-
-		// the ISO code of a language named in English ("English": "en"), "" when unknown
-		private static string CodeOfLanguage(string name)
-		{
-			foreach (System.Globalization.CultureInfo culture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.NeutralCultures))
-				if (culture.EnglishName == name && culture.Name.Length > 0) return culture.Name;
-			return "";
 		}
 
 		// cells split by commas; a cell in double quotes may hold commas, and "" stands for a quote
