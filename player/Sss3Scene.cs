@@ -103,6 +103,8 @@ namespace Player
 			}
 			foreach (FieldInfo field in typeof(SSS3UIControl).GetFields(BindingFlags.Instance | BindingFlags.Public))
 				if (typeof(SSS3UIScreen).IsAssignableFrom(field.FieldType)) wiring.Fill((Component)field.GetValue(ui), 0);
+			// the language list's cell, its height the builder's choice: the list shows five
+			((RectTransform)ui.optionsVList.contentSelectLanguage.cellPrefab.transform).sizeDelta = new Vector2(100f, 20f);
 			return ui;
 		}
 

@@ -76,6 +76,11 @@ namespace TMPro
 		public bool autoSizeTextContainer { get; set; }
 		public bool isVolumetricText { get; set; }
 		public bool isRightToLeftText { get; set; }
+
+		// the project's TextMeshPro tells its right-to-left switcher (the app's persistent RTLTMProSwitcher) of each text
+		// made and destroyed, through the switcher's handlers by name
+		protected override void Awake() { base.Awake(); com.kleberswf.lib.core.Singleton<DrariFen.RTLTMProSwitcher>.Instance.gameObject.SendMessage("OnFieldCreate", this, SendMessageOptions.DontRequireReceiver); }
+		protected override void OnDestroy() { base.OnDestroy(); DrariFen.RTLTMProSwitcher switcher = FindObjectOfType<DrariFen.RTLTMProSwitcher>(); if (switcher != null) switcher.gameObject.SendMessage("OnFieldDestroy", this, SendMessageOptions.DontRequireReceiver); }
 	}
 
 	// the extra meshes of a text (fallback fonts, sprites); nothing is drawn
