@@ -76,6 +76,6 @@ public class DataTests : SceneTest
 		// the dwarf planets' cell beside the Sun opens their list
 		Program.Click(Program.Find(Screens + "viewSelectList/planetsList/Cell_Row0_Col1/prefab(Clone)/buttonMain"));
 		PlayerLoop.Frames(30);
-		Assert.Contains("pluto", Program.Print(Program.Find(Screens + "viewSelectList/planetsList")));
+		Assert.Contains("Pluto", Program.Print(Program.Find(Screens + "viewSelectList/planetsList")));
 	}
 }
