@@ -37,6 +37,8 @@ public class InputTests : SceneTest
 			Program.Click(point);
 			PlayerLoop.Frames(10);
 			Assert.True(scene.view.pointerEvents.GetElementSel().Equals(SolarSystemScene.Find(scene, id)));
+			// a plain click leaves the view where it was (the planet stays under the pointer for a second click)
+			Assert.True((Program.ScreenPoint(model) - point).magnitude < 5f);
 			// the selection panel's button opens the planet's menu
 			Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
 			PlayerLoop.Frames(30);

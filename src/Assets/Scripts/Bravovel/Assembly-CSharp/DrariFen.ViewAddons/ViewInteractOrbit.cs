@@ -139,6 +139,11 @@ namespace DrariFen.ViewAddons {
 				}
 			}
 
+			// looking at the center (the presets set only the position) unless a look at split the view from it
+			if (!this.linkSplit && this.view.target.position.size != 0f) {
+				this.view.target.SetRotationTowardsCenter();
+			}
+
 			if (this.lookAt.playing) {
 				this.lookAt.Frame();
 			}
