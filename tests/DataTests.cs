@@ -55,16 +55,26 @@ public class DataTests : SceneTest
 	[Fact]
 	public void ACometsDatesAreListed()
 	{
-		SolarSystemScene scene = StartTrial();
+		StartTrial();
 		Program.Click(Program.Find(Screens + "viewSelectList/buttonBack"));
-		PlayerLoop.Frames(20);
-		// Halley selected (as a click on it), its panel's button opens its dates: the last perihelion, 1986 February 9
-		scene.view.Select(SolarSystemScene.Find(scene, "halley").selfTarget);
+		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonOptions"));
+		Program.Click(Program.Find(Screens + "options/contentViewSettings/buttonCometsShow"));
+		Program.Click(Program.Find(Screens + "options/buttonOK"));
+		PlayerLoop.Frames(30);
+		// comets shown, the wheel zooms out (a notch at a time) until Halley (near its aphelion) is on the screen
+		Input.mousePosition = new Vector2(700, 300);
+		for (int i = 0; i < 4; i++)
+		{
+			Input.mouseScrollDelta = new Vector2(0f, -1f);
+			PlayerLoop.Frames(60);
+		}
+		// a click at Halley selects it, its panel's button opens its dates: the last perihelion, 1986 February 9
+		Program.Click(Program.ScreenPoint(Program.Find("Engine/Elements/halley/Model")));
 		PlayerLoop.Frames(30);
 		Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
 		PlayerLoop.Frames(30);
 		Assert.True(Program.Find(Screens + "bodyDates").activeInHierarchy);
-		Assert.Contains("1986", Program.Print(Program.Find(Screens + "bodyDates")));
+		Assert.Contains("9 february 1986", Program.Print(Program.Find(Screens + "bodyDates")));
 	}
 
 	[Fact]
