@@ -70,6 +70,18 @@ public class DataTests : SceneTest
 	}
 
 	[Fact]
+	public void TheOlderEditionsConstellationsAreNamedByTheirTerms()
+	{
+		LegacyScene.Start();
+		PlayerLoop.Frames(120);
+		// a constellation's id is the n of its term objects/list/constellations/array<n>: Betelgeuse's is Orion, in each language
+		StarInfo betelgeuse = System.Array.Find(StarsList.Stars, star => star.Name == "Betelgeuse");
+		Assert.Equal("Orion", StarsList.Constellations[betelgeuse.ID_Con].GetNameLocalized());
+		I2.Loc.LocalizationManager.CurrentLanguage = "Spanish";
+		Assert.Equal("Orión", StarsList.Constellations[betelgeuse.ID_Con].GetNameLocalized());
+	}
+
+	[Fact]
 	public void ACometsDatesAreListed()
 	{
 		StartTrial();
