@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The data that the scenes hold (src/Assets/Resources): the stars and their systems, the constellations, the comets' dates,
-// the bodies; through the SSS3 edition's start (Sss3Scene.Start) and the user's clicks, past the app's trial.
+// the bodies; through the SSS3 edition's start (Sss3Scene.Start) and the user's clicks, past the app's trial (the older edition's through LegacyScene.Start).
 public class DataTests : SceneTest
 {
 	const string Screens = Sss3Scene.ScreensPath;
