@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The data that the scenes hold (src/Assets/Resources): the stars and their systems, the constellations, the comets' dates,
-// the bodies; through the SSS3 edition's start (Sss3Scene.Start) and the user's clicks, past the app's trial.
+// the bodies; through the SSS3 edition's start (Sss3Scene.Start) and the user's clicks, past the app's trial (the older edition's through LegacyScene.Start).
 public class DataTests : SceneTest
 {
 	const string Screens = Sss3Scene.ScreensPath;
@@ -39,6 +39,23 @@ public class DataTests : SceneTest
 	}
 
 	[Fact]
+	public void AStarIsFoundByItsNameAndPickingItSelectsIt()
+	{
+		SolarSystemScene scene = StartTrial();
+		Program.Click(Program.Find(Screens + "viewSelectList/buttonBack"));
+		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonFind"));
+		PlayerLoop.Frames(30);
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Betelgeuse");
+		PlayerLoop.Frames(40);
+		// the star first, with its type; picked, it is selected and its name shows on the scene view
+		Assert.Contains("[Betelgeuse | Red Supergiant]", Program.Print(Program.Find(Screens + "search/searchInput/SearchCell(Clone)")));
+		Program.Click(Program.Find(Screens + "search/searchInput/SearchCell(Clone)"));
+		PlayerLoop.Frames(200);
+		Assert.Equal("Betelgeuse", scene.stars.stars.data.GetStarNameCombined(scene.view.pointerEvents.GetElementSel().GetElementGroupKey(), true));
+		Assert.Contains("Betelgeuse", Program.Print(Program.Find(Screens + "sceneView")));
+	}
+
+	[Fact]
 	public void NightSkyDrawsTheConstellationsLinesAndBoundaries()
 	{
 		SolarSystemScene scene = StartTrial();
@@ -53,18 +70,40 @@ public class DataTests : SceneTest
 	}
 
 	[Fact]
+	public void TheOlderEditionsConstellationsAreNamedByTheirTerms()
+	{
+		LegacyScene.Start();
+		PlayerLoop.Frames(120);
+		// a constellation's id is the n of its term objects/list/constellations/array<n>: Betelgeuse's is Orion, in each language
+		StarInfo betelgeuse = System.Array.Find(StarsList.Stars, star => star.Name == "Betelgeuse");
+		Assert.Equal("Orion", StarsList.Constellations[betelgeuse.ID_Con].GetNameLocalized());
+		I2.Loc.LocalizationManager.CurrentLanguage = "Spanish";
+		Assert.Equal("Orión", StarsList.Constellations[betelgeuse.ID_Con].GetNameLocalized());
+	}
+
+	[Fact]
 	public void ACometsDatesAreListed()
 	{
-		SolarSystemScene scene = StartTrial();
+		StartTrial();
 		Program.Click(Program.Find(Screens + "viewSelectList/buttonBack"));
-		PlayerLoop.Frames(20);
-		// Halley selected (as a click on it), its panel's button opens its dates: the last perihelion, 1986 February 9
-		scene.view.Select(SolarSystemScene.Find(scene, "halley").selfTarget);
+		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonOptions"));
+		Program.Click(Program.Find(Screens + "options/contentViewSettings/buttonCometsShow"));
+		Program.Click(Program.Find(Screens + "options/buttonOK"));
+		PlayerLoop.Frames(30);
+		// comets shown, the wheel zooms out (a notch at a time) until Halley (near its aphelion) is on the screen
+		Input.mousePosition = new Vector2(700, 300);
+		for (int i = 0; i < 4; i++)
+		{
+			Input.mouseScrollDelta = new Vector2(0f, -1f);
+			PlayerLoop.Frames(60);
+		}
+		// a click at Halley selects it, its panel's button opens its dates: the last perihelion, 1986 February 9
+		Program.Click(Program.ScreenPoint(Program.Find("Engine/Elements/halley/Model")));
 		PlayerLoop.Frames(30);
 		Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
 		PlayerLoop.Frames(30);
 		Assert.True(Program.Find(Screens + "bodyDates").activeInHierarchy);
-		Assert.Contains("1986", Program.Print(Program.Find(Screens + "bodyDates")));
+		Assert.Contains("9 february 1986", Program.Print(Program.Find(Screens + "bodyDates")));
 	}
 
 	[Fact]
