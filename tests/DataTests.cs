@@ -90,15 +90,11 @@ public class DataTests : SceneTest
 		Program.Click(Program.Find(Screens + "options/contentViewSettings/buttonCometsShow"));
 		Program.Click(Program.Find(Screens + "options/buttonOK"));
 		PlayerLoop.Frames(30);
-		// comets shown, the wheel zooms out (a notch at a time) until Halley (near its aphelion) is on the screen
-		Input.mousePosition = new Vector2(700, 300);
-		for (int i = 0; i < 4; i++)
-		{
-			Input.mouseScrollDelta = new Vector2(0f, -1f);
-			PlayerLoop.Frames(60);
-		}
-		// a click at Halley selects it, its panel's button opens its dates: the last perihelion, 1986 February 9
-		Program.Click(Program.ScreenPoint(Program.Find("Engine/Elements/halley/Model")));
+		// Halley found by its name and picked selects it; its panel's button opens its dates: the last perihelion, 1986 February 9
+		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonFind"));
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "halley");
+		PlayerLoop.Frames(40);
+		Program.Click(Program.Find(Screens + "search/searchInput/SearchCell(Clone)"));
 		PlayerLoop.Frames(30);
 		Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
 		PlayerLoop.Frames(30);
