@@ -229,4 +229,160 @@ public class Sss3JobsTests : SceneTest
 		Assert.Equal(ViewPresets.Type.NearStars, engine.viewPresets.current);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
+
+	[Fact]
+	public void TheTrialEndsAtTheLoginTryMoreGivesASecondShorterOneThenNoMore()
+	{
+		SSS3Engine engine = StartPastLogin();
+		string finish = Screens + "desktopLogin/contentTryFinish/";
+		// the trial counts Time.time: a minute at first, then half a minute; the frames step a second each meanwhile
+		// (the test's choice, as a slow machine's frames would)
+		float step = PlayerLoop.deltaTime;
+		try
+		{
+			PlayerLoop.deltaTime = 1f;
+			PlayerLoop.Frames(58);
+			Assert.Same(engine.ui.sceneView, engine.ui.screen);
+			PlayerLoop.Frames(2);
+			Assert.Same(engine.ui.desktopLogin, engine.ui.screen);
+			Assert.True(Program.Find(finish).activeInHierarchy);
+			Assert.True(Program.Find(finish + "buttonTryItMore").activeSelf);
+
+			Program.Click(Program.Find(finish + "buttonTryItMore"));
+			Assert.Same(engine.ui.sceneView, engine.ui.screen);
+			PlayerLoop.Frames(28);
+			Assert.Same(engine.ui.sceneView, engine.ui.screen);
+			PlayerLoop.Frames(2);
+		}
+		finally { PlayerLoop.deltaTime = step; }
+		Assert.Same(engine.ui.desktopLogin, engine.ui.screen);
+		Assert.False(Program.Find(finish + "buttonTryItMore").activeSelf);
+		Assert.False(Singleton<UnlockDesktop>.Instance.status.unlocked);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TimePlayPlaysPausesAndGoesBackToNowAndAGMTOffsetChosenSetsTheLocalTime()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/timePanel/buttonPlay", 30);
+		Click(Screens + "timePlay/buttonPlay", 60);
+		Assert.Equal(Date.PlayType.Play, engine.date.playType);
+		Assert.True((engine.date.date - System.DateTime.UtcNow).TotalDays > 5);
+		Click(Screens + "timePlay/buttonPause");
+		System.DateTime paused = engine.date.date;
+		PlayerLoop.Frames(30);
+		Assert.Equal(paused, engine.date.date);
+		Click(Screens + "timePlay/buttonActual");
+		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
+		Assert.True(System.Math.Abs((engine.date.date - System.DateTime.UtcNow).TotalMinutes) < 1);
+		Click(Screens + "timePlay/buttonClose", 30);
+
+		// GMT: the date screen's button, a cell of the table, then the same cell again confirms and closes it
+		Click(Screens + "sceneView/controls/timePanel/buttonTime", 30);
+		Click(Screens + "dateTime/buttonGMT", 30);
+		Click(Screens + "gmtSelect/gmtTable/cellsParent/CellGMT+3");
+		Assert.Equal(Date.GMTType.Manual, engine.date.gmtType);
+		Assert.Equal(3f, engine.date.GetGMTOffset());
+		Assert.Equal(engine.date.date.AddHours(3).Hour, engine.date.dateLocal.Hour);
+		Click(Screens + "gmtSelect/gmtTable/cellsParent/CellGMT+3", 30);
+		Assert.Same(engine.ui.dateTime, engine.ui.screen);
+		Assert.Contains(" " + engine.date.dateLocal.Hour + " ", Program.Print(Program.Find(Screens + "dateTime/valueArrows")).Replace("|", " ") + " ");
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void ACometSelectedWithThePointerListsItsDatesAndChoosingOneSetsTheDate()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/contentViewSettings/buttonCometsShow");
+		Click(Screens + "options/buttonOK", 30);
+		// the wheel zooms out towards the pointer until Halley (far out, near its aphelion) is on the screen
+		Input.mousePosition = new Vector2(900f, 500f);
+		for (int i = 0; i < 5; i++)
+		{
+			Input.mouseScrollDelta = new Vector2(0f, -5f);
+			PlayerLoop.Frames(60);
+		}
+		GameObject halley = Program.Find("Engine/Elements/halley/Model");
+		Assert.True(halley.activeInHierarchy);
+		Program.Click(Program.ScreenPoint(halley));
+		PlayerLoop.Frames(30);
+		Click(Screens + "sceneView/controls/selPanel/button", 30);
+		Assert.Same(engine.ui.bodyDates, engine.ui.screen);
+		string dates = Program.Print(Program.Find(Screens + "bodyDates"));
+		Assert.Contains("Halley's Comet", dates);
+		Assert.Contains("9 february 1986", dates);
+		Assert.Contains("29 may 2061", dates);
+
+		Click(Screens + "bodyDates/buttonsList/Button_PerihelionLast", 30);
+		Assert.Same(engine.ui.sceneView, engine.ui.screen);
+		Assert.Equal(Date.PlayType.Pause, engine.date.playType);
+		Assert.Equal(new System.DateTime(1986, 2, 9), engine.date.date.Date);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheSearchListsStarsConstellationsAndDeepSpaceObjectsAndItsPanelsLeadToAPlanetsMoons()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
+		string input = Screens + "search/searchInput/";
+		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Andromeda");
+		PlayerLoop.Frames(40);
+		string found = Program.Print(Program.Find(input));
+		Assert.Contains("Andromeda | constellation", found);
+		Assert.Contains("Andromeda Galaxy | Messier object", found);
+		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Sirius");
+		PlayerLoop.Frames(40);
+		Assert.Contains("Sirius | Main sequence star", Program.Print(Program.Find(input)));
+		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "");
+		PlayerLoop.Frames(40);
+
+		// the panels: planets, Jupiter (its moons' panel opens), Io, which the view then looks at
+		string panel = Screens + "search/searchPanels/SearchPanel/enhancedScroller/Container/";
+		Click(panel + "planets", 30);
+		Click(panel + "Jupiter", 30);
+		Assert.Contains("Jupiter | moons | Io", Program.Print(Program.Find(Screens + "search/searchPanels")));
+		Click(panel + "Io", 200);
+		Assert.Same(engine.ui.sceneView, engine.ui.screen);
+		Assert.Equal("io", engine.view.pointerEvents.GetElementSel().GetElement().id);
+		Assert.Equal(new Vector2(640f, 360f), Program.ScreenPoint(Program.Find("Engine/Elements/jupiter/Model")), new Vector2Comparer(2f));
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	class Vector2Comparer : IEqualityComparer<Vector2>
+	{
+		readonly float tolerance;
+		public Vector2Comparer(float tolerance) { this.tolerance = tolerance; }
+		public bool Equals(Vector2 a, Vector2 b) { return (a - b).magnitude <= tolerance; }
+		public int GetHashCode(Vector2 v) { return 0; }
+	}
+
+	[Fact]
+	public void APlanetsMenuShowsItsTableInTheChosenUnitsAndItsTexts()
+	{
+		StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/buttonSystemSettings");
+		Click(Screens + "options/contentSystemSettings/buttonMetricMi");
+		Click(Screens + "options/contentSystemSettings/buttonMetricDegF");
+		Click(Screens + "options/buttonOK", 30);
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Mars");
+		PlayerLoop.Frames(40);
+		Click(Screens + "search/searchInput/SearchCell(Clone)", 60);
+		Click(Screens + "sceneView/controls/selPanel/button", 60);
+		string menu = Screens + "sceneView/planetMenu/";
+		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
+		Click(menu + "contentPlanetMenu/buttonEncyclopedia", 30);
+		string texts = Program.Print(Program.Find(menu));
+		Assert.Contains("equatorial diameter | 4 212 mi", texts);
+		Assert.Contains("mean surface temperature | -85°F", texts);
+		Assert.Contains("Did you know?", texts);
+		Click(menu + "titlePlanet/button", 30);
+		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
 }

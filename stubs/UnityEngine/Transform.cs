@@ -87,17 +87,16 @@ namespace UnityEngine
         public Transform Find(string n)
         {
             if (n == null) return null;
-            Transform cur = this;
-            foreach (var part in n.Split('/'))
+            string[] parts = n.Split('/', 2);
+            if (parts[0].Length == 0) return parts.Length > 1 ? Find(parts[1]) : this;
+            // as Unity's: each child of the name in turn, until one holds the rest of the path
+            foreach (var c in m_Children)
             {
-                if (part.Length == 0) continue;
-                Transform next = null;
-                foreach (var c in cur.m_Children)
-                    if (c.m_GameObject.name == part) { next = c; break; }
-                if (next == null) return null;
-                cur = next;
+                if (c.m_GameObject.name != parts[0]) continue;
+                Transform found = parts.Length > 1 ? c.Find(parts[1]) : c;
+                if (found != null) return found;
             }
-            return cur;
+            return null;
         }
 
         public bool IsChildOf(Transform p)
