@@ -385,4 +385,78 @@ public class Sss3JobsTests : SceneTest
 		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
+
+	[Fact]
+	public void TheMainMenusContentsSwitchAndItsLinksOpen()
+	{
+		StartPastLogin();
+		Click(Screens + "sceneView/trButtons/buttonMainMenu", 30);
+		string menu = Screens + "mainMenu/";
+		Assert.True(Program.Find(menu + "contentNews").activeSelf);
+		Assert.False(Program.Find(menu + "menuButtonUpdate").activeSelf);
+		Click(menu + "menuButtonCredits", 20);
+		Assert.True(Program.Find(menu + "contentCredits").activeSelf);
+		Assert.False(Program.Find(menu + "contentNews").activeSelf);
+		Click(menu + "contentCredits/buttonCelestrak");
+		Assert.Contains("open url: https://celestrak.com/NORAD/elements/", log.ToString());
+		Click(menu + "menuButtonMotivation", 20);
+		Assert.True(Program.Find(menu + "contentMotivation").activeSelf);
+		Click(menu + "menuButtonEmain");
+		Assert.Contains("open url: mailto:", log.ToString());
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheLoginsPopupsExitPromptAndActivationCodeWhichTheServerRefuses()
+	{
+		Sss3Scene.Start();
+		PlayerLoop.Frames(150);
+		Click(Screens + "intro/backgroundCloser");
+		SSS3Engine engine = (SSS3Engine)Sss3Scene.Current.engine;
+		Input.SetKeyDown(KeyCode.Escape);
+		PlayerLoop.Frames(20);
+		Assert.Same(engine.ui.popup, engine.ui.screen);
+		Assert.True(Program.Find(Screens + "popup/contentExitApp").activeSelf);
+		Click(Screens + "popup/contentExitApp/buttonCancel", 20);
+		Assert.Same(engine.ui.desktopLogin, engine.ui.screen);
+
+		Click(Screens + "desktopLogin/contentFirstSelect/buttonUnlock");
+		Click(Screens + "desktopLogin/contentLoginTable/buttonActivationCode", 20);
+		string code = Screens + "popup/contentActivationCode/";
+		Assert.True(Program.Find(code + "subcontentInput").activeSelf);
+		Program.Type(Program.Find(code + "subcontentInput_fieldCode"), "ABCD-1234");
+		Click(code + "subcontentInput_buttonSubmit", 20);
+		Assert.True(Program.Find(code + "subcontentResultConnectionError").activeSelf);
+		Assert.False(Singleton<UnlockDesktop>.Instance.status.unlocked);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void AnOlderAppShowsTheVersionUpdateScreenWhoseDownloadOpensTheServedLink()
+	{
+		string version = Application.version;
+		try
+		{
+			// the served version (desktop/version.json) is 1.0: an older build's is lower
+			Application.version = "0.9";
+			Sss3Scene.Start();
+			PlayerLoop.Frames(150);
+			Click(Screens + "intro/backgroundCloser");
+			Click(Screens + "desktopLogin/contentFirstSelect/buttonTryIt", 0);
+			Click(Screens + "desktopLogin/contentTryStart/buttonTryIt", 30);
+		}
+		finally { Application.version = version; }
+		SSS3Engine engine = (SSS3Engine)Sss3Scene.Current.engine;
+		Assert.Same(engine.ui.desktopVersionUpdate, engine.ui.screen);
+		string screen = Program.Print(Program.Find(Screens + "desktopVersionUpdate"));
+		Assert.Contains("v1.0", screen);
+		Assert.Contains("The current desktop version.", screen);
+		Click(Screens + "desktopVersionUpdate/buttonDownload");
+		Assert.Contains("open url: https://www.skyviewer.example/download", log.ToString());
+		Click(Screens + "desktopVersionUpdate/buttonLater", 30);
+		Assert.Same(engine.ui.sceneView, engine.ui.screen);
+		Click(Screens + "sceneView/trButtons/buttonMainMenu", 30);
+		Assert.True(Program.Find(Screens + "mainMenu/menuButtonUpdate").activeSelf);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
 }
