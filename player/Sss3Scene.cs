@@ -24,6 +24,7 @@ using CitiesList = DrariFen.SSS3.UI.Screens.Components.Geo.CitiesList;
 using SearchInput = DrariFen.SSS3.UI.Screens.Components.Search.Input;
 using SearchPanels = DrariFen.SSS3.UI.Screens.Components.Search.Panels;
 using SongsList = DrariFen.SSS3.UI.Screens.Components.AudioPlayer.SongsList;
+using StarNodeTable = DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons.ContentStarsEncyclopedia.StarNodeTable;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -214,6 +215,7 @@ namespace Player
 			DateTimeParts(scene, ui.dateTime, templates);
 			OptionsVListParts(ui.optionsVList, templates);
 			SearchParts(scene, ui.search, templates);
+			StarTableParts(ui.sceneView);
 			ui.loading.gameObject.SetActive(false);
 			foreach (GameObject part in new[] { ui.geo.gameObject, ui.audioPlayer.gameObject, ui.dateTime.gameObject, ui.optionsVList.gameObject, ui.search.gameObject, templates.gameObject })
 				Placeholders.SerializedDefaults(part);
@@ -378,6 +380,28 @@ namespace Player
 			panel.cellTitlePrefab = Template<SearchPanels.CellText>(templates, "SearchPanelTitle");
 			panel.cellTitlePrefab.cellIdentifier = "SearchPanelTitle";
 			panel.cellTitlePrefab.topic = UI<TextMeshProUGUI>(panel.cellTitlePrefab.transform, "topic");
+		}
+
+		// the planet menu's star table: each of its titles and rows an object of its own, named after its field, with its parts
+		// under it (the icon's art blank)
+		static void StarTableParts(SSS3UIScreen_SceneView sceneView)
+		{
+			Transform content = UI<RectTransform>(UI<RectTransform>(sceneView.transform, "planetMenu").transform, "contentStarEncyclopedia").transform;
+			StarNodeTable table = UI<StarNodeTable>(content, "starTable");
+			foreach (FieldInfo field in typeof(StarNodeTable).GetFields())
+			{
+				if (field.FieldType.DeclaringType != typeof(StarNodeTable)) continue;
+				object part = Activator.CreateInstance(field.FieldType);
+				GameObject holder = UI<RectTransform>(table.transform, field.Name).gameObject;
+				foreach (FieldInfo inner in field.FieldType.GetFields())
+				{
+					GameObject go = inner.Name == "holder" ? holder : UI<RectTransform>(holder.transform, inner.Name).gameObject;
+					inner.SetValue(part, inner.FieldType == typeof(GameObject) ? go : (object)go.AddComponent(inner.FieldType));
+				}
+				field.SetValue(table, part);
+			}
+			foreach (StarGradientMapIcon icon in table.GetComponentsInChildren<StarGradientMapIcon>(true))
+				icon.texture = (Texture2D)Placeholders.Art(typeof(Texture2D));
 		}
 
 		// a list's scroller: the ScrollRect with the EnhancedScroller; its size the builder's choice (ten cells high)

@@ -459,4 +459,52 @@ public class Sss3JobsTests : SceneTest
 		Assert.True(Program.Find(Screens + "mainMenu/menuButtonUpdate").activeSelf);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
+
+	[Fact]
+	public void AStarsEncyclopediaShowsItsTableAndAMessierObjectsPageItsPicture()
+	{
+		SSS3Engine engine = StartPastLogin();
+		string menu = Screens + "sceneView/planetMenu/";
+		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
+		Click(Screens + "viewSelectList/viewsList/buttonStarExplore", 30);
+		Click(Screens + "viewSelectList/starList/enhancedScroller/Container/rowPrefab(Clone)/buttonsParent/ButtonStar_Sirius", 200);
+		Click(menu + "contentPlanetMenu/buttonEncyclopedia", 30);
+		Assert.Contains("Sirius | Main sequence star | A1V | 1.71 x Sun | 2.06 x Sun | 9 410K (9 130°C)", Program.Print(Program.Find(menu + "contentStarEncyclopedia")));
+		Click(menu + "buttonClose", 60);
+
+		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
+		Click(Screens + "viewSelectList/viewsList/buttonMessier", 30);
+		Click(Screens + "viewSelectList/messierList/enhancedScroller/Container/rowPrefab(Clone)/buttonsParent/ButtonMessier_1", 60);
+		Assert.Equal(DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenu.ContentType.Messier, engine.ui.sceneView.planetMenu.contentType);
+		Assert.NotNull(Program.Find(menu + "contentMessier/image").GetComponent<UnityEngine.UI.Image>().sprite);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheViewSelectListLeadsToAPlanetsSystemAPlanetsOrbitAndTheNightSky()
+	{
+		SSS3Engine engine = StartPastLogin();
+		string list = Screens + "viewSelectList/";
+		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
+		Click(list + "viewsList/buttonPlanetSystem", 30);
+		Assert.Contains("texts=[Earth | Mars | Jupiter]", Program.Print(Program.Find(list + "planetsList")));
+		Click(list + "planetsList/Cell_Row0_Col1/Button/buttonMain", 200);
+		Assert.Equal("mars", engine.view.target.focus.GetID());
+		// the planet's menu opens over the controls; its close button gives them back
+		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(Screens + "sceneView/planetMenu")));
+		Click(Screens + "sceneView/planetMenu/buttonClose", 60);
+
+		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
+		Click(list + "viewsList/buttonPlanetExplore", 30);
+		Click(list + "planetsList/Cell_Row2_Col0/Button/buttonMain", 200);
+		Assert.Equal(ViewPresets.Type.PlanetOrbit, engine.viewPresets.current);
+		Assert.Equal("jupiter", engine.view.target.focus.GetID());
+		Click(Screens + "sceneView/planetMenu/buttonClose", 60);
+
+		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
+		Click(list + "viewsList/buttonNightsky", 200);
+		Assert.Equal(ViewPresets.Type.Nightsky, engine.viewPresets.current);
+		Assert.True(Program.Find(Screens + "sceneView/controls/timePanel/buttonGeo").activeSelf);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
 }

@@ -47,6 +47,8 @@ namespace DrariFen.SSS3.UI.Screens.Components.SceneView.PlanetMenuAddons
 			}
 
 			bool valid = starsGroup != null && starID != -1 && starTable != null && starTable.SetFromData(starsGroup.stars.data, starID);
+			if (valid)
+				starTable.FinalizeFieldsAndRows();
 			if (starTable != null)
 				starTable.gameObject.SetActive(valid);
 		}
