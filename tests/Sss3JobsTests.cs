@@ -334,6 +334,11 @@ public class Sss3JobsTests : SceneTest
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
+		// the first, the constellation, picked: it is the selected constellation
+		Click(input + "SearchCell(Clone)", 60);
+		DrariFen.Stars.ConstellationsControl constellations = engine.view.elementsAll.starsGroup.constellations;
+		Assert.Equal("Andromeda", constellations.data.constellations[constellations.constellationIDSel].GetCurrentName());
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Sirius");
 		PlayerLoop.Frames(40);
 		Assert.Contains("Sirius | Main sequence star", Program.Print(Program.Find(input)));
