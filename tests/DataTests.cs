@@ -82,27 +82,6 @@ public class DataTests : SceneTest
 	}
 
 	[Fact]
-	public void ACometsDatesAreListed()
-	{
-		StartTrial();
-		Program.Click(Program.Find(Screens + "viewSelectList/buttonBack"));
-		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonOptions"));
-		Program.Click(Program.Find(Screens + "options/contentViewSettings/buttonCometsShow"));
-		Program.Click(Program.Find(Screens + "options/buttonOK"));
-		PlayerLoop.Frames(30);
-		// Halley found by its name and picked selects it; its panel's button opens its dates: the last perihelion, 1986 February 9
-		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonFind"));
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "halley");
-		PlayerLoop.Frames(40);
-		Program.Click(Program.Find(Screens + "search/searchInput/SearchCell(Clone)"));
-		PlayerLoop.Frames(30);
-		Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
-		PlayerLoop.Frames(30);
-		Assert.True(Program.Find(Screens + "bodyDates").activeInHierarchy);
-		Assert.Contains("9 february 1986", Program.Print(Program.Find(Screens + "bodyDates")));
-	}
-
-	[Fact]
 	public void PlanetExploreOpensWithPlutoAmongTheDwarfPlanets()
 	{
 		StartTrial();

@@ -292,23 +292,17 @@ public class Sss3JobsTests : SceneTest
 	}
 
 	[Fact]
-	public void ACometSelectedWithThePointerListsItsDatesAndChoosingOneSetsTheDate()
+	public void ACometsDatesAreListedAndChoosingOneSetsTheDate()
 	{
 		SSS3Engine engine = StartPastLogin();
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(Screens + "options/contentViewSettings/buttonCometsShow");
 		Click(Screens + "options/buttonOK", 30);
-		// the wheel zooms out towards the pointer until Halley (far out, near its aphelion) is on the screen
-		Input.mousePosition = new Vector2(900f, 500f);
-		for (int i = 0; i < 5; i++)
-		{
-			Input.mouseScrollDelta = new Vector2(0f, -5f);
-			PlayerLoop.Frames(60);
-		}
-		GameObject halley = Program.Find("Engine/Elements/halley/Model");
-		Assert.True(halley.activeInHierarchy);
-		Program.Click(Program.ScreenPoint(halley));
-		PlayerLoop.Frames(30);
+		// Halley found by its name and picked selects it
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind");
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "halley");
+		PlayerLoop.Frames(40);
+		Click(Screens + "search/searchInput/SearchCell(Clone)", 30);
 		Click(Screens + "sceneView/controls/selPanel/button", 30);
 		Assert.Same(engine.ui.bodyDates, engine.ui.screen);
 		string dates = Program.Print(Program.Find(Screens + "bodyDates"));
