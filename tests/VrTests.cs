@@ -49,7 +49,7 @@ public class VrTests : SceneTest
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
 	}
 
-	// the player's own commands (key Mouse0 is a tap: the mouse button down for a frame)
+	// the player's own commands (click X Y is a tap on the screen: the mouse button down for a frame there, then up)
 	static void Player(string commands)
 	{
 		Program.Run(new System.IO.StringReader(commands), System.IO.TextWriter.Null);
@@ -86,7 +86,7 @@ public class VrTests : SceneTest
 		Assert.Equal(new System.DateTime(2018, 6, 22), engine.date.date.Date);
 
 		// a tap ends it: the pending view point (the solar system) starts, with the help first
-		Player("key Mouse0\nframes 300\n");
+		Player("click 640 360\nframes 300\n");
 		Assert.False(engine.intro.isActiveAndEnabled);
 		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
 		Assert.Same(engine.ui.screenHelpNonVR, engine.ui.screen);
@@ -156,7 +156,7 @@ public class VrTests : SceneTest
 	public void TheHelpAboutControlsAndViewSelectOpenAndTheirButtonsAct()
 	{
 		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
-		Player("key Mouse0\nframes 300\n");
+		Player("click 640 360\nframes 300\n");
 		Assert.Same(engine.ui.screenHelpNonVR, engine.ui.screen);
 		Program.Click(Program.Find(UI + "HelpNonVR/buttonClose"));
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
