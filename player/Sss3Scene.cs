@@ -7,6 +7,7 @@ using System.Reflection;
 using com.kleberswf.lib.core;
 using DrariFen;
 using DrariFen.DeepSpace;
+using DrariFen.PreloaderAddons;
 using DrariFen.SSS3;
 using DrariFen.SSS3.UI;
 using DrariFen.SSS3.UI.Screens;
@@ -14,6 +15,7 @@ using DrariFen.Stars;
 using DrariFen.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using static Player.SolarSystemScene;
 
 namespace Player
@@ -66,16 +68,101 @@ namespace Player
 
 			// as the scene's deserializer gives them: the engine's components' serialized classes made, lists empty
 			Placeholders.SerializedDefaults(engineGo);
+			LocalPools(engineGo);
+			LocalPools(engine.ui.gameObject);
 			return scene;
 		}
 
-		// the host's start of the SSS3 edition: the scene's EngineSwitcher wakes up and activates SSS3Engine
-		public static SolarSystemScene Start()
+		// the scenes of the edition: the preloader's (the name that SSS3Engine's restart loads) and the engine's, which
+		// the preloader loads (its name is the builder's choice, set as the preloader's sceneName)
+		public const string PreloaderScene = "EnginePreloader";
+		public const string EngineScene = "Engine";
+
+		// the engine's scene last loaded
+		public static SolarSystemScene Current;
+
+		// the host's start of the SSS3 edition: the scenes registered in build order, then the preloader's scene, which
+		// loads the engine's; there the scene's EngineSwitcher wakes up and activates SSS3Engine
+		public static void Start()
 		{
 			Host.Start();
-			SolarSystemScene scene = Build();
-			SolarSystemScene.WakeEngineSwitcher(scene);
-			return scene;
+			Singleton<ProjectSwitcher>.Instance.project = ProjectSwitcher.Project.SSS3;
+			SceneManager.RegisterScene(PreloaderScene, BuildPreloader);
+			SceneManager.RegisterScene(EngineScene, () =>
+			{
+				Current = Build();
+				SolarSystemScene.WakeEngineSwitcher(Current);
+			});
+			BuildPreloader();
+		}
+
+		// the preloader's scene: its UI and scene cameras, a canvas with the logo, the planet's image, the loading bar, the
+		// download progress and the prompts, the planet (six sides) that the scene camera shows, and Preloader_Save
+		public static void BuildPreloader()
+		{
+			Camera cameraUI = Child<Camera>(new GameObject("Cameras"), "CameraUI");
+			Camera cameraScene = Child<Camera>(cameraUI.transform.parent.gameObject, "CameraScene");
+			UIPreloaderPlanet planet = Child<UIPreloaderPlanet>(cameraScene.gameObject, "PreloaderPlanet");
+			planet.sides = new Renderer[6];
+			for (int i = 0; i < 6; i++)
+				planet.sides[i] = Placeholders.Quad(Child<Transform>(planet.gameObject, "Side" + i).gameObject).GetComponent<MeshRenderer>();
+			planet.shader = Shader.Find("Blank");
+			// the planet that the preloader shows: the Earth, whose bundles ship (the builder's choice)
+			planet.id = "earth";
+
+			GameObject canvas = Inactive("PreloaderCanvas");
+			canvas.AddComponent<RectTransform>();
+			canvas.AddComponent<Canvas>().worldCamera = cameraUI;
+			canvas.AddComponent<UnityEngine.UI.CanvasScaler>();
+			CanvasUtils utils = canvas.AddComponent<CanvasUtils>();
+			utils.canvasScaler = canvas.AddComponent<CanvasUtils_Scaler>();
+
+			GameObject go = Inactive("Preloader");
+			Preloader_Save preloader = go.AddComponent<Preloader_Save>();
+			preloader.sceneName = EngineScene;
+			preloader.canvasUtils = utils;
+			preloader.cameraUI = cameraUI;
+			preloader.cameraScene = cameraScene;
+			preloader.preloaderPlanet = planet;
+
+			preloader.contentPreloaderGraphics = UI<UITweenOpener>(canvas.transform, "contentPreloaderGraphics");
+			Transform graphics = preloader.contentPreloaderGraphics.transform;
+			preloader.preloaderImageLogoHolder = UI<RectTransform>(graphics, "preloaderImageLogoHolder");
+			preloader.preloaderImageLogo = UI<CanvasGroup>(preloader.preloaderImageLogoHolder, "preloaderImageLogo");
+			preloader.preloaderImagePlanetHolder = UI<RectTransform>(graphics, "preloaderImagePlanetHolder");
+			preloader.preloaderImagePlanet = UI<UnityEngine.UI.RawImage>(preloader.preloaderImagePlanetHolder, "preloaderImagePlanet");
+			preloader.preloaderBar = UI<UIPreloaderBar_Old>(graphics, "preloaderBar");
+			preloader.preloaderBar.rectLeft = UI<RectTransform>(preloader.preloaderBar.transform, "rectLeft");
+			preloader.preloaderBar.rectRight = UI<RectTransform>(preloader.preloaderBar.transform, "rectRight");
+			preloader.preloaderBar.fieldPercent = UI<TextMeshProUGUI>(preloader.preloaderBar.transform, "fieldPercent");
+
+			preloader.contentDownloadProgress = UI<UITweenOpener>(canvas.transform, "contentDownloadProgress");
+			Transform progress = preloader.contentDownloadProgress.transform;
+			preloader.contentDownloadProgress_CntTypeSize = UI<RectTransform>(progress, "CntTypeSize").gameObject;
+			preloader.contentDownloadProgress_CntTypeSize_FieldSizeDownloaded = UI<TextMeshProUGUI>(preloader.contentDownloadProgress_CntTypeSize.transform, "FieldSizeDownloaded");
+			preloader.contentDownloadProgress_CntTypeSize_FieldSizeTotal = UI<TextMeshProUGUI>(preloader.contentDownloadProgress_CntTypeSize.transform, "FieldSizeTotal");
+			preloader.contentDownloadProgress_CntTypePercent = UI<RectTransform>(progress, "CntTypePercent").gameObject;
+			preloader.contentDownloadProgress_CntTypePercent_FieldPercent = UI<TextMeshProUGUI>(preloader.contentDownloadProgress_CntTypePercent.transform, "FieldPercent");
+
+			preloader.contentPopup = UI<UITweenOpener>(canvas.transform, "contentPopup");
+			Transform popup = preloader.contentPopup.transform;
+			preloader.contentPopup_CntPromptNoConnection = UI<RectTransform>(popup, "CntPromptNoConnection").gameObject;
+			preloader.contentPopup_CntPromptNoConnection_ButtonDownload = UI<UIButton>(preloader.contentPopup_CntPromptNoConnection.transform, "ButtonDownload");
+			preloader.contentPopup_CntPromptNoConnection_ButtonDownload_FieldSize = UI<TextMeshProUGUI>(preloader.contentPopup_CntPromptNoConnection_ButtonDownload.transform, "FieldSize");
+			preloader.contentPopup_CntPromptNoConnection_ButtonExit = UI<UIButton>(preloader.contentPopup_CntPromptNoConnection.transform, "ButtonExit");
+			preloader.contentPopup_CntPromptNoWifi = UI<RectTransform>(popup, "CntPromptNoWifi").gameObject;
+			preloader.contentPopup_CntPromptNoWifi_ButtonDownload = UI<UIButton>(preloader.contentPopup_CntPromptNoWifi.transform, "ButtonDownload");
+			preloader.contentPopup_CntPromptNoWifi_ButtonDownload_FieldSize = UI<TextMeshProUGUI>(preloader.contentPopup_CntPromptNoWifi_ButtonDownload.transform, "FieldSize");
+			preloader.contentPopup_CntPromptNoWifi_ButtonExit = UI<UIButton>(preloader.contentPopup_CntPromptNoWifi.transform, "ButtonExit");
+			preloader.contentPopup_CntPromptError = UI<RectTransform>(popup, "CntPromptError").gameObject;
+			preloader.contentPopup_CntPromptError_ButtonRetry = UI<UIButton>(preloader.contentPopup_CntPromptError.transform, "ButtonRetry");
+			preloader.contentPopup_CntPromptError_ButtonExit = UI<UIButton>(preloader.contentPopup_CntPromptError.transform, "ButtonExit");
+			preloader.contentPopup_CntPromptError_FieldErrorMessage = UI<TextMeshProUGUI>(preloader.contentPopup_CntPromptError.transform, "FieldErrorMessage");
+
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+			Placeholders.SerializedDefaults(canvas);
+			canvas.SetActive(true);
+			go.SetActive(true);
 		}
 
 		// the canvas (inactive until the engine activates it): the control, its canvas utils and scaler, a screen a child
@@ -124,6 +211,16 @@ namespace Player
 			addons.searchPointer.canvasArea = (RectTransform)ui.transform;
 
 			SolarSystemScene.HoldStars(scene);
+		}
+
+		// the item lists of the scene (topics, cells) keep their pools in the scene (Local): a static pool would hand out the
+		// items of the scene that a restart through the preloader destroyed
+		static void LocalPools(GameObject root)
+		{
+			foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
+				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+					if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(ItemsListInstancer<>))
+						type.GetField("poolType").SetValue(component, Enum.Parse(type.GetField("poolType").FieldType, "Local"));
 		}
 
 		// the stage that the UI's body images are rendered on: its camera, light, materials and render texture

@@ -13,8 +13,9 @@ public class Sss3Tests : SceneTest
 	[Fact]
 	public void StartsWithTheIntroAndTheMainMenuOpensFromItsButton()
 	{
-		SolarSystemScene scene = Sss3Scene.Start();
-		PlayerLoop.Frames(30);
+		Sss3Scene.Start();
+		PlayerLoop.Frames(150);
+		SolarSystemScene scene = Sss3Scene.Current;
 		SSS3Engine engine = (SSS3Engine)scene.engine;
 		Assert.Same(engine, Engine.Instance);
 		Assert.True(engine.isActiveAndEnabled);

@@ -121,6 +121,14 @@ namespace DrariFen.SSS3
             {
 			}
 
+			public override bool changed
+			{
+				get
+				{
+					return this._vFirst || !EqualityComparer<T>.Default.Equals(this._vLast, v);
+				}
+			}
+
 			public T v
 			{
 				get

@@ -63,6 +63,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void ResetState()
         {
+            s_Registered.Clear();
             s_Loaded.Clear();
             s_Pending.Clear();
             s_Active = default;
