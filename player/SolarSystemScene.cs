@@ -159,6 +159,7 @@ namespace Player
 				data.constellations.constellations[i] = new Constellation { id = i, data = data.constellations };
 			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
+			BuildSky(group);
 			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
 			Placeholders.Fill(group.stars, GameObject.Find("Prefabs").transform, go.transform);
 			Placeholders.Fill(group.constellations, GameObject.Find("Prefabs").transform, go.transform);
@@ -181,6 +182,44 @@ namespace Player
 				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
 			return group;
+		}
+
+		// the sky of the stars group, elements on the Sun (key 0): the skybox with its bundle (SolarBundleExternal, which the
+		// engine hands to it as its externalBundles) and the constellations' lines, asterisms in 3D and on the sphere and the
+		// boundaries, each of the group's ConstellationsControl
+		static void BuildSky(StarsGroup group)
+		{
+			group.skybox = SkyElement<DrariFen.Stars.Skybox>(group, group.gameObject, "skybox");
+			// the skybox's sphere: out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
+			group.skybox.radius.CopyFrom(new MDist(1, 15));
+			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
+			bundle.prefab = SolarBundles.Prefab.SkyboxMilkyWayNASA;
+			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.SSS3, ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
+
+			ConstellationsControl constellations = group.constellations;
+			constellations.starsGroup = group;
+			// the sphere lines near the Sun, the 3D lines from where the stars start to move (1e15 m), the builder's choice
+			constellations.linesAsterisSwitch2DTo3DDistance.CopyFrom(new MDist(1, 15));
+			constellations.asterismLines3D = SkyElement<ConstellationAsterismLines3D>(group, constellations.gameObject, "asterismLines3D");
+			constellations.asterismLines3D.constellations = constellations;
+			constellations.asterismLines3D.material = new Material(Shader.Find("Blank"));
+			constellations.asterismLinesSphere = SkyElement<ConstellationAsterismLinesSphere>(group, constellations.gameObject, "asterismLinesSphere");
+			constellations.asterismLinesSphere.constellations = constellations;
+			constellations.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
+			// the sphere lines are drawn on the sky's sphere, as large as the skybox's (the builder's choice)
+			constellations.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
+			constellations.boundaryLines = SkyElement<ConstellationBoundaryLines>(group, constellations.gameObject, "boundaryLines");
+			constellations.boundaryLines.constellations = constellations;
+			constellations.boundaryLines.material = new Material(Shader.Find("Blank"));
+			constellations.boundaryLines.radius.CopyFrom(group.skybox.radius);
+		}
+
+		static T SkyElement<T>(StarsGroup group, GameObject parent, string id) where T : Element
+		{
+			T element = Child<T>(parent, id);
+			element.id = id;
+			element.parentTarget.SetElement(group, 0);
+			return element;
 		}
 
 		// the older edition's Calc component, made on a temporary object to read its values

@@ -823,6 +823,7 @@ namespace DrariFen.VR
 
 				view.elementsAll.starsGroup.stars.enableParticles = true;
 				view.elementsAll.starsGroup.stars.limitCount = 10000;
+				elements.milkyWay.enableElement = true;
 
 				view.addons.groundGrid.gameObject.SetActive(true);
 			}

@@ -75,7 +75,7 @@ namespace DrariFen.VR {
 					view.addons.interactFirstPerson.characterHeight = 1f;
 					view.addons.interactFirstPerson.characterSpace = 10;
 					view.addons.interactFirstPerson.characterYCenterPercent = 0f;
-					view.target.focus.SetElement(view.elementsAll.starsGroup);
+					view.target.focus.SetElement(view.elementsAll.starsGroup, 0);
 					view.target.includeFocusRotation = false;
 					view.target.position.SetSphereAU(180, 34, 3);
 					view.target.SetRotationTowardsCenter();
