@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using DrariFen;
+using DrariFen.SSS3;
+using DrariFen.Stars;
+using DrariFen.VR;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The sky and the view addons (issue 9) in the SSS3 edition past its intro and the login's trial, and in VR, from the
+// start with the player's commands; no exception may be logged on the way.
+public class SkyTests : SceneTest
+{
+	const string Screens = Sss3Scene.ScreensPath;
+	const string View = Screens + "options/contentViewSettings/";
+	readonly List<string> exceptions = new List<string>();
+
+	public SkyTests()
+	{
+		Application.logMessageReceived += (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+	}
+
+	static SSS3Engine StartPastLogin()
+	{
+		Sss3Scene.Start();
+		PlayerLoop.Frames(150);
+		Click(Screens + "intro/backgroundCloser");
+		Click(Screens + "desktopLogin/contentFirstSelect/buttonTryIt", 1);
+		Click(Screens + "desktopLogin/contentTryStart/buttonTryIt", 30);
+		return (SSS3Engine)Sss3Scene.Current.engine;
+	}
+
+	static void Click(string path, int frames = 10)
+	{
+		Program.Click(Program.Find(path));
+		PlayerLoop.Frames(frames);
+	}
+
+	static void NightSky()
+	{
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNightsky", 200);
+	}
+
+	static Body Body(string id)
+	{
+		return SolarSystemScene.Find(Sss3Scene.Current, id).body;
+	}
+
+	[Fact]
+	public void TheSkyboxBundleShipsSoTheSkyboxIsShownInsteadOfTheStarParticles()
+	{
+		SSS3Engine engine = StartPastLogin();
+		NightSky();
+		DrariFen.Stars.Skybox skybox = Sss3Scene.Current.stars.skybox;
+		Assert.True(skybox.IsAvailable());
+		Assert.True(skybox.IsSkyboxEnabledAndValid());
+		Assert.NotNull(Program.Find("Engine/Elements/Stars/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA"));
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void ConstellationLinesAndBoundariesAreShownAndHiddenByTheOptions()
+	{
+		SSS3Engine engine = StartPastLogin();
+		NightSky();
+		ConstellationsControl constellations = Sss3Scene.Current.stars.constellations;
+		// near the Sun the asterisms are drawn on the sky's sphere; the 3D lines wait for the near stars view
+		Assert.NotNull(constellations.asterismLinesSphere.view);
+		Assert.Null(constellations.asterismLines3D.view);
+		Assert.Null(constellations.boundaryLines.view);
+
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonConstellationsLinesBoundaries", 30);
+		Assert.NotNull(constellations.boundaryLines.view);
+		Assert.Null(constellations.asterismLinesSphere.view);
+		Click(View + "buttonConstellationLinesHide", 30);
+		Assert.Equal(ConstellationsControl.EnableType.None, constellations.enableType);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void CometsStartHiddenAsFastOptionsAndTheOptionsSayAndShowFromTheOptions()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Body halley = Body("halley");
+		Assert.False(halley.enableElement);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonCometsShow", 30);
+		Assert.True(halley.enableElement);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void MessierObjectsAreHiddenByTheDSOEnablerUntilTheOptionShowsThem()
+	{
+		SSS3Engine engine = StartPastLogin();
+		DrariFen.DeepSpace.DSO m13 = SolarSystemScene.Find(Sss3Scene.Current, "m13").dso;
+		Assert.False(m13.enableElement);
+		Assert.True(Sss3Scene.Current.view.elementsAll.milkyWay.enableElement);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonMessierObjectsShow", 30);
+		Assert.True(m13.enableElement);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void InTheSolarSystemPathLinesAndBodyDragFollowTheirOptions()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonSolarSystem", 200);
+		Body mars = Body("mars");
+		Assert.NotNull(mars.pathLine.view);
+		Assert.True(engine.view.addons.bodyDrag.isActiveAndEnabled);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonPathLinesHide");
+		Click(View + "draggablePlanetsDisabled", 30);
+		Assert.Null(mars.pathLine.view);
+		Assert.False(engine.view.addons.bodyDrag.isActiveAndEnabled);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void AmongTheNearStarsThePositionLinesShowUntilTheOptionHidesThem()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
+		Assert.True(engine.view.addons.positionLines.isActiveAndEnabled);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonStarPositionLinesHide", 30);
+		Assert.False(engine.view.addons.positionLines.isActiveAndEnabled);
+		Assert.Empty(exceptions);
+	}
+
+	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
+	{
+		scene = VrScene.Start(project);
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(VrScene.UIPath + "/CanvasOffset/SelectMode/buttonNonVRMode"));
+		return (VREngine)scene.engine;
+	}
+
+	[Fact]
+	public void TheVRIntroShowsTheMilkyWayOnItsWayOutOfTheGalaxy()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		DrariFen.DeepSpace.Galaxy milkyWay = scene.view.elementsAll.milkyWay;
+		bool shown = false;
+		for (int i = 0; i < 3000 && !shown; i++)
+		{
+			PlayerLoop.Frame();
+			shown = milkyWay.view != null;
+		}
+		Assert.True(shown);
+		Assert.True(engine.intro.isActiveAndEnabled);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
+	public void TheVRSolarSystemPointShowsThePlanetsPathLines()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VROrbiter, out SolarSystemScene scene);
+		Program.Run(new System.IO.StringReader("frames 300\nkey Mouse0\nframes 300\n"), System.IO.TextWriter.Null);
+		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
+		foreach (string id in new[] { "mercury", "earth", "mars", "jupiter" })
+			Assert.NotNull(SolarSystemScene.Find(scene, id).body.pathLine.view);
+		Assert.Empty(exceptions);
+	}
+}
