@@ -189,6 +189,8 @@ namespace Player
 		// boundaries, each of the group's ConstellationsControl
 		static void BuildSky(StarsGroup group)
 		{
+			// the group's transform maps its star positions (StarPositionSpace) into its view group's space: its radius is 1 in that space
+			group.radius.CopyFrom(new MDist(1, StarsGroup.StarPositionSpace));
 			group.skybox = SkyElement<DrariFen.Stars.Skybox>(group, group.gameObject, "skybox");
 			// the skybox's sphere: out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
