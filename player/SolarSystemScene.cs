@@ -134,7 +134,21 @@ namespace Player
 			addons.planetStructure = Child<DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon>(a, "PlanetStructure");
 			addons.bodyDrag = Child<BodyDrag>(a, "BodyDrag");
 			foreach (ViewAddon addon in a.GetComponentsInChildren<ViewAddon>(true)) Placeholders.Fill(addon, templates, view.transform);
+			BuildPlanetStructure(addons.planetStructure, templates);
 			return view;
+		}
+
+		// the bodies' structure layers (DrariFen.PlanetStructure, which the scene holds serialized: PlanetStructure.json) and the
+		// structure model's reflection probe and its two lights
+		static void BuildPlanetStructure(DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon addon, Transform templates)
+		{
+			DrariFen.PlanetStructure structure = new GameObject("PlanetStructure").AddComponent<DrariFen.PlanetStructure>();
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("PlanetStructure").text, structure);
+			Placeholders.Fill(structure, templates);
+			GameObject model = addon.modelStructure.gameObject;
+			addon.modelStructure.reflection = Child<ReflectionProbe>(model, "Reflection");
+			addon.modelStructure.lightFront = Child<Light>(model, "LightFront");
+			addon.modelStructure.lightBack = Child<Light>(model, "LightBack");
 		}
 
 		// the stars group: the Sun is its star 0, made by the generic star system from its star prefab
@@ -189,8 +203,10 @@ namespace Player
 		// boundaries, each of the group's ConstellationsControl
 		static void BuildSky(StarsGroup group)
 		{
-			// the group's transform maps its star positions (StarPositionSpace) into its view group's space: its radius is 1 in that space
-			group.radius.CopyFrom(new MDist(1, StarsGroup.StarPositionSpace));
+			// the group's transform maps its star positions (StarPositionSpace, 1e16 m a unit) into its view group's space: its transform
+			// radius is 1e-16 of its radius, 1 m (the builder's choice: a size the camera never meets when the group is the view's focus)
+			group.radius.CopyFrom(new MDist(1, 0));
+			group.originalTransformRadius = 1e-16f;
 			group.skybox = SkyElement<DrariFen.Stars.Skybox>(group, group.gameObject, "skybox");
 			// the skybox's sphere: out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
