@@ -86,6 +86,7 @@ namespace Player
 		public static void Start()
 		{
 			Host.Start();
+			Current = null;
 			Singleton<ProjectSwitcher>.Instance.project = ProjectSwitcher.Project.SSS3;
 			SceneManager.RegisterScene(PreloaderScene, BuildPreloader);
 			SceneManager.RegisterScene(EngineScene, () =>

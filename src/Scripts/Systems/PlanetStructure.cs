@@ -95,6 +95,7 @@ namespace DrariFen
       }
       
       
+      [Serializable]
       public class Text
       {
         public string localizedPath;
