@@ -60,6 +60,30 @@ public class SkyTests : SceneTest
 	}
 
 	[Fact]
+	public void AmongTheNearStarsTheStarLabelsFollowTheirStarsWithTheirNames()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonStarsTopicsMainShow");
+		Click(Screens + "options/buttonOK");
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
+		StarsGroup stars = Sss3Scene.Current.stars;
+		var topics = engine.view.addons.screenTopics.starTopics;
+		// the Sun (the focus) and the catalogue's main stars, each at its star's place, named; hidden behind the camera
+		List<int> ids = new List<int>(stars.stars.data.primaryStarIDs) { 0 };
+		foreach (int id in ids)
+		{
+			var topic = topics.items.Find(t => t.id == id);
+			Assert.Equal(stars.stars.data.GetStarNameCombinedBasedOnDistance(id), topic.text.text);
+			Assert.Equal(stars.GetKeyChildTransformPosition(id), topic.targetPosition);
+			if ((topics.transform.rotation * topic.targetPosition).z < 0) Assert.False(topic.gameObject.activeSelf);
+		}
+		Assert.Equal("Sun", topics.items.Find(t => t.id == 0).text.text);
+		Assert.Empty(exceptions);
+	}
+
+	[Fact]
 	public void ConstellationLinesAndBoundariesAreShownAndHiddenByTheOptions()
 	{
 		SSS3Engine engine = StartPastLogin();
