@@ -207,7 +207,7 @@ namespace Player
 			// radius is 1e-16 of its radius, 1 m (the builder's choice: a size the camera never meets when the group is the view's focus)
 			group.radius.CopyFrom(new MDist(1, 0));
 			group.originalTransformRadius = 1e-16f;
-			group.skybox = SkyElement<DrariFen.Stars.Skybox>(group, group.gameObject, "skybox");
+			group.skybox = SkyElement<DrariFen.Stars.Skybox>(group, "skybox");
 			// the skybox's sphere: out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
 			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
@@ -218,23 +218,25 @@ namespace Player
 			constellations.starsGroup = group;
 			// the sphere lines near the Sun, the 3D lines from where the stars start to move (1e15 m), the builder's choice
 			constellations.linesAsterisSwitch2DTo3DDistance.CopyFrom(new MDist(1, 15));
-			constellations.asterismLines3D = SkyElement<ConstellationAsterismLines3D>(group, constellations.gameObject, "asterismLines3D");
+			constellations.asterismLines3D = SkyElement<ConstellationAsterismLines3D>(group, "asterismLines3D");
 			constellations.asterismLines3D.constellations = constellations;
 			constellations.asterismLines3D.material = new Material(Shader.Find("Blank"));
-			constellations.asterismLinesSphere = SkyElement<ConstellationAsterismLinesSphere>(group, constellations.gameObject, "asterismLinesSphere");
+			constellations.asterismLinesSphere = SkyElement<ConstellationAsterismLinesSphere>(group, "asterismLinesSphere");
 			constellations.asterismLinesSphere.constellations = constellations;
 			constellations.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
 			// the sphere lines are drawn on the sky's sphere, as large as the skybox's (the builder's choice)
 			constellations.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
-			constellations.boundaryLines = SkyElement<ConstellationBoundaryLines>(group, constellations.gameObject, "boundaryLines");
+			constellations.boundaryLines = SkyElement<ConstellationBoundaryLines>(group, "boundaryLines");
 			constellations.boundaryLines.constellations = constellations;
 			constellations.boundaryLines.material = new Material(Shader.Find("Blank"));
 			constellations.boundaryLines.radius.CopyFrom(group.skybox.radius);
 		}
 
-		static T SkyElement<T>(StarsGroup group, GameObject parent, string id) where T : Element
+		// an element on the Sun, in the elements holder beside the group (shown while it is attached, whether the group's stars
+		// are or not: near the Sun the skybox stands for them)
+		static T SkyElement<T>(StarsGroup group, string id) where T : Element
 		{
-			T element = Child<T>(parent, id);
+			T element = Child<T>(group.transform.parent.gameObject, id);
 			element.id = id;
 			element.parentTarget.SetElement(group, 0);
 			return element;

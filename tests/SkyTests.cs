@@ -55,7 +55,7 @@ public class SkyTests : SceneTest
 		DrariFen.Stars.Skybox skybox = Sss3Scene.Current.stars.skybox;
 		Assert.True(skybox.IsAvailable());
 		Assert.True(skybox.IsSkyboxEnabledAndValid());
-		Assert.NotNull(Program.Find("Engine/Elements/Stars/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA"));
+		Assert.NotNull(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA"));
 		Assert.Empty(exceptions);
 	}
 
