@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -44,6 +43,7 @@ namespace Player
 
 			GameObject canvas = Inactive("Canvas");
 			canvas.AddComponent<Canvas>();
+			canvas.AddComponent<GraphicRaycaster>();
 			canvas.AddComponent<CanvasScaler>();
 			LoaderBar bar = Child<LoaderBar>(canvas, "LoaderBar");
 			bar.gameObject.AddComponent<HorizontalLayoutGroup>();
@@ -84,7 +84,7 @@ namespace Player
 		public static void BuildControl()
 		{
 			ControlParts scene = Scene = new ControlParts();
-			Wirer wirer = new Wirer(Inactive("Prefabs").transform);
+			SceneBuilder builder = new SceneBuilder(Inactive("Prefabs").transform);
 
 			// Control and its parts
 			GameObject controlGo = Inactive("Control");
@@ -112,19 +112,18 @@ namespace Player
 			uiGo.layer = 5;
 			uiGo.AddComponent<RectTransform>();
 			uiGo.AddComponent<Canvas>();
+			uiGo.AddComponent<GraphicRaycaster>();
 			uiGo.AddComponent<CanvasScaler>();
 			ControlUI ui = sss3.ui = uiGo.AddComponent<ControlUI>();
 
 			// the scene's shared parts: one of each, that every part naming its type refers to
-			foreach (Component part in new Component[] { control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
-				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection })
-				wirer.Share(part);
-			foreach (ViewConstruct view in new ViewConstruct[] { sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear })
-				wirer.Share(view);
-			// the parts of the UI and of Control first, so that the views' references to them find them
-			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
-			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
-			wirer.Run();
+			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
+				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection);
+			builder.Hold(sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear);
+			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
+			builder.Fill(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
+			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go })
+				builder.Fill(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), c => !(c is SolarBody)));
 			WireSolarSystem(control.solarSystem);
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
@@ -269,13 +268,13 @@ namespace Player
 			Transform h = ss.transform;
 			ss.Sun = Body<CalcSun, SphereSun>(h, "Sun");
 
-			// Mercury, the Earth, Mars and Jupiter: the older edition's files hold no Calc class of their own; an elliptic
-			// orbit with Schlyter's elements (the source of CalcVenus' and the others' values)
-			ss.Mercury = Schlyter(h, "Mercury", 48.3313f, 3.24587E-5f, 7.0047f, 5.00E-8f, 29.1241f, 1.01444E-5f, 0.387098f, 0.205635f, 5.59E-10f, 168.6562f, 4.0923344368f, 2439.7f, 0.034f, 58.646f, 0.2408467f);
+			ss.Mercury = Body<CalcMercury>(h, "Mercury");
 			ss.Venus = Body<CalcVenus, SphereVenus>(h, "Venus");
+			// the Earth: the older edition's files hold no Calc class of its own; an elliptic orbit with Schlyter's elements
+			// (the source of CalcVenus' and the others' values)
 			ss.Earth = Schlyter(h, "Earth", 0f, 0f, 0f, 0f, 102.9404f, 4.70935E-5f, 1f, 0.016709f, -1.151E-9f, 356.0470f, 0.9856002585f, 6378.14f, 23.4393f, 0.99726968f, 1.0000174f);
-			ss.Mars = Schlyter(h, "Mars", 49.5574f, 2.11081E-5f, 1.8497f, -1.78E-8f, 286.5016f, 2.92961E-5f, 1.523688f, 0.093405f, 2.516E-9f, 18.6021f, 0.5240207766f, 3389.5f, 25.19f, 1.02596f, 1.8808476f);
-			ss.Jupiter = Schlyter(h, "Jupiter", 100.4542f, 2.76854E-5f, 1.3030f, -1.557E-7f, 273.8777f, 1.64505E-5f, 5.20256f, 0.048498f, 4.469E-9f, 19.8950f, 0.0830853001f, 69911f, 3.13f, 0.41354f, 11.862615f);
+			ss.Mars = Body<CalcMars>(h, "Mars");
+			ss.Jupiter = Body<CalcJupiter>(h, "Jupiter");
 			ss.Saturn = Body<CalcSaturn, SphereSaturn>(h, "Saturn");
 			ss.Uranus = Body<CalcUranus, SphereUranus>(h, "Uranus");
 			ss.Neptune = Body<CalcNeptune>(h, "Neptune");
@@ -327,6 +326,10 @@ namespace Player
 			ss.CometLovejoy2013 = Comet<CalcLovejoy2013>(h, "CometLovejoy2013");
 			ss.CometPanStarrs = Comet<CalcPanStarrs>(h, "CometPanStarrs");
 			ss.CometSidingSpring = Comet<CalcSidingSpring>(h, "CometSidingSpring");
+
+			// the belts, in the scene's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt 2.2-3.3 AU, the Kuiper belt 30-50 AU
+			ss.asteroidBelt = Belt(ss, "AsteroidBelt", 2.2f, 3.3f);
+			ss.kuiperBelt = Belt(ss, "KuiperBelt", 30f, 50f);
 
 			ss.SunLight = Child<Light>(ss.gameObject, "SunLight");
 			return ss;
@@ -384,170 +387,12 @@ namespace Player
 			return body;
 		}
 
-		// Fills what a scene holds serialized and the code expects set: references to the component's parts are child
-		// objects holding them (a part of a type the scene holds once is that one), a prefab an inactive template,
-		// strings empty, arrays and lists empty, [Serializable] classes made, art blank. Breadth first, to a depth.
-		class Wirer
+		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
 		{
-			const int MaxDepth = 5;
-			readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
-			readonly HashSet<Component> sharing = new HashSet<Component>();
-			readonly Queue<(Component, int)> queue = new Queue<(Component, int)>();
-			readonly HashSet<Component> seen = new HashSet<Component>();
-			readonly Transform templates;
-
-			public Wirer(Transform templates) { this.templates = templates; }
-
-			public void Share(Component c) { shared[c.GetType()] = c; }
-
-			// the parts of a sharing component are the scene's shared ones: the one of their type that others refer to
-			public void Wire(Component[] components, bool share)
-			{
-				foreach (Component c in components)
-				{
-					if (share) sharing.Add(c);
-					Enqueue(c, 0);
-				}
-			}
-
-			void Enqueue(Component c, int depth)
-			{
-				if (c != null && seen.Add(c)) queue.Enqueue((c, depth));
-			}
-
-			public void Run()
-			{
-				while (queue.Count > 0)
-				{
-					(Component c, int depth) = queue.Dequeue();
-					if (c is SolarBody) continue; // the bodies are built whole
-					Fill(c, c, depth);
-				}
-			}
-
-			void Fill(object target, Component owner, int depth)
-			{
-				for (Type type = target.GetType(); type != null && type != typeof(object) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
-				{
-					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (!Placeholders.Serialized(field)) continue;
-						object value = field.GetValue(target);
-						if (value != null && !(value is UnityEngine.Object) && Serializable(value.GetType()) && depth < MaxDepth) Fill(value, owner, depth + 1);
-						if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
-						object made = Make(field, owner, depth);
-						if (made != null) field.SetValue(target, made);
-					}
-				}
-			}
-
-			static bool Serializable(Type t)
-			{
-				return t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SerializableAttribute>() != null && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly == typeof(Control).Assembly;
-			}
-
-			object Make(FieldInfo field, Component owner, int depth)
-			{
-				Type t = field.FieldType;
-				if (t == typeof(string)) return "";
-				if (t.IsArray) return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
-				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-				if (!typeof(UnityEngine.Object).IsAssignableFrom(t))
-				{
-					if (Serializable(t) && t.GetConstructor(Type.EmptyTypes) != null)
-					{
-						object o = Activator.CreateInstance(t);
-						if (depth < MaxDepth) Fill(o, owner, depth + 1);
-						return o;
-					}
-					return null;
-				}
-				UnityEngine.Object art = Placeholders.Art(t);
-				if (art != null) return art;
-				if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
-				if (depth >= MaxDepth) return null;
-				bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-				if (t == typeof(GameObject))
-				{
-					Transform go = NewChild(owner, field.Name, prefab);
-					if (owner.transform is RectTransform) go.gameObject.AddComponent<RectTransform>();
-					// a quad it draws with: a blank mesh and material
-					if (field.Name.StartsWith("quad")) Placeholders.Quad(go.gameObject);
-					return go.gameObject;
-				}
-				if (t == typeof(Transform)) return NewChild(owner, field.Name, prefab);
-				if (t == typeof(RectTransform))
-				{
-					Transform tr = NewChild(owner, field.Name, prefab);
-					return tr.gameObject.AddComponent<RectTransform>();
-				}
-				if (!typeof(Component).IsAssignableFrom(t)) return null;
-				Type concrete = Concrete(t);
-				if (concrete == null) return null;
-				// a view's parts refer to their view
-				if (typeof(ViewConstruct).IsAssignableFrom(concrete))
-					for (Transform p = owner.transform; p != null; p = p.parent)
-						if (p.GetComponent(concrete) != null) return p.GetComponent(concrete);
-				if (Excluded(concrete)) return null;
-				Component found;
-				bool ofShared = sharing.Contains(owner);
-				if (!prefab && !ofShared && shared.TryGetValue(concrete, out found)) return found;
-				Transform holder = NewChild(owner, field.Name, prefab);
-				if (typeof(UIBehaviour).IsAssignableFrom(concrete) || owner.transform is RectTransform) holder.gameObject.AddComponent<RectTransform>();
-				Component part = holder.gameObject.AddComponent(concrete);
-				if (part == null) return null;
-				Type companion;
-				if (Companions.TryGetValue(concrete, out companion) && part.GetComponent(companion) == null) part.gameObject.AddComponent(companion);
-				if (!prefab && ofShared && !IsEngineType(concrete) && !shared.ContainsKey(concrete)) shared[concrete] = part;
-				Enqueue(part, depth + 1);
-				return part;
-			}
-
-			// the components that a part's object holds beside it in the scene, where the part asks for them
-			static readonly Dictionary<Type, Type> Companions = new Dictionary<Type, Type>
-			{
-				{ typeof(ControlUI_Zoombar_TopicList), typeof(VerticalLayoutGroup) },
-			};
-
-			// types of the stand-ins that a part may be, for an abstract one
-			static Type Concrete(Type t)
-			{
-				if (!t.IsAbstract) return t;
-				if (t == typeof(Graphic) || t == typeof(MaskableGraphic)) return typeof(Image);
-				if (t == typeof(TMPro.TMP_Text)) return typeof(TMPro.TextMeshProUGUI);
-				if (t == typeof(Selectable)) return typeof(Button);
-				return null;
-			}
-
-			// bodies, their orbits and the scene's controls are never made as a part: the scene holds them where they are
-			static bool Excluded(Type t)
-			{
-				return typeof(SolarBody).IsAssignableFrom(t) || typeof(CalcOrbital).IsAssignableFrom(t) || typeof(ViewConstruct).IsAssignableFrom(t)
-					|| t == typeof(Control) || t == typeof(ControlSSS3) || t == typeof(ControlUI) || t == typeof(EventSystem) || t == typeof(Canvas)
-					|| t.Namespace != null && t.Namespace.StartsWith("DrariFen");
-			}
-
-			// the Unity stand-ins' own components are never shared: a part of theirs is the owner's own
-			static bool IsEngineType(Type t)
-			{
-				return t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("TMPro"));
-			}
-
-			Transform NewChild(Component owner, string name, bool prefab)
-			{
-				GameObject go = new GameObject(name);
-				if (prefab)
-				{
-					go.SetActive(false);
-					go.transform.SetParent(templates, false);
-				}
-				else
-				{
-					go.transform.SetParent(owner.transform, false);
-					go.layer = owner.gameObject.layer;
-				}
-				return go.transform;
-			}
+			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
+			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
+			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
+			return belt;
 		}
 	}
 }

@@ -59,6 +59,8 @@ namespace Player
 			scene.satellitesMaker.view = scene.view;
 			scene.satellitesMaker.elementsHolder = scene.elements.gameObject;
 			scene.satellitesMaker.parentTarget = new Element.Target(Find(scene, "earth"));
+			// the bodies' figures (BodyMetricsTable.A) that the planet menu's encyclopedia table reads
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("BodyMetricsTable").text, Child<BodyMetricsTable>(engineGo, "BodyMetricsTable"));
 
 			scene.view.target.focus.CopyFrom(Find(scene, "earth").selfTarget);
 
@@ -133,7 +135,7 @@ namespace Player
 			addons.bodyTopicsVisibility = Child<BodyTopicsVisibility>(a, "BodyTopicsVisibility");
 			addons.planetStructure = Child<DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon>(a, "PlanetStructure");
 			addons.bodyDrag = Child<BodyDrag>(a, "BodyDrag");
-			foreach (ViewAddon addon in a.GetComponentsInChildren<ViewAddon>(true)) Placeholders.Fill(addon, templates, view.transform);
+			new SceneBuilder(templates).HoldUnder(view.gameObject).Fill(a.GetComponentsInChildren<ViewAddon>(true));
 			BuildPlanetStructure(addons.planetStructure, templates);
 			return view;
 		}
@@ -144,11 +146,7 @@ namespace Player
 		{
 			DrariFen.PlanetStructure structure = new GameObject("PlanetStructure").AddComponent<DrariFen.PlanetStructure>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("PlanetStructure").text, structure);
-			Placeholders.Fill(structure, templates);
-			GameObject model = addon.modelStructure.gameObject;
-			addon.modelStructure.reflection = Child<ReflectionProbe>(model, "Reflection");
-			addon.modelStructure.lightFront = Child<Light>(model, "LightFront");
-			addon.modelStructure.lightBack = Child<Light>(model, "LightBack");
+			new SceneBuilder(templates).Fill(structure);
 		}
 
 		// the stars group: the Sun is its star 0, made by the generic star system from its star prefab
@@ -161,23 +159,19 @@ namespace Player
 			group.stars = Child<StarsControl>(go, "StarsControl");
 			group.stars.starsGroup = group;
 			group.stars.data = group.stars.gameObject.AddComponent<StarsData>();
+			// the star catalogue and the constellations, as the scene holds them serialized
 			StarsData data = group.stars.data;
-			data.starPositions.Add(Vector3.zero);
-			data.starAbsMags.Add(4.83f);
-			data.starHIPIDs.Add(0);
-			data.starColorIndices.Add(0.65f);
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarsData").text, data);
 			group.constellations = Child<ConstellationsControl>(go, "Constellations");
+			group.constellations.starsGroup = group;
 			data.constellations = group.constellations.data = group.constellations.gameObject.AddComponent<ConstellationsData>();
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("ConstellationsData").text, data.constellations);
 			data.constellations.stars = data;
-			for (int i = 0; i < data.constellations.constellations.Length; i++)
-				data.constellations.constellations[i] = new Constellation { id = i, data = data.constellations };
+			foreach (Constellation constellation in data.constellations.constellations) constellation.data = data.constellations;
 			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
-			BuildSky(group);
-			Placeholders.Fill(group, GameObject.Find("Prefabs").transform, go.transform);
-			Placeholders.Fill(group.stars, GameObject.Find("Prefabs").transform, go.transform);
-			Placeholders.Fill(group.constellations, GameObject.Find("Prefabs").transform, go.transform);
-			group.genericStarSystem = Child<GenericStarSystem>(go, "GenericStarSystem");
+			// the star bodies beside the group, not under its transform, which scales its star positions into the view group's space
+			group.genericStarSystem = Child<GenericStarSystem>(holder.gameObject, "GenericStarSystem");
 			group.genericStarSystem.starsGroup = group;
 
 			// the star prefab: a body with the Sun's calc (radius, rotation) and a star model
@@ -195,50 +189,54 @@ namespace Player
 			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
+			BuildSky(group);
+			new SceneBuilder(GameObject.Find("Prefabs").transform).HoldUnder(go).Fill(group, group.stars, group.constellations);
+			// the constellations' lines are elements under the stars group, drawing its constellations
+			ConstellationsControl lines = group.constellations;
+			lines.asterismLinesSphere.constellations = lines.asterismLines3D.constellations = lines.boundaryLines.constellations = lines;
+			lines.asterismLinesSphere.parentTarget.SetElement(group);
+			lines.asterismLines3D.parentTarget.SetElement(group);
+			lines.boundaryLines.parentTarget.SetElement(group);
+			// the builder's choice: the lines on the sky's sphere within 1 pc of the Sun (nearer than any star), in 3D beyond
+			lines.linesAsterisSwitch2DTo3DDistance = MDist.CreatePC(1f);
 			return group;
 		}
 
-		// the sky of the stars group, elements on the Sun (key 0): the skybox with its bundle (SolarBundleExternal, which the
-		// engine hands to it as its externalBundles) and the constellations' lines, asterisms in 3D and on the sphere and the
-		// boundaries, each of the group's ConstellationsControl
+		// the sky of the stars group: its transform radius and the skybox, an element on the Sun (key 0) with its bundle
+		// (SolarBundleExternal, which the engine hands to it as its externalBundles)
 		static void BuildSky(StarsGroup group)
 		{
 			// the group's transform maps its star positions (StarPositionSpace, 1e16 m a unit) into its view group's space: its transform
 			// radius is 1e-16 of its radius, 1 m (the builder's choice: a size the camera never meets when the group is the view's focus)
 			group.radius.CopyFrom(new MDist(1, 0));
 			group.originalTransformRadius = 1e-16f;
-			group.skybox = SkyElement<DrariFen.Stars.Skybox>(group, "skybox");
-			// the skybox's sphere: out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
+			// the skybox in the elements holder beside the group (shown while it is attached, though near the Sun the group's stars
+			// give way to it); its sphere out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
+			group.skybox = Child<DrariFen.Stars.Skybox>(group.transform.parent.gameObject, "skybox");
+			group.skybox.id = "skybox";
+			group.skybox.parentTarget.SetElement(group, 0);
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
 			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
 			bundle.prefab = SolarBundles.Prefab.SkyboxMilkyWayNASA;
 			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.SSS3, ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
 
-			ConstellationsControl constellations = group.constellations;
-			constellations.starsGroup = group;
-			// the sphere lines near the Sun, the 3D lines from where the stars start to move (1e15 m), the builder's choice
-			constellations.linesAsterisSwitch2DTo3DDistance.CopyFrom(new MDist(1, 15));
-			constellations.asterismLines3D = SkyElement<ConstellationAsterismLines3D>(group, "asterismLines3D");
-			constellations.asterismLines3D.constellations = constellations;
-			constellations.asterismLines3D.material = new Material(Shader.Find("Blank"));
-			constellations.asterismLinesSphere = SkyElement<ConstellationAsterismLinesSphere>(group, "asterismLinesSphere");
-			constellations.asterismLinesSphere.constellations = constellations;
-			constellations.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
-			// the sphere lines are drawn on the sky's sphere, as large as the skybox's (the builder's choice)
-			constellations.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
-			constellations.boundaryLines = SkyElement<ConstellationBoundaryLines>(group, "boundaryLines");
-			constellations.boundaryLines.constellations = constellations;
-			constellations.boundaryLines.material = new Material(Shader.Find("Blank"));
-			constellations.boundaryLines.radius.CopyFrom(group.skybox.radius);
+			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
+			// the lines on the sky's sphere as large as the skybox's (the builder's choice)
+			ConstellationsControl lines = group.constellations;
+			lines.asterismLines3D = SkyLines<ConstellationAsterismLines3D>(group, "asterismLines3D");
+			lines.asterismLinesSphere = SkyLines<ConstellationAsterismLinesSphere>(group, "asterismLinesSphere");
+			lines.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
+			lines.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
+			lines.boundaryLines = SkyLines<ConstellationBoundaryLines>(group, "boundaryLines");
+			lines.boundaryLines.material = new Material(Shader.Find("Blank"));
+			lines.boundaryLines.radius.CopyFrom(group.skybox.radius);
+			lines.asterismLines3D.material = new Material(Shader.Find("Blank"));
 		}
 
-		// an element on the Sun, in the elements holder beside the group (shown while it is attached, whether the group's stars
-		// are or not: near the Sun the skybox stands for them)
-		static T SkyElement<T>(StarsGroup group, string id) where T : Element
+		static T SkyLines<T>(StarsGroup group, string id) where T : Element
 		{
 			T element = Child<T>(group.transform.parent.gameObject, id);
 			element.id = id;
-			element.parentTarget.SetElement(group, 0);
 			return element;
 		}
 
@@ -259,11 +257,28 @@ namespace Player
 			Body body = go.AddComponent<Body>();
 			body.id = id;
 			body.type = type;
-			if (type == Body.BodyType.Comet) body.model = body.modelComet = Child<ModelComet>(go, "Model");
+			if (type == Body.BodyType.Comet) body.model = body.modelComet = Comet(body);
 			else body.model = body.modelPlanet = Child<ModelPlanet>(go, "Model");
+			// the model's textures are the body's (its bundles by id)
+			if (body.modelPlanet != null) body.modelPlanet.id = id;
 			if (parentGroup != null) body.parentTarget.SetElement(parentGroup, 0);
 			else body.parentTarget.SetElement(parent);
 			return body;
+		}
+
+		// a comet's model and its parts: the head's circle, the ellipse and the tail that turn to the camera and the Sun, the
+		// tail's gas and dust particles
+		static ModelComet Comet(Body body)
+		{
+			ModelComet comet = Child<ModelComet>(body.gameObject, "Model");
+			comet.cometBody = body;
+			comet.cometCirc = new GameObject("cometCirc").transform;
+			comet.cometEllipse = new GameObject("cometEllipse").transform;
+			comet.cometTail = new GameObject("cometTail").transform;
+			foreach (Transform part in new[] { comet.cometCirc, comet.cometEllipse, comet.cometTail }) part.SetParent(comet.transform, false);
+			comet.particlesDust = Child<ParticleSystem>(comet.cometTail.gameObject, "particlesDust");
+			comet.particles = new[] { Child<ParticleSystem>(comet.cometTail.gameObject, "particlesGas"), comet.particlesDust };
+			return comet;
 		}
 
 		// a body on an elliptic orbit from the older edition's elements; unitKm: the size of the elements' distance unit
@@ -336,16 +351,18 @@ namespace Player
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
 			ce.rotationPeriod = 1.0;
 
-			// Mercury, Mars and Jupiter: the older edition has no Calc class for them; Schlyter's elements
-			// ("How to compute planetary positions", the source of CalcVenus' and the others' values)
-			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Schlyter(48.3313f, 3.24587E-5f, 7.0047f, 5.00E-8f, 29.1241f, 1.01444E-5f, 0.387098f, 0.205635f, 5.59E-10f, 168.6562f, 4.0923344368f, 2439.7f, 0.034f, 58.646f, 0.2408467f), 0f, null, sun);
+			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Legacy<CalcMercury>(), 0f, null, sun);
 			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);
-			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Schlyter(49.5574f, 2.11081E-5f, 1.8497f, -1.78E-8f, 286.5016f, 2.92961E-5f, 1.523688f, 0.093405f, 2.516E-9f, 18.6021f, 0.5240207766f, 3389.5f, 25.19f, 1.02596f, 1.8808476f), 0f, null, sun);
-			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Schlyter(100.4542f, 2.76854E-5f, 1.3030f, -1.557E-7f, 273.8777f, 1.64505E-5f, 5.20256f, 0.048498f, 4.469E-9f, 19.8950f, 0.0830853001f, 69911f, 3.13f, 0.41354f, 11.862615f), 0f, null, sun);
+			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Legacy<CalcMars>(), 0f, null, sun);
+			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Legacy<CalcJupiter>(), 0f, null, sun);
 			Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
 			Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
 			Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
 			Elliptic(h, "ceres", Body.BodyType.Dwarf, Legacy<CalcCeres>(), 0f, null, sun);
+			// Pluto: CalcPluto's size and rotation, its positions as CalcPluto gives them (its series' years, 1885-2099)
+			Body pluto = AddBody<CalcEphemeris>(h, "pluto", Body.BodyType.Dwarf, null, sun);
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("PlutoEphemeris").text, pluto.calc);
+			CopyBase(Legacy<CalcPluto>(), pluto.calc);
 
 			// moons: distances in their planet's radii
 			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
@@ -363,17 +380,10 @@ namespace Player
 			CopyBase(from, cp);
 			cp.UpdateKEQ();
 			cp.UpdateJDAvailables();
-		}
 
-		// an older-edition elliptic calc holding the given elements (rates a day), for the planets it has no class of
-		static CalcElliptic Schlyter(float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
-		{
-			CalcElliptic c = Legacy<CalcElliptic>();
-			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
-			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
-			c.radius = radiusKm / Kepler.AU; c.smAxis = a0; c.axialTilt = axialTilt;
-			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
-			return c;
+			// the comets' dates, as CometDatesCreator makes them for Halley and ISON
+			CometDatesTable dates = Child<CometDatesTable>(scene.engine.gameObject, "CometDatesTable");
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("CometDatesTable").text, dates);
 		}
 
 		// an asteroid belt around the Sun (radii in AU): its element over the belt that Space Graphics Toolkit draws
@@ -420,77 +430,6 @@ namespace Player
 			dso.possibleDistanceMax = new MDist(); dso.possibleDistanceMax.CopyFrom(distance);
 			dso.parentTarget.SetElement(scene.stars, 0);
 			return dso;
-		}
-
-		// a part of the star catalogue that the scene's StarsData holds: the brightest stars, so that the night sky has stars
-		// in every direction (the group attaches to the view where stars are on screen). HIP number, right ascension and
-		// declination (degrees, J2000), distance (pc), absolute magnitude, B-V colour index; Hipparcos figures, rounded.
-		static readonly float[,] Brightest =
-		{
-			{ 32349, 101.287f, -16.716f, 2.64f, 1.42f, 0.00f },    // Sirius
-			{ 30438, 95.988f, -52.696f, 95f, -5.53f, 0.15f },      // Canopus
-			{ 69673, 213.915f, 19.182f, 11.26f, -0.30f, 1.23f },   // Arcturus
-			{ 71683, 219.902f, -60.834f, 1.34f, 4.38f, 0.71f },    // Alpha Centauri A
-			{ 91262, 279.235f, 38.784f, 7.68f, 0.58f, 0.00f },     // Vega
-			{ 24608, 79.172f, 45.998f, 13.1f, -0.48f, 0.80f },     // Capella
-			{ 24436, 78.634f, -8.202f, 264f, -7.84f, -0.03f },     // Rigel
-			{ 37279, 114.825f, 5.225f, 3.51f, 2.66f, 0.42f },      // Procyon
-			{ 7588, 24.429f, -57.237f, 42.8f, -2.77f, -0.16f },    // Achernar
-			{ 27989, 88.793f, 7.407f, 168f, -5.85f, 1.85f },       // Betelgeuse
-			{ 68702, 210.956f, -60.373f, 120f, -5.42f, -0.23f },   // Hadar
-			{ 97649, 297.696f, 8.868f, 5.13f, 2.21f, 0.22f },      // Altair
-			{ 60718, 186.650f, -63.099f, 99f, -4.19f, -0.24f },    // Acrux
-			{ 21421, 68.980f, 16.509f, 20.0f, -0.63f, 1.54f },     // Aldebaran
-			{ 80763, 247.352f, -26.432f, 170f, -5.28f, 1.83f },    // Antares
-			{ 65474, 201.298f, -11.161f, 77f, -3.55f, -0.23f },    // Spica
-			{ 37826, 116.329f, 28.026f, 10.4f, 1.08f, 1.00f },     // Pollux
-			{ 113368, 344.413f, -29.622f, 7.70f, 1.72f, 0.09f },   // Fomalhaut
-			{ 102098, 310.358f, 45.280f, 802f, -8.4f, 0.09f },     // Deneb
-			{ 62434, 191.930f, -59.689f, 86f, -3.92f, -0.24f },    // Mimosa
-			{ 49669, 152.093f, 11.967f, 24.3f, -0.52f, -0.11f },   // Regulus
-			{ 33579, 104.656f, -28.972f, 124f, -4.10f, -0.21f },   // Adhara
-			{ 36850, 113.650f, 31.888f, 15.6f, 0.59f, 0.03f },     // Castor
-			{ 85927, 263.402f, -37.104f, 175f, -5.05f, -0.22f },   // Shaula
-			{ 25336, 81.283f, 6.350f, 77f, -2.78f, -0.22f },       // Bellatrix
-			{ 25428, 81.573f, 28.608f, 41f, -1.37f, -0.13f },      // Elnath
-			{ 26311, 84.053f, -1.202f, 600f, -6.4f, -0.18f },      // Alnilam
-			{ 109268, 332.058f, -46.961f, 31f, -0.73f, -0.07f },   // Alnair
-			{ 62956, 193.507f, 55.960f, 25.3f, -0.21f, -0.02f },   // Alioth
-			{ 54061, 165.932f, 61.751f, 37.7f, -1.10f, 1.07f },    // Dubhe
-			{ 15863, 51.081f, 49.861f, 155f, -5.1f, 0.48f },       // Mirfak
-			{ 11767, 37.955f, 89.264f, 133f, -3.6f, 0.60f },       // Polaris
-			{ 46390, 141.897f, -8.659f, 55f, -1.69f, 1.44f },      // Alphard
-			{ 9884, 31.793f, 23.462f, 20.2f, 0.48f, 1.15f },       // Hamal
-			{ 3419, 10.897f, -17.987f, 29.5f, -0.30f, 1.02f },     // Diphda
-			{ 92855, 283.816f, -26.297f, 69f, -2.14f, -0.13f },    // Nunki
-			{ 68933, 211.671f, -36.370f, 18f, 0.70f, 1.01f },      // Menkent
-			{ 677, 2.097f, 29.090f, 29.8f, -0.30f, -0.11f },       // Alpheratz
-			{ 5447, 17.433f, 35.621f, 61f, -1.86f, 1.58f },        // Mirach
-			{ 72607, 222.676f, 74.156f, 40f, -0.87f, 1.47f },      // Kochab
-			{ 86032, 263.734f, 12.560f, 14.9f, 1.30f, 0.16f },     // Rasalhague
-			{ 14576, 47.042f, 40.956f, 28f, -0.07f, -0.05f },      // Algol
-			{ 57632, 177.265f, 14.572f, 11f, 1.92f, 0.09f },       // Denebola
-			{ 100751, 306.412f, -56.735f, 54.7f, -1.81f, -0.20f }, // Peacock
-			{ 113963, 346.190f, 15.205f, 40f, -0.67f, -0.04f },    // Markab
-			{ 2081, 6.571f, -42.306f, 25.9f, 0.52f, 1.09f },       // Ankaa
-			{ 3179, 10.127f, 56.537f, 70f, -1.99f, 1.17f },        // Schedar
-			{ 87833, 269.152f, 51.489f, 47f, -1.04f, 1.52f },      // Eltanin
-			{ 105199, 319.645f, 62.586f, 15f, 1.58f, 0.22f },      // Alderamin
-			{ 107315, 326.046f, 9.875f, 211f, -4.19f, 1.52f },     // Enif
-			{ 100453, 305.557f, 40.257f, 560f, -6.1f, 0.67f },     // Sadr
-		};
-
-		internal static void BrightStars(StarsData data)
-		{
-			MSpace position = new MSpace();
-			for (int i = 0; i < Brightest.GetLength(0); i++)
-			{
-				StarsData.ConvertRaDeToPosition3D(Brightest[i, 1] / 15f, Brightest[i, 2], MDist.CreatePC(Brightest[i, 3]), ref position);
-				data.starPositions.Add(position.GetVector(StarsGroup.StarPositionSpace));
-				data.starAbsMags.Add(Brightest[i, 4]);
-				data.starHIPIDs.Add((int)Brightest[i, 0]);
-				data.starColorIndices.Add(Brightest[i, 5]);
-			}
 		}
 
 		// the Milky Way: the galaxy whose centre (Sgr A*) is at RA 266.4168, Dec -29.0078, 8178 pc from the Sun, 15330 pc
@@ -545,12 +484,18 @@ namespace Player
 			return go.AddComponent<T>();
 		}
 
-		// a child object of the UI (a RectTransform) with the component
-		internal static T UI<T>(Transform parent, string name) where T : Component
+		// a child object of the UI (a RectTransform) with the component; stretched, it fills its parent (anchors at its corners)
+		internal static T UI<T>(Transform parent, string name, bool stretched = false) where T : Component
 		{
 			GameObject go = new GameObject(name);
-			go.AddComponent<RectTransform>();
+			RectTransform rect = go.AddComponent<RectTransform>();
 			go.transform.SetParent(parent, false);
+			if (stretched)
+			{
+				rect.anchorMin = Vector2.zero;
+				rect.anchorMax = Vector2.one;
+				rect.sizeDelta = Vector2.zero;
+			}
 			return go.AddComponent<T>();
 		}
 	}

@@ -3,6 +3,7 @@
 // and the VR UI canvas (black screen, background, pointer, the screens and labels); activated as EngineSwitcher does.
 // No headset is present: XR stays disabled and the edition runs in its non-VR mode.
 using System;
+using System.Collections.Generic;
 using com.kleberswf.lib.core;
 using DrariFen;
 using DrariFen.Stars;
@@ -45,10 +46,8 @@ namespace Player
 			// the tap that ends the intro: the builder's choice puts MouseScreenClick on the intro's object, which is active only while the intro plays
 			engine.intro.gameObject.AddComponent<MouseScreenClick>();
 			engine.vrRotation = Child<VRRotation>(engineGo, "VRRotation");
-			Placeholders.Fill(engine, templates);
-			Placeholders.Fill(Prefabs.A.pathLine, templates); // the path lines' blank art, which the VR points show
+			new SceneBuilder(templates).HoldUnder(engineGo).Fill(engine, Prefabs.A.pathLine); // with the path lines' blank art, which the VR points show
 			BuildLensFlares(scene.view.addons.lensFlares);
-			BrightStars(scene.stars.stars.data);
 			scene.stars.constellations.starsGroup = scene.stars;
 			SolarSystemScene.HoldStars(scene);
 			MilkyWay(scene);
@@ -60,10 +59,7 @@ namespace Player
 		// the host's start of a VR edition: the scene's EngineSwitcher wakes up and activates VREngine for the project
 		public static SolarSystemScene Start(ProjectSwitcher.Project project)
 		{
-			Host.Start();
-			SolarSystemScene scene = Build(project);
-			SolarSystemScene.WakeEngineSwitcher(scene);
-			return scene;
+			return Host.StartEngine(() => Build(project));
 		}
 
 		// the observer's place on the Earth (from Geo) with the ground terrain of the night sky, and the landing sites
@@ -101,11 +97,9 @@ namespace Player
 			return terrain;
 		}
 
-		// the lens flares' holder and their ProFlare batch, which draws them through its flare camera
+		// the lens flares' ProFlare batch draws them through its flare camera
 		static void BuildLensFlares(DrariFen.ViewAddons.LensFlares.LensFlaresAddon flares)
 		{
-			flares.flareHolderMain = Child<Transform>(flares.gameObject, "FlareHolderMain");
-			flares.flareBatchMain = Child<ProFlareBatch>(flares.flareHolderMain.gameObject, "FlareBatch");
 			flares.flareBatchMain.FlareCamera = Child<Camera>(flares.flareBatchMain.gameObject, "FlareCamera");
 		}
 
@@ -116,8 +110,15 @@ namespace Player
 			GameObject root = Inactive(UIPath);
 			root.AddComponent<RectTransform>();
 			Canvas canvas = root.AddComponent<Canvas>();
+			root.AddComponent<GraphicRaycaster>();
 			canvas.renderMode = RenderMode.WorldSpace;
 			canvas.worldCamera = camera;
+			// the world space canvas in front of its camera, at the distance that VRUIControl.SetCanvas3DRotation keeps; the
+			// builder's choice: 1 m away, 1000 x 600 canvas units (CanvasUtils_Scaler's reference screen) of 1 mm each
+			((RectTransform)root.transform).sizeDelta = new Vector2(1000f, 600f);
+			root.transform.localScale = Vector3.one * 0.001f;
+			root.transform.position = camera.transform.position + camera.transform.forward * 1f;
+			root.transform.rotation = camera.transform.rotation;
 			CanvasUtils canvasUtils = root.AddComponent<CanvasUtils>();
 			canvasUtils.canvasScaler = root.AddComponent<CanvasUtils_Scaler>();
 			VRUIControl ui = root.AddComponent<VRUIControl>();
@@ -131,7 +132,6 @@ namespace Player
 			ui.uiBackground.images = new[] { ui.uiBackground.gameObject.AddComponent<Image>() };
 
 			ui.screenSelectMode = Screen<VRUIScreen_SelectMode>(t, "SelectMode", 1f, false, templates);
-			ui.screenSelectMode.imageLogo = UI<Image>(ui.screenSelectMode.transform, "imageLogo");
 			ui.screenSelectMode.fieldUpgraded.gameObject.SetActive(false);
 			ui.screenSelectMode.buttonAboutApp_AfterUpgrade.gameObject.SetActive(false);
 			ui.screenSelectMode.buttonRunDebugConsole.gameObject.SetActive(false);
@@ -146,10 +146,6 @@ namespace Player
 			// mode, the VR helps, about, view select and the popup; the others keep the default (no back)
 			ui.screenChooseVRInteractMode = Screen<VRUIScreen_ChooseVRInteractMode>(t, "ChooseVRInteractMode", 1f, true, templates);
 			ui.screenAbout = Screen<VRUIScreen_About>(t, "About", 1f, true, templates);
-			FillRects(ui.screenAbout.contentPrileVioVR);
-			FillRects(ui.screenAbout.contentPlanetOrbiterVR);
-			OwnButtons(ui.screenAbout.contentPrileVioVR);
-			OwnButtons(ui.screenAbout.contentPlanetOrbiterVR);
 			ui.screenHelpVRClick = Screen<VRUIScreen_HelpVRClick>(t, "HelpVRClick", 1f, true, templates);
 			ui.screenHelpVRGaze = Screen<VRUIScreen_HelpVRGaze>(t, "HelpVRGaze", 1f, true, templates);
 			ui.screenHelpNonVR = Screen<VRUIScreen_HelpNonVR>(t, "HelpNonVR", 0.5f, false, templates);
@@ -161,8 +157,6 @@ namespace Player
 			ui.screenVRPointerMenu = Screen<VRUIScreen_VRPointerMenu>(t, "VRPointerMenu", 0f, false, templates);
 			foreach (VRUIButton button in new[] { ui.screenVRPointerMenu.buttonMoveForward, ui.screenVRPointerMenu.buttonMoveBackward, ui.screenVRPointerMenu.buttonOpenViewSelectMenu })
 				button.gameObject.AddComponent<Image>();
-			foreach (string icon in new[] { "iconMoveForward", "iconMoveForwardStop", "iconMoveBackward", "iconMoveBackwardStop" })
-				typeof(VRUIScreen_VRPointerMenu).GetField(icon).SetValue(ui.screenVRPointerMenu, UI<RectTransform>(ui.screenVRPointerMenu.transform, icon).gameObject);
 			ui.loadingLabel = Screen<VRUIScreen_LoadingLabel>(t, "LoadingLabel", 1f, false, templates);
 			ui.introLabel = Screen<VRUIScreen_IntroLabel>(t, "IntroLabel", 0f, false, templates);
 
@@ -175,18 +169,43 @@ namespace Player
 			ui.pointerGraphics.imageCirc = UI<Image>(ui.pointerGraphics.imageCircHolder, "Circ");
 			ui.pointerGraphics.imagesCircProgress = new[] { UI<Image>(ui.pointerGraphics.imageCircHolder, "CircProgress") };
 
-			// the black screen over everything, last
+			// the black screen behind the background, the screens and the labels, which show over it while it is black (the
+			// select mode, the loading label) and take the pointer
 			ui.uiBlackScreen = UI<VRUIBlackScreen>(t, "BlackScreen");
+			ui.uiBlackScreen.transform.SetAsFirstSibling();
 			ui.uiBlackScreen.engine = engine;
 			ui.uiBlackScreen.image = UI<Image>(ui.uiBlackScreen.transform, "Image");
 			ui.uiBlackScreen.image.color = Color.black;
 
 			ui.tempVRStatus = UI<VRUITempVRStatus>(t, "TempVRStatus");
-			Placeholders.Fill(ui.tempVRStatus, templates, ui.tempVRStatus.transform);
+			new SceneBuilder(templates).Fill(ui.tempVRStatus);
 			ui.tempVRStatus.gameObject.SetActive(false);
+			VRButtons(ui.screenPopup.gameObject);
 			Placeholders.SerializedDefaults(root);
 			root.SetActive(true);
 			return ui;
+		}
+
+		// the popups' buttons (shown in VR mode too) are VRUIButtons, which the pointer selects (the mouse, or the gaze after its
+		// time), each on a graphic that the raycaster finds; enableDown as the scene held it: without it VRUIButton's press never
+		// ends in a click
+		static void VRButtons(GameObject root)
+		{
+			Dictionary<UIButton, VRUIButton> made = new Dictionary<UIButton, VRUIButton>();
+			foreach (MonoBehaviour owner in root.GetComponentsInChildren<MonoBehaviour>(true))
+				foreach (System.Reflection.FieldInfo field in owner.GetType().GetFields())
+					if (field.FieldType == typeof(UIButton) && field.GetValue(owner) is UIButton button && button.GetType() == typeof(UIButton))
+					{
+						if (!made.TryGetValue(button, out VRUIButton vrButton))
+						{
+							GameObject go = button.gameObject;
+							UnityEngine.Object.DestroyImmediate(button);
+							made[button] = vrButton = go.AddComponent<VRUIButton>();
+							vrButton.enableDown = true;
+							if (go.GetComponent<Graphic>() == null) go.AddComponent<Image>();
+						}
+						field.SetValue(owner, vrButton);
+					}
 		}
 
 		static void OnClick(UIButton button, UnityEngine.Events.UnityAction action)
@@ -199,7 +218,7 @@ namespace Player
 			T screen = UI<T>(parent, name);
 			screen.backgroundOpacity = backgroundOpacity;
 			screen.enableBackOnBackgroundClick = backOnBackground;
-			Placeholders.Fill(screen, templates, screen.transform);
+			new SceneBuilder(templates).Fill(screen);
 			return screen;
 		}
 
@@ -228,18 +247,6 @@ namespace Player
 			Type(popup.contentUpgradeSuccessful, VRUIScreen_Popup.PopupType.UpgradeSuccessful);
 			Type(popup.contentDebugConsole, VRUIScreen_Popup.PopupType.DebugConsole);
 			Type(popup.contentMessage, VRUIScreen_Popup.PopupType.Message);
-			foreach (string sub in new[] { "subcontentInput", "subcontentConnecting", "subcontentResultConnectionError", "subcontentResultInvalidCode" })
-				typeof(ContentActivationCode).GetField(sub).SetValue(popup.contentActivationCode, UI<RectTransform>(popup.contentActivationCode.transform, sub).gameObject);
-			foreach (PopupContent content in popup.GetComponentsInChildren<PopupContent>(true))
-				OwnButtons(content);
-		}
-
-		// each part's own buttons, under it (a button found elsewhere by its name, another part's, is replaced)
-		static void OwnButtons(Component component)
-		{
-			foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
-				if (field.FieldType == typeof(UIButton) && field.GetValue(component) is UIButton button && button.transform.parent != component.transform)
-					field.SetValue(component, UI<UIButton>(component.transform, field.Name));
 		}
 
 		static void Type(PopupContent content, VRUIScreen_Popup.PopupType type)
@@ -248,14 +255,6 @@ namespace Player
 			content.backgroundOpacity = 0.8f;
 			content.enableBackOnBackgroundClick = type != VRUIScreen_Popup.PopupType.Message;
 			content.gameObject.SetActive(false);
-		}
-
-		// RectTransform fields of a component: child objects of the same name
-		static void FillRects(Component component)
-		{
-			foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
-				if (field.FieldType == typeof(RectTransform) && field.GetValue(component) as RectTransform == null)
-					field.SetValue(component, UI<RectTransform>(component.transform, field.Name));
 		}
 	}
 }

@@ -13,11 +13,11 @@ public class SkyTests : SceneTest
 {
 	const string Screens = Sss3Scene.ScreensPath;
 	const string View = Screens + "options/contentViewSettings/";
-	readonly List<string> exceptions = new List<string>();
+	readonly System.IO.StringWriter log = new System.IO.StringWriter();
 
 	public SkyTests()
 	{
-		Application.logMessageReceived += (condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+		Debug.Writer = log;
 	}
 
 	static SSS3Engine StartPastLogin()
@@ -56,7 +56,7 @@ public class SkyTests : SceneTest
 		Assert.True(skybox.IsAvailable());
 		Assert.True(skybox.IsSkyboxEnabledAndValid());
 		Assert.NotNull(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA"));
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -80,7 +80,7 @@ public class SkyTests : SceneTest
 			if ((topics.transform.rotation * topic.targetPosition).z < 0) Assert.False(topic.gameObject.activeSelf);
 		}
 		Assert.Equal("Sun", topics.items.Find(t => t.id == 0).text.text);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -100,7 +100,7 @@ public class SkyTests : SceneTest
 		Assert.Null(constellations.asterismLinesSphere.view);
 		Click(View + "buttonConstellationLinesHide", 30);
 		Assert.Equal(ConstellationsControl.EnableType.None, constellations.enableType);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -112,7 +112,7 @@ public class SkyTests : SceneTest
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(View + "buttonCometsShow", 30);
 		Assert.True(halley.enableElement);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -125,7 +125,7 @@ public class SkyTests : SceneTest
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(View + "buttonMessierObjectsShow", 30);
 		Assert.True(m13.enableElement);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -142,7 +142,7 @@ public class SkyTests : SceneTest
 		Click(View + "draggablePlanetsDisabled", 30);
 		Assert.Null(mars.pathLine.view);
 		Assert.False(engine.view.addons.bodyDrag.isActiveAndEnabled);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -155,7 +155,7 @@ public class SkyTests : SceneTest
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(View + "buttonStarPositionLinesHide", 30);
 		Assert.False(engine.view.addons.positionLines.isActiveAndEnabled);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
@@ -179,7 +179,7 @@ public class SkyTests : SceneTest
 		}
 		Assert.True(shown);
 		Assert.True(engine.intro.isActiveAndEnabled);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -190,6 +190,6 @@ public class SkyTests : SceneTest
 		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
 		foreach (string id in new[] { "mercury", "earth", "mars", "jupiter" })
 			Assert.NotNull(SolarSystemScene.Find(scene, id).body.pathLine.view);
-		Assert.Empty(exceptions);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 }

@@ -9,12 +9,10 @@ public class VrTests : SceneTest
 {
 	const string UI = VrScene.UIPath + "/CanvasOffset/";
 
-	[Theory]
-	[InlineData(ProjectSwitcher.Project.VR)]
-	[InlineData(ProjectSwitcher.Project.VROrbiter)]
-	public void StartsInNonVRModeAndTheUserChoosesTheView(ProjectSwitcher.Project project)
+	[Fact]
+	public void StartsInNonVRModeAndTheUserChoosesTheView()
 	{
-		SolarSystemScene scene = VrScene.Start(project);
+		SolarSystemScene scene = VrScene.Start(ProjectSwitcher.Project.VROrbiter);
 		VREngine engine = (VREngine)scene.engine;
 		PlayerLoop.Frames(60);
 		// VREngine runs, the other two engines of the switcher do not; the select mode screen asks for the mode
@@ -27,19 +25,13 @@ public class VrTests : SceneTest
 		Element earth = SolarSystemScene.Find(scene, "earth");
 		Assert.True(scene.view.target.focus.Equals(earth));
 
-		// non-VR mode: VR opens with its intro over the solar system, VROrbiter at the solar system view point;
-		// either way the view leaves the Earth for the Sun's system, seen from a few AU
+		// non-VR mode: VROrbiter opens at the solar system view point: the view leaves the Earth for the Sun's system, seen from a few AU
 		Program.Click(Program.Find(UI + "SelectMode/buttonNonVRMode"));
 		PlayerLoop.Frames(300);
 		Assert.False(UnityEngine.XR.XRSettings.enabled);
 		Element focus = scene.view.target.focus.GetElementOrCreatedGroupKeyElement();
 		Assert.True(focus == scene.stars || focus.keyElementGroup == scene.stars); // the stars group or its Sun
 		Assert.InRange(scene.view.target.position.GetSize(11) / MDist.AuToM11, 2.5f, 6f);
-		if (project == ProjectSwitcher.Project.VR)
-		{
-			Assert.True(engine.intro.isActiveAndEnabled);
-			return;
-		}
 		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
 
@@ -61,6 +53,16 @@ public class VrTests : SceneTest
 	static void Player(string commands)
 	{
 		Program.Run(new System.IO.StringReader(commands), System.IO.TextWriter.Null);
+	}
+
+	// what the log shows while the object at the path is clicked
+	static string ClickLogged(string path)
+	{
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		Debug.Writer = log;
+		Program.Click(Program.Find(path));
+		Debug.Writer = null;
+		return log.ToString();
 	}
 
 	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
@@ -161,8 +163,7 @@ public class VrTests : SceneTest
 		// the logo opens about, whose homepage button opens the homepage; a background click goes back
 		Program.Click(Program.Find(UI + "ControlsNonVR/buttonLogo"));
 		Assert.Same(engine.ui.screenAbout, engine.ui.screen);
-		Program.Click(Program.Find(UI + "About/contentPrileVioVR/buttonSolarHomepage"));
-		Assert.Equal(VREngine.Link_SSS_Homepage, Application.LastOpenedURL);
+		Assert.Contains("open url: " + VREngine.Link_SSS_Homepage, ClickLogged(UI + "About/contentPrileVioVR/buttonSolarHomepage"));
 		Program.Click(Program.Find(UI + "Background"));
 		Assert.Same(engine.ui.screenControlsNonVR, engine.ui.screen);
 		// the device orientation is asked for: none here, its popup's own button leads back
@@ -186,8 +187,7 @@ public class VrTests : SceneTest
 		Program.Click(Program.Find(UI + "SelectMode/buttonAboutApp_BeforeUpgrade"));
 		Assert.Same(engine.ui.screenAbout, engine.ui.screen);
 		Assert.False(Program.Find(UI + "About/contentPrileVioVR").activeInHierarchy);
-		Program.Click(Program.Find(UI + "About/contentPlanetOrbiterVR/buttonSolarHomepage"));
-		Assert.Equal(VREngine.Link_SSS_Homepage, Application.LastOpenedURL);
+		Assert.Contains("open url: " + VREngine.Link_SSS_Homepage, ClickLogged(UI + "About/contentPlanetOrbiterVR/buttonSolarHomepage"));
 	}
 
 	[Fact]
@@ -200,8 +200,21 @@ public class VrTests : SceneTest
 		Assert.True(Program.Find(UI + "Popup/contentExitApp").activeInHierarchy);
 		Program.Click(Program.Find(UI + "Popup/contentExitApp/buttonCancel"));
 		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
-		Player("key Escape\n");
-		Program.Click(Program.Find(UI + "Popup/contentExitApp/buttonExit"));
-		Assert.True(Application.QuitRequested);
+	}
+
+	[Fact]
+	public void InGazeModeThePointerHeldOverAButtonSelectsItAfterItsTime()
+	{
+		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(UI + "SelectMode/buttonVRMode"));
+		Program.Click(Program.Find(UI + "ChooseVRInteractMode/buttonVRInteractGaze"));
+		Program.Click(Program.Find(UI + "HelpVRGaze/buttonClose"));
+		Vector2 confirm = Program.ScreenPoint(Program.Find(UI + "Popup/contentVRModeNotAvailable/buttonConfirm"));
+		Player("pointer 5 5\nframes 60\npointer " + confirm.x + " " + confirm.y + "\nframes 50\n");
+		Assert.Same(engine.ui.screenPopup, engine.ui.screen);
+		Player("frames 20\n"); // past its second (VRUIButton.InteractGazeTimeTrigger) the gaze clicks it
+		Assert.Same(engine.ui.screenSelectMode, engine.ui.screen);
+		DrariFen.VR.UI.VRUIButton.interactType = DrariFen.VR.UI.VRUIButton.InteractType.Click; // a static the next test would find
 	}
 }

@@ -7,7 +7,7 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 1E-06f;
+        private const float kEpsilon = 1E-06f;
         public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -37,7 +37,7 @@ namespace UnityEngine
         public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - kEpsilon;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        private static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static float Angle(Quaternion a, Quaternion b)
         {
@@ -112,7 +112,7 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static Quaternion Normalize(Quaternion q)
+        internal static Quaternion Normalize(Quaternion q)
         {
             float mag = MathF.Sqrt(Dot(q, q));
             if (mag < Mathf.Epsilon) return identity;
@@ -167,7 +167,7 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        internal static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             Vector3 a = fromDirection.normalized, b = toDirection.normalized;
             if (a.sqrMagnitude == 0f || b.sqrMagnitude == 0f) return identity;
@@ -195,7 +195,7 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
@@ -293,11 +293,11 @@ namespace UnityEngine
                 m00 * v.x + m01 * v.y + m02 * v.z,
                 m10 * v.x + m11 * v.y + m12 * v.z,
                 m20 * v.x + m21 * v.y + m22 * v.z);
-        public static Matrix4x4 Scale(Vector3 v)
+        internal static Matrix4x4 Scale(Vector3 v)
         {
             var m = new Matrix4x4(); m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f; return m;
         }
-        public static Matrix4x4 Rotate(Quaternion q)
+        private static Matrix4x4 Rotate(Quaternion q)
         {
             float x2 = q.x * 2f, y2 = q.y * 2f, z2 = q.z * 2f;
             float xx = q.x * x2, yy = q.y * y2, zz = q.z * z2;
@@ -321,7 +321,7 @@ namespace UnityEngine
         }
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+        internal static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
             float cot = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
             var m = new Matrix4x4();
@@ -331,27 +331,6 @@ namespace UnityEngine
             m.m23 = 2f * zFar * zNear / (zNear - zFar);
             m.m32 = -1f;
             return m;
-        }
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            var m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                var r = new Matrix4x4();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
-                return r;
-            }
         }
 
         public Matrix4x4 inverse => Invert(this, out _);
