@@ -84,6 +84,49 @@ public class SkyTests : SceneTest
 	}
 
 	[Fact]
+	public void AStarFromTheStarListIsFocusedWithItsSystemInTheColoursOfItsData()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonStarExplore", 30);
+		Click(Screens + "viewSelectList/starList/enhancedScroller/Container/rowPrefab(Clone)/buttonsParent/ButtonStar_Sirius", 200);
+		StarsGroup stars = Sss3Scene.Current.stars;
+		Body siriusA = stars.genericStarSystem.stars.Find(b => b.id == "Sirius A");
+		Body siriusB = stars.genericStarSystem.stars.Find(b => b.id == "Sirius B");
+		Assert.Equal(siriusA.selfTarget.GetID(), engine.view.target.focus.GetID());
+		Assert.Contains(siriusB, siriusA.childs);
+		Assert.NotNull(siriusB.view);
+		// each star's colour from its colour index and spectral class (ModelStar.SetColorFromStarData): A1 V and DA2
+		Assert.NotEqual(((ModelStar)siriusA.model).colorPercent, ((ModelStar)siriusB.model).colorPercent);
+		Assert.True(((ModelStar)siriusA.model).colorPercent > 1f / 3f);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void AClickedPlanetShowsTheSelectionBox()
+	{
+		SSS3Engine engine = StartPastLogin();
+		var box = engine.view.addons.selectionBox.elementSel;
+		foreach (string id in new[] { "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
+		{
+			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
+			Vector2 point = Program.ScreenPoint(model);
+			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
+			Input.mousePosition = point;
+			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
+			Program.Click(point);
+			PlayerLoop.Frames(10);
+			Assert.Equal(id, engine.view.pointerEvents.GetElementSel().GetID());
+			Assert.True(box.gameObject.activeInHierarchy);
+			Assert.Same(engine.view, box.view);
+			Assert.Equal(id, box.target.GetID());
+			Assert.DoesNotContain("Exception: ", log.ToString());
+			return;
+		}
+		Assert.Fail("no planet on the screen");
+	}
+
+	[Fact]
 	public void ConstellationLinesAndBoundariesAreShownAndHiddenByTheOptions()
 	{
 		SSS3Engine engine = StartPastLogin();
