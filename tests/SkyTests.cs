@@ -127,6 +127,34 @@ public class SkyTests : SceneTest
 	}
 
 	[Fact]
+	public void APlanetsLayersOpenFromItsPlanetMenu()
+	{
+		SSS3Engine engine = StartPastLogin();
+		var structure = engine.view.addons.planetStructure;
+		foreach (string id in new[] { "mercury", "venus", "mars", "earth", "moon" })
+		{
+			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
+			Vector2 point = Program.ScreenPoint(model);
+			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
+			Input.mousePosition = point;
+			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
+			Program.Click(point);
+			PlayerLoop.Frames(10);
+			Click(Screens + "sceneView/controls/selPanel/button", 30);
+			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
+			// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
+			Assert.Equal(id, structure.target.GetID());
+			Assert.True(structure.modelStructure.gameObject.activeSelf);
+			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Mantle"));
+			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Crust"));
+			Assert.Contains("crust", Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+			Assert.DoesNotContain("Exception: ", log.ToString());
+			return;
+		}
+		Assert.Fail("no planet on the screen");
+	}
+
+	[Fact]
 	public void ConstellationLinesAndBoundariesAreShownAndHiddenByTheOptions()
 	{
 		SSS3Engine engine = StartPastLogin();
