@@ -48,18 +48,6 @@ public class SkyTests : SceneTest
 	}
 
 	[Fact]
-	public void TheSkyboxBundleShipsSoTheSkyboxIsShownInsteadOfTheStarParticles()
-	{
-		SSS3Engine engine = StartPastLogin();
-		NightSky();
-		DrariFen.Stars.Skybox skybox = Sss3Scene.Current.stars.skybox;
-		Assert.True(skybox.IsAvailable());
-		Assert.True(skybox.IsSkyboxEnabledAndValid());
-		Assert.NotNull(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA"));
-		Assert.DoesNotContain("Exception: ", log.ToString());
-	}
-
-	[Fact]
 	public void AmongTheNearStarsTheStarLabelsFollowTheirStarsWithTheirNames()
 	{
 		SSS3Engine engine = StartPastLogin();
@@ -250,6 +238,18 @@ public class SkyTests : SceneTest
 		}
 		Assert.True(shown);
 		Assert.True(engine.intro.isActiveAndEnabled);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheVRSkyboxBundleShipsSoNearTheSunTheSkyboxStandsForTheStarParticles()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		Program.Run(new System.IO.StringReader("frames 300\nkey Mouse0\nframes 300\n"), System.IO.TextWriter.Null);
+		DrariFen.Stars.Skybox skybox = scene.stars.skybox;
+		Assert.True(skybox.IsAvailable());
+		Assert.True(skybox.IsSkyboxEnabledAndValid());
+		Assert.True(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA").activeInHierarchy);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
