@@ -136,7 +136,17 @@ namespace Player
 			addons.planetStructure = Child<DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon>(a, "PlanetStructure");
 			addons.bodyDrag = Child<BodyDrag>(a, "BodyDrag");
 			new SceneBuilder(templates).HoldUnder(view.gameObject).Fill(a.GetComponentsInChildren<ViewAddon>(true));
+			BuildPlanetStructure(addons.planetStructure, templates);
 			return view;
+		}
+
+		// the bodies' structure layers (DrariFen.PlanetStructure, which the scene holds serialized: PlanetStructure.json) and the
+		// structure model's reflection probe and its two lights
+		static void BuildPlanetStructure(DrariFen.ViewAddons.PlanetStructure.PlanetStructureAddon addon, Transform templates)
+		{
+			DrariFen.PlanetStructure structure = new GameObject("PlanetStructure").AddComponent<DrariFen.PlanetStructure>();
+			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("PlanetStructure").text, structure);
+			new SceneBuilder(templates).Fill(structure);
 		}
 
 		// the stars group: the Sun is its star 0, made by the generic star system from its star prefab
@@ -160,7 +170,8 @@ namespace Player
 			foreach (Constellation constellation in data.constellations.constellations) constellation.data = data.constellations;
 			data.starSpectralHelperTable = data.gameObject.AddComponent<StarSpectralClassHelperTable>();
 			JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("StarSpectralClassHelperTable").text, data.starSpectralHelperTable);
-			group.genericStarSystem = Child<GenericStarSystem>(go, "GenericStarSystem");
+			// the star bodies beside the group, not under its transform, which scales its star positions into the view group's space
+			group.genericStarSystem = Child<GenericStarSystem>(holder.gameObject, "GenericStarSystem");
 			group.genericStarSystem.starsGroup = group;
 
 			// the star prefab: a body with the Sun's calc (radius, rotation) and a star model
@@ -178,6 +189,7 @@ namespace Player
 			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
+			BuildSky(group);
 			new SceneBuilder(GameObject.Find("Prefabs").transform).HoldUnder(go).Fill(group, group.stars, group.constellations);
 			// the constellations' lines are elements under the stars group, drawing its constellations
 			ConstellationsControl lines = group.constellations;
@@ -188,6 +200,45 @@ namespace Player
 			// the builder's choice: the lines on the sky's sphere within 1 pc of the Sun (nearer than any star), in 3D beyond
 			lines.linesAsterisSwitch2DTo3DDistance = MDist.CreatePC(1f);
 			return group;
+		}
+
+		// the sky of the stars group: its transform radius and the skybox, an element on the Sun (key 0) with its bundle
+		// (SolarBundleExternal, which the engine hands to it as its externalBundles)
+		static void BuildSky(StarsGroup group)
+		{
+			// the group's transform maps its star positions (StarPositionSpace, 1e16 m a unit) into its view group's space: its transform
+			// radius is 1e-16 of its radius, 1 m (the builder's choice: a size the camera never meets when the group is the view's focus)
+			group.radius.CopyFrom(new MDist(1, 0));
+			group.originalTransformRadius = 1e-16f;
+			// the skybox in the elements holder beside the group (shown while it is attached, though near the Sun the group's stars
+			// give way to it); its sphere out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
+			group.skybox = Child<DrariFen.Stars.Skybox>(group.transform.parent.gameObject, "skybox");
+			group.skybox.id = "skybox";
+			group.skybox.parentTarget.SetElement(group, 0);
+			group.skybox.radius.CopyFrom(new MDist(1, 15));
+			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
+			bundle.prefab = SolarBundles.Prefab.SkyboxMilkyWayNASA;
+			// the VR editions' bundle, as the terrains' and models' bundles beside it in SolarBundles (the builder's choice)
+			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
+
+			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
+			// the lines on the sky's sphere as large as the skybox's (the builder's choice)
+			ConstellationsControl lines = group.constellations;
+			lines.asterismLines3D = SkyLines<ConstellationAsterismLines3D>(group, "asterismLines3D");
+			lines.asterismLinesSphere = SkyLines<ConstellationAsterismLinesSphere>(group, "asterismLinesSphere");
+			lines.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
+			lines.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
+			lines.boundaryLines = SkyLines<ConstellationBoundaryLines>(group, "boundaryLines");
+			lines.boundaryLines.material = new Material(Shader.Find("Blank"));
+			lines.boundaryLines.radius.CopyFrom(group.skybox.radius);
+			lines.asterismLines3D.material = new Material(Shader.Find("Blank"));
+		}
+
+		static T SkyLines<T>(StarsGroup group, string id) where T : Element
+		{
+			T element = Child<T>(group.transform.parent.gameObject, id);
+			element.id = id;
+			return element;
 		}
 
 		// the older edition's Calc component, made on a temporary object to read its values

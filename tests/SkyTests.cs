@@ -1,0 +1,266 @@
+using System.Collections.Generic;
+using DrariFen;
+using DrariFen.SSS3;
+using DrariFen.Stars;
+using DrariFen.VR;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The sky and the view addons (issue 9) in the SSS3 edition past its intro and the login's trial, and in VR, from the
+// start with the player's commands; no exception may be logged on the way.
+public class SkyTests : SceneTest
+{
+	const string Screens = Sss3Scene.ScreensPath;
+	const string View = Screens + "options/contentViewSettings/";
+	readonly System.IO.StringWriter log = new System.IO.StringWriter();
+
+	public SkyTests()
+	{
+		Debug.Writer = log;
+	}
+
+	static SSS3Engine StartPastLogin()
+	{
+		Sss3Scene.Start();
+		PlayerLoop.Frames(150);
+		Click(Screens + "intro/backgroundCloser");
+		Click(Screens + "desktopLogin/contentFirstSelect/buttonTryIt", 1);
+		Click(Screens + "desktopLogin/contentTryStart/buttonTryIt", 30);
+		return (SSS3Engine)Sss3Scene.Current.engine;
+	}
+
+	static void Click(string path, int frames = 10)
+	{
+		Program.Click(Program.Find(path));
+		PlayerLoop.Frames(frames);
+	}
+
+	static void NightSky()
+	{
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNightsky", 200);
+	}
+
+	static Body Body(string id)
+	{
+		return SolarSystemScene.Find(Sss3Scene.Current, id).body;
+	}
+
+	[Fact]
+	public void AmongTheNearStarsTheStarLabelsFollowTheirStarsWithTheirNames()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonStarsTopicsMainShow");
+		Click(Screens + "options/buttonOK");
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
+		StarsGroup stars = Sss3Scene.Current.stars;
+		var topics = engine.view.addons.screenTopics.starTopics;
+		// the Sun (the focus) and the catalogue's main stars, each at its star's place, named; hidden behind the camera
+		List<int> ids = new List<int>(stars.stars.data.primaryStarIDs) { 0 };
+		foreach (int id in ids)
+		{
+			var topic = topics.items.Find(t => t.id == id);
+			Assert.Equal(stars.stars.data.GetStarNameCombinedBasedOnDistance(id), topic.text.text);
+			Assert.Equal(stars.GetKeyChildTransformPosition(id), topic.targetPosition);
+			if ((topics.transform.rotation * topic.targetPosition).z < 0) Assert.False(topic.gameObject.activeSelf);
+		}
+		Assert.Equal("Sun", topics.items.Find(t => t.id == 0).text.text);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void AStarFromTheStarListIsFocusedWithItsSystemInTheColoursOfItsData()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonStarExplore", 30);
+		Click(Screens + "viewSelectList/starList/enhancedScroller/Container/rowPrefab(Clone)/buttonsParent/ButtonStar_Sirius", 200);
+		StarsGroup stars = Sss3Scene.Current.stars;
+		Body siriusA = stars.genericStarSystem.stars.Find(b => b.id == "Sirius A");
+		Body siriusB = stars.genericStarSystem.stars.Find(b => b.id == "Sirius B");
+		Assert.Equal(siriusA.selfTarget.GetID(), engine.view.target.focus.GetID());
+		Assert.Contains(siriusB, siriusA.childs);
+		Assert.NotNull(siriusB.view);
+		// each star's colour from its colour index and spectral class (ModelStar.SetColorFromStarData): A1 V and DA2
+		Assert.NotEqual(((ModelStar)siriusA.model).colorPercent, ((ModelStar)siriusB.model).colorPercent);
+		Assert.True(((ModelStar)siriusA.model).colorPercent > 1f / 3f);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void AClickedPlanetShowsTheSelectionBox()
+	{
+		SSS3Engine engine = StartPastLogin();
+		var box = engine.view.addons.selectionBox.elementSel;
+		foreach (string id in new[] { "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
+		{
+			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
+			Vector2 point = Program.ScreenPoint(model);
+			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
+			Input.mousePosition = point;
+			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
+			Program.Click(point);
+			PlayerLoop.Frames(10);
+			Assert.Equal(id, engine.view.pointerEvents.GetElementSel().GetID());
+			Assert.True(box.gameObject.activeInHierarchy);
+			Assert.Same(engine.view, box.view);
+			Assert.Equal(id, box.target.GetID());
+			Assert.DoesNotContain("Exception: ", log.ToString());
+			return;
+		}
+		Assert.Fail("no planet on the screen");
+	}
+
+	[Fact]
+	public void APlanetsLayersOpenFromItsPlanetMenu()
+	{
+		SSS3Engine engine = StartPastLogin();
+		var structure = engine.view.addons.planetStructure;
+		foreach (string id in new[] { "mercury", "venus", "mars", "earth", "moon" })
+		{
+			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
+			Vector2 point = Program.ScreenPoint(model);
+			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
+			Input.mousePosition = point;
+			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
+			Program.Click(point);
+			PlayerLoop.Frames(10);
+			Click(Screens + "sceneView/controls/selPanel/button", 30);
+			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
+			// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
+			Assert.Equal(id, structure.target.GetID());
+			Assert.True(structure.modelStructure.gameObject.activeSelf);
+			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Mantle"));
+			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Crust"));
+			Assert.Contains("crust", Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+			Assert.DoesNotContain("Exception: ", log.ToString());
+			return;
+		}
+		Assert.Fail("no planet on the screen");
+	}
+
+	[Fact]
+	public void ConstellationLinesAndBoundariesAreShownAndHiddenByTheOptions()
+	{
+		SSS3Engine engine = StartPastLogin();
+		NightSky();
+		ConstellationsControl constellations = Sss3Scene.Current.stars.constellations;
+		// near the Sun the asterisms are drawn on the sky's sphere; the 3D lines wait for the near stars view
+		Assert.NotNull(constellations.asterismLinesSphere.view);
+		Assert.Null(constellations.asterismLines3D.view);
+		Assert.Null(constellations.boundaryLines.view);
+
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonConstellationsLinesBoundaries", 30);
+		Assert.NotNull(constellations.boundaryLines.view);
+		Assert.Null(constellations.asterismLinesSphere.view);
+		Click(View + "buttonConstellationLinesHide", 30);
+		Assert.Equal(ConstellationsControl.EnableType.None, constellations.enableType);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void CometsStartHiddenAsFastOptionsAndTheOptionsSayAndShowFromTheOptions()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Body halley = Body("halley");
+		Assert.False(halley.enableElement);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonCometsShow", 30);
+		Assert.True(halley.enableElement);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void MessierObjectsAreHiddenByTheDSOEnablerUntilTheOptionShowsThem()
+	{
+		SSS3Engine engine = StartPastLogin();
+		DrariFen.DeepSpace.DSO m13 = SolarSystemScene.Find(Sss3Scene.Current, "m13").dso;
+		Assert.False(m13.enableElement);
+		Assert.True(Sss3Scene.Current.view.elementsAll.milkyWay.enableElement);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonMessierObjectsShow", 30);
+		Assert.True(m13.enableElement);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void InTheSolarSystemPathLinesAndBodyDragFollowTheirOptions()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonSolarSystem", 200);
+		Body mars = Body("mars");
+		Assert.NotNull(mars.pathLine.view);
+		Assert.True(engine.view.addons.bodyDrag.isActiveAndEnabled);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonPathLinesHide");
+		Click(View + "draggablePlanetsDisabled", 30);
+		Assert.Null(mars.pathLine.view);
+		Assert.False(engine.view.addons.bodyDrag.isActiveAndEnabled);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void AmongTheNearStarsThePositionLinesShowUntilTheOptionHidesThem()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
+		Assert.True(engine.view.addons.positionLines.isActiveAndEnabled);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonStarPositionLinesHide", 30);
+		Assert.False(engine.view.addons.positionLines.isActiveAndEnabled);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
+	{
+		scene = VrScene.Start(project);
+		PlayerLoop.Frames(60);
+		Program.Click(Program.Find(VrScene.UIPath + "/CanvasOffset/SelectMode/buttonNonVRMode"));
+		return (VREngine)scene.engine;
+	}
+
+	[Fact]
+	public void TheVRIntroShowsTheMilkyWayOnItsWayOutOfTheGalaxy()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		DrariFen.DeepSpace.Galaxy milkyWay = scene.view.elementsAll.milkyWay;
+		bool shown = false;
+		for (int i = 0; i < 3000 && !shown; i++)
+		{
+			PlayerLoop.Frame();
+			shown = milkyWay.view != null;
+		}
+		Assert.True(shown);
+		Assert.True(engine.intro.isActiveAndEnabled);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheVRSkyboxBundleShipsSoNearTheSunTheSkyboxStandsForTheStarParticles()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		Program.Run(new System.IO.StringReader("frames 300\nkey Mouse0\nframes 300\n"), System.IO.TextWriter.Null);
+		DrariFen.Stars.Skybox skybox = scene.stars.skybox;
+		Assert.True(skybox.IsAvailable());
+		Assert.True(skybox.IsSkyboxEnabledAndValid());
+		Assert.True(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA").activeInHierarchy);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheVRSolarSystemPointShowsThePlanetsPathLines()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VROrbiter, out SolarSystemScene scene);
+		Program.Run(new System.IO.StringReader("frames 300\nkey Mouse0\nframes 300\n"), System.IO.TextWriter.Null);
+		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
+		foreach (string id in new[] { "mercury", "earth", "mars", "jupiter" })
+			Assert.NotNull(SolarSystemScene.Find(scene, id).body.pathLine.view);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+}
