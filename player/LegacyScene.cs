@@ -124,6 +124,8 @@ namespace Player
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
+			BuildBodyModels(control.solarSystem);
+			BuildViewCameras(sss3);
 			wirer.Run();
 			WireSolarSystem(control.solarSystem);
 			// the zoom bar sliders' handles, which their sliders hold
@@ -157,6 +159,47 @@ namespace Player
 			ss.Topics.types = new SolarBodyTopicList.SolarTopicsType[Enum.GetValues(typeof(SolarBodyTopicList.Type)).Length];
 			for (int i = 0; i < ss.Topics.types.Length; i++)
 				ss.Topics.types[i] = new SolarBodyTopicList.SolarTopicsType { name = ((SolarBodyTopicList.Type)i).ToString() };
+		}
+
+		// each Calc turns and scales its body's model (CalcOrbital.ScaleAndRotateObject), so that the moons, children of the
+		// body, keep their own size; the Earth's turn anchored to the sky: CalcOrbital.CalcJDRotation turns it by
+		// -(360 jd / rotationPeriod + rotationStart) and ViewNightsky puts longitude 0 on its model's +z, so the turn is 180°
+		// less Greenwich's mean sidereal time, 280.46061837° at J2000.0 (jd 1.5: DateControl counts from 2000 January 0.0)
+		static void BuildBodyModels(SCSolarSystem ss)
+		{
+			foreach (SolarBody body in ss.GetComponentsInChildren<SolarBody>(true)) body.Calc.ScaleAndRotateObject = body.Model;
+			ss.Earth.Calc.rotationStart = (float)(280.46061837 - 180.0 - 360.0 * 1.5 / ss.Earth.Calc.rotationPeriod);
+		}
+
+		// the views' cameras as their code walks them: each orbitMotionFinder on its orbitMotion's object (CameraOrbitMotionFinder
+		// turns the CameraOrbitMotion beside it); the night sky's observer nested as ViewNightsky.LateUpdate places it,
+		// observerGeo → observerTopoRotation → observerTopoRotationAndOffset → orbitMotion, whose CameraOrbitMotion reads
+		// the device orientation beside it
+		static void BuildViewCameras(ControlSSS3 sss3)
+		{
+			ViewNightsky ns = sss3.view_nightsky;
+			ns.observerGeo = Nested(ns.gameObject, "observerGeo");
+			ns.observerTopoRotation = Nested(ns.observerGeo, "observerTopoRotation");
+			ns.observerTopoRotationAndOffset = Nested(ns.observerTopoRotation, "observerTopoRotationAndOffset");
+			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
+			ns.orbitMotionFinder = ns.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
+			sss3.view_heliocentric.orbitMotion = Child<CameraOrbitMotion>(sss3.view_heliocentric.gameObject, "orbitMotion");
+			sss3.view_heliocentric.orbitMotionFinder = sss3.view_heliocentric.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			foreach (ViewPlanetSystem view in new[] { sss3.view_planetSystem, sss3.view_planetStructure })
+			{
+				view.orbitMotion = Child<CameraOrbitMotion>(view.gameObject, "orbitMotion");
+				view.orbitMotionFinder = view.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			}
+			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
+			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+		}
+
+		static GameObject Nested(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		static T View<T>(GameObject parent, string name) where T : ViewConstruct

@@ -45,4 +45,67 @@ public class LegacyTests : SceneTest
 		Assert.True(login.activeInHierarchy);
 		Assert.False(Program.Find("UI/ScreenDesktopLogin/cntFirstSelect").activeInHierarchy);
 	}
+
+	// from the start to the app running in the trial: the intro ended by a key, "Try it", then "Try it" again
+	static ControlSSS3 StartTrial()
+	{
+		LegacyScene.Start();
+		PlayerLoop.Frames(120);
+		Program.Run(new System.IO.StringReader("key Escape\nframes 10\nclick UI/ScreenDesktopLogin/cntFirstSelect_btnTryIt\nclick UI/ScreenDesktopLogin/cntTryIt_btnTryIt\nframes 10\n"), Console.Out);
+		return ControlSSS3.A;
+	}
+
+	[Fact]
+	public void TheTrialRunsTheAppAndItsEndBringsTheLoginBackWithTryMore()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		UnlockDesktop unlock = Singleton<UnlockDesktop>.Instance;
+		Assert.True(unlock.trial.running);
+		Assert.Equal(ControlSSS3.Status.Running, sss3.status);
+		Assert.Equal(ControlUI.UIScreen.Heliocentric, sss3.ui.Screen.v);
+		Assert.False(unlock.status.unlocked);
+
+		// the first trial lasts 59 s of the app's time (frames of a second here, the host's choice to keep the test short)
+		PlayerLoop.deltaTime = 1f;
+		try { PlayerLoop.Frames(61); } finally { PlayerLoop.deltaTime = 1f / 60f; }
+		Assert.False(unlock.trial.running);
+		Assert.Equal(ControlSSS3.Status.Login, sss3.status);
+		Assert.Equal(ControlUI.UIScreen.DesktopLoginScreen, sss3.ui.Screen.v);
+		Assert.True(Program.Find("UI/ScreenDesktopLogin/cntTryFinish").activeInHierarchy);
+		Assert.True(Program.Find("UI/ScreenDesktopLogin/cntTryFinish_btnTryItMore").activeInHierarchy);
+
+		// "try more" runs it again
+		Program.Click(Program.Find("UI/ScreenDesktopLogin/cntTryFinish_btnTryItMore"));
+		Assert.True(unlock.trial.running);
+		Assert.Equal(2, unlock.trial.count);
+		Assert.Equal(ControlSSS3.Status.Running, sss3.status);
+		Assert.Equal(ControlUI.UIScreen.Heliocentric, sss3.ui.Screen.v);
+	}
+
+	[Fact]
+	public void TheNightSkyFollowsThePlaceAndTheEarthsTurn()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
+		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
+		Assert.Same(sss3.view_nightsky, ViewConstruct.Current.v);
+		DateControl date = Control.A.date;
+		date.Pause();
+		Transform observer = sss3.view_nightsky.observerTopoRotationAndOffset.transform;
+		Camera stars = Control.A.camera.Camera_Stars;
+
+		foreach ((float lat, float lon, int hour) in new[] { (50f, 14f, 22), (-33.9f, 18.4f, 22), (-33.9f, 18.4f, 4) })
+		{
+			Control.A.geo.Set(lat, lon);
+			date.SetDate(new DateTime(2024, 3, 1, hour, 0, 0, DateTimeKind.Utc));
+			Quaternion before = stars.transform.rotation;
+			PlayerLoop.Frames(2);
+			Assert.NotEqual(before, stars.transform.rotation);
+			// the observer stands on the Earth, its zenith at right ascension = local sidereal time, declination = latitude
+			double lst = 280.46061837 + 360.98564736629 * (date.JDate - 1.5) + lon;
+			Vector3 zenith = StarInfo.CalcPos3D((float)(((lst % 360) + 360) % 360 / 15), lat);
+			Assert.True(Vector3.Angle(zenith, observer.up) < 0.5f);
+			Assert.True(Vector3.Distance(observer.position, Control.A.solarSystem.Earth.transform.position) < 0.01f);
+		}
+	}
 }

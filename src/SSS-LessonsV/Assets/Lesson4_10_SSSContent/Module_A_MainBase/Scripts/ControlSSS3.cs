@@ -163,9 +163,13 @@ public class ControlSSS3 : MonoBehaviour {
 	}
 
 	void StartDesktopTrial() {
+		Singleton<UnlockDesktop>.Instance.trial.Start();
+		this.RunFirstStart();
 	}
 
 	void DesktopTrialFinished() {
+		Singleton<UnlockDesktop>.Instance.trial.running = false;
+		status = ControlSSS3.Status.Login;
 		this.ui.ScreenDesktopLogin.SetCntTrialFinished(Singleton<UnlockDesktop>.Instance.trial.count < 3);
 		this.ui.SetScreenAndView(ControlUI.UIScreen.DesktopLoginScreen);
 	}
@@ -237,6 +241,8 @@ public class ControlSSS3 : MonoBehaviour {
 			
 			if(isEscDown && !isSskLabGoingBack) TriggerEscape();
 		}
+
+		if(this.status == ControlSSS3.Status.Running && Singleton<UnlockDesktop>.Instance.trial.CheckTrialFinished()) DesktopTrialFinished();
 	}
 	
 	void TriggerEscape() {
