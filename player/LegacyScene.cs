@@ -121,6 +121,9 @@ namespace Player
 				wirer.Share(part);
 			foreach (ViewConstruct view in new ViewConstruct[] { sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear })
 				wirer.Share(view);
+			BuildSearch(control, ui);
+			BuildSelectionBox(control);
+			BuildPlanetStructure(control.planetStructure);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -128,6 +131,7 @@ namespace Player
 			BuildViewCameras(sss3);
 			wirer.Run();
 			WireSolarSystem(control.solarSystem);
+			CreateStructureModels(control.planetStructure);
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
 			{
@@ -193,6 +197,78 @@ namespace Player
 			}
 			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
 			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+		}
+
+		// the search: the older edition's SearchNames on Control (SearchNames.A, over the solar system's bodies and the stars'
+		// lists); the search screen's manual search in its holder, which the screen shows for the views that search by name,
+		// and the holder of its lists, a RectTransform that each list sizes itself from
+		static void BuildSearch(Control control, ControlUI ui)
+		{
+			Child<SearchNames>(control.gameObject, "SearchNames");
+			ControlUI_ScreenSearch search = ui.ScreenSearch = UI<ControlUI_ScreenSearch>(ui.transform, "ScreenSearch");
+			search.searchManualHolder = UI<RectTransform>(search.transform, "searchManualHolder").gameObject;
+			search.searchManual = UI<ControlUI_SearchManual>(search.searchManualHolder.transform, "searchManual");
+			search.searchManual.cellsHolder = UI<RectTransform>(search.searchManual.transform, "cellsHolder");
+			// the builder's choice: the cells' holder tall enough for the input's row and 5 result rows of the code's 110 px cells
+			search.searchManual.cellsHolder.sizeDelta = new Vector2(600f, 660f);
+			search.panelsHolder = UI<RectTransform>(search.transform, "panelsHolder");
+			// the templates (inactive) that they copy: a result cell, which the manual search sizes by the layout element beside
+			// it, and a list, whose scroller's scroll rect has its vertical scrollbar
+			ControlUI_SearchManualCell cell = search.searchManual.cellPrefab = UI<ControlUI_SearchManualCell>(search.searchManual.transform, "cellPrefab");
+			cell.gameObject.AddComponent<LayoutElement>();
+			cell.gameObject.SetActive(false);
+			ControlUI_SearchList list = search.searchListPrefab = UI<ControlUI_SearchList>(search.transform, "searchListPrefab");
+			list.scroller = UI<EnhancedUI.EnhancedScroller.EnhancedScroller>(list.transform, "scroller");
+			list.scroller.GetComponent<ScrollRect>().verticalScrollbar = UI<Scrollbar>(list.scroller.transform, "scrollbar");
+			list.gameObject.SetActive(false);
+		}
+
+		// the selection box: SelectionBoxControl marks the body or star under the pointer (CircOver) and the selected one (CircSel,
+		// which tweens between circle and hexagon), with the circle and hexagon points that CircHexPoints holds as the editor made them
+		static void BuildSelectionBox(Control control)
+		{
+			Child<CircHexPoints>(control.gameObject, "CircHexPoints").Create();
+			SelectionBoxControl box = Child<SelectionBoxControl>(control.gameObject, "SelectionBox");
+			box.gameObject.layer = LayerMask.NameToLayer("Selection");
+			box.CircOver = Child<SelectionBox>(box.gameObject, "CircOver");
+			box.CircOver.type = SelectionBox.Type.Circ;
+			box.CircSel = Child<SelectionBox>(box.gameObject, "CircSel");
+			box.CircSel.type = SelectionBox.Type.CircHexTween;
+			// the builder's choice of colours: the hovered one grey, the selected one white
+			box.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
+			box.colorSel = Color.white;
+		}
+
+		// the planet structure as the editor made it: a structure body for each body of PlanetStructureSource, with a layer
+		// object for each of its layers (their weights in km); their models are made once the bodies' spheres are
+		static void BuildPlanetStructure(SC_PlanetStructure ps)
+		{
+			PlanetStructureSource.Init();
+			foreach (KeyValuePair<SolarBody, PlanetStructureLayer[]> source in PlanetStructureSource.Layers)
+			{
+				SC_PlanetStructure_Body body = Child<SC_PlanetStructure_Body>(ps.gameObject, source.Key.name);
+				body.BodySource = source.Key;
+				body.Layers = new SC_PlanetStructure_Layer[source.Value.Length];
+				for (int i = 0; i < source.Value.Length; i++)
+				{
+					body.Layers[i] = Child<SC_PlanetStructure_Layer>(body.gameObject, "Layer" + i + "_" + source.Value[i].textureType);
+					body.Layers[i].Weight = source.Value[i].weightKm;
+				}
+				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
+				ps.structureBody = body;
+			}
+		}
+
+		// the editor made the layer models in its open scene, where every object is active (SphereSaturn's halves look for their
+		// ring among their active children): the structure is held as an active root meanwhile, then put back under Control,
+		// its structure bodies cleared as its Awake clears them when the scene starts
+		static void CreateStructureModels(SC_PlanetStructure ps)
+		{
+			Transform control = ps.transform.parent;
+			ps.transform.SetParent(null, false);
+			ps.CreateAllBodyLayerModels();
+			ps.transform.SetParent(control, false);
+			ps.ClearBody();
 		}
 
 		static GameObject Nested(GameObject parent, string name)
@@ -400,6 +476,12 @@ namespace Player
 			if (body.ModelSphere is SphereEarth) { sphere.AddComponent<SgtAtmosphere>(); sphere.AddComponent<SgtCloudsphere>(); }
 			if (body.ModelSphere is SphereSun) { sphere.AddComponent<SgtCorona>(); sphere.AddComponent<SgtProminence>(); }
 			if (body.ModelSphere is SphereUranus) Child<SgtRing>(sphere, "Ring");
+			if (body.ModelSphere is SphereSaturn)
+			{
+				sphere.AddComponent<SgtShadowLayer>();
+				sphere.AddComponent<SgtSphereShadow>();
+				Child<SgtRing>(sphere, "Ring").gameObject.AddComponent<SgtRingShadow>();
+			}
 			body.Quad = Child<QuadParticle>(body.Model.gameObject, "Quad");
 			return body;
 		}

@@ -6,7 +6,8 @@ using UnityEngine;
 ///  - CubeSideMeshLODs: the six sides with tangents, CubeSideMeshLODsNormalSame: the six sides without tangents,
 ///  - CubeSideMeshHalf1/2LODs: half spheres cut by the plane x + z = 0 (Half1 keeps x + z &lt; 0, Half2 the other half):
 ///    sides Top, Bottom, the two whole sides (Half1: Right, Back; Half2: Left, Front) and the Cut disc,
-///    made from the sides without tangents; ...FromFullLODs the same made from the sides with tangents,
+///    made from the sides without tangents; ...FromFullLODs the same made from the sides with tangents, in the
+///    slots of the whole sphere's sides (0 Top ... 5 Back, the Cut 6, the removed sides empty) as CubeSphere's half reads them,
 ///  - CubeSingleMesh*LODs: the same sides joined into one mesh.
 /// </summary>
 public class CubeSphereSource : MonoBehaviour
@@ -47,8 +48,8 @@ public class CubeSphereSource : MonoBehaviour
     public CubeMeshSides[] CubeSideMeshLODsNormalSame { get { if (_sidesNormalSame == null) _sidesNormalSame = CubeSphereCreateFull.CreateLODs(true); return _sidesNormalSame; } }
     public CubeMeshSides[] CubeSideMeshHalf1LODs { get { if (_half1 == null) _half1 = CreateHalfLODs(CubeSideMeshLODsNormalSame, false); return _half1; } }
     public CubeMeshSides[] CubeSideMeshHalf2LODs { get { if (_half2 == null) _half2 = CreateHalfLODs(CubeSideMeshLODsNormalSame, true); return _half2; } }
-    public CubeMeshSides[] CubeSideMeshHalf1FromFullLODs { get { if (_half1FromFull == null) _half1FromFull = CreateHalfLODs(CubeSideMeshLODs, false); return _half1FromFull; } }
-    public CubeMeshSides[] CubeSideMeshHalf2FromFullLODs { get { if (_half2FromFull == null) _half2FromFull = CreateHalfLODs(CubeSideMeshLODs, true); return _half2FromFull; } }
+    public CubeMeshSides[] CubeSideMeshHalf1FromFullLODs { get { if (_half1FromFull == null) _half1FromFull = ToSideSlots(CreateHalfLODs(CubeSideMeshLODs, false), false); return _half1FromFull; } }
+    public CubeMeshSides[] CubeSideMeshHalf2FromFullLODs { get { if (_half2FromFull == null) _half2FromFull = ToSideSlots(CreateHalfLODs(CubeSideMeshLODs, true), true); return _half2FromFull; } }
     public Mesh[] CubeSingleMeshLODs { get { if (_single == null) _single = CreateSingleLODs(CubeSideMeshLODs, "CubeSingleMesh"); return _single; } }
     public Mesh[] CubeSingleMeshHalf1LODs { get { if (_singleHalf1 == null) _singleHalf1 = CreateSingleLODs(CubeSideMeshHalf1FromFullLODs, "CubeSingleMeshHalf1"); return _singleHalf1; } }
     public Mesh[] CubeSingleMeshHalf2LODs { get { if (_singleHalf2 == null) _singleHalf2 = CreateSingleLODs(CubeSideMeshHalf2FromFullLODs, "CubeSingleMeshHalf2"); return _singleHalf2; } }
@@ -83,6 +84,23 @@ public class CubeSphereSource : MonoBehaviour
             string half = second ? "_Half2" : "_Half1";
             for (int n = 0; n < 4; n++) lods[lod].sides[n].name = s[new int[] { 0, 4, second ? 1 : 3, second ? 2 : 5 }[n]].name + half;
             lods[lod].sides[4].name = "CubeSideMeshCut" + half + "_LOD" + lod;
+        }
+        return lods;
+    }
+
+    // a CubeSphere half (SetTypeHalf) keeps each side in its slot of the whole sphere (0 Top ... 5 Back) and the Cut in 6
+    // (SC_PlanetStructure_Body reads Sides[6]); the removed sides' slots stay empty
+    private static CubeMeshSides[] ToSideSlots(CubeMeshSides[] lods, bool second)
+    {
+        foreach (CubeMeshSides lod in lods)
+        {
+            Mesh[] s = lod.sides;
+            lod.sides = new Mesh[7];
+            lod.sides[0] = s[0];
+            lod.sides[4] = s[1];
+            lod.sides[second ? 1 : 3] = s[2];
+            lod.sides[second ? 2 : 5] = s[3];
+            lod.sides[6] = s[4];
         }
         return lods;
     }
@@ -178,6 +196,7 @@ public class CubeSphereSource : MonoBehaviour
             List<int> triangles    = new List<int>();
             foreach (Mesh side in lods[lod].sides)
             {
+                if (side == null) continue;
                 int offset = vertices.Count;
                 Vector3[] v = side.vertices;
                 Vector4[] t = side.tangents;
