@@ -121,9 +121,11 @@ namespace Player
 				wirer.Share(part);
 			foreach (ViewConstruct view in new ViewConstruct[] { sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear })
 				wirer.Share(view);
+			BuildBelts(control.solarSystem);
 			BuildSearch(control, ui);
 			BuildSelectionBox(control);
 			BuildPlanetStructure(control.planetStructure);
+			BuildStructureBoxes(ui);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -199,6 +201,27 @@ namespace Player
 			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
 		}
 
+		// the belts around the Sun in the heliocentric view's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt between
+		// Mars and Jupiter (2.2 to 3.3 AU) and the Kuiper belt (30 to 50 AU), as the SSS3 scene's; their asteroids turn once in
+		// a Kepler period (a^1.5 years; the belt's Age counts years) in the planets' sense, which in the belt's sin/cos of the
+		// angle is a falling angle; their thickness (a tenth of their width) is the builder's choice
+		static void BuildBelts(SCSolarSystem ss)
+		{
+			ss.asteroidBelt = Belt(ss, "asteroidBelt", 2.2f, 3.3f);
+			ss.kuiperBelt = Belt(ss, "kuiperBelt", 30f, 50f);
+		}
+
+		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
+		{
+			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
+			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
+			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
+			belt.Thickness = (belt.OuterRadius - belt.InnerRadius) * 0.1f;
+			belt.InnerSpeed = -2f * Mathf.PI / Mathf.Pow(innerAU, 1.5f);
+			belt.OuterSpeed = -2f * Mathf.PI / Mathf.Pow(outerAU, 1.5f);
+			return belt;
+		}
+
 		// the search: the older edition's SearchNames on Control (SearchNames.A, over the solar system's bodies and the stars'
 		// lists); the search screen's manual search in its holder, which the screen shows for the views that search by name,
 		// and the holder of its lists, a RectTransform that each list sizes itself from
@@ -257,6 +280,22 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the structure's layer boxes over the screen: their holders are parts of the canvas (RectTransforms, which the list
+		// stretches along the body), the boxes' one laid out in a column
+		static void BuildStructureBoxes(ControlUI ui)
+		{
+			PlanetStructure_UILayerBoxList boxes = ui.StructureUILayerBoxes = UI<PlanetStructure_UILayerBoxList>(ui.transform, "StructureUILayerBoxes");
+			boxes.boxesParent = UI<VerticalLayoutGroup>(boxes.transform, "boxesParent").transform;
+			boxes.lineBoxesParent = UI<RectTransform>(boxes.transform, "lineBoxesParent");
+			// the templates (inactive) of a layer's box and its line, each sized by the layout element beside it
+			boxes.boxPrefab = UI<PlanetStructure_UILayerBox>(boxes.transform, "boxPrefab");
+			boxes.boxPrefab.gameObject.AddComponent<LayoutElement>();
+			boxes.boxPrefab.gameObject.SetActive(false);
+			boxes.lineBoxPrefab = UI<PlanetStructure_UILineBox>(boxes.transform, "lineBoxPrefab");
+			boxes.lineBoxPrefab.gameObject.AddComponent<LayoutElement>();
+			boxes.lineBoxPrefab.gameObject.SetActive(false);
 		}
 
 		// the editor made the layer models in its open scene, where every object is active (SphereSaturn's halves look for their
@@ -342,7 +381,8 @@ namespace Player
 					indi.Add(star.key);
 					if (star.VMag < 2.5f) main.Add(star.key);
 					if (!string.IsNullOrEmpty(star.Name)) named.Add(star.key);
-					if (star.ID_Bayer != -1) bayer.Add(star.key);
+					// the stars known by a name or a Bayer letter (SearchNames looks up both)
+					if (!string.IsNullOrEmpty(star.Name) || star.ID_Bayer != -1) bayer.Add(star.key);
 				}
 				list.starKeysIndi = indi.ToArray();
 				list.starKeysMain = main.ToArray();

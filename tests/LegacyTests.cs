@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using com.kleberswf.lib.core;
 using Player;
 using UnityEngine;
@@ -107,5 +108,155 @@ public class LegacyTests : SceneTest
 			Assert.True(Vector3.Angle(zenith, observer.up) < 0.5f);
 			Assert.True(Vector3.Distance(observer.position, Control.A.solarSystem.Earth.transform.position) < 0.01f);
 		}
+	}
+
+	const string ManualSearch = "UI/ScreenSearch/searchManualHolder/searchManual";
+
+	// the search screen's name typed; the result cells that it lists, best first
+	static List<ControlUI_SearchManualCell> Search(string name)
+	{
+		if (!Program.Find("UI/ScreenSearch").activeInHierarchy) Program.Click(Program.Find("UI/CoreLeftPanel/ButtonFind"));
+		Program.Type(Program.Find(ManualSearch + "/inputField"), name);
+		PlayerLoop.Frames(40);
+		List<ControlUI_SearchManualCell> cells = new List<ControlUI_SearchManualCell>();
+		foreach (Transform cell in Program.Find(ManualSearch + "/cellsHolder").transform)
+			if (cell.gameObject.activeSelf) cells.Add(cell.GetComponent<ControlUI_SearchManualCell>());
+		return cells;
+	}
+
+	[Fact]
+	public void ANameSearchedSelectsItMarkedByTheSelectionBoxAndPointerAndTheCameraTurnsToIt()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		Assert.Empty(Search("m"));
+		List<ControlUI_SearchManualCell> found = Search("mars");
+		Assert.Equal(SearchNames.Result.Type.Body, found[0].result.type);
+		Assert.Same(mars, Control.A.solarSystem.Bodies[found[0].result.id]);
+
+		Program.Click(found[0].button.gameObject);
+		PlayerLoop.Frames(120);
+		Assert.Same(mars, Control.A.sel.selBody.v);
+		Assert.False(Program.Find("UI/ScreenSearch").activeInHierarchy);
+		Transform circSel = Program.Find("Control/SelectionBox/CircSel").transform;
+		Assert.True(circSel.gameObject.activeInHierarchy);
+		Assert.Equal(mars.transform.position, circSel.position);
+		Assert.True(Program.Find("UI/searchPointer").activeInHierarchy);
+		// the heliocentric camera has turned to it from its ground
+		Transform orbit = sss3.view_heliocentric.orbitMotion.transform;
+		Assert.True(Vector3.Angle(orbit.forward, mars.transform.position - orbit.parent.position) < 1f);
+	}
+
+	[Fact]
+	public void AClickOnABodySelectsItADragOrbitsTheCameraAndTheWheelZooms()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		Input.SetMousePosition(mars.screenPosition);
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frames(2);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(2);
+		Assert.Same(mars, Control.A.sel.selBody.v);
+
+		CameraOrbitMotion orbit = sss3.view_heliocentric.orbitMotion;
+		Vector2 rotation = orbit.Rotation;
+		Input.SetMousePosition(new Vector3(20f, 20f));
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		Input.SetMousePosition(new Vector3(120f, 20f));
+		PlayerLoop.Frames(30);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(30);
+		Assert.True(orbit.Rotation.x - rotation.x > 10f);
+
+		float zoom = orbit.Zoom;
+		Input.SetAxis("Mouse ScrollWheel", 0.1f);
+		PlayerLoop.Frame();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		PlayerLoop.Frames(30);
+		Assert.True(orbit.Zoom < zoom);
+	}
+
+	[Fact]
+	public void APlanetsStructureOpensItsLayersAndLeavingItClearsIt()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		SC_PlanetStructure structure = Control.A.planetStructure;
+		Assert.True(structure.HasBody(mars));
+		Program.Click(Search("mars")[0].button.gameObject);
+		Program.Click(Program.Find("UI/CoreSelBodyPanel/button"));
+		Assert.Equal(ControlUI.UIScreen.PlanetMenu, sss3.ui.Screen.v);
+		Program.Click(Program.Find("UI/PlanetViewMenu/ButtonViewStructure"));
+		PlayerLoop.Frames(180);
+
+		Assert.Same(sss3.view_planetStructure, ViewConstruct.Current.v);
+		Assert.Equal(ControlUI.UIScreen.PlanetMenuStructure, sss3.ui.Screen.v);
+		SC_PlanetStructure_Body body = structure.structureBody;
+		Assert.Same(mars, body.BodySource);
+		Assert.True(body.gameObject.activeInHierarchy);
+		Assert.True(Control.A.camera.Camera_PlanetSystem.gameObject.activeInHierarchy);
+		// its layers opened: the inner layers' second halves turned from 180° to their open angle
+		SC_PlanetStructure_Layer layer = body.Layers[1];
+		Assert.Equal(body.layerRotations[1], Deg.normalize180(layer.HalfSphereB.transform.localRotation.eulerAngles.y), 1);
+		Assert.False(body.BodySphereB.gameObject.activeSelf);
+
+		Program.Click(Program.Find("UI/PlanetViewMenu/ButtonBack"));
+		PlayerLoop.Frames(30);
+		Assert.False(sss3.view_planetStructure.gameObject.activeInHierarchy);
+		Assert.Null(structure.structureBody);
+		Assert.False(body.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void AStarSearchedInTheNightSkyIsSelectedAndTheCameraTurnsToIt()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
+		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
+		List<ControlUI_SearchManualCell> found = Search("sirius");
+		Assert.Equal(SearchNames.Result.Type.Star, found[0].result.type);
+		StarInfo sirius = StarsList.Stars[found[0].result.id];
+		Assert.Equal("Sirius", sirius.Name);
+
+		Program.Click(found[0].button.gameObject);
+		PlayerLoop.Frames(120);
+		Assert.Same(sirius, Control.A.sel.selStar.v);
+		Assert.True(Program.Find("Control/SelectionBox/CircSel").activeInHierarchy);
+		Assert.Equal(sirius.Pos3D, Program.Find("Control/SelectionBox/CircSel").transform.position);
+		// the observer's camera looks at it
+		Assert.True(Vector3.Angle(Control.A.camera.Camera_Stars.transform.forward, sirius.Pos3D) < 1f);
+	}
+
+	[Fact]
+	public void TheBodiesArePlacedForTheDateAndMoveAsItPlaysWithTheAsteroidBeltBetweenMarsAndJupiter()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SCSolarSystem ss = Control.A.solarSystem;
+		DateControl date = Control.A.date;
+		date.Pause();
+		date.SetDate(new DateTime(2000, 1, 1, 12, 0, 0, DateTimeKind.Utc));
+		PlayerLoop.Frame();
+		// the Earth at J2000.0: heliocentric longitude 100.46°, 0.9833 AU (ViewHeliocentric.AU_SIZE a unit of 10)
+		Vector3 earth = ss.Earth.transform.position;
+		Assert.Equal(100.46f, Mathf.Atan2(earth.z, earth.x) * Mathf.Rad2Deg, 0);
+		Assert.Equal(9.833f, earth.magnitude, 1);
+		Assert.True(ss.Mars.Orbit.isActiveAndEnabled);
+
+		// the belt's asteroids between Mars' and Jupiter's distances
+		SCSolarSystemAsteroidBeltComposite belt = ss.asteroidBelt;
+		Assert.True(belt.isActiveAndEnabled);
+		float mars = ss.Mars.transform.position.magnitude, jupiter = ss.Jupiter.transform.position.magnitude;
+		Assert.All(belt.Asteroids, a => Assert.InRange(a.OrbitDistance, mars, jupiter));
+
+		// a day a second: after 2 s the Earth has gone on about 2°, the belt aged 2 days
+		float age = belt.Age;
+		date.Play(86400f);
+		PlayerLoop.Frames(120);
+		Vector3 now = ss.Earth.transform.position;
+		Assert.Equal(2f, Vector3.Angle(earth, now), 0);
+		Assert.Equal(2f / 365.2422f, belt.Age - age, 3);
 	}
 }
