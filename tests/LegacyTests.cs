@@ -227,7 +227,26 @@ public class LegacyTests : SceneTest
 		Assert.True(Program.Find("Control/SelectionBox/CircSel").activeInHierarchy);
 		Assert.Equal(sirius.Pos3D, Program.Find("Control/SelectionBox/CircSel").transform.position);
 		// the observer's camera looks at it
-		Assert.True(Vector3.Angle(Control.A.camera.Camera_Stars.transform.forward, sirius.Pos3D) < 1f);
+		Camera camera = Control.A.camera.Camera_Stars;
+		Assert.True(Vector3.Angle(camera.transform.forward, sirius.Pos3D) < 1f);
+
+		// with the view's option "selectable stars" on (the options screen's toggle, not built yet), a click on another star in
+		// view selects that one
+		sss3.view_nightsky.options.selectable_stars.v = true;
+		StarInfo other = Array.Find(StarsList.Stars, star => star != sirius && star.key != 0 && InView(camera, star.Pos3D));
+		Input.SetMousePosition(camera.WorldToScreenPoint(other.Pos3D));
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frames(2);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(2);
+		Assert.Same(other, Control.A.sel.selStar.v);
+	}
+
+	static bool InView(Camera camera, Vector3 point)
+	{
+		Vector3 p = camera.WorldToScreenPoint(point);
+		return p.z > 0 && p.x > 50 && p.y > 50 && p.x < Screen.width - 50 && p.y < Screen.height - 50;
 	}
 
 	[Fact]
@@ -258,5 +277,38 @@ public class LegacyTests : SceneTest
 		Vector3 now = ss.Earth.transform.position;
 		Assert.Equal(2f, Vector3.Angle(earth, now), 0);
 		Assert.Equal(2f / 365.2422f, belt.Age - age, 3);
+	}
+
+	[Fact]
+	public void ThePreloadersBarGoesThroughItsStepsToTheControlSceneAndAClickEndsTheIntro()
+	{
+		LegacyScene.Start();
+		ControlPreloader preloader = Program.Find("ControlPreloader").GetComponent<ControlPreloader>();
+		TMPro.TextMeshProUGUI percent = preloader.loaderBar.topicPercent;
+		List<ControlPreloader.Step> steps = new List<ControlPreloader.Step>();
+		List<string> percents = new List<string>();
+		for (int i = 0; i < 120 && SceneManager.GetActiveScene().name == LegacyScene.PreloaderScene; i++)
+		{
+			if (!steps.Contains(preloader.step)) steps.Add(preloader.step);
+			if (!percents.Contains(percent.text)) percents.Add(percent.text);
+			PlayerLoop.Frame();
+		}
+		Assert.Equal(new[] { ControlPreloader.Step.None, ControlPreloader.Step.LoadingData, ControlPreloader.Step.LoadingAssets, ControlPreloader.Step.LoadingScene, ControlPreloader.Step.Loaded }, steps);
+		// the bar rises from 0% (its tween is still on the way when the scene is loaded)
+		Assert.Equal("0%", percents[1]);
+		for (int i = 2; i < percents.Count; i++) Assert.True(int.Parse(percents[i].TrimEnd('%')) > int.Parse(percents[i - 1].TrimEnd('%')));
+		Assert.True(percents.Count > 3);
+		Assert.Equal(LegacyScene.ControlScene, SceneManager.GetActiveScene().name);
+
+		// the intro plays until the pointer is pressed and let go
+		PlayerLoop.Frames(10);
+		ControlSSS3 sss3 = ControlSSS3.A;
+		Assert.Equal(ControlSSS3.Status.Intro, sss3.status);
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(10);
+		Assert.Equal(ControlSSS3.Status.Login, sss3.status);
+		Assert.False(sss3.intro.gameObject.activeInHierarchy);
 	}
 }
