@@ -126,6 +126,7 @@ namespace Player
 			BuildSelectionBox(control);
 			BuildPlanetStructure(control.planetStructure);
 			BuildStructureBoxes(ui);
+			BuildTimePlaySlider(ui, sss3.view_nightsky);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -280,6 +281,20 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the night sky's play speed slider is the time play screen's, with its own Scrollbar beside it (RequireComponent); it
+		// wakes as the scene loads, before ControlUI hides its screens and before the night sky sets its range (the stand-in
+		// wakes a parent before its children, so the slider wakes on its own and then joins the screen)
+		static void BuildTimePlaySlider(ControlUI ui, ViewNightsky nightsky)
+		{
+			ui.ScreenTimePlay = UI<ControlUI_ScreenTimePlay>(ui.transform, "ScreenTimePlay");
+			GameObject go = Inactive("playSpeedSlider");
+			go.AddComponent<RectTransform>();
+			ControlUI_ScreenTimePlaySlider slider = nightsky.playSpeedSlider = go.AddComponent<ControlUI_ScreenTimePlaySlider>();
+			slider.slider = slider.GetComponent<Scrollbar>();
+			go.SetActive(true);
+			go.transform.SetParent(ui.ScreenTimePlay.transform, false);
 		}
 
 		// the structure's layer boxes over the screen: their holders are parts of the canvas (RectTransforms, which the list

@@ -311,4 +311,25 @@ public class LegacyTests : SceneTest
 		Assert.Equal(ControlSSS3.Status.Login, sss3.status);
 		Assert.False(sss3.intro.gameObject.activeInHierarchy);
 	}
+
+	[Fact]
+	public void InTheNightSkyTheTimePlayScreensActualKeepsTheDateActualAndItsSliderPlays()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
+		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonPlay"));
+		DateControl date = Control.A.date;
+		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonPlay"));
+		Assert.Equal(DateControl.PlayType.Play, date.playType);
+		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonActual"));
+		Assert.Equal(DateControl.PlayType.Actual, date.playType);
+
+		// the screen's slider, at three quarters: forwards at the night sky's top speed (a day a second) to the power 2 of a half
+		ControlUI_ScreenTimePlaySlider slider = sss3.view_nightsky.playSpeedSlider;
+		Assert.Same(Program.Find("UI/ScreenTimePlay").transform, slider.transform.parent);
+		slider.slider.value = 0.75f;
+		Assert.Equal(DateControl.PlayType.Play, date.playType);
+		Assert.Equal(86400f * 0.25f, date.playSpeed, 1);
+	}
 }
