@@ -127,6 +127,7 @@ namespace Player
 			BuildPlanetStructure(control.planetStructure);
 			BuildStructureBoxes(ui);
 			BuildTimePlaySlider(ui, sss3.view_nightsky);
+			BuildViewOptions(ui, sss3);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -281,6 +282,40 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the options screen's view pages: each view's options (its Options component) with a switch for each of its values
+		// (an OptionsUI over a button, named by the value, that the value keeps in its ui), on the page that
+		// ControlUI_ScreenOptions shows for that view; and its system page
+		static void BuildViewOptions(ControlUI ui, ControlSSS3 sss3)
+		{
+			ControlUI_ScreenOptions screen = ui.ScreenOptions = UI<ControlUI_ScreenOptions>(ui.transform, "ScreenOptions");
+			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = Child<Options_View_Heliocentric>(sss3.view_heliocentric.gameObject, "options"));
+			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = Child<Options_View_Nightsky>(sss3.view_nightsky.gameObject, "options"));
+			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = Child<Options_View_PlanetSystem>(sss3.view_planetSystem.gameObject, "options"));
+			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = Child<Options_View_StarsNear>(sss3.view_starsNear.gameObject, "options"));
+			// the system page: its language and resolution buttons show their setting in the text they hold
+			Options_System system = screen.ContentSystem = UI<Options_System>(screen.transform, "ContentSystem");
+			foreach (string button in new[] { "ButtonLanguage", "ButtonResolution" })
+			{
+				UI_Stats_Element element = UI<UI_Stats_Element>(system.transform, button);
+				UI<TMPro.TextMeshProUGUI>(element.transform, "text");
+				if (button == "ButtonLanguage") system.ButtonLanguage = element; else system.ButtonResolution = element;
+			}
+		}
+
+		static GameObject OptionsPage(ControlUI_ScreenOptions screen, string name, Options options)
+		{
+			GameObject page = UI<RectTransform>(screen.transform, name).gameObject;
+			foreach (Options.Value value in options.options)
+			{
+				OptionsUI toggle = UI<OptionsUI>(page.transform, value.name);
+				toggle.actionType = OptionsUI.ActionType.Switch;
+				toggle.statsElements = new[] { UI<UI_Stats_Element>(toggle.transform, "button") };
+				toggle.statsElementsInv = new UI_Stats_Element[0];
+				value.ui = new[] { toggle };
+			}
+			return page;
 		}
 
 		// the night sky's play speed slider is the time play screen's, with its own Scrollbar beside it (RequireComponent); it

@@ -211,7 +211,7 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
-	public void AStarSearchedInTheNightSkyIsSelectedAndTheCameraTurnsToIt()
+	public void AStarSearchedInTheNightSkyIsSelectedTheCameraTurnsToItAndOneClickedWhenTheOptionAllows()
 	{
 		ControlSSS3 sss3 = StartTrial();
 		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
@@ -230,9 +230,13 @@ public class LegacyTests : SceneTest
 		Camera camera = Control.A.camera.Camera_Stars;
 		Assert.True(Vector3.Angle(camera.transform.forward, sirius.Pos3D) < 1f);
 
-		// with the view's option "selectable stars" on (the options screen's toggle, not built yet), a click on another star in
-		// view selects that one
-		sss3.view_nightsky.options.selectable_stars.v = true;
+		// with the view's option "selectable stars" switched on in the options screen, a click on another star in view selects it
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Assert.True(Program.Find("UI/ScreenOptions/ContentNightsky").activeInHierarchy);
+		Program.Click(Program.Find("UI/ScreenOptions/ContentNightsky/selectable_stars/button"));
+		Assert.True(sss3.view_nightsky.options.selectable_stars.v);
+		Program.Click(Program.Find("UI/ScreenOptions/ButtonClose"));
+		Assert.False(Program.Find("UI/ScreenOptions").activeInHierarchy);
 		StarInfo other = Array.Find(StarsList.Stars, star => star != sirius && star.key != 0 && InView(camera, star.Pos3D));
 		Input.SetMousePosition(camera.WorldToScreenPoint(other.Pos3D));
 		PlayerLoop.Frame();
@@ -331,5 +335,23 @@ public class LegacyTests : SceneTest
 		slider.slider.value = 0.75f;
 		Assert.Equal(DateControl.PlayType.Play, date.playType);
 		Assert.Equal(86400f * 0.25f, date.playSpeed, 1);
+	}
+
+	[Fact]
+	public void AViewsOptionSwitchedInTheOptionsScreenChangesWhatTheViewShows()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Assert.Equal(ControlUI.UIScreen.OptionsView, sss3.ui.Screen.v);
+		Assert.True(Program.Find("UI/ScreenOptions/ContentHeliocentric").activeInHierarchy);
+		Assert.False(Program.Find("UI/ScreenOptions/ContentNightsky").activeInHierarchy);
+
+		Assert.True(mars.gameObject.activeInHierarchy);
+		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
+		Assert.False(sss3.view_heliocentric.options.show_planets.v);
+		Assert.False(mars.gameObject.activeInHierarchy);
+		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
+		Assert.True(mars.gameObject.activeInHierarchy);
 	}
 }
