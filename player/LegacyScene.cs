@@ -294,6 +294,7 @@ namespace Player
 			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = Child<Options_View_Nightsky>(sss3.view_nightsky.gameObject, "options"));
 			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = Child<Options_View_PlanetSystem>(sss3.view_planetSystem.gameObject, "options"));
 			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = Child<Options_View_StarsNear>(sss3.view_starsNear.gameObject, "options"));
+			BuildPlacePage(screen);
 			// the system page: its language and resolution buttons show their setting in the text they hold
 			Options_System system = screen.ContentSystem = UI<Options_System>(screen.transform, "ContentSystem");
 			foreach (string button in new[] { "ButtonLanguage", "ButtonResolution" })
@@ -302,6 +303,27 @@ namespace Player
 				UI<TMPro.TextMeshProUGUI>(element.transform, "text");
 				if (button == "ButtonLanguage") system.ButtonLanguage = element; else system.ButtonResolution = element;
 			}
+		}
+
+		// the options screen's place page: the world map with its pin, and the city buttons (the list's default cities, made as
+		// the editor made them, each named by its city: the builder's choice) with the actual location's button first
+		static void BuildPlacePage(ControlUI_ScreenOptions screen)
+		{
+			GameObject page = screen.ContentLocation = UI<RectTransform>(screen.transform, "ContentLocation").gameObject;
+			UIGeoWorldMap map = UI<UIGeoWorldMap>(page.transform, "worldMap");
+			map.pointer = UI<RectTransform>(map.transform, "pointer");
+			UIGeoCityButtonList cities = UI<UIGeoCityButtonList>(page.transform, "cities");
+			cities.buttonsParent = UI<VerticalLayoutGroup>(cities.transform, "buttonsParent").GetComponent<RectTransform>();
+			UIGeoActualLocationButton actual = cities.buttonActualLocation = UI<UIGeoActualLocationButton>(cities.buttonsParent, "buttonActualLocation");
+			actual.T_City = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_City");
+			actual.T_Find = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Find");
+			actual.T_Finding = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Finding");
+			actual.T_Error = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Error");
+			UIGeoCityButton template = cities.buttonPrefab = UI<UIGeoCityButton>(cities.transform, "buttonPrefab");
+			template.T_City = UI<TMPro.TextMeshProUGUI>(template.transform, "T_City");
+			template.gameObject.SetActive(false);
+			cities.CreateDefaultCityButtons();
+			foreach (UIGeoCityButton button in cities.buttons) button.name = button.city.name;
 		}
 
 		static GameObject OptionsPage(ControlUI_ScreenOptions screen, string name, Options options)

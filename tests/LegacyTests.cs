@@ -354,4 +354,33 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
 		Assert.True(mars.gameObject.activeInHierarchy);
 	}
+
+	[Fact]
+	public void ACityOrAPointOnTheWorldMapSetsThePlaceAndTheActualLocationSaysWhenThereIsNone()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		GeoControl geo = Control.A.geo;
+		const string page = "UI/ScreenOptions/ContentLocation";
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Program.Click(Program.Find("UI/ScreenOptions/ButtonLocation"));
+		Assert.Equal(ControlUI.UIScreen.OptionsLocation, sss3.ui.Screen.v);
+		Assert.True(Program.Find(page).activeInHierarchy);
+
+		Program.Click(Program.Find(page + "/cities/buttonsParent/Tokyo"));
+		Assert.Equal(35.685f, geo.lat);
+		Assert.Equal(139.75139f, geo.lon);
+
+		// the map's middle is latitude 0, longitude 0
+		Program.Click(Program.Find(page + "/worldMap"));
+		Assert.Equal(0f, geo.lat, 1);
+		Assert.Equal(0f, geo.lon, 1);
+
+		// no location service here: the actual location button looks for it and says it found none
+		UIGeoActualLocationButton actual = Program.Find(page + "/cities/buttonsParent/buttonActualLocation").GetComponent<UIGeoActualLocationButton>();
+		Program.Click(actual.gameObject);
+		PlayerLoop.Frames(30);
+		Assert.Equal(UIGeoActualLocationButton.Type.Error, actual.type);
+		Assert.True(actual.T_Error.gameObject.activeInHierarchy);
+		Assert.Equal(0f, geo.lat, 1);
+	}
 }
