@@ -128,6 +128,7 @@ namespace Player
 			BuildStructureBoxes(ui);
 			BuildTimePlaySlider(ui, sss3.view_nightsky);
 			BuildViewOptions(ui, sss3);
+			BuildGMTTable(ui);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -282,6 +283,25 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the GMT screen's table of offsets, its rows and cells made by CreateTable as the editor made them, with its auto and
+		// manual buttons; the row and cell prefabs are inactive templates here, so their copies are shown as the prefabs' are
+		static void BuildGMTTable(ControlUI ui)
+		{
+			ui.ScreenGMT = UI<ControlUI_ScreenGMT>(ui.transform, "ScreenGMT");
+			ControlUI_GMTTable table = UI<ControlUI_GMTTable>(ui.ScreenGMT.transform, "gmtTable");
+			table.buttonAuto = UI<UI_Stats_Element>(table.transform, "buttonAuto");
+			table.buttonManual = UI<UI_Stats_Element>(table.transform, "buttonManual");
+			table.cellsParent = UI<VerticalLayoutGroup>(table.transform, "cellsParent").gameObject;
+			table.prefabRow = UI<HorizontalLayoutGroup>(table.transform, "prefabRow").gameObject;
+			table.prefabRow.SetActive(false);
+			table.prefabCell = UI<ControlUI_GMTTableCell>(table.transform, "prefabCell");
+			table.prefabCell.topic = UI<TMPro.TextMeshProUGUI>(table.prefabCell.transform, "topic");
+			table.prefabCell.gameObject.SetActive(false);
+			table.CreateTable();
+			foreach (GameObject row in table.rows) row.SetActive(true);
+			foreach (ControlUI_GMTTableCell cell in table.cells) cell.gameObject.SetActive(true);
 		}
 
 		// the options screen's view pages: each view's options (its Options component) with a switch for each of its values

@@ -383,4 +383,26 @@ public class LegacyTests : SceneTest
 		Assert.True(actual.T_Error.gameObject.activeInHierarchy);
 		Assert.Equal(0f, geo.lat, 1);
 	}
+
+	[Fact]
+	public void AGMTOffsetChosenInItsTableBecomesTheDatesAndAutoGoesBack()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		DateControl date = Control.A.date;
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonTime"));
+		Program.Click(Program.Find("UI/ScreenDateTime/ButtonGMT"));
+		Assert.Equal(ControlUI.UIScreen.GMT, sss3.ui.Screen.v);
+		const string table = "UI/ScreenGMT/gmtTable";
+
+		ControlUI_GMTTableCell cell = Program.Find(table + "/cellsParent/GMTTable_Row_[1]->[6]/GMTTable_Cell_[3]").GetComponent<ControlUI_GMTTableCell>();
+		Program.Click(cell.gameObject);
+		Assert.Equal(DateControl.GMTType.Manual, date.gmtType);
+		Assert.Equal(3f, date.GetGMTOffset());
+		Assert.Equal(date.Date.AddHours(3), date.DateLocal);
+		Assert.True(cell.stats.sel.v);
+
+		Program.Click(Program.Find(table + "/buttonAuto"));
+		Assert.Equal(DateControl.GMTType.Auto, date.gmtType);
+		Assert.True(Program.Find(table + "/buttonAuto").GetComponent<UI_Stats_Element>().stats.sel.v);
+	}
 }
