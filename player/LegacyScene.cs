@@ -129,6 +129,7 @@ namespace Player
 			BuildTimePlaySlider(ui, sss3.view_nightsky);
 			BuildViewOptions(ui, sss3);
 			BuildGMTTable(ui);
+			BuildDateTime(ui);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -283,6 +284,29 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the date and time screen: the calendar control (the month's arrows over the calendar, whose rows and cells Create
+		// made as the editor made them from its templates, shown as the prefabs' copies are), the hour and minute arrows and
+		// the button back to the actual time
+		static void BuildDateTime(ControlUI ui)
+		{
+			ControlUI_ScreenDateTime screen = ui.ScreenDateTime = UI<ControlUI_ScreenDateTime>(ui.transform, "ScreenDateTime");
+			UICalendarControl control = UI<UICalendarControl>(screen.transform, "calendarControl");
+			control.yearMonthArrows = UI<UIYearMonthValueArrows>(control.transform, "yearMonthArrows");
+			UICalendar calendar = control.calendar = UI<UICalendar>(control.transform, "calendar");
+			calendar.prefabRow = UI<HorizontalLayoutGroup>(calendar.transform, "prefabRow").gameObject;
+			calendar.prefabCellDayName = UI<UICalendarCellDayName>(calendar.transform, "prefabCellDayName");
+			calendar.prefabCellDayName.T_DayName = UI<TMPro.TextMeshProUGUI>(calendar.prefabCellDayName.transform, "T_DayName");
+			calendar.prefabCell = UI<UICalendarCell>(calendar.transform, "prefabCell");
+			calendar.prefabCell.T_Day = UI<TMPro.TextMeshProUGUI>(calendar.prefabCell.transform, "T_Day");
+			foreach (Component template in new Component[] { calendar.prefabRow.transform, calendar.prefabCellDayName, calendar.prefabCell }) template.gameObject.SetActive(false);
+			calendar.Create();
+			foreach (GameObject row in calendar.rows) row.SetActive(true);
+			foreach (UICalendarCellDayName cell in calendar.cellsDayNames) cell.gameObject.SetActive(true);
+			foreach (UICalendarCell cell in calendar.cellsDays) cell.gameObject.SetActive(true);
+			UI<UIHourMinValueArrows>(screen.transform, "hourMinArrows");
+			UI<UIActualTimeButton>(screen.transform, "buttonActualTime");
 		}
 
 		// the GMT screen's table of offsets, its rows and cells made by CreateTable as the editor made them, with its auto and

@@ -405,4 +405,28 @@ public class LegacyTests : SceneTest
 		Assert.Equal(DateControl.GMTType.Auto, date.gmtType);
 		Assert.True(Program.Find(table + "/buttonAuto").GetComponent<UI_Stats_Element>().stats.sel.v);
 	}
+
+	[Fact]
+	public void ADayPickedInTheCalendarAndAnHourStepBecomeTheDatesAndActualTimeComesBack()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		DateControl date = Control.A.date;
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonTime"));
+		Assert.Equal(ControlUI.UIScreen.DateTime, sss3.ui.Screen.v);
+		UICalendar calendar = Program.Find("UI/ScreenDateTime/calendarControl/calendar").GetComponent<UICalendar>();
+		DateTime local = date.DateLocal;
+		int day = local.Day == 15 ? 16 : 15;
+		UICalendarCell cell = Array.Find(calendar.cellsDays, c => c.day == day && c.month == local.Month);
+		Program.Click(cell.gameObject);
+		Assert.Equal(DateControl.PlayType.Pause, date.playType);
+		Assert.Equal(new DateTime(local.Year, local.Month, day, local.Hour, local.Minute, local.Second), date.DateLocal);
+		Assert.True(cell.stats.sel.v);
+
+		Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
+		Assert.Equal(local.Hour == 23 ? 0 : local.Hour + 1, date.DateLocal.Hour);
+
+		Program.Click(Program.Find("UI/ScreenDateTime/buttonActualTime"));
+		Assert.Equal(DateControl.PlayType.Actual, date.playType);
+		Assert.True(Math.Abs((date.Date - DateTime.UtcNow).TotalMinutes) < 1);
+	}
 }
