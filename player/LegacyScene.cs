@@ -130,6 +130,7 @@ namespace Player
 			BuildViewOptions(ui, sss3);
 			BuildGMTTable(ui);
 			BuildDateTime(ui);
+			BuildEncyclopedia(ui);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -284,6 +285,25 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the planet menu's encyclopedia page (the body's texts and its table of parameters, the table's list made by
+		// CreateParameters as the editor made it, its rows copied from a template) and its structure page (the structure texts)
+		static void BuildEncyclopedia(ControlUI ui)
+		{
+			ControlUI_PlanetViewMenu menu = ui.PlanetViewMenu = UI<ControlUI_PlanetViewMenu>(ui.transform, "PlanetViewMenu");
+			menu.EncyclopediaTexts = UI<RectTransform>(menu.transform, "EncyclopediaTexts").gameObject;
+			UI<UIEncyclopediaTexts>(menu.EncyclopediaTexts.transform, "texts");
+			UIEncyclopediaBodyParametersTable table = UI<UIEncyclopediaBodyParametersTable>(menu.EncyclopediaTexts.transform, "parameters");
+			table.rowsParent = UI<VerticalLayoutGroup>(table.transform, "rowsParent").transform;
+			UIEncyclopediaBodyParametersRow row = table.rowPrefab = UI<UIEncyclopediaBodyParametersRow>(table.transform, "rowPrefab");
+			row.T_ParamName = UI<TMPro.TextMeshProUGUI>(row.transform, "T_ParamName");
+			row.T_ParamValue = UI<TMPro.TextMeshProUGUI>(row.transform, "T_ParamValue");
+			row.bg = UI<Image>(row.transform, "bg").gameObject;
+			row.gameObject.SetActive(false);
+			table.CreateParameters();
+			menu.StructureTexts = UI<RectTransform>(menu.transform, "StructureTexts").gameObject;
+			UI<UIStructureTexts>(menu.StructureTexts.transform, "texts");
 		}
 
 		// the date and time screen: the calendar control (the month's arrows over the calendar, whose rows and cells Create
