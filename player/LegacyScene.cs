@@ -120,11 +120,24 @@ namespace Player
 			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
 				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection);
 			builder.Hold(sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear);
+			BuildBelts(control.solarSystem);
+			BuildSearch(control, ui);
+			BuildSelectionBox(control);
+			BuildPlanetStructure(control.planetStructure);
+			BuildStructureBoxes(ui);
+			BuildTimePlaySlider(ui, sss3.view_nightsky);
+			BuildViewOptions(ui, sss3);
+			BuildGMTTable(ui);
+			BuildDateTime(ui);
+			BuildEncyclopedia(ui);
+			BuildBodyModels(control.solarSystem);
+			BuildViewCameras(sss3);
 			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
 			builder.Fill(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go })
 				builder.Fill(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), c => !(c is SolarBody)));
 			WireSolarSystem(control.solarSystem);
+			CreateStructureModels(control.planetStructure);
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
 			{
@@ -156,6 +169,287 @@ namespace Player
 			ss.Topics.types = new SolarBodyTopicList.SolarTopicsType[Enum.GetValues(typeof(SolarBodyTopicList.Type)).Length];
 			for (int i = 0; i < ss.Topics.types.Length; i++)
 				ss.Topics.types[i] = new SolarBodyTopicList.SolarTopicsType { name = ((SolarBodyTopicList.Type)i).ToString() };
+		}
+
+		// each Calc turns and scales its body's model (CalcOrbital.ScaleAndRotateObject), so that the moons, children of the
+		// body, keep their own size; the Earth's turn anchored to the sky: CalcOrbital.CalcJDRotation turns it by
+		// -(360 jd / rotationPeriod + rotationStart) and ViewNightsky puts longitude 0 on its model's +z, so the turn is 180°
+		// less Greenwich's mean sidereal time, 280.46061837° at J2000.0 (jd 1.5: DateControl counts from 2000 January 0.0)
+		static void BuildBodyModels(SCSolarSystem ss)
+		{
+			foreach (SolarBody body in ss.GetComponentsInChildren<SolarBody>(true)) body.Calc.ScaleAndRotateObject = body.Model;
+			ss.Earth.Calc.rotationStart = (float)(280.46061837 - 180.0 - 360.0 * 1.5 / ss.Earth.Calc.rotationPeriod);
+		}
+
+		// the views' cameras as their code walks them: each orbitMotionFinder on its orbitMotion's object (CameraOrbitMotionFinder
+		// turns the CameraOrbitMotion beside it); the night sky's observer nested as ViewNightsky.LateUpdate places it,
+		// observerGeo → observerTopoRotation → observerTopoRotationAndOffset → orbitMotion, whose CameraOrbitMotion reads
+		// the device orientation beside it
+		static void BuildViewCameras(ControlSSS3 sss3)
+		{
+			ViewNightsky ns = sss3.view_nightsky;
+			ns.observerGeo = Nested(ns.gameObject, "observerGeo");
+			ns.observerTopoRotation = Nested(ns.observerGeo, "observerTopoRotation");
+			ns.observerTopoRotationAndOffset = Nested(ns.observerTopoRotation, "observerTopoRotationAndOffset");
+			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
+			ns.orbitMotionFinder = ns.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
+			sss3.view_heliocentric.orbitMotion = Child<CameraOrbitMotion>(sss3.view_heliocentric.gameObject, "orbitMotion");
+			sss3.view_heliocentric.orbitMotionFinder = sss3.view_heliocentric.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			foreach (ViewPlanetSystem view in new[] { sss3.view_planetSystem, sss3.view_planetStructure })
+			{
+				view.orbitMotion = Child<CameraOrbitMotion>(view.gameObject, "orbitMotion");
+				view.orbitMotionFinder = view.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			}
+			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
+			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+		}
+
+		// the belts around the Sun in the heliocentric view's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt between
+		// Mars and Jupiter (2.2 to 3.3 AU) and the Kuiper belt (30 to 50 AU), as the SSS3 scene's; their asteroids turn once in
+		// a Kepler period (a^1.5 years; the belt's Age counts years) in the planets' sense, which in the belt's sin/cos of the
+		// angle is a falling angle; their thickness (a tenth of their width) is the builder's choice
+		static void BuildBelts(SCSolarSystem ss)
+		{
+			ss.asteroidBelt = Belt(ss, "asteroidBelt", 2.2f, 3.3f);
+			ss.kuiperBelt = Belt(ss, "kuiperBelt", 30f, 50f);
+		}
+
+		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
+		{
+			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
+			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
+			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
+			belt.Thickness = (belt.OuterRadius - belt.InnerRadius) * 0.1f;
+			belt.InnerSpeed = -2f * Mathf.PI / Mathf.Pow(innerAU, 1.5f);
+			belt.OuterSpeed = -2f * Mathf.PI / Mathf.Pow(outerAU, 1.5f);
+			return belt;
+		}
+
+		// the search: the older edition's SearchNames on Control (SearchNames.A, over the solar system's bodies and the stars'
+		// lists); the search screen's manual search in its holder, which the screen shows for the views that search by name,
+		// and the holder of its lists, a RectTransform that each list sizes itself from
+		static void BuildSearch(Control control, ControlUI ui)
+		{
+			Child<SearchNames>(control.gameObject, "SearchNames");
+			ControlUI_ScreenSearch search = ui.ScreenSearch = UI<ControlUI_ScreenSearch>(ui.transform, "ScreenSearch");
+			search.searchManualHolder = UI<RectTransform>(search.transform, "searchManualHolder").gameObject;
+			search.searchManual = UI<ControlUI_SearchManual>(search.searchManualHolder.transform, "searchManual");
+			search.searchManual.cellsHolder = UI<RectTransform>(search.searchManual.transform, "cellsHolder");
+			// the builder's choice: the cells' holder tall enough for the input's row and 5 result rows of the code's 110 px cells
+			search.searchManual.cellsHolder.sizeDelta = new Vector2(600f, 660f);
+			search.panelsHolder = UI<RectTransform>(search.transform, "panelsHolder");
+			// the templates (inactive) that they copy: a result cell, which the manual search sizes by the layout element beside
+			// it, and a list, whose scroller's scroll rect has its vertical scrollbar
+			ControlUI_SearchManualCell cell = search.searchManual.cellPrefab = UI<ControlUI_SearchManualCell>(search.searchManual.transform, "cellPrefab");
+			cell.gameObject.AddComponent<LayoutElement>();
+			cell.gameObject.SetActive(false);
+			ControlUI_SearchList list = search.searchListPrefab = UI<ControlUI_SearchList>(search.transform, "searchListPrefab");
+			list.scroller = UI<EnhancedUI.EnhancedScroller.EnhancedScroller>(list.transform, "scroller");
+			list.scroller.GetComponent<ScrollRect>().verticalScrollbar = UI<Scrollbar>(list.scroller.transform, "scrollbar");
+			list.gameObject.SetActive(false);
+		}
+
+		// the selection box: SelectionBoxControl marks the body or star under the pointer (CircOver) and the selected one (CircSel,
+		// which tweens between circle and hexagon), with the circle and hexagon points that CircHexPoints holds as the editor made them
+		static void BuildSelectionBox(Control control)
+		{
+			Child<CircHexPoints>(control.gameObject, "CircHexPoints").Create();
+			SelectionBoxControl box = Child<SelectionBoxControl>(control.gameObject, "SelectionBox");
+			box.gameObject.layer = LayerMask.NameToLayer("Selection");
+			box.CircOver = Child<SelectionBox>(box.gameObject, "CircOver");
+			box.CircOver.type = SelectionBox.Type.Circ;
+			box.CircSel = Child<SelectionBox>(box.gameObject, "CircSel");
+			box.CircSel.type = SelectionBox.Type.CircHexTween;
+			// the builder's choice of colours: the hovered one grey, the selected one white
+			box.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
+			box.colorSel = Color.white;
+		}
+
+		// the planet structure as the editor made it: a structure body for each body of PlanetStructureSource, with a layer
+		// object for each of its layers (their weights in km); their models are made once the bodies' spheres are
+		static void BuildPlanetStructure(SC_PlanetStructure ps)
+		{
+			PlanetStructureSource.Init();
+			foreach (KeyValuePair<SolarBody, PlanetStructureLayer[]> source in PlanetStructureSource.Layers)
+			{
+				SC_PlanetStructure_Body body = Child<SC_PlanetStructure_Body>(ps.gameObject, source.Key.name);
+				body.BodySource = source.Key;
+				body.Layers = new SC_PlanetStructure_Layer[source.Value.Length];
+				for (int i = 0; i < source.Value.Length; i++)
+				{
+					body.Layers[i] = Child<SC_PlanetStructure_Layer>(body.gameObject, "Layer" + i + "_" + source.Value[i].textureType);
+					body.Layers[i].Weight = source.Value[i].weightKm;
+				}
+				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
+				ps.structureBody = body;
+			}
+		}
+
+		// the planet menu's encyclopedia page (the body's texts and its table of parameters, the table's list made by
+		// CreateParameters as the editor made it, its rows copied from a template) and its structure page (the structure texts)
+		static void BuildEncyclopedia(ControlUI ui)
+		{
+			ControlUI_PlanetViewMenu menu = ui.PlanetViewMenu = UI<ControlUI_PlanetViewMenu>(ui.transform, "PlanetViewMenu");
+			menu.EncyclopediaTexts = UI<RectTransform>(menu.transform, "EncyclopediaTexts").gameObject;
+			UI<UIEncyclopediaTexts>(menu.EncyclopediaTexts.transform, "texts");
+			UIEncyclopediaBodyParametersTable table = UI<UIEncyclopediaBodyParametersTable>(menu.EncyclopediaTexts.transform, "parameters");
+			table.rowsParent = UI<VerticalLayoutGroup>(table.transform, "rowsParent").transform;
+			UIEncyclopediaBodyParametersRow row = table.rowPrefab = UI<UIEncyclopediaBodyParametersRow>(table.transform, "rowPrefab");
+			row.T_ParamName = UI<TMPro.TextMeshProUGUI>(row.transform, "T_ParamName");
+			row.T_ParamValue = UI<TMPro.TextMeshProUGUI>(row.transform, "T_ParamValue");
+			row.bg = UI<Image>(row.transform, "bg").gameObject;
+			row.gameObject.SetActive(false);
+			table.CreateParameters();
+			menu.StructureTexts = UI<RectTransform>(menu.transform, "StructureTexts").gameObject;
+			UI<UIStructureTexts>(menu.StructureTexts.transform, "texts");
+		}
+
+		// the date and time screen: the calendar control (the month's arrows over the calendar, whose rows and cells Create
+		// made as the editor made them from its templates, shown as the prefabs' copies are), the hour and minute arrows and
+		// the button back to the actual time
+		static void BuildDateTime(ControlUI ui)
+		{
+			ControlUI_ScreenDateTime screen = ui.ScreenDateTime = UI<ControlUI_ScreenDateTime>(ui.transform, "ScreenDateTime");
+			UICalendarControl control = UI<UICalendarControl>(screen.transform, "calendarControl");
+			control.yearMonthArrows = UI<UIYearMonthValueArrows>(control.transform, "yearMonthArrows");
+			UICalendar calendar = control.calendar = UI<UICalendar>(control.transform, "calendar");
+			calendar.prefabRow = UI<HorizontalLayoutGroup>(calendar.transform, "prefabRow").gameObject;
+			calendar.prefabCellDayName = UI<UICalendarCellDayName>(calendar.transform, "prefabCellDayName");
+			calendar.prefabCellDayName.T_DayName = UI<TMPro.TextMeshProUGUI>(calendar.prefabCellDayName.transform, "T_DayName");
+			calendar.prefabCell = UI<UICalendarCell>(calendar.transform, "prefabCell");
+			calendar.prefabCell.T_Day = UI<TMPro.TextMeshProUGUI>(calendar.prefabCell.transform, "T_Day");
+			foreach (Component template in new Component[] { calendar.prefabRow.transform, calendar.prefabCellDayName, calendar.prefabCell }) template.gameObject.SetActive(false);
+			calendar.Create();
+			foreach (GameObject row in calendar.rows) row.SetActive(true);
+			foreach (UICalendarCellDayName cell in calendar.cellsDayNames) cell.gameObject.SetActive(true);
+			foreach (UICalendarCell cell in calendar.cellsDays) cell.gameObject.SetActive(true);
+			UI<UIHourMinValueArrows>(screen.transform, "hourMinArrows");
+			UI<UIActualTimeButton>(screen.transform, "buttonActualTime");
+		}
+
+		// the GMT screen's table of offsets, its rows and cells made by CreateTable as the editor made them, with its auto and
+		// manual buttons; the row and cell prefabs are inactive templates here, so their copies are shown as the prefabs' are
+		static void BuildGMTTable(ControlUI ui)
+		{
+			ui.ScreenGMT = UI<ControlUI_ScreenGMT>(ui.transform, "ScreenGMT");
+			ControlUI_GMTTable table = UI<ControlUI_GMTTable>(ui.ScreenGMT.transform, "gmtTable");
+			table.buttonAuto = UI<UI_Stats_Element>(table.transform, "buttonAuto");
+			table.buttonManual = UI<UI_Stats_Element>(table.transform, "buttonManual");
+			table.cellsParent = UI<VerticalLayoutGroup>(table.transform, "cellsParent").gameObject;
+			table.prefabRow = UI<HorizontalLayoutGroup>(table.transform, "prefabRow").gameObject;
+			table.prefabRow.SetActive(false);
+			table.prefabCell = UI<ControlUI_GMTTableCell>(table.transform, "prefabCell");
+			table.prefabCell.topic = UI<TMPro.TextMeshProUGUI>(table.prefabCell.transform, "topic");
+			table.prefabCell.gameObject.SetActive(false);
+			table.CreateTable();
+			foreach (GameObject row in table.rows) row.SetActive(true);
+			foreach (ControlUI_GMTTableCell cell in table.cells) cell.gameObject.SetActive(true);
+		}
+
+		// the options screen's view pages: each view's options (its Options component) with a switch for each of its values
+		// (an OptionsUI over a button, named by the value, that the value keeps in its ui), on the page that
+		// ControlUI_ScreenOptions shows for that view; and its system page
+		static void BuildViewOptions(ControlUI ui, ControlSSS3 sss3)
+		{
+			ControlUI_ScreenOptions screen = ui.ScreenOptions = UI<ControlUI_ScreenOptions>(ui.transform, "ScreenOptions");
+			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = Child<Options_View_Heliocentric>(sss3.view_heliocentric.gameObject, "options"));
+			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = Child<Options_View_Nightsky>(sss3.view_nightsky.gameObject, "options"));
+			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = Child<Options_View_PlanetSystem>(sss3.view_planetSystem.gameObject, "options"));
+			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = Child<Options_View_StarsNear>(sss3.view_starsNear.gameObject, "options"));
+			BuildPlacePage(screen);
+			// the system page: its language and resolution buttons show their setting in the text they hold
+			Options_System system = screen.ContentSystem = UI<Options_System>(screen.transform, "ContentSystem");
+			foreach (string button in new[] { "ButtonLanguage", "ButtonResolution" })
+			{
+				UI_Stats_Element element = UI<UI_Stats_Element>(system.transform, button);
+				UI<TMPro.TextMeshProUGUI>(element.transform, "text");
+				if (button == "ButtonLanguage") system.ButtonLanguage = element; else system.ButtonResolution = element;
+			}
+		}
+
+		// the options screen's place page: the world map with its pin, and the city buttons (the list's default cities, made as
+		// the editor made them, each named by its city: the builder's choice) with the actual location's button first
+		static void BuildPlacePage(ControlUI_ScreenOptions screen)
+		{
+			GameObject page = screen.ContentLocation = UI<RectTransform>(screen.transform, "ContentLocation").gameObject;
+			UIGeoWorldMap map = UI<UIGeoWorldMap>(page.transform, "worldMap");
+			map.pointer = UI<RectTransform>(map.transform, "pointer");
+			UIGeoCityButtonList cities = UI<UIGeoCityButtonList>(page.transform, "cities");
+			cities.buttonsParent = UI<VerticalLayoutGroup>(cities.transform, "buttonsParent").GetComponent<RectTransform>();
+			UIGeoActualLocationButton actual = cities.buttonActualLocation = UI<UIGeoActualLocationButton>(cities.buttonsParent, "buttonActualLocation");
+			actual.T_City = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_City");
+			actual.T_Find = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Find");
+			actual.T_Finding = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Finding");
+			actual.T_Error = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Error");
+			UIGeoCityButton template = cities.buttonPrefab = UI<UIGeoCityButton>(cities.transform, "buttonPrefab");
+			template.T_City = UI<TMPro.TextMeshProUGUI>(template.transform, "T_City");
+			template.gameObject.SetActive(false);
+			cities.CreateDefaultCityButtons();
+			foreach (UIGeoCityButton button in cities.buttons) button.name = button.city.name;
+		}
+
+		static GameObject OptionsPage(ControlUI_ScreenOptions screen, string name, Options options)
+		{
+			GameObject page = UI<RectTransform>(screen.transform, name).gameObject;
+			foreach (Options.Value value in options.options)
+			{
+				OptionsUI toggle = UI<OptionsUI>(page.transform, value.name);
+				toggle.actionType = OptionsUI.ActionType.Switch;
+				toggle.statsElements = new[] { UI<UI_Stats_Element>(toggle.transform, "button") };
+				toggle.statsElementsInv = new UI_Stats_Element[0];
+				value.ui = new[] { toggle };
+			}
+			return page;
+		}
+
+		// the night sky's play speed slider is the time play screen's, with its own Scrollbar beside it (RequireComponent); it
+		// wakes as the scene loads, before ControlUI hides its screens and before the night sky sets its range (the stand-in
+		// wakes a parent before its children, so the slider wakes on its own and then joins the screen)
+		static void BuildTimePlaySlider(ControlUI ui, ViewNightsky nightsky)
+		{
+			ui.ScreenTimePlay = UI<ControlUI_ScreenTimePlay>(ui.transform, "ScreenTimePlay");
+			GameObject go = Inactive("playSpeedSlider");
+			go.AddComponent<RectTransform>();
+			ControlUI_ScreenTimePlaySlider slider = nightsky.playSpeedSlider = go.AddComponent<ControlUI_ScreenTimePlaySlider>();
+			slider.slider = slider.GetComponent<Scrollbar>();
+			go.SetActive(true);
+			go.transform.SetParent(ui.ScreenTimePlay.transform, false);
+		}
+
+		// the structure's layer boxes over the screen: their holders are parts of the canvas (RectTransforms, which the list
+		// stretches along the body), the boxes' one laid out in a column
+		static void BuildStructureBoxes(ControlUI ui)
+		{
+			PlanetStructure_UILayerBoxList boxes = ui.StructureUILayerBoxes = UI<PlanetStructure_UILayerBoxList>(ui.transform, "StructureUILayerBoxes");
+			boxes.boxesParent = UI<VerticalLayoutGroup>(boxes.transform, "boxesParent").transform;
+			boxes.lineBoxesParent = UI<RectTransform>(boxes.transform, "lineBoxesParent");
+			// the templates (inactive) of a layer's box and its line, each sized by the layout element beside it
+			boxes.boxPrefab = UI<PlanetStructure_UILayerBox>(boxes.transform, "boxPrefab");
+			boxes.boxPrefab.gameObject.AddComponent<LayoutElement>();
+			boxes.boxPrefab.gameObject.SetActive(false);
+			boxes.lineBoxPrefab = UI<PlanetStructure_UILineBox>(boxes.transform, "lineBoxPrefab");
+			boxes.lineBoxPrefab.gameObject.AddComponent<LayoutElement>();
+			boxes.lineBoxPrefab.gameObject.SetActive(false);
+		}
+
+		// the editor made the layer models in its open scene, where every object is active (SphereSaturn's halves look for their
+		// ring among their active children): the structure is held as an active root meanwhile, then put back under Control,
+		// its structure bodies cleared as its Awake clears them when the scene starts
+		static void CreateStructureModels(SC_PlanetStructure ps)
+		{
+			Transform control = ps.transform.parent;
+			ps.transform.SetParent(null, false);
+			ps.CreateAllBodyLayerModels();
+			ps.transform.SetParent(control, false);
+			ps.ClearBody();
+		}
+
+		static GameObject Nested(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		static T View<T>(GameObject parent, string name) where T : ViewConstruct
@@ -222,7 +516,8 @@ namespace Player
 					indi.Add(star.key);
 					if (star.VMag < 2.5f) main.Add(star.key);
 					if (!string.IsNullOrEmpty(star.Name)) named.Add(star.key);
-					if (star.ID_Bayer != -1) bayer.Add(star.key);
+					// the stars known by a name or a Bayer letter (SearchNames looks up both)
+					if (!string.IsNullOrEmpty(star.Name) || star.ID_Bayer != -1) bayer.Add(star.key);
 				}
 				list.starKeysIndi = indi.ToArray();
 				list.starKeysMain = main.ToArray();
@@ -327,10 +622,6 @@ namespace Player
 			ss.CometPanStarrs = Comet<CalcPanStarrs>(h, "CometPanStarrs");
 			ss.CometSidingSpring = Comet<CalcSidingSpring>(h, "CometSidingSpring");
 
-			// the belts, in the scene's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt 2.2-3.3 AU, the Kuiper belt 30-50 AU
-			ss.asteroidBelt = Belt(ss, "AsteroidBelt", 2.2f, 3.3f);
-			ss.kuiperBelt = Belt(ss, "KuiperBelt", 30f, 50f);
-
 			ss.SunLight = Child<Light>(ss.gameObject, "SunLight");
 			return ss;
 		}
@@ -360,6 +651,12 @@ namespace Player
 			if (body.ModelSphere is SphereEarth) { sphere.AddComponent<SgtAtmosphere>(); sphere.AddComponent<SgtCloudsphere>(); }
 			if (body.ModelSphere is SphereSun) { sphere.AddComponent<SgtCorona>(); sphere.AddComponent<SgtProminence>(); }
 			if (body.ModelSphere is SphereUranus) Child<SgtRing>(sphere, "Ring");
+			if (body.ModelSphere is SphereSaturn)
+			{
+				sphere.AddComponent<SgtShadowLayer>();
+				sphere.AddComponent<SgtSphereShadow>();
+				Child<SgtRing>(sphere, "Ring").gameObject.AddComponent<SgtRingShadow>();
+			}
 			body.Quad = Child<QuadParticle>(body.Model.gameObject, "Quad");
 			return body;
 		}
@@ -385,14 +682,6 @@ namespace Player
 			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
 			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
-		}
-
-		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
-		{
-			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
-			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
-			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
-			return belt;
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using com.kleberswf.lib.core;
 using Player;
 using UnityEngine;
@@ -43,5 +44,388 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenDesktopLogin/cntFirstSelect_btnUnlock"));
 		Assert.True(login.activeInHierarchy);
 		Assert.False(Program.Find("UI/ScreenDesktopLogin/cntFirstSelect").activeInHierarchy);
+	}
+
+	// from the start to the app running in the trial: the intro ended by a key, "Try it", then "Try it" again
+	static ControlSSS3 StartTrial()
+	{
+		LegacyScene.Start();
+		PlayerLoop.Frames(120);
+		Program.Run(new System.IO.StringReader("key Escape\nframes 10\nclick UI/ScreenDesktopLogin/cntFirstSelect_btnTryIt\nclick UI/ScreenDesktopLogin/cntTryIt_btnTryIt\nframes 10\n"), Console.Out);
+		return ControlSSS3.A;
+	}
+
+	[Fact]
+	public void TheTrialRunsTheAppAndItsEndBringsTheLoginBackWithTryMore()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		UnlockDesktop unlock = Singleton<UnlockDesktop>.Instance;
+		Assert.True(unlock.trial.running);
+		Assert.Equal(ControlSSS3.Status.Running, sss3.status);
+		Assert.Equal(ControlUI.UIScreen.Heliocentric, sss3.ui.Screen.v);
+		Assert.False(unlock.status.unlocked);
+
+		// the first trial lasts 59 s of the app's time (frames of a second here, the host's choice to keep the test short)
+		PlayerLoop.deltaTime = 1f;
+		try { PlayerLoop.Frames(61); } finally { PlayerLoop.deltaTime = 1f / 60f; }
+		Assert.False(unlock.trial.running);
+		Assert.Equal(ControlSSS3.Status.Login, sss3.status);
+		Assert.Equal(ControlUI.UIScreen.DesktopLoginScreen, sss3.ui.Screen.v);
+		Assert.True(Program.Find("UI/ScreenDesktopLogin/cntTryFinish").activeInHierarchy);
+		Assert.True(Program.Find("UI/ScreenDesktopLogin/cntTryFinish_btnTryItMore").activeInHierarchy);
+
+		// "try more" runs it again
+		Program.Click(Program.Find("UI/ScreenDesktopLogin/cntTryFinish_btnTryItMore"));
+		Assert.True(unlock.trial.running);
+		Assert.Equal(2, unlock.trial.count);
+		Assert.Equal(ControlSSS3.Status.Running, sss3.status);
+		Assert.Equal(ControlUI.UIScreen.Heliocentric, sss3.ui.Screen.v);
+	}
+
+	[Fact]
+	public void TheNightSkyFollowsThePlaceAndTheEarthsTurn()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
+		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
+		Assert.Same(sss3.view_nightsky, ViewConstruct.Current.v);
+		DateControl date = Control.A.date;
+		date.Pause();
+		Transform observer = sss3.view_nightsky.observerTopoRotationAndOffset.transform;
+		Camera stars = Control.A.camera.Camera_Stars;
+
+		foreach ((float lat, float lon, int hour) in new[] { (50f, 14f, 22), (-33.9f, 18.4f, 22), (-33.9f, 18.4f, 4) })
+		{
+			Control.A.geo.Set(lat, lon);
+			date.SetDate(new DateTime(2024, 3, 1, hour, 0, 0, DateTimeKind.Utc));
+			Quaternion before = stars.transform.rotation;
+			PlayerLoop.Frames(2);
+			Assert.NotEqual(before, stars.transform.rotation);
+			// the observer stands on the Earth, its zenith at right ascension = local sidereal time, declination = latitude
+			double lst = 280.46061837 + 360.98564736629 * (date.JDate - 1.5) + lon;
+			Vector3 zenith = StarInfo.CalcPos3D((float)(((lst % 360) + 360) % 360 / 15), lat);
+			Assert.True(Vector3.Angle(zenith, observer.up) < 0.5f);
+			Assert.True(Vector3.Distance(observer.position, Control.A.solarSystem.Earth.transform.position) < 0.01f);
+		}
+	}
+
+	const string ManualSearch = "UI/ScreenSearch/searchManualHolder/searchManual";
+
+	// the search screen's name typed; the result cells that it lists, best first
+	static List<ControlUI_SearchManualCell> Search(string name)
+	{
+		if (!Program.Find("UI/ScreenSearch").activeInHierarchy) Program.Click(Program.Find("UI/CoreLeftPanel/ButtonFind"));
+		Program.Type(Program.Find(ManualSearch + "/inputField"), name);
+		PlayerLoop.Frames(40);
+		List<ControlUI_SearchManualCell> cells = new List<ControlUI_SearchManualCell>();
+		foreach (Transform cell in Program.Find(ManualSearch + "/cellsHolder").transform)
+			if (cell.gameObject.activeSelf) cells.Add(cell.GetComponent<ControlUI_SearchManualCell>());
+		return cells;
+	}
+
+	[Fact]
+	public void ANameSearchedSelectsItMarkedByTheSelectionBoxAndPointerAndTheCameraTurnsToIt()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		Assert.Empty(Search("m"));
+		List<ControlUI_SearchManualCell> found = Search("mars");
+		Assert.Equal(SearchNames.Result.Type.Body, found[0].result.type);
+		Assert.Same(mars, Control.A.solarSystem.Bodies[found[0].result.id]);
+
+		Program.Click(found[0].button.gameObject);
+		PlayerLoop.Frames(120);
+		Assert.Same(mars, Control.A.sel.selBody.v);
+		Assert.False(Program.Find("UI/ScreenSearch").activeInHierarchy);
+		Transform circSel = Program.Find("Control/SelectionBox/CircSel").transform;
+		Assert.True(circSel.gameObject.activeInHierarchy);
+		Assert.Equal(mars.transform.position, circSel.position);
+		Assert.True(Program.Find("UI/searchPointer").activeInHierarchy);
+		// the heliocentric camera has turned to it from its ground
+		Transform orbit = sss3.view_heliocentric.orbitMotion.transform;
+		Assert.True(Vector3.Angle(orbit.forward, mars.transform.position - orbit.parent.position) < 1f);
+	}
+
+	[Fact]
+	public void AClickOnABodySelectsItADragOrbitsTheCameraAndTheWheelZooms()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		Input.SetMousePosition(mars.screenPosition);
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frames(2);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(2);
+		Assert.Same(mars, Control.A.sel.selBody.v);
+
+		CameraOrbitMotion orbit = sss3.view_heliocentric.orbitMotion;
+		Vector2 rotation = orbit.Rotation;
+		Input.SetMousePosition(new Vector3(20f, 20f));
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		Input.SetMousePosition(new Vector3(120f, 20f));
+		PlayerLoop.Frames(30);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(30);
+		Assert.True(orbit.Rotation.x - rotation.x > 10f);
+
+		float zoom = orbit.Zoom;
+		Input.SetAxis("Mouse ScrollWheel", 0.1f);
+		PlayerLoop.Frame();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		PlayerLoop.Frames(30);
+		Assert.True(orbit.Zoom < zoom);
+	}
+
+	[Fact]
+	public void APlanetsStructureOpensItsLayersAndLeavingItClearsIt()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		SC_PlanetStructure structure = Control.A.planetStructure;
+		Assert.True(structure.HasBody(mars));
+		Program.Click(Search("mars")[0].button.gameObject);
+		Program.Click(Program.Find("UI/CoreSelBodyPanel/button"));
+		Assert.Equal(ControlUI.UIScreen.PlanetMenu, sss3.ui.Screen.v);
+		Program.Click(Program.Find("UI/PlanetViewMenu/ButtonViewStructure"));
+		PlayerLoop.Frames(180);
+
+		Assert.Same(sss3.view_planetStructure, ViewConstruct.Current.v);
+		Assert.Equal(ControlUI.UIScreen.PlanetMenuStructure, sss3.ui.Screen.v);
+		SC_PlanetStructure_Body body = structure.structureBody;
+		Assert.Same(mars, body.BodySource);
+		Assert.True(body.gameObject.activeInHierarchy);
+		Assert.True(Control.A.camera.Camera_PlanetSystem.gameObject.activeInHierarchy);
+		// its layers opened: the inner layers' second halves turned from 180° to their open angle
+		SC_PlanetStructure_Layer layer = body.Layers[1];
+		Assert.Equal(body.layerRotations[1], Deg.normalize180(layer.HalfSphereB.transform.localRotation.eulerAngles.y), 1);
+		Assert.False(body.BodySphereB.gameObject.activeSelf);
+
+		Program.Click(Program.Find("UI/PlanetViewMenu/ButtonBack"));
+		PlayerLoop.Frames(30);
+		Assert.False(sss3.view_planetStructure.gameObject.activeInHierarchy);
+		Assert.Null(structure.structureBody);
+		Assert.False(body.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void AStarSearchedInTheNightSkyIsSelectedTheCameraTurnsToItAndOneClickedWhenTheOptionAllows()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
+		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
+		List<ControlUI_SearchManualCell> found = Search("sirius");
+		Assert.Equal(SearchNames.Result.Type.Star, found[0].result.type);
+		StarInfo sirius = StarsList.Stars[found[0].result.id];
+		Assert.Equal("Sirius", sirius.Name);
+
+		Program.Click(found[0].button.gameObject);
+		PlayerLoop.Frames(120);
+		Assert.Same(sirius, Control.A.sel.selStar.v);
+		Assert.True(Program.Find("Control/SelectionBox/CircSel").activeInHierarchy);
+		Assert.Equal(sirius.Pos3D, Program.Find("Control/SelectionBox/CircSel").transform.position);
+		// the observer's camera looks at it
+		Camera camera = Control.A.camera.Camera_Stars;
+		Assert.True(Vector3.Angle(camera.transform.forward, sirius.Pos3D) < 1f);
+
+		// with the view's option "selectable stars" switched on in the options screen, a click on another star in view selects it
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Assert.True(Program.Find("UI/ScreenOptions/ContentNightsky").activeInHierarchy);
+		Program.Click(Program.Find("UI/ScreenOptions/ContentNightsky/selectable_stars/button"));
+		Assert.True(sss3.view_nightsky.options.selectable_stars.v);
+		Program.Click(Program.Find("UI/ScreenOptions/ButtonClose"));
+		Assert.False(Program.Find("UI/ScreenOptions").activeInHierarchy);
+		StarInfo other = Array.Find(StarsList.Stars, star => star != sirius && star.key != 0 && InView(camera, star.Pos3D));
+		Input.SetMousePosition(camera.WorldToScreenPoint(other.Pos3D));
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frames(2);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(2);
+		Assert.Same(other, Control.A.sel.selStar.v);
+	}
+
+	static bool InView(Camera camera, Vector3 point)
+	{
+		Vector3 p = camera.WorldToScreenPoint(point);
+		return p.z > 0 && p.x > 50 && p.y > 50 && p.x < Screen.width - 50 && p.y < Screen.height - 50;
+	}
+
+	[Fact]
+	public void TheBodiesArePlacedForTheDateAndMoveAsItPlaysWithTheAsteroidBeltBetweenMarsAndJupiter()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SCSolarSystem ss = Control.A.solarSystem;
+		DateControl date = Control.A.date;
+		date.Pause();
+		date.SetDate(new DateTime(2000, 1, 1, 12, 0, 0, DateTimeKind.Utc));
+		PlayerLoop.Frame();
+		// the Earth at J2000.0: heliocentric longitude 100.46°, 0.9833 AU (ViewHeliocentric.AU_SIZE a unit of 10)
+		Vector3 earth = ss.Earth.transform.position;
+		Assert.Equal(100.46f, Mathf.Atan2(earth.z, earth.x) * Mathf.Rad2Deg, 0);
+		Assert.Equal(9.833f, earth.magnitude, 1);
+		Assert.True(ss.Mars.Orbit.isActiveAndEnabled);
+
+		// the belt's asteroids between Mars' and Jupiter's distances
+		SCSolarSystemAsteroidBeltComposite belt = ss.asteroidBelt;
+		Assert.True(belt.isActiveAndEnabled);
+		float mars = ss.Mars.transform.position.magnitude, jupiter = ss.Jupiter.transform.position.magnitude;
+		Assert.All(belt.Asteroids, a => Assert.InRange(a.OrbitDistance, mars, jupiter));
+
+		// a day a second: after 2 s the Earth has gone on about 2°, the belt aged 2 days
+		float age = belt.Age;
+		date.Play(86400f);
+		PlayerLoop.Frames(120);
+		Vector3 now = ss.Earth.transform.position;
+		Assert.Equal(2f, Vector3.Angle(earth, now), 0);
+		Assert.Equal(2f / 365.2422f, belt.Age - age, 3);
+	}
+
+	[Fact]
+	public void ThePreloadersBarGoesThroughItsStepsToTheControlSceneAndAClickEndsTheIntro()
+	{
+		LegacyScene.Start();
+		ControlPreloader preloader = Program.Find("ControlPreloader").GetComponent<ControlPreloader>();
+		TMPro.TextMeshProUGUI percent = preloader.loaderBar.topicPercent;
+		List<ControlPreloader.Step> steps = new List<ControlPreloader.Step>();
+		List<string> percents = new List<string>();
+		for (int i = 0; i < 120 && SceneManager.GetActiveScene().name == LegacyScene.PreloaderScene; i++)
+		{
+			if (!steps.Contains(preloader.step)) steps.Add(preloader.step);
+			if (!percents.Contains(percent.text)) percents.Add(percent.text);
+			PlayerLoop.Frame();
+		}
+		Assert.Equal(new[] { ControlPreloader.Step.None, ControlPreloader.Step.LoadingData, ControlPreloader.Step.LoadingAssets, ControlPreloader.Step.LoadingScene, ControlPreloader.Step.Loaded }, steps);
+		// the bar rises from 0% (its tween is still on the way when the scene is loaded)
+		Assert.Equal("0%", percents[1]);
+		for (int i = 2; i < percents.Count; i++) Assert.True(int.Parse(percents[i].TrimEnd('%')) > int.Parse(percents[i - 1].TrimEnd('%')));
+		Assert.True(percents.Count > 3);
+		Assert.Equal(LegacyScene.ControlScene, SceneManager.GetActiveScene().name);
+
+		// the intro plays until the pointer is pressed and let go
+		PlayerLoop.Frames(10);
+		ControlSSS3 sss3 = ControlSSS3.A;
+		Assert.Equal(ControlSSS3.Status.Intro, sss3.status);
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(10);
+		Assert.Equal(ControlSSS3.Status.Login, sss3.status);
+		Assert.False(sss3.intro.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void InTheNightSkyTheTimePlayScreensActualKeepsTheDateActualAndItsSliderPlays()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
+		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonPlay"));
+		DateControl date = Control.A.date;
+		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonPlay"));
+		Assert.Equal(DateControl.PlayType.Play, date.playType);
+		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonActual"));
+		Assert.Equal(DateControl.PlayType.Actual, date.playType);
+
+		// the screen's slider, at three quarters: forwards at the night sky's top speed (a day a second) to the power 2 of a half
+		ControlUI_ScreenTimePlaySlider slider = sss3.view_nightsky.playSpeedSlider;
+		Assert.Same(Program.Find("UI/ScreenTimePlay").transform, slider.transform.parent);
+		slider.slider.value = 0.75f;
+		Assert.Equal(DateControl.PlayType.Play, date.playType);
+		Assert.Equal(86400f * 0.25f, date.playSpeed, 1);
+	}
+
+	[Fact]
+	public void AViewsOptionSwitchedInTheOptionsScreenChangesWhatTheViewShows()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody mars = Control.A.solarSystem.Mars;
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Assert.Equal(ControlUI.UIScreen.OptionsView, sss3.ui.Screen.v);
+		Assert.True(Program.Find("UI/ScreenOptions/ContentHeliocentric").activeInHierarchy);
+		Assert.False(Program.Find("UI/ScreenOptions/ContentNightsky").activeInHierarchy);
+
+		Assert.True(mars.gameObject.activeInHierarchy);
+		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
+		Assert.False(sss3.view_heliocentric.options.show_planets.v);
+		Assert.False(mars.gameObject.activeInHierarchy);
+		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
+		Assert.True(mars.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void ACityOrAPointOnTheWorldMapSetsThePlaceAndTheActualLocationSaysWhenThereIsNone()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		GeoControl geo = Control.A.geo;
+		const string page = "UI/ScreenOptions/ContentLocation";
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Program.Click(Program.Find("UI/ScreenOptions/ButtonLocation"));
+		Assert.Equal(ControlUI.UIScreen.OptionsLocation, sss3.ui.Screen.v);
+		Assert.True(Program.Find(page).activeInHierarchy);
+
+		Program.Click(Program.Find(page + "/cities/buttonsParent/Tokyo"));
+		Assert.Equal(35.685f, geo.lat);
+		Assert.Equal(139.75139f, geo.lon);
+
+		// the map's middle is latitude 0, longitude 0
+		Program.Click(Program.Find(page + "/worldMap"));
+		Assert.Equal(0f, geo.lat, 1);
+		Assert.Equal(0f, geo.lon, 1);
+
+		// no location service here: the actual location button looks for it and says it found none
+		UIGeoActualLocationButton actual = Program.Find(page + "/cities/buttonsParent/buttonActualLocation").GetComponent<UIGeoActualLocationButton>();
+		Program.Click(actual.gameObject);
+		PlayerLoop.Frames(30);
+		Assert.Equal(UIGeoActualLocationButton.Type.Error, actual.type);
+		Assert.True(actual.T_Error.gameObject.activeInHierarchy);
+		Assert.Equal(0f, geo.lat, 1);
+	}
+
+	[Fact]
+	public void AGMTOffsetChosenInItsTableBecomesTheDatesAndAutoGoesBack()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		DateControl date = Control.A.date;
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonTime"));
+		Program.Click(Program.Find("UI/ScreenDateTime/ButtonGMT"));
+		Assert.Equal(ControlUI.UIScreen.GMT, sss3.ui.Screen.v);
+		const string table = "UI/ScreenGMT/gmtTable";
+
+		ControlUI_GMTTableCell cell = Program.Find(table + "/cellsParent/GMTTable_Row_[1]->[6]/GMTTable_Cell_[3]").GetComponent<ControlUI_GMTTableCell>();
+		Program.Click(cell.gameObject);
+		Assert.Equal(DateControl.GMTType.Manual, date.gmtType);
+		Assert.Equal(3f, date.GetGMTOffset());
+		Assert.Equal(date.Date.AddHours(3), date.DateLocal);
+		Assert.True(cell.stats.sel.v);
+
+		Program.Click(Program.Find(table + "/buttonAuto"));
+		Assert.Equal(DateControl.GMTType.Auto, date.gmtType);
+		Assert.True(Program.Find(table + "/buttonAuto").GetComponent<UI_Stats_Element>().stats.sel.v);
+	}
+
+	[Fact]
+	public void ADayPickedInTheCalendarAndAnHourStepBecomeTheDatesAndActualTimeComesBack()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		DateControl date = Control.A.date;
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonTime"));
+		Assert.Equal(ControlUI.UIScreen.DateTime, sss3.ui.Screen.v);
+		UICalendar calendar = Program.Find("UI/ScreenDateTime/calendarControl/calendar").GetComponent<UICalendar>();
+		DateTime local = date.DateLocal;
+		int day = local.Day == 15 ? 16 : 15;
+		UICalendarCell cell = Array.Find(calendar.cellsDays, c => c.day == day && c.month == local.Month);
+		Program.Click(cell.gameObject);
+		Assert.Equal(DateControl.PlayType.Pause, date.playType);
+		Assert.Equal(new DateTime(local.Year, local.Month, day, local.Hour, local.Minute, local.Second), date.DateLocal);
+		Assert.True(cell.stats.sel.v);
+
+		Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
+		Assert.Equal(local.Hour == 23 ? 0 : local.Hour + 1, date.DateLocal.Hour);
+
+		Program.Click(Program.Find("UI/ScreenDateTime/buttonActualTime"));
+		Assert.Equal(DateControl.PlayType.Actual, date.playType);
+		Assert.True(Math.Abs((date.Date - DateTime.UtcNow).TotalMinutes) < 1);
 	}
 }
