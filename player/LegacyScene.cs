@@ -202,6 +202,17 @@ namespace Player
 				view.orbitMotion = Child<CameraOrbitMotion>(view.gameObject, "orbitMotion");
 				view.orbitMotionFinder = view.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
 			}
+			// the structure view's ground grid: its options (never reset by OptionsSSS3) keep it hidden, yet ViewPlanetSystem's
+			// LateUpdate updates it; it woke with the scene's load (its materials made in Awake) while the stand-in wakes a view's
+			// parts only when the view is shown, so it wakes on its own here before it joins its view
+			GameObject grid = Inactive("groundGrid");
+			for (int i = 0; i < 3; i++) Placeholders.Quad(Child<Transform>(grid, "quad" + i).gameObject);
+			GroundGrid groundGrid = sss3.view_planetStructure.groundGrid = grid.AddComponent<GroundGrid>();
+			groundGrid.quad0 = grid.transform.GetChild(0).gameObject;
+			groundGrid.quad1 = grid.transform.GetChild(1).gameObject;
+			groundGrid.quad2 = grid.transform.GetChild(2).gameObject;
+			grid.SetActive(true);
+			grid.transform.SetParent(sss3.view_planetStructure.transform, false);
 			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
 			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
 		}
