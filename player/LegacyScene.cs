@@ -136,6 +136,7 @@ namespace Player
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
 			BuildBodyModels(control.solarSystem);
 			BuildViewCameras(sss3);
+			BuildStructureGroundGrid(sss3.view_planetStructure);
 			wirer.Run();
 			WireSolarSystem(control.solarSystem);
 			CreateStructureModels(control.planetStructure);
@@ -202,19 +203,23 @@ namespace Player
 				view.orbitMotion = Child<CameraOrbitMotion>(view.gameObject, "orbitMotion");
 				view.orbitMotionFinder = view.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
 			}
-			// the structure view's ground grid: its options (never reset by OptionsSSS3) keep it hidden, yet ViewPlanetSystem's
-			// LateUpdate updates it; it woke with the scene's load (its materials made in Awake) while the stand-in wakes a view's
-			// parts only when the view is shown, so it wakes on its own here before it joins its view
+			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
+			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+		}
+
+		// the structure view's ground grid: its options (never reset by OptionsSSS3) keep it hidden, yet ViewPlanetSystem's
+		// LateUpdate updates it; it woke with the scene's load (its materials made in Awake) while the stand-in wakes a view's
+		// parts only when the view is shown, so it wakes on its own here before it joins its view
+		static void BuildStructureGroundGrid(ViewPlanetStructure view)
+		{
 			GameObject grid = Inactive("groundGrid");
 			for (int i = 0; i < 3; i++) Placeholders.Quad(Child<Transform>(grid, "quad" + i).gameObject);
-			GroundGrid groundGrid = sss3.view_planetStructure.groundGrid = grid.AddComponent<GroundGrid>();
+			GroundGrid groundGrid = view.groundGrid = grid.AddComponent<GroundGrid>();
 			groundGrid.quad0 = grid.transform.GetChild(0).gameObject;
 			groundGrid.quad1 = grid.transform.GetChild(1).gameObject;
 			groundGrid.quad2 = grid.transform.GetChild(2).gameObject;
 			grid.SetActive(true);
-			grid.transform.SetParent(sss3.view_planetStructure.transform, false);
-			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
-			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			grid.transform.SetParent(view.transform, false);
 		}
 
 		// the belts around the Sun in the heliocentric view's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt between
@@ -273,7 +278,7 @@ namespace Player
 			box.CircOver.type = SelectionBox.Type.Circ;
 			box.CircSel = Child<SelectionBox>(box.gameObject, "CircSel");
 			box.CircSel.type = SelectionBox.Type.CircHexTween;
-			// the builder's choice of colours: the hovered one grey, the selected one white
+			// the builder's choice of kinds and colours: the hovered one a grey circle, the selected one white, tweening to a hexagon
 			box.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
 			box.colorSel = Color.white;
 		}
