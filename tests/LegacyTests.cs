@@ -429,4 +429,36 @@ public class LegacyTests : SceneTest
 		Assert.Equal(DateControl.PlayType.Actual, date.playType);
 		Assert.True(Math.Abs((date.Date - DateTime.UtcNow).TotalMinutes) < 1);
 	}
+
+	[Fact]
+	public void AComestsDatesListAndChoosingOneSetsTheDate()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody halley = Control.A.solarSystem.CometHalley;
+		// the wheel zooms out until the comet is in view, then a click on it selects it
+		Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f));
+		for (int i = 0; i < 40 && !InView(Control.A.camera.Camera_SolarSystem, halley.transform.position); i++)
+		{
+			Input.SetAxis("Mouse ScrollWheel", -0.1f);
+			PlayerLoop.Frame();
+			Input.SetAxis("Mouse ScrollWheel", 0f);
+			PlayerLoop.Frames(10);
+		}
+		Input.SetMousePosition(halley.screenPosition);
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frames(2);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(2);
+		Assert.True(InView(Control.A.camera.Camera_SolarSystem, halley.transform.position));
+		Assert.Same(halley, Control.A.sel.selBody.v);
+		Program.Click(Program.Find("UI/CoreSelBodyPanel/button"));
+		Assert.Equal(ControlUI.UIScreen.CometDates, sss3.ui.Screen.v);
+
+		CometDatesList.Date perihelion = halley.GetComponent<CometDatesList>().GetDateOfType(CometDatesList.Date.Type.PerihelionLast);
+		Program.Click(Program.Find("UI/ScreenCometDates/buttonsParent/Button_" + perihelion.name));
+		Assert.Equal(DateControl.PlayType.Pause, Control.A.date.playType);
+		Assert.Equal(perihelion.utc, Control.A.date.Date);
+		Assert.Same(halley, Control.A.sel.selBody.v);
+	}
 }
