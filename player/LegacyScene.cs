@@ -131,6 +131,7 @@ namespace Player
 			BuildGMTTable(ui);
 			BuildDateTime(ui);
 			BuildEncyclopedia(ui);
+			BuildAudio(ui);
 			// the parts of the UI and of Control first, so that the views' references to them find them
 			wirer.Wire(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go }) wirer.Wire(root.GetComponentsInChildren<MonoBehaviour>(true), false);
@@ -301,6 +302,37 @@ namespace Player
 				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
 				ps.structureBody = body;
 			}
+		}
+
+		// the audio screen: its main page's rows (the music's and the sound effects' volume sliders, the song's progress slider,
+		// the playlist button, the play buttons) and its songs page (the songs list, its items copied from a template)
+		static void BuildAudio(ControlUI ui)
+		{
+			ControlUI_ScreenAudio screen = ui.ScreenAudio = UI<ControlUI_ScreenAudio>(ui.transform, "ScreenAudio");
+			screen.contentMain = UI<VerticalLayoutGroup>(screen.transform, "contentMain").GetComponent<RectTransform>();
+			screen.rowVolume = UI<VerticalLayoutGroup>(screen.contentMain, "rowVolume").gameObject;
+			screen.rowVolumeMusic = AudioSlider(screen.rowVolume.transform, "rowVolumeMusic", ControlUI_AudioSlider.OptionsType.VolumeMusic);
+			screen.rowVolumeSFX = AudioSlider(screen.rowVolume.transform, "rowVolumeSFX", ControlUI_AudioSlider.OptionsType.VolumeSFX);
+			screen.rowSong = AudioSlider(screen.contentMain, "rowSong", ControlUI_AudioSlider.OptionsType.SongProgress);
+			screen.titleSong = UI<TMPro.TextMeshProUGUI>(screen.rowSong.transform, "titleSong");
+			screen.titleComposer = UI<TMPro.TextMeshProUGUI>(screen.rowSong.transform, "titleComposer");
+			screen.rowPlaylist = UI<HorizontalLayoutGroup>(screen.contentMain, "rowPlaylist").gameObject;
+			screen.buttonPlaylist = UI<UI_Stats_Element>(screen.rowPlaylist.transform, "buttonPlaylist");
+			screen.rowButtons = UI<HorizontalLayoutGroup>(screen.contentMain, "rowButtons").gameObject;
+			screen.buttonPlayPrev = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayPrev");
+			screen.buttonPlayPauseSwitch = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayPauseSwitch");
+			screen.buttonPlayNext = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayNext");
+			screen.contentSongs = UI<VerticalLayoutGroup>(screen.transform, "contentSongs").GetComponent<RectTransform>();
+			ControlUI_SongsList songs = UI<ControlUI_SongsList>(screen.contentSongs, "songs");
+			songs.itemPrefab = UI<ControlUI_SongsListItem>(songs.transform, "itemPrefab");
+			songs.itemPrefab.gameObject.SetActive(false);
+		}
+
+		static GameObject AudioSlider(Transform parent, string row, ControlUI_AudioSlider.OptionsType type)
+		{
+			GameObject go = UI<HorizontalLayoutGroup>(parent, row).gameObject;
+			UI<ControlUI_AudioSlider>(go.transform, "slider").optionsType = type;
+			return go;
 		}
 
 		// the planet menu's encyclopedia page (the body's texts and its table of parameters, the table's list made by

@@ -4,6 +4,7 @@ using com.kleberswf.lib.core;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // The older edition through its start (LegacyScene.Start): the preloader's scene loads the Control scene.
@@ -460,5 +461,35 @@ public class LegacyTests : SceneTest
 		Assert.Equal(DateControl.PlayType.Pause, Control.A.date.playType);
 		Assert.Equal(perihelion.utc, Control.A.date.Date);
 		Assert.Same(halley, Control.A.sel.selBody.v);
+	}
+
+	[Fact]
+	public void TheAudioScreenPlaysPausesGoesToTheNextSongSetsTheVolumeAndPlaysASongFromItsList()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		AudioMusic music = AudioManager.Instance.music;
+		const string main = "UI/ScreenAudio/contentMain";
+		Program.Click(Program.Find("UI/TRButtons/buttonAudio"));
+		Assert.Equal(ControlUI.UIScreen.Audio, sss3.ui.Screen.v);
+		PlayerLoop.Frames(10);
+		string first = music.song.baseName;
+		Assert.Contains(music.song.titleSong, Program.Print(Program.Find(main + "/rowSong")));
+
+		bool playing = music.isPlayingEnabled;
+		Program.Click(Program.Find(main + "/rowButtons/buttonPlayPauseSwitch"));
+		Assert.NotEqual(playing, music.isPlayingEnabled);
+		Program.Click(Program.Find(main + "/rowButtons/buttonPlayNext"));
+		Assert.NotEqual(first, music.song.baseName);
+
+		Program.Find(main + "/rowVolume/rowVolumeMusic/slider").GetComponent<Slider>().value = 0.25f;
+		Assert.Equal(0.25f, music.volume);
+
+		// the songs page lists every song; a song picked there plays
+		Program.Click(Program.Find(main + "/rowPlaylist/buttonPlaylist"));
+		PlayerLoop.Frames(2);
+		ControlUI_SongsListItem[] items = Program.Find("UI/ScreenAudio/contentSongs/songs").GetComponentsInChildren<ControlUI_SongsListItem>();
+		Assert.Equal(music.songs.Count, items.Length);
+		Program.Click(items[items.Length - 1].button.gameObject);
+		Assert.Equal(items[items.Length - 1].baseName, music.song.baseName);
 	}
 }
