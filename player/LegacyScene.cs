@@ -396,16 +396,17 @@ namespace Player
 			foreach (ControlUI_GMTTableCell cell in table.cells) cell.gameObject.SetActive(true);
 		}
 
-		// the options screen's view pages: each view's options (its Options component) with a switch for each of its values
+		// the options screen's view pages: each view's options (its Options component, on the view's object where ControlSSS3's
+		// view save looks for it) with a switch for each of its values
 		// (an OptionsUI over a button, named by the value, that the value keeps in its ui), on the page that
 		// ControlUI_ScreenOptions shows for that view; and its system page
 		static void BuildViewOptions(ControlUI ui, ControlSSS3 sss3)
 		{
 			ControlUI_ScreenOptions screen = ui.ScreenOptions = UI<ControlUI_ScreenOptions>(ui.transform, "ScreenOptions");
-			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = Child<Options_View_Heliocentric>(sss3.view_heliocentric.gameObject, "options"));
-			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = Child<Options_View_Nightsky>(sss3.view_nightsky.gameObject, "options"));
-			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = Child<Options_View_PlanetSystem>(sss3.view_planetSystem.gameObject, "options"));
-			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = Child<Options_View_StarsNear>(sss3.view_starsNear.gameObject, "options"));
+			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = sss3.view_heliocentric.gameObject.AddComponent<Options_View_Heliocentric>());
+			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = sss3.view_nightsky.gameObject.AddComponent<Options_View_Nightsky>());
+			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = sss3.view_planetSystem.gameObject.AddComponent<Options_View_PlanetSystem>());
+			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = sss3.view_starsNear.gameObject.AddComponent<Options_View_StarsNear>());
 			BuildPlacePage(screen);
 			// the system page: its language and resolution buttons show their setting in the text they hold
 			Options_System system = screen.ContentSystem = UI<Options_System>(screen.transform, "ContentSystem");

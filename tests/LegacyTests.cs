@@ -492,4 +492,26 @@ public class LegacyTests : SceneTest
 		Program.Click(items[items.Length - 1].button.gameObject);
 		Assert.Equal(items[items.Length - 1].baseName, music.song.baseName);
 	}
+
+	[Fact]
+	public void TheQualityRestartKeepsTheViewItsOptionsAndTheTrial()
+	{
+		StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
+		Program.Click(Program.Find("UI/ScreenOptions/ButtonSystem"));
+		Program.Click(Program.Find("UI/ScreenOptions/ContentSystem/ButtonQualityBest"));
+		PlayerLoop.Frames(200);
+
+		// the scene was loaded again through the preloader, with the best quality (level 5)
+		ControlSSS3 sss3 = ControlSSS3.A;
+		Assert.Equal(LegacyScene.ControlScene, SceneManager.GetActiveScene().name);
+		Assert.Same(sss3, Program.Find("ControlSSS3").GetComponent<ControlSSS3>());
+		Assert.Equal(5, QualitySettings.GetQualityLevel());
+		Assert.Equal(ControlSSS3.Status.Running, sss3.status);
+		Assert.Same(sss3.view_heliocentric, ViewConstruct.Current.v);
+		Assert.Equal(ControlUI.UIScreen.OptionsSystem, sss3.ui.Screen.v);
+		Assert.False(sss3.view_heliocentric.options.show_planets.v);
+		Assert.False(Control.A.solarSystem.Mars.gameObject.activeInHierarchy);
+	}
 }
