@@ -91,24 +91,35 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
 		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
 		Assert.Same(sss3.view_nightsky, ViewConstruct.Current.v);
-		DateControl date = Control.A.date;
-		date.Pause();
 		Transform observer = sss3.view_nightsky.observerTopoRotationAndOffset.transform;
-		Camera stars = Control.A.camera.Camera_Stars;
+		Transform stars = Control.A.camera.Camera_Stars.transform;
 
-		foreach ((float lat, float lon, int hour) in new[] { (50f, 14f, 22), (-33.9f, 18.4f, 22), (-33.9f, 18.4f, 4) })
+		// a city chosen in the place page, another one, then an hour later (the time screen's hour arrow)
+		foreach (string step in new[] { "Vienna", "Johannesburg", "hour" })
 		{
-			Control.A.geo.Set(lat, lon);
-			date.SetDate(new DateTime(2024, 3, 1, hour, 0, 0, DateTimeKind.Utc));
-			Quaternion before = stars.transform.rotation;
+			Quaternion before = stars.rotation;
+			if (step == "hour")
+			{
+				Program.Click(Program.Find("UI/CoreBottomPanel/ButtonTime"));
+				Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
+			}
+			else
+			{
+				Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+				Program.Click(Program.Find("UI/ScreenOptions/ButtonLocation"));
+				Program.Click(Program.Find("UI/ScreenOptions/ContentLocation/cities/buttonsParent/" + step));
+			}
 			PlayerLoop.Frames(2);
-			Assert.NotEqual(before, stars.transform.rotation);
+			Assert.NotEqual(before, stars.rotation);
 			// the observer stands on the Earth, its zenith at right ascension = local sidereal time, declination = latitude
-			double lst = 280.46061837 + 360.98564736629 * (date.JDate - 1.5) + lon;
-			Vector3 zenith = StarInfo.CalcPos3D((float)(((lst % 360) + 360) % 360 / 15), lat);
+			GeoControl geo = Control.A.geo;
+			double lst = 280.46061837 + 360.98564736629 * (Control.A.date.JDate - 1.5) + geo.lon;
+			Vector3 zenith = StarInfo.CalcPos3D((float)(((lst % 360) + 360) % 360 / 15), geo.lat);
 			Assert.True(Vector3.Angle(zenith, observer.up) < 0.5f);
 			Assert.True(Vector3.Distance(observer.position, Control.A.solarSystem.Earth.transform.position) < 0.01f);
+			Program.Click(Program.Find(step == "hour" ? "UI/ScreenDateTime/ButtonClose" : "UI/ScreenOptions/ButtonClose"));
 		}
+		Assert.Equal(-26.204103f, Control.A.geo.lat);
 	}
 
 	const string ManualSearch = "UI/ScreenSearch/searchManualHolder/searchManual";
@@ -257,9 +268,10 @@ public class LegacyTests : SceneTest
 	[Fact]
 	public void TheBodiesArePlacedForTheDateAndMoveAsItPlaysWithTheAsteroidBeltBetweenMarsAndJupiter()
 	{
-		ControlSSS3 sss3 = StartTrial();
+		StartTrial();
 		SCSolarSystem ss = Control.A.solarSystem;
 		DateControl date = Control.A.date;
+		// DateControl set to J2000.0 (the time screen's year list, which would reach it, is not built yet)
 		date.Pause();
 		date.SetDate(new DateTime(2000, 1, 1, 12, 0, 0, DateTimeKind.Utc));
 		PlayerLoop.Frame();
@@ -275,13 +287,17 @@ public class LegacyTests : SceneTest
 		float mars = ss.Mars.transform.position.magnitude, jupiter = ss.Jupiter.transform.position.magnitude;
 		Assert.All(belt.Asteroids, a => Assert.InRange(a.OrbitDistance, mars, jupiter));
 
-		// a day a second: after 2 s the Earth has gone on about 2°, the belt aged 2 days
+		// the time play screen's play, at the speed last set (12 h a second, which the login set): after 2 s the Earth has gone
+		// on a day's way (1.019° near its perihelion in early January) and the belt aged a day
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonPlay"));
+		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonPlay"));
+		Assert.Equal(DateControl.PlayType.Play, date.playType);
+		Assert.Equal(43200f, date.playSpeed);
+		earth = ss.Earth.transform.position;
 		float age = belt.Age;
-		date.Play(86400f);
 		PlayerLoop.Frames(120);
-		Vector3 now = ss.Earth.transform.position;
-		Assert.Equal(2f, Vector3.Angle(earth, now), 0);
-		Assert.Equal(2f / 365.2422f, belt.Age - age, 3);
+		Assert.Equal(1.019f, Vector3.Angle(earth, ss.Earth.transform.position), 2);
+		Assert.Equal(1f / 365.2422f, belt.Age - age, 4);
 	}
 
 	[Fact]
