@@ -355,8 +355,8 @@ namespace Player
 		}
 
 		// the date and time screen: the calendar control (the month's arrows over the calendar, whose rows and cells Create
-		// made as the editor made them from its templates, shown as the prefabs' copies are), the hour and minute arrows and
-		// the button back to the actual time
+		// made as the editor made them from its templates, shown as the prefabs' copies are), the year list (its cells made the
+		// same way), the hour and minute arrows and the button back to the actual time
 		static void BuildDateTime(ControlUI ui)
 		{
 			ControlUI_ScreenDateTime screen = ui.ScreenDateTime = UI<ControlUI_ScreenDateTime>(ui.transform, "ScreenDateTime");
@@ -373,6 +373,12 @@ namespace Player
 			foreach (GameObject row in calendar.rows) row.SetActive(true);
 			foreach (UICalendarCellDayName cell in calendar.cellsDayNames) cell.gameObject.SetActive(true);
 			foreach (UICalendarCell cell in calendar.cellsDays) cell.gameObject.SetActive(true);
+			UIYearList years = UI<UIYearList>(screen.transform, "yearList");
+			years.prefabCell = UI<UIYearListCell>(years.transform, "prefabCell");
+			years.prefabCell.T_Year = UI<TMPro.TextMeshProUGUI>(years.prefabCell.transform, "T_Year");
+			years.prefabCell.gameObject.SetActive(false);
+			years.Create();
+			foreach (UIYearListCell cell in years.cells) cell.gameObject.SetActive(true);
 			UI<UIHourMinValueArrows>(screen.transform, "hourMinArrows");
 			UI<UIActualTimeButton>(screen.transform, "buttonActualTime");
 		}

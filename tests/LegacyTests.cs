@@ -271,7 +271,7 @@ public class LegacyTests : SceneTest
 		StartTrial();
 		SCSolarSystem ss = Control.A.solarSystem;
 		DateControl date = Control.A.date;
-		// DateControl set to J2000.0 (the time screen's year list, which would reach it, is not built yet)
+		// DateControl set to J2000.0 directly (the time screen reaches it only in many steps of its year list, months and hours)
 		date.Pause();
 		date.SetDate(new DateTime(2000, 1, 1, 12, 0, 0, DateTimeKind.Utc));
 		PlayerLoop.Frame();
@@ -424,7 +424,7 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
-	public void ADayPickedInTheCalendarAndAnHourStepBecomeTheDatesAndActualTimeComesBack()
+	public void ADayAYearAndAnHourPickedInTheTimeScreenBecomeTheDatesAndActualTimeComesBack()
 	{
 		ControlSSS3 sss3 = StartTrial();
 		DateControl date = Control.A.date;
@@ -441,6 +441,10 @@ public class LegacyTests : SceneTest
 
 		Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
 		Assert.Equal(local.Hour == 23 ? 0 : local.Hour + 1, date.DateLocal.Hour);
+
+		// the year list's last cell: two years on
+		Program.Click(Program.Find("UI/ScreenDateTime/yearList/YearCell_4"));
+		Assert.Equal(local.Year + 2, date.DateLocal.Year);
 
 		Program.Click(Program.Find("UI/ScreenDateTime/buttonActualTime"));
 		Assert.Equal(DateControl.PlayType.Actual, date.playType);
