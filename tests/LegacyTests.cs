@@ -452,7 +452,7 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
-	public void AComestsDatesListAndChoosingOneSetsTheDate()
+	public void ACometsDatesListAndChoosingOneSetsTheDate()
 	{
 		ControlSSS3 sss3 = StartTrial();
 		SolarBody halley = Control.A.solarSystem.CometHalley;
