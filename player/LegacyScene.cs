@@ -130,8 +130,10 @@ namespace Player
 			BuildGMTTable(ui);
 			BuildDateTime(ui);
 			BuildEncyclopedia(ui);
+			BuildAudio(ui);
 			BuildBodyModels(control.solarSystem);
 			BuildViewCameras(sss3);
+			BuildStructureGroundGrid(sss3.view_planetStructure);
 			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
 			builder.Fill(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go })
@@ -205,6 +207,21 @@ namespace Player
 			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
 		}
 
+		// the structure view's ground grid: its options (never reset by OptionsSSS3) keep it hidden, yet ViewPlanetSystem's
+		// LateUpdate updates it; it woke with the scene's load (its materials made in Awake) while the stand-in wakes a view's
+		// parts only when the view is shown, so it wakes on its own here before it joins its view
+		static void BuildStructureGroundGrid(ViewPlanetStructure view)
+		{
+			GameObject grid = Inactive("groundGrid");
+			for (int i = 0; i < 3; i++) Placeholders.Quad(Child<Transform>(grid, "quad" + i).gameObject);
+			GroundGrid groundGrid = view.groundGrid = grid.AddComponent<GroundGrid>();
+			groundGrid.quad0 = grid.transform.GetChild(0).gameObject;
+			groundGrid.quad1 = grid.transform.GetChild(1).gameObject;
+			groundGrid.quad2 = grid.transform.GetChild(2).gameObject;
+			grid.SetActive(true);
+			grid.transform.SetParent(view.transform, false);
+		}
+
 		// the belts around the Sun in the heliocentric view's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt between
 		// Mars and Jupiter (2.2 to 3.3 AU) and the Kuiper belt (30 to 50 AU), as the SSS3 scene's; their asteroids turn once in
 		// a Kepler period (a^1.5 years; the belt's Age counts years) in the planets' sense, which in the belt's sin/cos of the
@@ -261,7 +278,7 @@ namespace Player
 			box.CircOver.type = SelectionBox.Type.Circ;
 			box.CircSel = Child<SelectionBox>(box.gameObject, "CircSel");
 			box.CircSel.type = SelectionBox.Type.CircHexTween;
-			// the builder's choice of colours: the hovered one grey, the selected one white
+			// the builder's choice of kinds and colours: the hovered one a grey circle, the selected one white, tweening to a hexagon
 			box.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
 			box.colorSel = Color.white;
 		}
@@ -286,6 +303,37 @@ namespace Player
 			}
 		}
 
+		// the audio screen: its main page's rows (the music's and the sound effects' volume sliders, the song's progress slider,
+		// the playlist button, the play buttons) and its songs page (the songs list, its items copied from a template)
+		static void BuildAudio(ControlUI ui)
+		{
+			ControlUI_ScreenAudio screen = ui.ScreenAudio = UI<ControlUI_ScreenAudio>(ui.transform, "ScreenAudio");
+			screen.contentMain = UI<VerticalLayoutGroup>(screen.transform, "contentMain").GetComponent<RectTransform>();
+			screen.rowVolume = UI<VerticalLayoutGroup>(screen.contentMain, "rowVolume").gameObject;
+			screen.rowVolumeMusic = AudioSlider(screen.rowVolume.transform, "rowVolumeMusic", ControlUI_AudioSlider.OptionsType.VolumeMusic);
+			screen.rowVolumeSFX = AudioSlider(screen.rowVolume.transform, "rowVolumeSFX", ControlUI_AudioSlider.OptionsType.VolumeSFX);
+			screen.rowSong = AudioSlider(screen.contentMain, "rowSong", ControlUI_AudioSlider.OptionsType.SongProgress);
+			screen.titleSong = UI<TMPro.TextMeshProUGUI>(screen.rowSong.transform, "titleSong");
+			screen.titleComposer = UI<TMPro.TextMeshProUGUI>(screen.rowSong.transform, "titleComposer");
+			screen.rowPlaylist = UI<HorizontalLayoutGroup>(screen.contentMain, "rowPlaylist").gameObject;
+			screen.buttonPlaylist = UI<UI_Stats_Element>(screen.rowPlaylist.transform, "buttonPlaylist");
+			screen.rowButtons = UI<HorizontalLayoutGroup>(screen.contentMain, "rowButtons").gameObject;
+			screen.buttonPlayPrev = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayPrev");
+			screen.buttonPlayPauseSwitch = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayPauseSwitch");
+			screen.buttonPlayNext = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayNext");
+			screen.contentSongs = UI<VerticalLayoutGroup>(screen.transform, "contentSongs").GetComponent<RectTransform>();
+			ControlUI_SongsList songs = UI<ControlUI_SongsList>(screen.contentSongs, "songs");
+			songs.itemPrefab = UI<ControlUI_SongsListItem>(songs.transform, "itemPrefab");
+			songs.itemPrefab.gameObject.SetActive(false);
+		}
+
+		static GameObject AudioSlider(Transform parent, string row, ControlUI_AudioSlider.OptionsType type)
+		{
+			GameObject go = UI<HorizontalLayoutGroup>(parent, row).gameObject;
+			UI<ControlUI_AudioSlider>(go.transform, "slider").optionsType = type;
+			return go;
+		}
+
 		// the planet menu's encyclopedia page (the body's texts and its table of parameters, the table's list made by
 		// CreateParameters as the editor made it, its rows copied from a template) and its structure page (the structure texts)
 		static void BuildEncyclopedia(ControlUI ui)
@@ -306,8 +354,8 @@ namespace Player
 		}
 
 		// the date and time screen: the calendar control (the month's arrows over the calendar, whose rows and cells Create
-		// made as the editor made them from its templates, shown as the prefabs' copies are), the hour and minute arrows and
-		// the button back to the actual time
+		// made as the editor made them from its templates, shown as the prefabs' copies are), the year list (its cells made the
+		// same way), the hour and minute arrows and the button back to the actual time
 		static void BuildDateTime(ControlUI ui)
 		{
 			ControlUI_ScreenDateTime screen = ui.ScreenDateTime = UI<ControlUI_ScreenDateTime>(ui.transform, "ScreenDateTime");
@@ -324,6 +372,12 @@ namespace Player
 			foreach (GameObject row in calendar.rows) row.SetActive(true);
 			foreach (UICalendarCellDayName cell in calendar.cellsDayNames) cell.gameObject.SetActive(true);
 			foreach (UICalendarCell cell in calendar.cellsDays) cell.gameObject.SetActive(true);
+			UIYearList years = UI<UIYearList>(screen.transform, "yearList");
+			years.prefabCell = UI<UIYearListCell>(years.transform, "prefabCell");
+			years.prefabCell.T_Year = UI<TMPro.TextMeshProUGUI>(years.prefabCell.transform, "T_Year");
+			years.prefabCell.gameObject.SetActive(false);
+			years.Create();
+			foreach (UIYearListCell cell in years.cells) cell.gameObject.SetActive(true);
 			UI<UIHourMinValueArrows>(screen.transform, "hourMinArrows");
 			UI<UIActualTimeButton>(screen.transform, "buttonActualTime");
 		}
@@ -347,16 +401,17 @@ namespace Player
 			foreach (ControlUI_GMTTableCell cell in table.cells) cell.gameObject.SetActive(true);
 		}
 
-		// the options screen's view pages: each view's options (its Options component) with a switch for each of its values
+		// the options screen's view pages: each view's options (its Options component, on the view's object where ControlSSS3's
+		// view save looks for it) with a switch for each of its values
 		// (an OptionsUI over a button, named by the value, that the value keeps in its ui), on the page that
 		// ControlUI_ScreenOptions shows for that view; and its system page
 		static void BuildViewOptions(ControlUI ui, ControlSSS3 sss3)
 		{
 			ControlUI_ScreenOptions screen = ui.ScreenOptions = UI<ControlUI_ScreenOptions>(ui.transform, "ScreenOptions");
-			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = Child<Options_View_Heliocentric>(sss3.view_heliocentric.gameObject, "options"));
-			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = Child<Options_View_Nightsky>(sss3.view_nightsky.gameObject, "options"));
-			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = Child<Options_View_PlanetSystem>(sss3.view_planetSystem.gameObject, "options"));
-			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = Child<Options_View_StarsNear>(sss3.view_starsNear.gameObject, "options"));
+			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = sss3.view_heliocentric.gameObject.AddComponent<Options_View_Heliocentric>());
+			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = sss3.view_nightsky.gameObject.AddComponent<Options_View_Nightsky>());
+			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = sss3.view_planetSystem.gameObject.AddComponent<Options_View_PlanetSystem>());
+			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = sss3.view_starsNear.gameObject.AddComponent<Options_View_StarsNear>());
 			BuildPlacePage(screen);
 			// the system page: its language and resolution buttons show their setting in the text they hold
 			Options_System system = screen.ContentSystem = UI<Options_System>(screen.transform, "ContentSystem");

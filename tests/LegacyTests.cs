@@ -4,6 +4,7 @@ using com.kleberswf.lib.core;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // The older edition through its start (LegacyScene.Start): the preloader's scene loads the Control scene.
@@ -89,24 +90,35 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonView"));
 		Program.Click(Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky"));
 		Assert.Same(sss3.view_nightsky, ViewConstruct.Current.v);
-		DateControl date = Control.A.date;
-		date.Pause();
 		Transform observer = sss3.view_nightsky.observerTopoRotationAndOffset.transform;
-		Camera stars = Control.A.camera.Camera_Stars;
+		Transform stars = Control.A.camera.Camera_Stars.transform;
 
-		foreach ((float lat, float lon, int hour) in new[] { (50f, 14f, 22), (-33.9f, 18.4f, 22), (-33.9f, 18.4f, 4) })
+		// a city chosen in the place page, another one, then an hour later (the time screen's hour arrow)
+		foreach (string step in new[] { "Vienna", "Johannesburg", "hour" })
 		{
-			Control.A.geo.Set(lat, lon);
-			date.SetDate(new DateTime(2024, 3, 1, hour, 0, 0, DateTimeKind.Utc));
-			Quaternion before = stars.transform.rotation;
+			Quaternion before = stars.rotation;
+			if (step == "hour")
+			{
+				Program.Click(Program.Find("UI/CoreBottomPanel/ButtonTime"));
+				Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
+			}
+			else
+			{
+				Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+				Program.Click(Program.Find("UI/ScreenOptions/ButtonLocation"));
+				Program.Click(Program.Find("UI/ScreenOptions/ContentLocation/cities/buttonsParent/" + step));
+			}
 			PlayerLoop.Frames(2);
-			Assert.NotEqual(before, stars.transform.rotation);
+			Assert.NotEqual(before, stars.rotation);
 			// the observer stands on the Earth, its zenith at right ascension = local sidereal time, declination = latitude
-			double lst = 280.46061837 + 360.98564736629 * (date.JDate - 1.5) + lon;
-			Vector3 zenith = StarInfo.CalcPos3D((float)(((lst % 360) + 360) % 360 / 15), lat);
+			GeoControl geo = Control.A.geo;
+			double lst = 280.46061837 + 360.98564736629 * (Control.A.date.JDate - 1.5) + geo.lon;
+			Vector3 zenith = StarInfo.CalcPos3D((float)(((lst % 360) + 360) % 360 / 15), geo.lat);
 			Assert.True(Vector3.Angle(zenith, observer.up) < 0.5f);
 			Assert.True(Vector3.Distance(observer.position, Control.A.solarSystem.Earth.transform.position) < 0.01f);
+			Program.Click(Program.Find(step == "hour" ? "UI/ScreenDateTime/ButtonClose" : "UI/ScreenOptions/ButtonClose"));
 		}
+		Assert.Equal(-26.204103f, Control.A.geo.lat);
 	}
 
 	const string ManualSearch = "UI/ScreenSearch/searchManualHolder/searchManual";
@@ -255,9 +267,10 @@ public class LegacyTests : SceneTest
 	[Fact]
 	public void TheBodiesArePlacedForTheDateAndMoveAsItPlaysWithTheAsteroidBeltBetweenMarsAndJupiter()
 	{
-		ControlSSS3 sss3 = StartTrial();
+		StartTrial();
 		SCSolarSystem ss = Control.A.solarSystem;
 		DateControl date = Control.A.date;
+		// DateControl set to J2000.0 directly (the time screen reaches it only in many steps of its year list, months and hours)
 		date.Pause();
 		date.SetDate(new DateTime(2000, 1, 1, 12, 0, 0, DateTimeKind.Utc));
 		PlayerLoop.Frame();
@@ -273,13 +286,17 @@ public class LegacyTests : SceneTest
 		float mars = ss.Mars.transform.position.magnitude, jupiter = ss.Jupiter.transform.position.magnitude;
 		Assert.All(belt.Asteroids, a => Assert.InRange(a.OrbitDistance, mars, jupiter));
 
-		// a day a second: after 2 s the Earth has gone on about 2°, the belt aged 2 days
+		// the time play screen's play, at the speed last set (12 h a second, which the login set): after 2 s the Earth has gone
+		// on a day's way (1.019° near its perihelion in early January) and the belt aged a day
+		Program.Click(Program.Find("UI/CoreBottomPanel/ButtonPlay"));
+		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonPlay"));
+		Assert.Equal(DateControl.PlayType.Play, date.playType);
+		Assert.Equal(43200f, date.playSpeed);
+		earth = ss.Earth.transform.position;
 		float age = belt.Age;
-		date.Play(86400f);
 		PlayerLoop.Frames(120);
-		Vector3 now = ss.Earth.transform.position;
-		Assert.Equal(2f, Vector3.Angle(earth, now), 0);
-		Assert.Equal(2f / 365.2422f, belt.Age - age, 3);
+		Assert.Equal(1.019f, Vector3.Angle(earth, ss.Earth.transform.position), 2);
+		Assert.Equal(1f / 365.2422f, belt.Age - age, 4);
 	}
 
 	[Fact]
@@ -406,7 +423,7 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
-	public void ADayPickedInTheCalendarAndAnHourStepBecomeTheDatesAndActualTimeComesBack()
+	public void ADayAYearAndAnHourPickedInTheTimeScreenBecomeTheDatesAndActualTimeComesBack()
 	{
 		ControlSSS3 sss3 = StartTrial();
 		DateControl date = Control.A.date;
@@ -424,8 +441,96 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
 		Assert.Equal(local.Hour == 23 ? 0 : local.Hour + 1, date.DateLocal.Hour);
 
+		// the year list's last cell: two years on
+		Program.Click(Program.Find("UI/ScreenDateTime/yearList/YearCell_4"));
+		Assert.Equal(local.Year + 2, date.DateLocal.Year);
+
 		Program.Click(Program.Find("UI/ScreenDateTime/buttonActualTime"));
 		Assert.Equal(DateControl.PlayType.Actual, date.playType);
 		Assert.True(Math.Abs((date.Date - DateTime.UtcNow).TotalMinutes) < 1);
+	}
+
+	[Fact]
+	public void ACometsDatesListAndChoosingOneSetsTheDate()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		SolarBody halley = Control.A.solarSystem.CometHalley;
+		// the wheel zooms out until the comet is in view, then a click on it selects it
+		Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f));
+		for (int i = 0; i < 40 && !InView(Control.A.camera.Camera_SolarSystem, halley.transform.position); i++)
+		{
+			Input.SetAxis("Mouse ScrollWheel", -0.1f);
+			PlayerLoop.Frame();
+			Input.SetAxis("Mouse ScrollWheel", 0f);
+			PlayerLoop.Frames(10);
+		}
+		Input.SetMousePosition(halley.screenPosition);
+		PlayerLoop.Frame();
+		Input.SetMouseButton(0, true);
+		PlayerLoop.Frames(2);
+		Input.SetMouseButton(0, false);
+		PlayerLoop.Frames(2);
+		Assert.True(InView(Control.A.camera.Camera_SolarSystem, halley.transform.position));
+		Assert.Same(halley, Control.A.sel.selBody.v);
+		Program.Click(Program.Find("UI/CoreSelBodyPanel/button"));
+		Assert.Equal(ControlUI.UIScreen.CometDates, sss3.ui.Screen.v);
+
+		CometDatesList.Date perihelion = halley.GetComponent<CometDatesList>().GetDateOfType(CometDatesList.Date.Type.PerihelionLast);
+		Program.Click(Program.Find("UI/ScreenCometDates/buttonsParent/Button_" + perihelion.name));
+		Assert.Equal(DateControl.PlayType.Pause, Control.A.date.playType);
+		Assert.Equal(perihelion.utc, Control.A.date.Date);
+		Assert.Same(halley, Control.A.sel.selBody.v);
+	}
+
+	[Fact]
+	public void TheAudioScreenPlaysPausesGoesToTheNextSongSetsTheVolumeAndPlaysASongFromItsList()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		AudioMusic music = AudioManager.Instance.music;
+		const string main = "UI/ScreenAudio/contentMain";
+		Program.Click(Program.Find("UI/TRButtons/buttonAudio"));
+		Assert.Equal(ControlUI.UIScreen.Audio, sss3.ui.Screen.v);
+		PlayerLoop.Frames(10);
+		string first = music.song.baseName;
+		Assert.Contains(music.song.titleSong, Program.Print(Program.Find(main + "/rowSong")));
+
+		bool playing = music.isPlayingEnabled;
+		Program.Click(Program.Find(main + "/rowButtons/buttonPlayPauseSwitch"));
+		Assert.NotEqual(playing, music.isPlayingEnabled);
+		Program.Click(Program.Find(main + "/rowButtons/buttonPlayNext"));
+		Assert.NotEqual(first, music.song.baseName);
+
+		Program.Find(main + "/rowVolume/rowVolumeMusic/slider").GetComponent<Slider>().value = 0.25f;
+		Assert.Equal(0.25f, music.volume);
+
+		// the songs page lists every song; a song picked there plays
+		Program.Click(Program.Find(main + "/rowPlaylist/buttonPlaylist"));
+		PlayerLoop.Frames(2);
+		ControlUI_SongsListItem[] items = Program.Find("UI/ScreenAudio/contentSongs/songs").GetComponentsInChildren<ControlUI_SongsListItem>();
+		Assert.Equal(music.songs.Count, items.Length);
+		Program.Click(items[items.Length - 1].button.gameObject);
+		Assert.Equal(items[items.Length - 1].baseName, music.song.baseName);
+	}
+
+	[Fact]
+	public void TheQualityRestartKeepsTheViewItsOptionsAndTheTrial()
+	{
+		StartTrial();
+		Program.Click(Program.Find("UI/CoreLeftPanel/ButtonOptions"));
+		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
+		Program.Click(Program.Find("UI/ScreenOptions/ButtonSystem"));
+		Program.Click(Program.Find("UI/ScreenOptions/ContentSystem/ButtonQualityBest"));
+		PlayerLoop.Frames(200);
+
+		// the scene was loaded again through the preloader, with the best quality (level 5)
+		ControlSSS3 sss3 = ControlSSS3.A;
+		Assert.Equal(LegacyScene.ControlScene, SceneManager.GetActiveScene().name);
+		Assert.Same(sss3, Program.Find("ControlSSS3").GetComponent<ControlSSS3>());
+		Assert.Equal(5, QualitySettings.GetQualityLevel());
+		Assert.Equal(ControlSSS3.Status.Running, sss3.status);
+		Assert.Same(sss3.view_heliocentric, ViewConstruct.Current.v);
+		Assert.Equal(ControlUI.UIScreen.OptionsSystem, sss3.ui.Screen.v);
+		Assert.False(sss3.view_heliocentric.options.show_planets.v);
+		Assert.False(Control.A.solarSystem.Mars.gameObject.activeInHierarchy);
 	}
 }
