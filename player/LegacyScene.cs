@@ -194,17 +194,26 @@ namespace Player
 			ns.observerTopoRotation = Nested(ns.observerGeo, "observerTopoRotation");
 			ns.observerTopoRotationAndOffset = Nested(ns.observerTopoRotation, "observerTopoRotationAndOffset");
 			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
-			ns.orbitMotionFinder = ns.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			ns.orbitMotionFinder = Finder(ns.orbitMotion);
 			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
 			sss3.view_heliocentric.orbitMotion = Child<CameraOrbitMotion>(sss3.view_heliocentric.gameObject, "orbitMotion");
-			sss3.view_heliocentric.orbitMotionFinder = sss3.view_heliocentric.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			sss3.view_heliocentric.orbitMotionFinder = Finder(sss3.view_heliocentric.orbitMotion);
 			foreach (ViewPlanetSystem view in new[] { sss3.view_planetSystem, sss3.view_planetStructure })
 			{
 				view.orbitMotion = Child<CameraOrbitMotion>(view.gameObject, "orbitMotion");
-				view.orbitMotionFinder = view.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+				view.orbitMotionFinder = Finder(view.orbitMotion);
 			}
 			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
-			sss3.view_starsNear.orbitMotionFinder = sss3.view_starsNear.orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			sss3.view_starsNear.orbitMotionFinder = Finder(sss3.view_starsNear.orbitMotion);
+		}
+
+		// a finder beside its orbit motion; the scene left its ground empty, which its Awake takes as the orbit motion's parent
+		// (set here, as the builder would make a "ground" child that turns with the orbit)
+		static CameraOrbitMotionFinder Finder(CameraOrbitMotion orbitMotion)
+		{
+			CameraOrbitMotionFinder finder = orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			finder.ground = orbitMotion.transform.parent;
+			return finder;
 		}
 
 		// the structure view's ground grid: its options (never reset by OptionsSSS3) keep it hidden, yet ViewPlanetSystem's

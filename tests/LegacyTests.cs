@@ -163,30 +163,16 @@ public class LegacyTests : SceneTest
 	{
 		ControlSSS3 sss3 = StartTrial();
 		SolarBody mars = Control.A.solarSystem.Mars;
-		Input.SetMousePosition(mars.screenPosition);
-		PlayerLoop.Frame();
-		Input.SetMouseButton(0, true);
-		PlayerLoop.Frames(2);
-		Input.SetMouseButton(0, false);
-		PlayerLoop.Frames(2);
+		ClickAt(mars.screenPosition);
 		Assert.Same(mars, Control.A.sel.selBody.v);
 
 		CameraOrbitMotion orbit = sss3.view_heliocentric.orbitMotion;
 		Vector2 rotation = orbit.Rotation;
-		Input.SetMousePosition(new Vector3(20f, 20f));
-		Input.SetMouseButton(0, true);
-		PlayerLoop.Frame();
-		Input.SetMousePosition(new Vector3(120f, 20f));
-		PlayerLoop.Frames(30);
-		Input.SetMouseButton(0, false);
-		PlayerLoop.Frames(30);
+		Run("drag 20 20 120 20\nframes 30");
 		Assert.True(orbit.Rotation.x - rotation.x > 10f);
 
 		float zoom = orbit.Zoom;
-		Input.SetAxis("Mouse ScrollWheel", 0.1f);
-		PlayerLoop.Frame();
-		Input.SetAxis("Mouse ScrollWheel", 0f);
-		PlayerLoop.Frames(30);
+		Run("scroll 1\nframes 30");
 		Assert.True(orbit.Zoom < zoom);
 	}
 
@@ -249,14 +235,15 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenOptions/ButtonClose"));
 		Assert.False(Program.Find("UI/ScreenOptions").activeInHierarchy);
 		StarInfo other = Array.Find(StarsList.Stars, star => star != sirius && star.key != 0 && InView(camera, star.Pos3D));
-		Input.SetMousePosition(camera.WorldToScreenPoint(other.Pos3D));
-		PlayerLoop.Frame();
-		Input.SetMouseButton(0, true);
-		PlayerLoop.Frames(2);
-		Input.SetMouseButton(0, false);
-		PlayerLoop.Frames(2);
+		ClickAt(camera.WorldToScreenPoint(other.Pos3D));
 		Assert.Same(other, Control.A.sel.selStar.v);
 	}
+
+	// the player's commands
+	static void Run(string commands) => Program.Run(new System.IO.StringReader(commands), Console.Out);
+
+	// the pointer moved over the point, then a click there
+	static void ClickAt(Vector2 point) => Run(FormattableString.Invariant($"pointer {point.x} {point.y}\nclick {point.x} {point.y}\nframes 2"));
 
 	static bool InView(Camera camera, Vector3 point)
 	{
@@ -324,10 +311,7 @@ public class LegacyTests : SceneTest
 		PlayerLoop.Frames(10);
 		ControlSSS3 sss3 = ControlSSS3.A;
 		Assert.Equal(ControlSSS3.Status.Intro, sss3.status);
-		Input.SetMouseButton(0, true);
-		PlayerLoop.Frame();
-		Input.SetMouseButton(0, false);
-		PlayerLoop.Frames(10);
+		Run("click 10 10\nframes 10");
 		Assert.Equal(ControlSSS3.Status.Login, sss3.status);
 		Assert.False(sss3.intro.gameObject.activeInHierarchy);
 	}
@@ -455,21 +439,10 @@ public class LegacyTests : SceneTest
 	{
 		ControlSSS3 sss3 = StartTrial();
 		SolarBody halley = Control.A.solarSystem.CometHalley;
-		// the wheel zooms out until the comet is in view, then a click on it selects it
-		Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f));
-		for (int i = 0; i < 40 && !InView(Control.A.camera.Camera_SolarSystem, halley.transform.position); i++)
-		{
-			Input.SetAxis("Mouse ScrollWheel", -0.1f);
-			PlayerLoop.Frame();
-			Input.SetAxis("Mouse ScrollWheel", 0f);
-			PlayerLoop.Frames(10);
-		}
-		Input.SetMousePosition(halley.screenPosition);
-		PlayerLoop.Frame();
-		Input.SetMouseButton(0, true);
-		PlayerLoop.Frames(2);
-		Input.SetMouseButton(0, false);
-		PlayerLoop.Frames(2);
+		// the wheel over the sky (clear of the panels) zooms out until the comet is in view, then a click on it selects it
+		Run("pointer 400 300");
+		for (int i = 0; i < 40 && !InView(Control.A.camera.Camera_SolarSystem, halley.transform.position); i++) Run("scroll -1\nframes 10");
+		ClickAt(halley.screenPosition);
 		Assert.True(InView(Control.A.camera.Camera_SolarSystem, halley.transform.position));
 		Assert.Same(halley, Control.A.sel.selBody.v);
 		Program.Click(Program.Find("UI/CoreSelBodyPanel/button"));
