@@ -139,6 +139,7 @@ namespace Player
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go })
 				builder.Fill(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), c => !(c is SolarBody)));
 			WireSolarSystem(control.solarSystem);
+			ViewSelectTypes(ui.GetComponentInChildren<ControlUI_ViewSelectBase>(true));
 			CreateStructureModels(control.planetStructure);
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
@@ -171,6 +172,15 @@ namespace Player
 			ss.Topics.types = new SolarBodyTopicList.SolarTopicsType[Enum.GetValues(typeof(SolarBodyTopicList.Type)).Length];
 			for (int i = 0; i < ss.Topics.types.Length; i++)
 				ss.Topics.types[i] = new SolarBodyTopicList.SolarTopicsType { name = ((SolarBodyTopicList.Type)i).ToString() };
+		}
+
+		// the view select's buttons, each of the type that the scene set (their topic and the view they show)
+		static void ViewSelectTypes(ControlUI_ViewSelectBase select)
+		{
+			select.buttonPlanetSystem.type = ControlUI_ViewSelectBaseButton.Type.PlanetSystem;
+			select.buttonPlanetExplore.type = ControlUI_ViewSelectBaseButton.Type.PlanetExplore;
+			select.buttonNightsky.type = ControlUI_ViewSelectBaseButton.Type.Nightsky;
+			select.buttonNearStars.type = ControlUI_ViewSelectBaseButton.Type.StarsNear;
 		}
 
 		// each Calc turns and scales its body's model (CalcOrbital.ScaleAndRotateObject), so that the moons, children of the
@@ -430,6 +440,53 @@ namespace Player
 				UI<TMPro.TextMeshProUGUI>(element.transform, "text");
 				if (button == "ButtonLanguage") system.ButtonLanguage = element; else system.ButtonResolution = element;
 			}
+			// the system page's sliders: the texture quality's on the slider's object (its pointer's down and up are the slider's),
+			// the UI size's told of the slider's drag by the scene's event trigger
+			OptionsUI_SliderTextureQuality quality = UI<OptionsUI_SliderTextureQuality>(system.transform, "sliderTextureQuality");
+			quality.slider = quality.gameObject.AddComponent<Slider>();
+			quality.sliderHandle = SliderHandle(quality.slider, out quality.T_sliderHandleText);
+			OptionsUI_SliderUISize size = UI<OptionsUI_SliderUISize>(system.transform, "sliderUISize");
+			size.slider = UI<Slider>(size.transform, "slider");
+			// the builder's choice of the UI size's range: half to one and a half times
+			size.slider.minValue = 0.5f;
+			size.slider.maxValue = 1.5f;
+			size.sliderHandle = SliderHandle(size.slider, out size.T_sliderHandleText);
+			EventTrigger trigger = size.slider.gameObject.AddComponent<EventTrigger>();
+			trigger.triggers.Add(Trigger(EventTriggerType.BeginDrag, e => size.OnBeginDrag((PointerEventData)e)));
+			trigger.triggers.Add(Trigger(EventTriggerType.EndDrag, e => size.OnEndDrag((PointerEventData)e)));
+			// the system page's lists, which its language and resolution buttons open: a button for each (copied from a template)
+			screen.ContentLanguage = VList<Options_System_Language>(screen, "ContentLanguage").gameObject;
+			screen.ContentResolution = VList<Options_System_Resolution>(screen, "ContentResolution").gameObject;
+		}
+
+		// a slider's handle, with the text that it carries
+		static UI_Stats_Element SliderHandle(Slider slider, out TMPro.TextMeshProUGUI text)
+		{
+			// the slider's background takes the pointer; the handle and its text let it through (the builder's choice)
+			slider.targetGraphic = slider.gameObject.AddComponent<Image>();
+			UI_Stats_Element handle = UI<UI_Stats_Element>(slider.transform, "handle");
+			slider.handleRect = (RectTransform)handle.transform;
+			text = UI<TMPro.TextMeshProUGUI>(handle.transform, "T_sliderHandleText");
+			text.raycastTarget = false;
+			return handle;
+		}
+
+		static EventTrigger.Entry Trigger(EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> call)
+		{
+			EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+			entry.callback.AddListener(call);
+			return entry;
+		}
+
+		static T VList<T>(ControlUI_ScreenOptions screen, string name) where T : OptionsUI_VListScreen
+		{
+			T list = UI<T>(screen.transform, name);
+			list.gameObject.SetActive(false);
+			list.buttonsParent = UI<VerticalLayoutGroup>(list.transform, "buttonsParent").transform;
+			OptionsUI_VListButton template = list.buttonPrefab = UI<OptionsUI_VListButton>(list.transform, "buttonPrefab");
+			template.T_Name = UI<TMPro.TextMeshProUGUI>(template.transform, "T_Name");
+			template.gameObject.SetActive(false);
+			return list;
 		}
 
 		// the options screen's place page: the world map with its pin, and the city buttons (the list's default cities, made as

@@ -356,6 +356,47 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void TheSystemPagesLanguageAndResolutionListsSetTheLanguageAndTheScreen()
+	{
+		StartTrial();
+		const string Options = "UI/ScreenOptions/";
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick " + Options + "ButtonSystem\nclick " + Options + "ContentSystem/ButtonLanguage\nframes 2");
+		Assert.Equal(3, Program.Find(Options + "ContentLanguage/buttonsParent").transform.childCount);
+		Run("click " + Options + "ContentLanguage/buttonsParent/Button_Spanish\nframes 10");
+		Assert.Equal("Spanish", I2.Loc.LocalizationManager.CurrentLanguage);
+		Assert.Equal("Elige un idioma", Program.Find(Options + "T_sideTopic").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+		Run("click " + Options + "ButtonClose\nclick " + Options + "ContentSystem/ButtonResolution\nframes 2\nclick " + Options + "ContentResolution/buttonsParent/Button_1600 x 900 @ 60Hz\nframes 2");
+		Assert.Equal(1600, Screen.width);
+		Assert.True(Screen.fullScreen);
+		// the first button, the resizable window (named by the smallest resolution, which it takes)
+		Run("click " + Options + "ContentResolution/buttonsParent/Button_1280 x 720 @ 60Hz\nframes 2");
+		Assert.False(Screen.fullScreen);
+		Assert.Equal(1280, Screen.width);
+	}
+
+	[Fact]
+	public void TheSystemPagesSlidersSetTheUISizeAndTheTextureQualityThatControlSSS3Allows()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		const string System = "UI/ScreenOptions/ContentSystem/";
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ButtonSystem\nframes 2");
+		// the UI size slider dragged to 70% of its way from 50% to 150%, then its auto button
+		Run("drag 630 360 660 360\nframes 2");
+		Assert.Equal(1.2f, sss3.ui.canvasScaler.manualScale.v, 3);
+		Assert.Equal("120%", Program.Find(System + "sliderUISize/slider/handle/T_sliderHandleText").GetComponent<TMPro.TextMeshProUGUI>().text);
+		Run("click " + System + "sliderUISize/buttonAuto");
+		Assert.Equal(1f, sss3.ui.canvasScaler.manualScale.v);
+
+		// the texture quality slider pressed at its middle: the mid quality, no longer auto
+		TextureQuality quality = Singleton<TextureQuality>.Instance;
+		Assert.NotEqual(TextureQuality.Type.Mid, quality.type.v);
+		Run("hold " + System + "sliderTextureQuality 2");
+		Assert.Equal(TextureQuality.Type.Mid, quality.type.v);
+		Assert.False(quality.auto.v);
+	}
+
+	[Fact]
 	public void ACityOrAPointOnTheWorldMapSetsThePlaceAndTheActualLocationSaysWhenThereIsNone()
 	{
 		ControlSSS3 sss3 = StartTrial();
