@@ -159,6 +159,29 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void TheViewSelectOpensTheNightSkyAndAPlanetsSystemAndEscapeGoesBackThroughThem()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Run("click UI/CoreLeftPanel/ButtonView");
+		Assert.Equal("<size=70%>Night</size>\nsky", Program.Find("UI/ScreenViewSelect/contentBase/buttonNightsky/buttonTopic").GetComponent<TMPro.TextMeshProUGUI>().text);
+		Run("click UI/ScreenViewSelect/contentBase/buttonNightsky\nframes 10");
+		Assert.True(sss3.view_nightsky.gameObject.activeInHierarchy);
+		Assert.False(sss3.view_heliocentric.gameObject.activeInHierarchy);
+
+		// the planet system's list: Mars, the second
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonPlanetSystem\nframes 5\nclick UI/ScreenViewSelect/contentPlanets/gridParent/row0/cell1/button/buttonMain\nframes 30");
+		Assert.True(sss3.view_planetSystem.gameObject.activeInHierarchy);
+		Assert.Same(Control.A.solarSystem.Mars, sss3.view_planetSystem.body.v);
+		Assert.False(sss3.view_nightsky.gameObject.activeInHierarchy);
+
+		Run("key Escape\nframes 30");
+		Assert.True(sss3.view_nightsky.gameObject.activeInHierarchy);
+		Assert.False(sss3.view_planetSystem.gameObject.activeInHierarchy);
+		Run("key Escape\nframes 30");
+		Assert.True(sss3.view_heliocentric.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
 	public void AClickOnABodySelectsItADragOrbitsTheCameraAndTheWheelZooms()
 	{
 		ControlSSS3 sss3 = StartTrial();
@@ -329,10 +352,10 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonActual"));
 		Assert.Equal(DateControl.PlayType.Actual, date.playType);
 
-		// the screen's slider, at three quarters: forwards at the night sky's top speed (a day a second) to the power 2 of a half
+		// the screen's slider clicked at three quarters of its 100 px (the builder's size): forwards at the night sky's top speed (a day a second) to the power 2 of a half
 		ControlUI_ScreenTimePlaySlider slider = sss3.view_nightsky.playSpeedSlider;
 		Assert.Same(Program.Find("UI/ScreenTimePlay").transform, slider.transform.parent);
-		slider.slider.value = 0.75f;
+		Run("click 665 360");
 		Assert.Equal(DateControl.PlayType.Play, date.playType);
 		Assert.Equal(86400f * 0.25f, date.playSpeed, 1);
 	}
@@ -514,8 +537,10 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find(main + "/rowButtons/buttonPlayNext"));
 		Assert.NotEqual(first, music.song.baseName);
 
-		Program.Find(main + "/rowVolume/rowVolumeMusic/slider").GetComponent<Slider>().value = 0.25f;
-		Assert.Equal(0.25f, music.volume);
+		// the music's volume slider pressed at its middle
+		Assert.NotEqual(0.5f, music.volume);
+		Run("hold " + main + "/rowVolume/rowVolumeMusic/slider 1");
+		Assert.Equal(0.5f, music.volume);
 
 		// the songs page lists every song; a song picked there plays
 		Program.Click(Program.Find(main + "/rowPlaylist/buttonPlaylist"));
