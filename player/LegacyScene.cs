@@ -131,6 +131,7 @@ namespace Player
 			BuildDateTime(ui);
 			BuildEncyclopedia(ui);
 			BuildAudio(ui);
+			BuildMainMenu(ui);
 			BuildBodyModels(control.solarSystem);
 			BuildViewCameras(sss3);
 			BuildStructureGroundGrid(sss3.view_planetStructure);
@@ -344,6 +345,24 @@ namespace Player
 			ControlUI_SongsList songs = UI<ControlUI_SongsList>(screen.contentSongs, "songs");
 			songs.itemPrefab = UI<ControlUI_SongsListItem>(songs.transform, "itemPrefab");
 			songs.itemPrefab.gameObject.SetActive(false);
+		}
+
+		// the main menu's content pages (the scroll rect shows one), each holding its own buttons: the news page the lab's and
+		// the newsletter's, the unlock page the unlock and restore buttons with the price, the credits page the composers'
+		static void BuildMainMenu(ControlUI ui)
+		{
+			ControlUI_ScreenMainMenu menu = ui.ScreenMainMenu = UI<ControlUI_ScreenMainMenu>(ui.transform, "ScreenMainMenu");
+			menu.CntUnlock = UI<VerticalLayoutGroup>(menu.transform, "CntUnlock").gameObject;
+			menu.CntBtnUnlock = UI<UI_Stats_Element>(menu.CntUnlock.transform, "CntBtnUnlock");
+			menu.CntBtnRestorePurchase = UI<UI_Stats_Element>(menu.CntUnlock.transform, "CntBtnRestorePurchase");
+			menu.CntBtnUnlockPriceText = UI<TMPro.TextMeshProUGUI>(menu.CntBtnUnlock.transform, "CntBtnUnlockPriceText");
+			menu.CntNews = UI<VerticalLayoutGroup>(menu.transform, "CntNews").gameObject;
+			menu.CntBtnSpaceLab = UI<UI_Stats_Element>(menu.CntNews.transform, "CntBtnSpaceLab");
+			menu.CntBtnNewsletter = UI<UI_Stats_Element>(menu.CntNews.transform, "CntBtnNewsletter");
+			menu.CntMotivation = UI<VerticalLayoutGroup>(menu.transform, "CntMotivation").gameObject;
+			menu.CntCredits = UI<VerticalLayoutGroup>(menu.transform, "CntCredits").gameObject;
+			menu.CntBtnBrarevan = UI<UI_Stats_Element>(menu.CntCredits.transform, "CntBtnBrarevan");
+			menu.CntBtnTalteto = UI<UI_Stats_Element>(menu.CntCredits.transform, "CntBtnTalteto");
 		}
 
 		static GameObject AudioSlider(Transform parent, string row, ControlUI_AudioSlider.OptionsType type)

@@ -182,6 +182,37 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void TheLogoOpensTheMainMenuOnItsNewsItsButtonsShowTheirPagesAndACreditOpensItsLink()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		const string Menu = "UI/ScreenMainMenu/";
+		Run("click UI/TRButtons/buttonLogo");
+		Assert.Equal(ControlUI.UIScreen.MainMenu, sss3.ui.Screen.v);
+		Assert.True(Program.Find(Menu + "CntNews/CntBtnSpaceLab").activeInHierarchy);
+		Run("click " + Menu + "BtnCredits");
+		Assert.False(Program.Find(Menu + "CntNews").activeInHierarchy);
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		Debug.Writer = log;
+		Run("click " + Menu + "CntCredits/CntBtnBrarevan");
+		Assert.Contains("open url: https://soundcloud.com/composer-one", log.ToString());
+		Run("click " + Menu + "ButtonClose");
+		Assert.False(Program.Find("UI/ScreenMainMenu").activeInHierarchy);
+	}
+
+	[Fact]
+	public void TheOptionsQuitOpensTheExitPopupAndItsCancelClosesIt()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ButtonQuit\nframes 2");
+		Assert.Equal(ControlUI_PopupScreen.Preset.ExitApp, sss3.ui.ScreenPopup.preset);
+		Assert.True(Program.Find("UI/ScreenPopup/cntExitApp").activeInHierarchy);
+		Assert.False(Program.Find("UI/ScreenPopup/cntLoadingWithCancel").activeInHierarchy);
+		Run("click UI/ScreenPopup/cntExitApp/buttonCancel\nframes 10");
+		Assert.False(Program.Find("UI/ScreenPopup").activeInHierarchy);
+		Assert.True(Program.Find("UI/ScreenOptions").activeInHierarchy);
+	}
+
+	[Fact]
 	public void AClickOnABodySelectsItADragOrbitsTheCameraAndTheWheelZooms()
 	{
 		ControlSSS3 sss3 = StartTrial();
@@ -559,6 +590,9 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenOptions/ContentHeliocentric/show_planets/button"));
 		Program.Click(Program.Find("UI/ScreenOptions/ButtonSystem"));
 		Program.Click(Program.Find("UI/ScreenOptions/ContentSystem/ButtonQualityBest"));
+		// the loading topic while it loads
+		Assert.True(Program.Find("UI/loadingTopic").activeInHierarchy);
+		Assert.Equal("Loading...", Program.Find("UI/loadingTopic/topic").GetComponent<TMPro.TextMeshProUGUI>().text);
 		PlayerLoop.Frames(200);
 
 		// the scene was loaded again through the preloader, with the best quality (level 5)
