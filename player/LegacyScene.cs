@@ -473,9 +473,15 @@ namespace Player
 			EventTrigger trigger = size.slider.gameObject.AddComponent<EventTrigger>();
 			trigger.triggers.Add(Trigger(EventTriggerType.BeginDrag, e => size.OnBeginDrag((PointerEventData)e)));
 			trigger.triggers.Add(Trigger(EventTriggerType.EndDrag, e => size.OnEndDrag((PointerEventData)e)));
-			// the system page's lists, which its language and resolution buttons open: a button for each (copied from a template)
-			screen.ContentLanguage = VList<Options_System_Language>(screen, "ContentLanguage").gameObject;
-			screen.ContentResolution = VList<Options_System_Resolution>(screen, "ContentResolution").gameObject;
+			// the system page's lists, which its language and resolution buttons open: a button for each (copied from a template),
+			// in the screen's table, a scroll rect (the screen shows a page of the table in it) whose items scroll it, back at
+			// its top each time it shows
+			screen.ContentTableHolder = UI<RectTransform>(screen.transform, "ContentTableHolder").gameObject;
+			ScrollRect table = UI<ScrollRect>(screen.ContentTableHolder.transform, "scrollRect");
+			table.gameObject.AddComponent<UI_ScrollRect_InteractableItemControl>();
+			table.gameObject.AddComponent<UI_ScrollRect_ScrollToTop>();
+			screen.ContentLanguage = VList<Options_System_Language>(table.transform, "ContentLanguage").gameObject;
+			screen.ContentResolution = VList<Options_System_Resolution>(table.transform, "ContentResolution").gameObject;
 		}
 
 		// a slider's handle, with the text that it carries
@@ -497,9 +503,9 @@ namespace Player
 			return entry;
 		}
 
-		static T VList<T>(ControlUI_ScreenOptions screen, string name) where T : OptionsUI_VListScreen
+		static T VList<T>(Transform table, string name) where T : OptionsUI_VListScreen
 		{
-			T list = UI<T>(screen.transform, name);
+			T list = UI<T>(table, name);
 			list.gameObject.SetActive(false);
 			list.buttonsParent = UI<VerticalLayoutGroup>(list.transform, "buttonsParent").transform;
 			OptionsUI_VListButton template = list.buttonPrefab = UI<OptionsUI_VListButton>(list.transform, "buttonPrefab");

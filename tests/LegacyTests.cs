@@ -415,16 +415,16 @@ public class LegacyTests : SceneTest
 		StartTrial();
 		const string Options = "UI/ScreenOptions/";
 		Run("click UI/CoreLeftPanel/ButtonOptions\nclick " + Options + "ButtonSystem\nclick " + Options + "ContentSystem/ButtonLanguage\nframes 2");
-		Assert.Equal(3, Program.Find(Options + "ContentLanguage/buttonsParent").transform.childCount);
-		Run("click " + Options + "ContentLanguage/buttonsParent/Button_Spanish\nframes 10");
+		Assert.Equal(3, Program.Find(Options + "ContentTableHolder/scrollRect/ContentLanguage/buttonsParent").transform.childCount);
+		Run("click " + Options + "ContentTableHolder/scrollRect/ContentLanguage/buttonsParent/Button_Spanish\nframes 10");
 		Assert.Equal("Spanish", I2.Loc.LocalizationManager.CurrentLanguage);
 		Assert.Equal("Elige un idioma", Program.Find(Options + "T_sideTopic").GetComponent<TMPro.TextMeshProUGUI>().text);
 
-		Run("click " + Options + "ButtonClose\nclick " + Options + "ContentSystem/ButtonResolution\nframes 2\nclick " + Options + "ContentResolution/buttonsParent/Button_1600 x 900 @ 60Hz\nframes 2");
+		Run("click " + Options + "ButtonClose\nclick " + Options + "ContentSystem/ButtonResolution\nframes 2\nclick " + Options + "ContentTableHolder/scrollRect/ContentResolution/buttonsParent/Button_1600 x 900 @ 60Hz\nframes 2");
 		Assert.Equal(1600, Screen.width);
 		Assert.True(Screen.fullScreen);
 		// the first button, the resizable window (named by the smallest resolution, which it takes)
-		Run("click " + Options + "ContentResolution/buttonsParent/Button_1280 x 720 @ 60Hz\nframes 2");
+		Run("click " + Options + "ContentTableHolder/scrollRect/ContentResolution/buttonsParent/Button_1280 x 720 @ 60Hz\nframes 2");
 		Assert.False(Screen.fullScreen);
 		Assert.Equal(1280, Screen.width);
 	}
