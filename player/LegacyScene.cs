@@ -126,6 +126,7 @@ namespace Player
 			BuildPlanetStructure(control.planetStructure);
 			BuildStructureBoxes(ui);
 			BuildTimePlaySlider(ui, sss3.view_nightsky);
+			BuildViewCameras(sss3);
 			BuildViewOptions(ui, sss3);
 			BuildGMTTable(ui);
 			BuildDateTime(ui);
@@ -133,7 +134,6 @@ namespace Player
 			BuildAudio(ui);
 			BuildMainMenu(ui);
 			BuildBodyModels(control.solarSystem);
-			BuildViewCameras(sss3);
 			BuildStructureGroundGrid(sss3.view_planetStructure);
 			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
 			builder.Fill(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
@@ -448,6 +448,9 @@ namespace Player
 			ControlUI_ScreenOptions screen = ui.ScreenOptions = UI<ControlUI_ScreenOptions>(ui.transform, "ScreenOptions");
 			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = sss3.view_heliocentric.gameObject.AddComponent<Options_View_Heliocentric>());
 			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = sss3.view_nightsky.gameObject.AddComponent<Options_View_Nightsky>());
+			// the night sky's page also tells whether the device's orientation can turn the sky, and holds the sensors' switches
+			UI<Options_DeviceOrientationSupported>(screen.ContentNightsky.transform, "deviceOrientationSupported");
+			UI<TempOptionsAccGyro>(screen.ContentNightsky.transform, "accGyro").deviceOrientation = sss3.view_nightsky.deviceOrientation;
 			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = sss3.view_planetSystem.gameObject.AddComponent<Options_View_PlanetSystem>());
 			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = sss3.view_starsNear.gameObject.AddComponent<Options_View_StarsNear>());
 			BuildPlacePage(screen);

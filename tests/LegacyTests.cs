@@ -410,6 +410,19 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void TheNightSkysOptionsTellThatNoDeviceOrientationIsHadAndItsSensorsSwitchesSetTheInput()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		const string Page = "UI/ScreenOptions/ContentNightsky/";
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonNightsky\nframes 10\nclick UI/CoreLeftPanel/ButtonOptions\nframes 2");
+		Assert.True(Program.Find(Page + "deviceOrientationSupported/showObjectIfNotSupported").activeSelf);
+		Assert.False(Program.Find(Page + "deviceOrientationSupported/showObjectIfSupported").activeSelf);
+		Assert.Contains("gyro not-supported", Program.Print(Program.Find(Page + "accGyro")));
+		Run("click " + Page + "accGyro/ButtonGyro\nframes 2");
+		Assert.Equal(CameraDeviceOrientation.InputType.Gyroscope, sss3.view_nightsky.deviceOrientation.inputType);
+	}
+
+	[Fact]
 	public void TheSystemPagesLanguageAndResolutionListsSetTheLanguageAndTheScreen()
 	{
 		StartTrial();
