@@ -487,15 +487,13 @@ namespace Player
 			screen.ContentResolution = VList<Options_System_Resolution>(table.transform, "ContentResolution").gameObject;
 		}
 
-		// a slider's handle, with the text that it carries
+		// a slider's handle, with the text that it carries, handing the pointer's press and drag on to its slider
 		static UI_Stats_Element SliderHandle(Slider slider, out TMPro.TextMeshProUGUI text)
 		{
-			// the slider's background takes the pointer; the handle and its text let it through (the builder's choice)
-			slider.targetGraphic = slider.gameObject.AddComponent<Image>();
 			UI_Stats_Element handle = UI<UI_Stats_Element>(slider.transform, "handle");
+			handle.gameObject.AddComponent<UI_Slider_InteractableItem>();
 			slider.handleRect = (RectTransform)handle.transform;
 			text = UI<TMPro.TextMeshProUGUI>(handle.transform, "T_sliderHandleText");
-			text.raycastTarget = false;
 			return handle;
 		}
 

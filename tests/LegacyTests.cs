@@ -213,6 +213,17 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void TheZoombarsSliderPressedAtItsMiddleZoomsTheViewThere()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		CameraOrbitMotion orbit = sss3.view_heliocentric.orbitMotion;
+		Assert.True(orbit.Zoom < 0.1f);
+		Run("hold UI/CoreZoomBar/sliderControl 1\nframes 60");
+		Assert.Equal(0.5f, orbit.ZoomFinal);
+		Assert.Equal(0.5f, orbit.Zoom, 2);
+	}
+
+	[Fact]
 	public void AClickOnABodySelectsItADragOrbitsTheCameraAndTheWheelZooms()
 	{
 		ControlSSS3 sss3 = StartTrial();
