@@ -120,11 +120,28 @@ namespace Player
 			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
 				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection);
 			builder.Hold(sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear);
+			BuildBelts(control.solarSystem);
+			BuildSearch(control, ui);
+			BuildSelectionBox(control);
+			BuildPlanetStructure(control.planetStructure);
+			BuildStructureBoxes(ui);
+			BuildTimePlaySlider(ui, sss3.view_nightsky);
+			BuildViewCameras(sss3);
+			BuildViewOptions(ui, sss3);
+			BuildGMTTable(ui);
+			BuildDateTime(ui);
+			BuildEncyclopedia(ui);
+			BuildAudio(ui);
+			BuildMainMenu(ui);
+			BuildBodyModels(control.solarSystem);
+			BuildStructureGroundGrid(sss3.view_planetStructure);
 			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
 			builder.Fill(new Component[] { ui, control, control.solarSystem, control.stars, control.camera, control.date, control.geo, control.sel, control.planetStructure, sss3 }, true);
 			foreach (GameObject root in new[] { uiGo, controlGo, sss3Go })
 				builder.Fill(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), c => !(c is SolarBody)));
 			WireSolarSystem(control.solarSystem);
+			ViewSelectTypes(ui.GetComponentInChildren<ControlUI_ViewSelectBase>(true));
+			CreateStructureModels(control.planetStructure);
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
 			{
@@ -156,6 +173,430 @@ namespace Player
 			ss.Topics.types = new SolarBodyTopicList.SolarTopicsType[Enum.GetValues(typeof(SolarBodyTopicList.Type)).Length];
 			for (int i = 0; i < ss.Topics.types.Length; i++)
 				ss.Topics.types[i] = new SolarBodyTopicList.SolarTopicsType { name = ((SolarBodyTopicList.Type)i).ToString() };
+		}
+
+		// the view select's buttons, each of the type that the scene set (their topic and the view they show)
+		static void ViewSelectTypes(ControlUI_ViewSelectBase select)
+		{
+			select.buttonPlanetSystem.type = ControlUI_ViewSelectBaseButton.Type.PlanetSystem;
+			select.buttonPlanetExplore.type = ControlUI_ViewSelectBaseButton.Type.PlanetExplore;
+			select.buttonNightsky.type = ControlUI_ViewSelectBaseButton.Type.Nightsky;
+			select.buttonNearStars.type = ControlUI_ViewSelectBaseButton.Type.StarsNear;
+		}
+
+		// each Calc turns and scales its body's model (CalcOrbital.ScaleAndRotateObject), so that the moons, children of the
+		// body, keep their own size; the Earth's turn anchored to the sky: CalcOrbital.CalcJDRotation turns it by
+		// -(360 jd / rotationPeriod + rotationStart) and ViewNightsky puts longitude 0 on its model's +z, so the turn is 180°
+		// less Greenwich's mean sidereal time, 280.46061837° at J2000.0 (jd 1.5: DateControl counts from 2000 January 0.0)
+		static void BuildBodyModels(SCSolarSystem ss)
+		{
+			foreach (SolarBody body in ss.GetComponentsInChildren<SolarBody>(true)) body.Calc.ScaleAndRotateObject = body.Model;
+			ss.Earth.Calc.rotationStart = (float)(280.46061837 - 180.0 - 360.0 * 1.5 / ss.Earth.Calc.rotationPeriod);
+		}
+
+		// the views' cameras as their code walks them: each orbitMotionFinder on its orbitMotion's object (CameraOrbitMotionFinder
+		// turns the CameraOrbitMotion beside it); the night sky's observer nested as ViewNightsky.LateUpdate places it,
+		// observerGeo → observerTopoRotation → observerTopoRotationAndOffset → orbitMotion, whose CameraOrbitMotion reads
+		// the device orientation beside it
+		static void BuildViewCameras(ControlSSS3 sss3)
+		{
+			ViewNightsky ns = sss3.view_nightsky;
+			ns.observerGeo = Nested(ns.gameObject, "observerGeo");
+			ns.observerTopoRotation = Nested(ns.observerGeo, "observerTopoRotation");
+			ns.observerTopoRotationAndOffset = Nested(ns.observerTopoRotation, "observerTopoRotationAndOffset");
+			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
+			ns.orbitMotionFinder = Finder(ns.orbitMotion);
+			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
+			sss3.view_heliocentric.orbitMotion = Child<CameraOrbitMotion>(sss3.view_heliocentric.gameObject, "orbitMotion");
+			sss3.view_heliocentric.orbitMotionFinder = Finder(sss3.view_heliocentric.orbitMotion);
+			foreach (ViewPlanetSystem view in new[] { sss3.view_planetSystem, sss3.view_planetStructure })
+			{
+				view.orbitMotion = Child<CameraOrbitMotion>(view.gameObject, "orbitMotion");
+				view.orbitMotionFinder = Finder(view.orbitMotion);
+			}
+			sss3.view_starsNear.orbitMotion = Child<CameraOrbitMotion>(sss3.view_starsNear.gameObject, "orbitMotion");
+			sss3.view_starsNear.orbitMotionFinder = Finder(sss3.view_starsNear.orbitMotion);
+		}
+
+		// a finder beside its orbit motion; the scene left its ground empty, which its Awake takes as the orbit motion's parent
+		// (set here, as the builder would make a "ground" child that turns with the orbit)
+		static CameraOrbitMotionFinder Finder(CameraOrbitMotion orbitMotion)
+		{
+			CameraOrbitMotionFinder finder = orbitMotion.gameObject.AddComponent<CameraOrbitMotionFinder>();
+			finder.ground = orbitMotion.transform.parent;
+			return finder;
+		}
+
+		// the structure view's ground grid: its options (never reset by OptionsSSS3) keep it hidden, yet ViewPlanetSystem's
+		// LateUpdate updates it; it woke with the scene's load (its materials made in Awake) while the stand-in wakes a view's
+		// parts only when the view is shown, so it wakes on its own here before it joins its view
+		static void BuildStructureGroundGrid(ViewPlanetStructure view)
+		{
+			GameObject grid = Inactive("groundGrid");
+			for (int i = 0; i < 3; i++) Placeholders.Quad(Child<Transform>(grid, "quad" + i).gameObject);
+			GroundGrid groundGrid = view.groundGrid = grid.AddComponent<GroundGrid>();
+			groundGrid.quad0 = grid.transform.GetChild(0).gameObject;
+			groundGrid.quad1 = grid.transform.GetChild(1).gameObject;
+			groundGrid.quad2 = grid.transform.GetChild(2).gameObject;
+			grid.SetActive(true);
+			grid.transform.SetParent(view.transform, false);
+		}
+
+		// the belts around the Sun in the heliocentric view's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt between
+		// Mars and Jupiter (2.2 to 3.3 AU) and the Kuiper belt (30 to 50 AU), as the SSS3 scene's; their asteroids turn once in
+		// a Kepler period (a^1.5 years; the belt's Age counts years) in the planets' sense, which in the belt's sin/cos of the
+		// angle is a falling angle; their thickness (a tenth of their width) is the builder's choice
+		static void BuildBelts(SCSolarSystem ss)
+		{
+			ss.asteroidBelt = Belt(ss, "asteroidBelt", 2.2f, 3.3f);
+			ss.kuiperBelt = Belt(ss, "kuiperBelt", 30f, 50f);
+		}
+
+		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
+		{
+			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
+			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
+			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
+			belt.Thickness = (belt.OuterRadius - belt.InnerRadius) * 0.1f;
+			belt.InnerSpeed = -2f * Mathf.PI / Mathf.Pow(innerAU, 1.5f);
+			belt.OuterSpeed = -2f * Mathf.PI / Mathf.Pow(outerAU, 1.5f);
+			return belt;
+		}
+
+		// the search: the older edition's SearchNames on Control (SearchNames.A, over the solar system's bodies and the stars'
+		// lists); the search screen's manual search in its holder, which the screen shows for the views that search by name,
+		// and the holder of its lists, a RectTransform that each list sizes itself from
+		static void BuildSearch(Control control, ControlUI ui)
+		{
+			Child<SearchNames>(control.gameObject, "SearchNames");
+			ControlUI_ScreenSearch search = ui.ScreenSearch = UI<ControlUI_ScreenSearch>(ui.transform, "ScreenSearch");
+			search.searchManualHolder = UI<RectTransform>(search.transform, "searchManualHolder").gameObject;
+			search.searchManual = UI<ControlUI_SearchManual>(search.searchManualHolder.transform, "searchManual");
+			search.searchManual.cellsHolder = UI<RectTransform>(search.searchManual.transform, "cellsHolder");
+			// the builder's choice: the cells' holder tall enough for the input's row and 5 result rows of the code's 110 px cells
+			search.searchManual.cellsHolder.sizeDelta = new Vector2(600f, 660f);
+			search.panelsHolder = UI<RectTransform>(search.transform, "panelsHolder");
+			// the templates (inactive) that they copy: a result cell, which the manual search sizes by the layout element beside
+			// it, and a list, whose scroller's scroll rect has its vertical scrollbar
+			ControlUI_SearchManualCell cell = search.searchManual.cellPrefab = UI<ControlUI_SearchManualCell>(search.searchManual.transform, "cellPrefab");
+			cell.gameObject.AddComponent<LayoutElement>();
+			cell.gameObject.SetActive(false);
+			ControlUI_SearchList list = search.searchListPrefab = UI<ControlUI_SearchList>(search.transform, "searchListPrefab");
+			list.scroller = UI<EnhancedUI.EnhancedScroller.EnhancedScroller>(list.transform, "scroller");
+			list.scroller.GetComponent<ScrollRect>().verticalScrollbar = UI<Scrollbar>(list.scroller.transform, "scrollbar");
+			list.gameObject.SetActive(false);
+		}
+
+		// the selection box: SelectionBoxControl marks the body or star under the pointer (CircOver) and the selected one (CircSel,
+		// which tweens between circle and hexagon), with the circle and hexagon points that CircHexPoints holds as the editor made them
+		static void BuildSelectionBox(Control control)
+		{
+			Child<CircHexPoints>(control.gameObject, "CircHexPoints").Create();
+			SelectionBoxControl box = Child<SelectionBoxControl>(control.gameObject, "SelectionBox");
+			box.gameObject.layer = LayerMask.NameToLayer("Selection");
+			box.CircOver = Child<SelectionBox>(box.gameObject, "CircOver");
+			box.CircOver.type = SelectionBox.Type.Circ;
+			box.CircSel = Child<SelectionBox>(box.gameObject, "CircSel");
+			box.CircSel.type = SelectionBox.Type.CircHexTween;
+			// the builder's choice of kinds and colours: the hovered one a grey circle, the selected one white, tweening to a hexagon
+			box.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
+			box.colorSel = Color.white;
+		}
+
+		// the planet structure as the editor made it: a structure body for each body of PlanetStructureSource, with a layer
+		// object for each of its layers (their weights in km); their models are made once the bodies' spheres are
+		static void BuildPlanetStructure(SC_PlanetStructure ps)
+		{
+			PlanetStructureSource.Init();
+			foreach (KeyValuePair<SolarBody, PlanetStructureLayer[]> source in PlanetStructureSource.Layers)
+			{
+				SC_PlanetStructure_Body body = Child<SC_PlanetStructure_Body>(ps.gameObject, source.Key.name);
+				body.BodySource = source.Key;
+				body.Layers = new SC_PlanetStructure_Layer[source.Value.Length];
+				for (int i = 0; i < source.Value.Length; i++)
+				{
+					body.Layers[i] = Child<SC_PlanetStructure_Layer>(body.gameObject, "Layer" + i + "_" + source.Value[i].textureType);
+					body.Layers[i].Weight = source.Value[i].weightKm;
+				}
+				// the body shown (ClearBody empties it at the start, OnBodyChange sets it): one of the structure bodies
+				ps.structureBody = body;
+			}
+		}
+
+		// the audio screen: its main page's rows (the music's and the sound effects' volume sliders, the song's progress slider,
+		// the playlist button, the play buttons) and its songs page (the songs list, its items copied from a template)
+		static void BuildAudio(ControlUI ui)
+		{
+			ControlUI_ScreenAudio screen = ui.ScreenAudio = UI<ControlUI_ScreenAudio>(ui.transform, "ScreenAudio");
+			screen.contentMain = UI<VerticalLayoutGroup>(screen.transform, "contentMain").GetComponent<RectTransform>();
+			screen.rowVolume = UI<VerticalLayoutGroup>(screen.contentMain, "rowVolume").gameObject;
+			screen.rowVolumeMusic = AudioSlider(screen.rowVolume.transform, "rowVolumeMusic", ControlUI_AudioSlider.OptionsType.VolumeMusic);
+			screen.rowVolumeSFX = AudioSlider(screen.rowVolume.transform, "rowVolumeSFX", ControlUI_AudioSlider.OptionsType.VolumeSFX);
+			screen.rowSong = AudioSlider(screen.contentMain, "rowSong", ControlUI_AudioSlider.OptionsType.SongProgress);
+			screen.titleSong = UI<TMPro.TextMeshProUGUI>(screen.rowSong.transform, "titleSong");
+			screen.titleComposer = UI<TMPro.TextMeshProUGUI>(screen.rowSong.transform, "titleComposer");
+			screen.rowPlaylist = UI<HorizontalLayoutGroup>(screen.contentMain, "rowPlaylist").gameObject;
+			screen.buttonPlaylist = UI<UI_Stats_Element>(screen.rowPlaylist.transform, "buttonPlaylist");
+			screen.rowButtons = UI<HorizontalLayoutGroup>(screen.contentMain, "rowButtons").gameObject;
+			screen.buttonPlayPrev = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayPrev");
+			screen.buttonPlayPauseSwitch = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayPauseSwitch");
+			screen.buttonPlayNext = UI<UI_Stats_Element>(screen.rowButtons.transform, "buttonPlayNext");
+			screen.contentSongs = UI<VerticalLayoutGroup>(screen.transform, "contentSongs").GetComponent<RectTransform>();
+			ControlUI_SongsList songs = UI<ControlUI_SongsList>(screen.contentSongs, "songs");
+			songs.itemPrefab = UI<ControlUI_SongsListItem>(songs.transform, "itemPrefab");
+			songs.itemPrefab.gameObject.SetActive(false);
+		}
+
+		// the main menu's content pages (the scroll rect shows one), each holding its own buttons: the news page the lab's and
+		// the newsletter's, the unlock page the unlock and restore buttons with the price, the credits page the composers'
+		static void BuildMainMenu(ControlUI ui)
+		{
+			ControlUI_ScreenMainMenu menu = ui.ScreenMainMenu = UI<ControlUI_ScreenMainMenu>(ui.transform, "ScreenMainMenu");
+			menu.CntUnlock = UI<VerticalLayoutGroup>(menu.transform, "CntUnlock").gameObject;
+			menu.CntBtnUnlock = UI<UI_Stats_Element>(menu.CntUnlock.transform, "CntBtnUnlock");
+			menu.CntBtnRestorePurchase = UI<UI_Stats_Element>(menu.CntUnlock.transform, "CntBtnRestorePurchase");
+			menu.CntBtnUnlockPriceText = UI<TMPro.TextMeshProUGUI>(menu.CntBtnUnlock.transform, "CntBtnUnlockPriceText");
+			menu.CntNews = UI<VerticalLayoutGroup>(menu.transform, "CntNews").gameObject;
+			menu.CntBtnSpaceLab = UI<UI_Stats_Element>(menu.CntNews.transform, "CntBtnSpaceLab");
+			menu.CntBtnNewsletter = UI<UI_Stats_Element>(menu.CntNews.transform, "CntBtnNewsletter");
+			menu.CntMotivation = UI<VerticalLayoutGroup>(menu.transform, "CntMotivation").gameObject;
+			menu.CntCredits = UI<VerticalLayoutGroup>(menu.transform, "CntCredits").gameObject;
+			menu.CntBtnBrarevan = UI<UI_Stats_Element>(menu.CntCredits.transform, "CntBtnBrarevan");
+			menu.CntBtnTalteto = UI<UI_Stats_Element>(menu.CntCredits.transform, "CntBtnTalteto");
+		}
+
+		static GameObject AudioSlider(Transform parent, string row, ControlUI_AudioSlider.OptionsType type)
+		{
+			GameObject go = UI<HorizontalLayoutGroup>(parent, row).gameObject;
+			UI<ControlUI_AudioSlider>(go.transform, "slider").optionsType = type;
+			return go;
+		}
+
+		// the planet menu's encyclopedia page (the body's texts and its table of parameters, the table's list made by
+		// CreateParameters as the editor made it, its rows copied from a template) and its structure page (the structure texts)
+		static void BuildEncyclopedia(ControlUI ui)
+		{
+			ControlUI_PlanetViewMenu menu = ui.PlanetViewMenu = UI<ControlUI_PlanetViewMenu>(ui.transform, "PlanetViewMenu");
+			menu.EncyclopediaTexts = UI<RectTransform>(menu.transform, "EncyclopediaTexts").gameObject;
+			UI<UIEncyclopediaTexts>(menu.EncyclopediaTexts.transform, "texts");
+			UIEncyclopediaBodyParametersTable table = UI<UIEncyclopediaBodyParametersTable>(menu.EncyclopediaTexts.transform, "parameters");
+			table.rowsParent = UI<VerticalLayoutGroup>(table.transform, "rowsParent").transform;
+			UIEncyclopediaBodyParametersRow row = table.rowPrefab = UI<UIEncyclopediaBodyParametersRow>(table.transform, "rowPrefab");
+			row.T_ParamName = UI<TMPro.TextMeshProUGUI>(row.transform, "T_ParamName");
+			row.T_ParamValue = UI<TMPro.TextMeshProUGUI>(row.transform, "T_ParamValue");
+			row.bg = UI<Image>(row.transform, "bg").gameObject;
+			row.gameObject.SetActive(false);
+			table.CreateParameters();
+			menu.StructureTexts = UI<RectTransform>(menu.transform, "StructureTexts").gameObject;
+			UI<UIStructureTexts>(menu.StructureTexts.transform, "texts");
+		}
+
+		// the date and time screen: the calendar control (the month's arrows over the calendar, whose rows and cells Create
+		// made as the editor made them from its templates, shown as the prefabs' copies are), the year list (its cells made the
+		// same way), the hour and minute arrows and the button back to the actual time
+		static void BuildDateTime(ControlUI ui)
+		{
+			ControlUI_ScreenDateTime screen = ui.ScreenDateTime = UI<ControlUI_ScreenDateTime>(ui.transform, "ScreenDateTime");
+			UICalendarControl control = UI<UICalendarControl>(screen.transform, "calendarControl");
+			control.yearMonthArrows = UI<UIYearMonthValueArrows>(control.transform, "yearMonthArrows");
+			UICalendar calendar = control.calendar = UI<UICalendar>(control.transform, "calendar");
+			calendar.prefabRow = UI<HorizontalLayoutGroup>(calendar.transform, "prefabRow").gameObject;
+			calendar.prefabCellDayName = UI<UICalendarCellDayName>(calendar.transform, "prefabCellDayName");
+			calendar.prefabCellDayName.T_DayName = UI<TMPro.TextMeshProUGUI>(calendar.prefabCellDayName.transform, "T_DayName");
+			calendar.prefabCell = UI<UICalendarCell>(calendar.transform, "prefabCell");
+			calendar.prefabCell.T_Day = UI<TMPro.TextMeshProUGUI>(calendar.prefabCell.transform, "T_Day");
+			foreach (Component template in new Component[] { calendar.prefabRow.transform, calendar.prefabCellDayName, calendar.prefabCell }) template.gameObject.SetActive(false);
+			calendar.Create();
+			foreach (GameObject row in calendar.rows) row.SetActive(true);
+			foreach (UICalendarCellDayName cell in calendar.cellsDayNames) cell.gameObject.SetActive(true);
+			foreach (UICalendarCell cell in calendar.cellsDays) cell.gameObject.SetActive(true);
+			UIYearList years = UI<UIYearList>(screen.transform, "yearList");
+			years.prefabCell = UI<UIYearListCell>(years.transform, "prefabCell");
+			years.prefabCell.T_Year = UI<TMPro.TextMeshProUGUI>(years.prefabCell.transform, "T_Year");
+			years.prefabCell.gameObject.SetActive(false);
+			years.Create();
+			foreach (UIYearListCell cell in years.cells) cell.gameObject.SetActive(true);
+			UI<UIHourMinValueArrows>(screen.transform, "hourMinArrows");
+			UI<UIActualTimeButton>(screen.transform, "buttonActualTime");
+		}
+
+		// the GMT screen's table of offsets, its rows and cells made by CreateTable as the editor made them, with its auto and
+		// manual buttons; the row and cell prefabs are inactive templates here, so their copies are shown as the prefabs' are
+		static void BuildGMTTable(ControlUI ui)
+		{
+			ui.ScreenGMT = UI<ControlUI_ScreenGMT>(ui.transform, "ScreenGMT");
+			ControlUI_GMTTable table = UI<ControlUI_GMTTable>(ui.ScreenGMT.transform, "gmtTable");
+			table.buttonAuto = UI<UI_Stats_Element>(table.transform, "buttonAuto");
+			table.buttonManual = UI<UI_Stats_Element>(table.transform, "buttonManual");
+			table.cellsParent = UI<VerticalLayoutGroup>(table.transform, "cellsParent").gameObject;
+			table.prefabRow = UI<HorizontalLayoutGroup>(table.transform, "prefabRow").gameObject;
+			table.prefabRow.SetActive(false);
+			table.prefabCell = UI<ControlUI_GMTTableCell>(table.transform, "prefabCell");
+			table.prefabCell.topic = UI<TMPro.TextMeshProUGUI>(table.prefabCell.transform, "topic");
+			table.prefabCell.gameObject.SetActive(false);
+			table.CreateTable();
+			foreach (GameObject row in table.rows) row.SetActive(true);
+			foreach (ControlUI_GMTTableCell cell in table.cells) cell.gameObject.SetActive(true);
+		}
+
+		// the options screen's view pages: each view's options (its Options component, on the view's object where ControlSSS3's
+		// view save looks for it) with a switch for each of its values
+		// (an OptionsUI over a button, named by the value, that the value keeps in its ui), on the page that
+		// ControlUI_ScreenOptions shows for that view; and its system page
+		static void BuildViewOptions(ControlUI ui, ControlSSS3 sss3)
+		{
+			ControlUI_ScreenOptions screen = ui.ScreenOptions = UI<ControlUI_ScreenOptions>(ui.transform, "ScreenOptions");
+			screen.ContentHeliocentric = OptionsPage(screen, "ContentHeliocentric", sss3.view_heliocentric.options = sss3.view_heliocentric.gameObject.AddComponent<Options_View_Heliocentric>());
+			screen.ContentNightsky = OptionsPage(screen, "ContentNightsky", sss3.view_nightsky.options = sss3.view_nightsky.gameObject.AddComponent<Options_View_Nightsky>());
+			// the night sky's page also tells whether the device's orientation can turn the sky, and holds the sensors' switches
+			UI<Options_DeviceOrientationSupported>(screen.ContentNightsky.transform, "deviceOrientationSupported");
+			UI<TempOptionsAccGyro>(screen.ContentNightsky.transform, "accGyro").deviceOrientation = sss3.view_nightsky.deviceOrientation;
+			screen.ContentPlanetSystem = OptionsPage(screen, "ContentPlanetSystem", sss3.view_planetSystem.options = sss3.view_planetSystem.gameObject.AddComponent<Options_View_PlanetSystem>());
+			screen.ContentStarsNear = OptionsPage(screen, "ContentStarsNear", sss3.view_starsNear.options = sss3.view_starsNear.gameObject.AddComponent<Options_View_StarsNear>());
+			BuildPlacePage(screen);
+			// the system page: its language and resolution buttons show their setting in the text they hold
+			Options_System system = screen.ContentSystem = UI<Options_System>(screen.transform, "ContentSystem");
+			foreach (string button in new[] { "ButtonLanguage", "ButtonResolution" })
+			{
+				UI_Stats_Element element = UI<UI_Stats_Element>(system.transform, button);
+				UI<TMPro.TextMeshProUGUI>(element.transform, "text");
+				if (button == "ButtonLanguage") system.ButtonLanguage = element; else system.ButtonResolution = element;
+			}
+			// the system page's sliders: the texture quality's on the slider's object (its pointer's down and up are the slider's),
+			// the UI size's told of the slider's drag by the scene's event trigger
+			OptionsUI_SliderTextureQuality quality = UI<OptionsUI_SliderTextureQuality>(system.transform, "sliderTextureQuality");
+			quality.slider = quality.gameObject.AddComponent<Slider>();
+			quality.sliderHandle = SliderHandle(quality.slider, out quality.T_sliderHandleText);
+			OptionsUI_SliderUISize size = UI<OptionsUI_SliderUISize>(system.transform, "sliderUISize");
+			size.slider = UI<Slider>(size.transform, "slider");
+			// the builder's choice of the UI size's range: half to one and a half times
+			size.slider.minValue = 0.5f;
+			size.slider.maxValue = 1.5f;
+			size.sliderHandle = SliderHandle(size.slider, out size.T_sliderHandleText);
+			EventTrigger trigger = size.slider.gameObject.AddComponent<EventTrigger>();
+			trigger.triggers.Add(Trigger(EventTriggerType.BeginDrag, e => size.OnBeginDrag((PointerEventData)e)));
+			trigger.triggers.Add(Trigger(EventTriggerType.EndDrag, e => size.OnEndDrag((PointerEventData)e)));
+			// the system page's lists, which its language and resolution buttons open: a button for each (copied from a template),
+			// in the screen's table, a scroll rect (the screen shows a page of the table in it) whose items scroll it, back at
+			// its top each time it shows
+			screen.ContentTableHolder = UI<RectTransform>(screen.transform, "ContentTableHolder").gameObject;
+			ScrollRect table = UI<ScrollRect>(screen.ContentTableHolder.transform, "scrollRect");
+			table.gameObject.AddComponent<UI_ScrollRect_InteractableItemControl>();
+			table.gameObject.AddComponent<UI_ScrollRect_ScrollToTop>();
+			screen.ContentLanguage = VList<Options_System_Language>(table.transform, "ContentLanguage").gameObject;
+			screen.ContentResolution = VList<Options_System_Resolution>(table.transform, "ContentResolution").gameObject;
+		}
+
+		// a slider's handle, with the text that it carries, handing the pointer's press and drag on to its slider
+		static UI_Stats_Element SliderHandle(Slider slider, out TMPro.TextMeshProUGUI text)
+		{
+			UI_Stats_Element handle = UI<UI_Stats_Element>(slider.transform, "handle");
+			handle.gameObject.AddComponent<UI_Slider_InteractableItem>();
+			slider.handleRect = (RectTransform)handle.transform;
+			text = UI<TMPro.TextMeshProUGUI>(handle.transform, "T_sliderHandleText");
+			return handle;
+		}
+
+		static EventTrigger.Entry Trigger(EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> call)
+		{
+			EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+			entry.callback.AddListener(call);
+			return entry;
+		}
+
+		static T VList<T>(Transform table, string name) where T : OptionsUI_VListScreen
+		{
+			T list = UI<T>(table, name);
+			list.gameObject.SetActive(false);
+			list.buttonsParent = UI<VerticalLayoutGroup>(list.transform, "buttonsParent").transform;
+			OptionsUI_VListButton template = list.buttonPrefab = UI<OptionsUI_VListButton>(list.transform, "buttonPrefab");
+			template.T_Name = UI<TMPro.TextMeshProUGUI>(template.transform, "T_Name");
+			template.gameObject.SetActive(false);
+			return list;
+		}
+
+		// the options screen's place page: the world map with its pin, and the city buttons (the list's default cities, made as
+		// the editor made them, each named by its city: the builder's choice) with the actual location's button first
+		static void BuildPlacePage(ControlUI_ScreenOptions screen)
+		{
+			GameObject page = screen.ContentLocation = UI<RectTransform>(screen.transform, "ContentLocation").gameObject;
+			UIGeoWorldMap map = UI<UIGeoWorldMap>(page.transform, "worldMap");
+			map.pointer = UI<RectTransform>(map.transform, "pointer");
+			UIGeoCityButtonList cities = UI<UIGeoCityButtonList>(page.transform, "cities");
+			cities.buttonsParent = UI<VerticalLayoutGroup>(cities.transform, "buttonsParent").GetComponent<RectTransform>();
+			UIGeoActualLocationButton actual = cities.buttonActualLocation = UI<UIGeoActualLocationButton>(cities.buttonsParent, "buttonActualLocation");
+			actual.T_City = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_City");
+			actual.T_Find = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Find");
+			actual.T_Finding = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Finding");
+			actual.T_Error = UI<TMPro.TextMeshProUGUI>(actual.transform, "T_Error");
+			UIGeoCityButton template = cities.buttonPrefab = UI<UIGeoCityButton>(cities.transform, "buttonPrefab");
+			template.T_City = UI<TMPro.TextMeshProUGUI>(template.transform, "T_City");
+			template.gameObject.SetActive(false);
+			cities.CreateDefaultCityButtons();
+			foreach (UIGeoCityButton button in cities.buttons) button.name = button.city.name;
+		}
+
+		static GameObject OptionsPage(ControlUI_ScreenOptions screen, string name, Options options)
+		{
+			GameObject page = UI<RectTransform>(screen.transform, name).gameObject;
+			foreach (Options.Value value in options.options)
+			{
+				OptionsUI toggle = UI<OptionsUI>(page.transform, value.name);
+				toggle.actionType = OptionsUI.ActionType.Switch;
+				toggle.statsElements = new[] { UI<UI_Stats_Element>(toggle.transform, "button") };
+				toggle.statsElementsInv = new UI_Stats_Element[0];
+				value.ui = new[] { toggle };
+			}
+			return page;
+		}
+
+		// the night sky's play speed slider is the time play screen's, with its own Scrollbar beside it (RequireComponent); it
+		// wakes as the scene loads, before ControlUI hides its screens and before the night sky sets its range (the stand-in
+		// wakes a parent before its children, so the slider wakes on its own and then joins the screen)
+		static void BuildTimePlaySlider(ControlUI ui, ViewNightsky nightsky)
+		{
+			ui.ScreenTimePlay = UI<ControlUI_ScreenTimePlay>(ui.transform, "ScreenTimePlay");
+			GameObject go = Inactive("playSpeedSlider");
+			go.AddComponent<RectTransform>();
+			ControlUI_ScreenTimePlaySlider slider = nightsky.playSpeedSlider = go.AddComponent<ControlUI_ScreenTimePlaySlider>();
+			slider.slider = slider.GetComponent<Scrollbar>();
+			go.SetActive(true);
+			go.transform.SetParent(ui.ScreenTimePlay.transform, false);
+		}
+
+		// the structure's layer boxes over the screen: their holders are parts of the canvas (RectTransforms, which the list
+		// stretches along the body), the boxes' one laid out in a column
+		static void BuildStructureBoxes(ControlUI ui)
+		{
+			PlanetStructure_UILayerBoxList boxes = ui.StructureUILayerBoxes = UI<PlanetStructure_UILayerBoxList>(ui.transform, "StructureUILayerBoxes");
+			boxes.boxesParent = UI<VerticalLayoutGroup>(boxes.transform, "boxesParent").transform;
+			boxes.lineBoxesParent = UI<RectTransform>(boxes.transform, "lineBoxesParent");
+			// the templates (inactive) of a layer's box and its line, each sized by the layout element beside it
+			boxes.boxPrefab = UI<PlanetStructure_UILayerBox>(boxes.transform, "boxPrefab");
+			boxes.boxPrefab.gameObject.AddComponent<LayoutElement>();
+			boxes.boxPrefab.gameObject.SetActive(false);
+			boxes.lineBoxPrefab = UI<PlanetStructure_UILineBox>(boxes.transform, "lineBoxPrefab");
+			boxes.lineBoxPrefab.gameObject.AddComponent<LayoutElement>();
+			boxes.lineBoxPrefab.gameObject.SetActive(false);
+		}
+
+		// the editor made the layer models in its open scene, where every object is active (SphereSaturn's halves look for their
+		// ring among their active children): the structure is held as an active root meanwhile, then put back under Control,
+		// its structure bodies cleared as its Awake clears them when the scene starts
+		static void CreateStructureModels(SC_PlanetStructure ps)
+		{
+			Transform control = ps.transform.parent;
+			ps.transform.SetParent(null, false);
+			ps.CreateAllBodyLayerModels();
+			ps.transform.SetParent(control, false);
+			ps.ClearBody();
+		}
+
+		static GameObject Nested(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		static T View<T>(GameObject parent, string name) where T : ViewConstruct
@@ -222,7 +663,8 @@ namespace Player
 					indi.Add(star.key);
 					if (star.VMag < 2.5f) main.Add(star.key);
 					if (!string.IsNullOrEmpty(star.Name)) named.Add(star.key);
-					if (star.ID_Bayer != -1) bayer.Add(star.key);
+					// the stars known by a name or a Bayer letter (SearchNames looks up both)
+					if (!string.IsNullOrEmpty(star.Name) || star.ID_Bayer != -1) bayer.Add(star.key);
 				}
 				list.starKeysIndi = indi.ToArray();
 				list.starKeysMain = main.ToArray();
@@ -327,10 +769,6 @@ namespace Player
 			ss.CometPanStarrs = Comet<CalcPanStarrs>(h, "CometPanStarrs");
 			ss.CometSidingSpring = Comet<CalcSidingSpring>(h, "CometSidingSpring");
 
-			// the belts, in the scene's units (ViewHeliocentric.AU_SIZE an AU): the asteroid belt 2.2-3.3 AU, the Kuiper belt 30-50 AU
-			ss.asteroidBelt = Belt(ss, "AsteroidBelt", 2.2f, 3.3f);
-			ss.kuiperBelt = Belt(ss, "KuiperBelt", 30f, 50f);
-
 			ss.SunLight = Child<Light>(ss.gameObject, "SunLight");
 			return ss;
 		}
@@ -360,6 +798,12 @@ namespace Player
 			if (body.ModelSphere is SphereEarth) { sphere.AddComponent<SgtAtmosphere>(); sphere.AddComponent<SgtCloudsphere>(); }
 			if (body.ModelSphere is SphereSun) { sphere.AddComponent<SgtCorona>(); sphere.AddComponent<SgtProminence>(); }
 			if (body.ModelSphere is SphereUranus) Child<SgtRing>(sphere, "Ring");
+			if (body.ModelSphere is SphereSaturn)
+			{
+				sphere.AddComponent<SgtShadowLayer>();
+				sphere.AddComponent<SgtSphereShadow>();
+				Child<SgtRing>(sphere, "Ring").gameObject.AddComponent<SgtRingShadow>();
+			}
 			body.Quad = Child<QuadParticle>(body.Model.gameObject, "Quad");
 			return body;
 		}
@@ -385,14 +829,6 @@ namespace Player
 			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
 			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
-		}
-
-		static SCSolarSystemAsteroidBeltComposite Belt(SCSolarSystem ss, string name, float innerAU, float outerAU)
-		{
-			SCSolarSystemAsteroidBeltComposite belt = Child<SCSolarSystemAsteroidBeltComposite>(ss.gameObject, name);
-			belt.InnerRadius = innerAU * ViewHeliocentric.AU_SIZE;
-			belt.OuterRadius = outerAU * ViewHeliocentric.AU_SIZE;
-			return belt;
 		}
 	}
 }
