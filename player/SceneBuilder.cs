@@ -188,7 +188,7 @@ namespace Player
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					Component sibling = f.GetValue(owner) as Component;
-					if (sibling == null || sibling == owner || sibling.gameObject == owner.gameObject) continue;
+					if (sibling == null || sibling == owner || sibling.gameObject == owner.gameObject || sibling is Transform) continue; // a rect is no part's host
 					if (Requires(sibling.GetType(), t)) return sibling.GetComponent(t);
 					if (Requires(t, sibling.GetType())) return sibling.GetComponent(t) ?? sibling.gameObject.AddComponent(t);
 				}

@@ -130,6 +130,8 @@ namespace Player
 			addons.searchPointer = Child<DrariFen.ViewAddons.SearchPointer.SearchPointerAddon>(a, "SearchPointer");
 			addons.lensFlares = Child<DrariFen.ViewAddons.LensFlares.LensFlaresAddon>(a, "LensFlares");
 			addons.autoAmbient = Child<AutoAmbient>(a, "AutoAmbient");
+			// its ambient at realistic sizes (the builder's choice, the grey of the intro's night sky; at schematic sizes the code's white)
+			addons.autoAmbient.colorMaxRealistic = new Color(54 / 255f, 54 / 255f, 54 / 255f);
 			addons.fastOptions = Child<FastOptions>(a, "FastOptions");
 			addons.pathLineVisibility = Child<PathLineVisibility>(a, "PathLineVisibility");
 			addons.bodyTopicsVisibility = Child<BodyTopicsVisibility>(a, "BodyTopicsVisibility");

@@ -185,7 +185,8 @@ namespace Player
 			Canvas canvasComponent = canvas.AddComponent<Canvas>();
 			canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
 			canvasComponent.renderMode = RenderMode.ScreenSpaceCamera;
-			canvasComponent.worldCamera = Child<Camera>(canvas, "UICamera");
+			// its camera beside it (the builder's choice): Unity places the canvas in front of its camera, which it would carry along as its child
+			canvasComponent.worldCamera = new GameObject("UICamera").AddComponent<Camera>();
 			CanvasUtils utils = canvas.AddComponent<CanvasUtils>();
 			utils.canvasScaler = canvas.AddComponent<CanvasUtils_Scaler>();
 			SSS3UIControl ui = canvas.AddComponent<SSS3UIControl>();

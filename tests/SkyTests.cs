@@ -263,4 +263,39 @@ public class SkyTests : SceneTest
 			Assert.NotNull(SolarSystemScene.Find(scene, id).body.pathLine.view);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
+
+	[Fact]
+	public void ASelectedPlanetDraggedOffTheScreenShowsTheSearchPointerAtTheScreensEdge()
+	{
+		SSS3Engine engine = StartPastLogin();
+		for (int i = 0; i < 3; i++) Program.Drag(new Vector2(300, 600), new Vector2(1100, 600));
+		GameObject jupiter = Program.Find("Engine/Elements/jupiter/Model");
+		Program.Click(Program.ScreenPoint(jupiter));
+		PlayerLoop.Frames(10);
+		Assert.Equal("jupiter", engine.view.pointerEvents.GetElementSel().GetID());
+		GameObject pointer = engine.view.addons.searchPointer.pointerElement.gameObject;
+		Assert.False(pointer.activeInHierarchy);
+		for (int i = 0; i < 2; i++) Program.Drag(new Vector2(300, 600), new Vector2(1100, 600));
+		PlayerLoop.Frames(5);
+		Vector2 target = Program.ScreenPoint(jupiter), at = Program.ScreenPoint(pointer);
+		Assert.True(target.x > Screen.width);
+		Assert.True(pointer.activeInHierarchy);
+		Assert.Equal(Screen.width, at.x, 1f);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheRealisticSizesOptionDimsTheAutoAmbient()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Assert.Equal(Color.white, RenderSettings.ambientLight);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "schematicSizesButtonRealistic", 120);
+		Assert.Equal(0f, engine.view.addons.schematizer.schematizeSizes);
+		Assert.NotEqual(Color.white, RenderSettings.ambientLight);
+		Assert.Equal(engine.view.addons.autoAmbient.colorMaxRealistic, RenderSettings.ambientLight);
+		Click(View + "schematicSizesButtonLarge", 120);
+		Assert.Equal(Color.white, RenderSettings.ambientLight);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
 }
