@@ -119,6 +119,21 @@ public class SkyTests : SceneTest
 	{
 		SSS3Engine engine = StartPastLogin();
 		var structure = engine.view.addons.planetStructure;
+		string id = ClickAPlanet();
+		Click(Screens + "sceneView/controls/selPanel/button", 30);
+		Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
+		// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
+		Assert.Equal(id, structure.target.GetID());
+		Assert.True(structure.modelStructure.gameObject.activeSelf);
+		Assert.NotNull(structure.modelStructure.transform.Find("Layer_Mantle"));
+		Assert.NotNull(structure.modelStructure.transform.Find("Layer_Crust"));
+		Assert.Contains("crust", Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	// a planet (or the Moon) on the screen, clicked: the id of the selected body
+	static string ClickAPlanet()
+	{
 		foreach (string id in new[] { "mercury", "venus", "mars", "earth", "moon" })
 		{
 			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
@@ -128,18 +143,33 @@ public class SkyTests : SceneTest
 			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
 			Program.Click(point);
 			PlayerLoop.Frames(10);
-			Click(Screens + "sceneView/controls/selPanel/button", 30);
-			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
-			// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
-			Assert.Equal(id, structure.target.GetID());
-			Assert.True(structure.modelStructure.gameObject.activeSelf);
-			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Mantle"));
-			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Crust"));
-			Assert.Contains("crust", Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
-			Assert.DoesNotContain("Exception: ", log.ToString());
-			return;
+			return id;
 		}
 		Assert.Fail("no planet on the screen");
+		return null;
+	}
+
+	// the structure button shows only when the layers' texts are in the chosen language: in Spanish and Hebrew too
+	[Fact]
+	public void APlanetsStructureTextsAreInSpanishAndHebrew()
+	{
+		StartPastLogin();
+		ClickAPlanet();
+		// the core's text of each body: "núcleo" in Spanish, "ליב..." in Hebrew
+		foreach ((string language, string core) in new[] { ("Spanish", "núcleo"), ("Hebrew", "ליב") })
+		{
+			Click(Screens + "sceneView/controls/leftPanel/buttonOptions", 20);
+			Click(Screens + "options/buttonSystemSettings", 20);
+			Click(Screens + "options/contentSystemSettings/buttonLanguage", 20);
+			Click(Screens + "optionsVList/contentSelectLanguage/enhancedScroller/Container/Cell_" + language, 30);
+			Click(Screens + "options/buttonOK", 20);
+			Click(Screens + "sceneView/controls/selPanel/button", 30);
+			Assert.True(Program.Find(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure").activeSelf);
+			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
+			Assert.Contains(core, Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+			Click(Screens + "sceneView/planetMenu/buttonClose", 60);
+		}
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
