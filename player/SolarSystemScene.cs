@@ -218,8 +218,8 @@ namespace Player
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
 			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
 			bundle.prefab = SolarBundles.Prefab.SkyboxMilkyWayNASA;
-			// the VR editions' bundle, as the terrains' and models' bundles beside it in SolarBundles (the builder's choice)
-			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
+			// the bundle of SSS3 and the VR editions, as the issue asks (the builder's choice)
+			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.SSS3, ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
 
 			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
 			// the lines on the sky's sphere as large as the skybox's (the builder's choice)

@@ -283,6 +283,33 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// in SSS3 too the skybox stands for the star particles near the Sun, and the stars group leaves the view: the constellation
+	// names that the options show are placed from the skybox (ConstellationTopics), each at its constellation's centre
+	[Fact]
+	public void InTheNightSkyTheSkyboxStandsForTheStarsAndTheConstellationNamesShowAtTheirConstellations()
+	{
+		SSS3Engine engine = StartPastLogin();
+		NightSky();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonConstellationsNamesShow");
+		Click(Screens + "options/buttonOK", 30);
+		StarsGroup stars = Sss3Scene.Current.stars;
+		Assert.True(stars.skybox.IsSkyboxEnabledAndValid());
+		Assert.True(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA").activeInHierarchy);
+		Assert.Null(stars.view);
+		var topics = engine.view.addons.screenTopics.constellationTopics;
+		Assert.Equal(88, topics.items.Count);
+		var shown = topics.items.FindAll(t => t.gameObject.activeSelf);
+		Assert.NotEmpty(shown);
+		foreach (var topic in shown)
+		{
+			MSpace centre = new MSpace();
+			engine.view.target.FindViewPositionOfConstellation(stars, topic.id, ref centre);
+			Assert.True(Vector3.Angle(topic.transform.position, -centre.vector) < 0.5f, topic.text.text);
+		}
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheVRSolarSystemPointShowsThePlanetsPathLines()
 	{

@@ -328,10 +328,15 @@ public class Sss3JobsTests : SceneTest
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
-		// the first, the constellation, picked: it is the selected constellation
-		Click(input + "SearchCell(Clone)", 60);
-		DrariFen.Stars.ConstellationsControl constellations = engine.view.elementsAll.starsGroup.constellations;
-		Assert.Equal("Andromeda", constellations.data.constellations[constellations.constellationIDSel].GetCurrentName());
+		// the first, the constellation, picked: the stars group is selected and the view turns to the constellation's centre
+		// (near the Sun the skybox stands for the group's stars, so the group is out of the view and ConstellationsControl's
+		// FinalizeStats holds no selected constellation for it)
+		Click(input + "SearchCell(Clone)", 120);
+		DrariFen.Stars.StarsGroup stars = engine.view.elementsAll.starsGroup;
+		Assert.Same(stars, engine.view.pointerEvents.GetElementSel().GetElement());
+		MSpace andromeda = new MSpace();
+		engine.view.target.FindViewPositionOfConstellation(stars, System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda"), ref andromeda);
+		Assert.True(Vector3.Angle(-andromeda.vector, Vector3.forward) < 1f);
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Sirius");
 		PlayerLoop.Frames(40);
