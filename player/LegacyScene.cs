@@ -150,6 +150,22 @@ namespace Player
 				handle.AddComponent<UI_Stats_Element>();
 				slider.slider.handleRect = (RectTransform)handle.transform;
 			}
+			// the zoom bar as the scene lays it (its place and size the builder's choice): a column at the screen's right edge,
+			// its slider over the whole column, vertical from zoom 0 at the top, its background taking the press; the topics
+			// over the slider, stacked from the top by their VerticalLayoutGroup in the order that ControlUI_Zoombar_TopicList
+			// .UpdateValue gives each its equal share of the value, texts that take no press (a press at one reaches the slider)
+			ControlUI_Zoombar zoombar = ui.CoreZoomBar;
+			RectTransform bar = (RectTransform)zoombar.transform;
+			bar.sizeDelta = new Vector2(160f, 400f);
+			bar.localPosition = new Vector3(((RectTransform)ui.transform).rect.xMax - 100f, 0f, 0f);
+			RectTransform sliderRect = (RectTransform)zoombar.sliderControl.transform;
+			sliderRect.sizeDelta = new Vector2(160f, 400f);
+			zoombar.sliderControl.slider.direction = Slider.Direction.TopToBottom;
+			UI<Image>(sliderRect, "Background", true);
+			RectTransform topicsRect = (RectTransform)zoombar.topics.transform;
+			topicsRect.sizeDelta = new Vector2(130f, 400f);
+			topicsRect.localPosition = new Vector3(-15f, 0f, 0f);
+			zoombar.topics.topicPrefab.topic.raycastTarget = false;
 
 			// what the editor made and the scene holds serialized: the solar system's lists and the comets' dates
 			control.solarSystem.UpdateLists();

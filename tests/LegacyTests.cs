@@ -630,4 +630,18 @@ public class LegacyTests : SceneTest
 		Assert.False(sss3.view_heliocentric.options.show_planets.v);
 		Assert.False(Control.A.solarSystem.Mars.gameObject.activeInHierarchy);
 	}
+
+	[Fact]
+	public void AClickAtAZoombarTopicZoomsTheViewToItsShare()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		CameraOrbitMotion orbit = sss3.view_heliocentric.orbitMotion;
+		ControlUI_Zoombar_Topic outer = sss3.ui.CoreZoomBar.topics.topics[1];
+		Assert.False(outer.sel);
+		ClickAt(Program.ScreenPoint(outer.gameObject));
+		Run("frames 120");
+		Assert.True(outer.sel);
+		Assert.InRange(orbit.ZoomFinal, 0.5f, 1f);
+		Assert.Equal(orbit.ZoomFinal, orbit.Zoom, 2);
+	}
 }

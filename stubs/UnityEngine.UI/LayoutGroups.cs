@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI layout: the layout groups keep their settings (children are not arranged), AspectRatioFitter sizes its RectTransform as Unity's does.
+// Stand-in for Unity's UnityEngine.UI layout: the layout groups keep their settings (a vertical group that controls and expands its children's heights stacks them, others don't arrange them), AspectRatioFitter sizes its RectTransform as Unity's does.
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -17,7 +18,30 @@ namespace UnityEngine.UI
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		// before the canvas is drawn, the active children stacked from the top, each an equal share of the height (as Unity
+		// shares it among children of one preferred height) and, if it expands them, the width
+		protected virtual void LateUpdate()
+		{
+			RectTransform rt = GetComponent<RectTransform>();
+			if (rt == null || !childControlHeight || !childForceExpandHeight) return;
+			List<RectTransform> children = new List<RectTransform>();
+			foreach (Transform child in rt)
+				if (child.gameObject.activeSelf && child is RectTransform c && !(child.GetComponent<LayoutElement>() is LayoutElement e && e.ignoreLayout)) children.Add(c);
+			if (children.Count == 0) return;
+			Rect r = rt.rect;
+			float h = (r.height - padding.top - padding.bottom - spacing * (children.Count - 1)) / children.Count;
+			for (int i = 0; i < children.Count; i++)
+			{
+				RectTransform c = children[i];
+				float w = childControlWidth && childForceExpandWidth ? r.width - padding.left - padding.right : c.rect.width;
+				c.anchorMin = c.anchorMax = new Vector2(0.5f, 0.5f);
+				c.sizeDelta = new Vector2(w, h);
+				c.localPosition = new Vector3(r.xMin + padding.left + c.pivot.x * w, r.yMax - padding.top - i * (h + spacing) - (1f - c.pivot.y) * h, c.localPosition.z);
+			}
+		}
+	}
 
 	public class GridLayoutGroup : LayoutGroup
 	{

@@ -20,15 +20,15 @@ namespace UnityEngine.UI
 		// interactable, and no enclosing CanvasGroup forbids it
 		public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(transform, g => g.interactable);
 		protected bool CanUse => IsActive() && IsInteractable();
-		// where the pointer is across the control's rect, from its left (0) to its right (1)
-		protected bool PointerPercent(PointerEventData eventData, out float percent)
+		// where the pointer is across the control's rect, from its left (0) to its right (1), or up it from its bottom (0) to its top (1)
+		protected bool PointerPercent(PointerEventData eventData, out float percent, bool vertical = false)
 		{
 			percent = 0f;
 			RectTransform rt = GetComponent<RectTransform>();
 			Canvas canvas = GetComponentInParent<Canvas>();
 			Camera cam = canvas != null && canvas.renderMode == RenderMode.WorldSpace ? canvas.worldCamera : null;
-			if (rt == null || rt.rect.width <= 0f || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, cam, out Vector2 local)) return false;
-			percent = Mathf.Clamp01((local.x - rt.rect.x) / rt.rect.width);
+			if (rt == null || (vertical ? rt.rect.height : rt.rect.width) <= 0f || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, cam, out Vector2 local)) return false;
+			percent = vertical ? Mathf.Clamp01((local.y - rt.rect.y) / rt.rect.height) : Mathf.Clamp01((local.x - rt.rect.x) / rt.rect.width);
 			return true;
 		}
 		// the pointer's state only tints the control in Unity; nothing is drawn
@@ -68,6 +68,8 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
 		public bool wholeNumbers;
 		public RectTransform handleRect;
+		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+		public Direction direction;
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
 		public float value { get => m_Value; set => Set(value); }
@@ -80,10 +82,12 @@ namespace UnityEngine.UI
 			onValueChanged.Invoke(v);
 		}
 
-		// pressing or dragging sets the value at the pointer, left to right across the slider's rect
+		// pressing or dragging sets the value at the pointer, along the slider's rect in its direction
 		public override void OnPointerDown(PointerEventData eventData)
 		{
-			if (eventData.button == PointerEventData.InputButton.Left && CanUse && PointerPercent(eventData, out float percent)) value = Mathf.Lerp(m_MinValue, m_MaxValue, percent);
+			bool vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
+			bool reversed = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
+			if (eventData.button == PointerEventData.InputButton.Left && CanUse && PointerPercent(eventData, out float percent, vertical)) value = Mathf.Lerp(m_MinValue, m_MaxValue, reversed ? 1f - percent : percent);
 		}
 		public virtual void OnDrag(PointerEventData eventData) => OnPointerDown(eventData);
 	}
