@@ -180,6 +180,18 @@ public class VrTests : SceneTest
 	}
 
 	[Fact]
+	public void AtTheSolarSystemPointTheMoveButtonHeldMovesTheViewerOnTowardsTheSun()
+	{
+		VREngine engine = StartNonVR(ProjectSwitcher.Project.VR, out SolarSystemScene scene);
+		Player("click 640 360\nframes 300\n");
+		Program.Click(Program.Find(UI + "HelpNonVR/buttonClose"));
+		// the step is worked out in the view group of the focus, the Sun's: the stars group is not in the view (the skybox is)
+		float before = scene.view.target.position.GetSize(11);
+		Program.Hold(Program.Find(UI + "ControlsNonVR/buttonMove"), 60);
+		Assert.InRange(scene.view.target.position.GetSize(11), before * 0.99f, before * 0.99999f);
+	}
+
+	[Fact]
 	public void VROrbitersAboutHasItsOwnButtons()
 	{
 		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VROrbiter).engine;
