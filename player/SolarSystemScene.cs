@@ -206,10 +206,10 @@ namespace Player
 		// (SolarBundleExternal, which the engine hands to it as its externalBundles)
 		static void BuildSky(StarsGroup group)
 		{
-			// the group's transform maps its star positions (StarPositionSpace, 1e16 m a unit) into its view group's space: its transform
-			// radius is 1e-16 of its radius, 1 m (the builder's choice: a size the camera never meets when the group is the view's focus)
-			group.radius.CopyFrom(new MDist(1, 0));
-			group.originalTransformRadius = 1e-16f;
+			// the group's transform maps its star positions (StarPositionSpace, 1e16 m a unit) into its view group's space: its radius is
+			// that unit, its transform radius 1 (the builder's choice: the sky's size, so the view sorts it beyond the Sun's neighbours)
+			group.radius.CopyFrom(new MDist(1, StarsGroup.StarPositionSpace));
+			group.originalTransformRadius = 1f;
 			// the skybox in the elements holder beside the group (shown while it is attached, though near the Sun the group's stars
 			// give way to it); its sphere out to where the stars start to move (Skybox.ViewDistStarsMove, 1e15 m), the builder's choice
 			group.skybox = Child<DrariFen.Stars.Skybox>(group.transform.parent.gameObject, "skybox");

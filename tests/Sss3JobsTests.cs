@@ -318,6 +318,21 @@ public class Sss3JobsTests : SceneTest
 	}
 
 	[Fact]
+	public void AStarPickedFromTheSearchIsSelectedAndMarkedAmongTheStars()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Sirius");
+		PlayerLoop.Frames(40);
+		Click(Screens + "search/searchInput/SearchCell(Clone)", 100);
+		Assert.Contains("Sirius", Program.Print(Program.Find(Screens + "sceneView")));
+		// its selection box is drawn in the stars' view group, not in one of its own beyond them
+		Assert.Same(engine.view.elementsAll.starsGroup.viewGroup, engine.view.addons.selectionBox.elementSel.viewGroup);
+		Assert.DoesNotContain("Too Many Layers", log.ToString());
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
 	public void TheSearchListsStarsConstellationsAndDeepSpaceObjectsAndItsPanelsLeadToAPlanetsMoons()
 	{
 		SSS3Engine engine = StartPastLogin();
