@@ -476,6 +476,12 @@ namespace Player
 			EventTrigger trigger = size.slider.gameObject.AddComponent<EventTrigger>();
 			trigger.triggers.Add(Trigger(EventTriggerType.BeginDrag, e => size.OnBeginDrag((PointerEventData)e)));
 			trigger.triggers.Add(Trigger(EventTriggerType.EndDrag, e => size.OnEndDrag((PointerEventData)e)));
+			// the stars count's slider (StarsList's limit, from LimitCountMin to the catalogue's count); the builder's choice: it
+			// sits 200 below the page's middle, clear of the other sliders there
+			OptionsUI_SliderStarsCount stars = UI<OptionsUI_SliderStarsCount>(system.transform, "sliderStarsCount");
+			((RectTransform)stars.transform).anchoredPosition = new Vector2(0f, -200f);
+			stars.slider = UI<Slider>(stars.transform, "slider");
+			stars.sliderHandle = SliderHandle(stars.slider, out stars.T_sliderHandleText);
 			// the system page's lists, which its language and resolution buttons open: a button for each (copied from a template),
 			// in the screen's table, a scroll rect (the screen shows a page of the table in it) whose items scroll it, back at
 			// its top each time it shows

@@ -141,11 +141,13 @@ public class LegacyTests : SceneTest
 		ControlSSS3 sss3 = StartTrial();
 		SolarBody mars = Control.A.solarSystem.Mars;
 		Assert.Empty(Search("m"));
+		// Mars, the planet, and the star Marsic (kappa Herculis), whose name begins with it, as near
 		List<ControlUI_SearchManualCell> found = Search("mars");
-		Assert.Equal(SearchNames.Result.Type.Body, found[0].result.type);
-		Assert.Same(mars, Control.A.solarSystem.Bodies[found[0].result.id]);
+		ControlUI_SearchManualCell planet = found.Find(cell => cell.result.type == SearchNames.Result.Type.Body);
+		Assert.Same(mars, Control.A.solarSystem.Bodies[planet.result.id]);
+		Assert.Contains(found, cell => cell.result.type == SearchNames.Result.Type.Star && StarsList.Stars[cell.result.id].Name == "Marsic");
 
-		Program.Click(found[0].button.gameObject);
+		Program.Click(planet.button.gameObject);
 		PlayerLoop.Frames(120);
 		Assert.Same(mars, Control.A.sel.selBody.v);
 		Assert.False(Program.Find("UI/ScreenSearch").activeInHierarchy);
@@ -248,7 +250,7 @@ public class LegacyTests : SceneTest
 		SolarBody mars = Control.A.solarSystem.Mars;
 		SC_PlanetStructure structure = Control.A.planetStructure;
 		Assert.True(structure.HasBody(mars));
-		Program.Click(Search("mars")[0].button.gameObject);
+		Program.Click(Search("mars").Find(cell => cell.result.type == SearchNames.Result.Type.Body).button.gameObject);
 		Program.Click(Program.Find("UI/CoreSelBodyPanel/button"));
 		Assert.Equal(ControlUI.UIScreen.PlanetMenu, sss3.ui.Screen.v);
 		Program.Click(Program.Find("UI/PlanetViewMenu/ButtonViewStructure"));
@@ -629,5 +631,25 @@ public class LegacyTests : SceneTest
 		Assert.Equal(ControlUI.UIScreen.OptionsSystem, sss3.ui.Screen.v);
 		Assert.False(sss3.view_heliocentric.options.show_planets.v);
 		Assert.False(Control.A.solarSystem.Mars.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void TheStarsCountSliderSetsHowManyStarsTheParticlesShowAndAutoPutsItBack()
+	{
+		StartTrial();
+		const string Slider = "UI/ScreenOptions/ContentSystem/sliderStarsCount/";
+		ParticleSystem particles = Control.A.stars.particles.particleSystem;
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ButtonSystem\nframes 2");
+		// auto: 3000 at the desktop's quality; the slider dragged to 90% of its way from 1500 to the catalogue's 5048 stars
+		Assert.Equal(5048, StarsList.Stars.Length);
+		Assert.Equal(3000, particles.main.maxParticles);
+		Run("drag 600 160 680 160\nframes 2");
+		Assert.Equal(4693, StarsList.LimitCount.v);
+		Assert.False(StarsList.LimitCountAuto.v);
+		Assert.Equal(4693, particles.main.maxParticles);
+		Assert.Equal("4693", Program.Find(Slider + "slider/handle/T_sliderHandleText").GetComponent<TMPro.TextMeshProUGUI>().text);
+		Run("click " + Slider + "buttonAuto\nframes 2");
+		Assert.Equal(3000, particles.main.maxParticles);
+		Assert.Equal("3000", Program.Find(Slider + "slider/handle/T_sliderHandleText").GetComponent<TMPro.TextMeshProUGUI>().text);
 	}
 }

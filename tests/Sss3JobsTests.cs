@@ -328,8 +328,10 @@ public class Sss3JobsTests : SceneTest
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
-		// the first, the constellation, picked: it is the selected constellation
-		Click(input + "SearchCell(Clone)", 60);
+		// the constellation picked (as near as the galaxy): it is the selected constellation
+		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Andromeda | constellation"));
+		Program.Click(cell.gameObject);
+		PlayerLoop.Frames(60);
 		DrariFen.Stars.ConstellationsControl constellations = engine.view.elementsAll.starsGroup.constellations;
 		Assert.Equal("Andromeda", constellations.data.constellations[constellations.constellationIDSel].GetCurrentName());
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
