@@ -634,6 +634,20 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void AClickAtAZoombarTopicZoomsTheViewToItsShare()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		CameraOrbitMotion orbit = sss3.view_heliocentric.orbitMotion;
+		ControlUI_Zoombar_Topic outer = sss3.ui.CoreZoomBar.topics.topics[1];
+		Assert.False(outer.sel);
+		ClickAt(Program.ScreenPoint(outer.gameObject));
+		Run("frames 120");
+		Assert.True(outer.sel);
+		Assert.InRange(orbit.ZoomFinal, 0.5f, 1f);
+		Assert.Equal(orbit.ZoomFinal, orbit.Zoom, 2);
+	}
+
+	[Fact]
 	public void TheStarsCountSliderSetsHowManyStarsTheParticlesShowAndAutoPutsItBack()
 	{
 		StartTrial();

@@ -119,6 +119,21 @@ public class SkyTests : SceneTest
 	{
 		SSS3Engine engine = StartPastLogin();
 		var structure = engine.view.addons.planetStructure;
+		string id = ClickAPlanet();
+		Click(Screens + "sceneView/controls/selPanel/button", 30);
+		Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
+		// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
+		Assert.Equal(id, structure.target.GetID());
+		Assert.True(structure.modelStructure.gameObject.activeSelf);
+		Assert.NotNull(structure.modelStructure.transform.Find("Layer_Mantle"));
+		Assert.NotNull(structure.modelStructure.transform.Find("Layer_Crust"));
+		Assert.Contains("crust", Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	// a planet (or the Moon) on the screen, clicked: the id of the selected body
+	static string ClickAPlanet()
+	{
 		foreach (string id in new[] { "mercury", "venus", "mars", "earth", "moon" })
 		{
 			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
@@ -128,18 +143,33 @@ public class SkyTests : SceneTest
 			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
 			Program.Click(point);
 			PlayerLoop.Frames(10);
-			Click(Screens + "sceneView/controls/selPanel/button", 30);
-			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
-			// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
-			Assert.Equal(id, structure.target.GetID());
-			Assert.True(structure.modelStructure.gameObject.activeSelf);
-			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Mantle"));
-			Assert.NotNull(structure.modelStructure.transform.Find("Layer_Crust"));
-			Assert.Contains("crust", Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
-			Assert.DoesNotContain("Exception: ", log.ToString());
-			return;
+			return id;
 		}
 		Assert.Fail("no planet on the screen");
+		return null;
+	}
+
+	// the structure button shows only when the layers' texts are in the chosen language: in Spanish and Hebrew too
+	[Fact]
+	public void APlanetsStructureTextsAreInSpanishAndHebrew()
+	{
+		StartPastLogin();
+		ClickAPlanet();
+		// the core's text of each body: "núcleo" in Spanish, "ליב..." in Hebrew
+		foreach ((string language, string core) in new[] { ("Spanish", "núcleo"), ("Hebrew", "ליב") })
+		{
+			Click(Screens + "sceneView/controls/leftPanel/buttonOptions", 20);
+			Click(Screens + "options/buttonSystemSettings", 20);
+			Click(Screens + "options/contentSystemSettings/buttonLanguage", 20);
+			Click(Screens + "optionsVList/contentSelectLanguage/enhancedScroller/Container/Cell_" + language, 30);
+			Click(Screens + "options/buttonOK", 20);
+			Click(Screens + "sceneView/controls/selPanel/button", 30);
+			Assert.True(Program.Find(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure").activeSelf);
+			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
+			Assert.Contains(core, Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+			Click(Screens + "sceneView/planetMenu/buttonClose", 60);
+		}
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	[Fact]
@@ -253,6 +283,33 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// in SSS3 too the skybox stands for the star particles near the Sun, and the stars group leaves the view: the constellation
+	// names that the options show are placed from the skybox (ConstellationTopics), each at its constellation's centre
+	[Fact]
+	public void InTheNightSkyTheSkyboxStandsForTheStarsAndTheConstellationNamesShowAtTheirConstellations()
+	{
+		SSS3Engine engine = StartPastLogin();
+		NightSky();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonConstellationsNamesShow");
+		Click(Screens + "options/buttonOK", 30);
+		StarsGroup stars = Sss3Scene.Current.stars;
+		Assert.True(stars.skybox.IsSkyboxEnabledAndValid());
+		Assert.True(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA").activeInHierarchy);
+		Assert.Null(stars.view);
+		var topics = engine.view.addons.screenTopics.constellationTopics;
+		Assert.Equal(88, topics.items.Count);
+		var shown = topics.items.FindAll(t => t.gameObject.activeSelf);
+		Assert.NotEmpty(shown);
+		foreach (var topic in shown)
+		{
+			MSpace centre = new MSpace();
+			engine.view.target.FindViewPositionOfConstellation(stars, topic.id, ref centre);
+			Assert.True(Vector3.Angle(topic.transform.position, -centre.vector) < 0.5f, topic.text.text);
+		}
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheVRSolarSystemPointShowsThePlanetsPathLines()
 	{
@@ -261,6 +318,41 @@ public class SkyTests : SceneTest
 		Assert.Equal(VRPoints.VRPointType.SolarSystem, engine.points.pointType);
 		foreach (string id in new[] { "mercury", "earth", "mars", "jupiter" })
 			Assert.NotNull(SolarSystemScene.Find(scene, id).body.pathLine.view);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void ASelectedPlanetDraggedOffTheScreenShowsTheSearchPointerAtTheScreensEdge()
+	{
+		SSS3Engine engine = StartPastLogin();
+		for (int i = 0; i < 3; i++) Program.Drag(new Vector2(300, 600), new Vector2(1100, 600));
+		GameObject jupiter = Program.Find("Engine/Elements/jupiter/Model");
+		Program.Click(Program.ScreenPoint(jupiter));
+		PlayerLoop.Frames(10);
+		Assert.Equal("jupiter", engine.view.pointerEvents.GetElementSel().GetID());
+		GameObject pointer = engine.view.addons.searchPointer.pointerElement.gameObject;
+		Assert.False(pointer.activeInHierarchy);
+		for (int i = 0; i < 2; i++) Program.Drag(new Vector2(300, 600), new Vector2(1100, 600));
+		PlayerLoop.Frames(5);
+		Vector2 target = Program.ScreenPoint(jupiter), at = Program.ScreenPoint(pointer);
+		Assert.True(target.x > Screen.width);
+		Assert.True(pointer.activeInHierarchy);
+		Assert.Equal(Screen.width, at.x, 1f);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	[Fact]
+	public void TheRealisticSizesOptionDimsTheAutoAmbient()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Assert.Equal(Color.white, RenderSettings.ambientLight);
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "schematicSizesButtonRealistic", 120);
+		Assert.Equal(0f, engine.view.addons.schematizer.schematizeSizes);
+		Assert.NotEqual(Color.white, RenderSettings.ambientLight);
+		Assert.Equal(engine.view.addons.autoAmbient.colorMaxRealistic, RenderSettings.ambientLight);
+		Click(View + "schematicSizesButtonLarge", 120);
+		Assert.Equal(Color.white, RenderSettings.ambientLight);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 }
