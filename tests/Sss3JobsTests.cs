@@ -343,10 +343,12 @@ public class Sss3JobsTests : SceneTest
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
-		// the first, the constellation, picked: the stars group is selected and the view turns to the constellation's centre
+		// the constellation picked (as near as the galaxy): the stars group is selected and the view turns to the constellation's centre
 		// (near the Sun the skybox stands for the group's stars, so the group is out of the view and ConstellationsControl's
 		// FinalizeStats holds no selected constellation for it)
-		Click(input + "SearchCell(Clone)", 120);
+		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Andromeda | constellation"));
+		Program.Click(cell.gameObject);
+		PlayerLoop.Frames(120);
 		DrariFen.Stars.StarsGroup stars = engine.view.elementsAll.starsGroup;
 		Assert.Same(stars, engine.view.pointerEvents.GetElementSel().GetElement());
 		MSpace andromeda = new MSpace();
