@@ -133,6 +133,7 @@ namespace Player
 			BuildEncyclopedia(ui);
 			BuildAudio(ui);
 			BuildMainMenu(ui);
+			BuildTechParts(ui);
 			BuildBodyModels(control.solarSystem);
 			BuildStructureGroundGrid(sss3.view_planetStructure);
 			// the parts of the UI and of Control first, so that the views' references to them find them; the bodies are built whole
@@ -379,6 +380,55 @@ namespace Player
 			menu.CntCredits = UI<VerticalLayoutGroup>(menu.transform, "CntCredits").gameObject;
 			menu.CntBtnBrarevan = UI<UI_Stats_Element>(menu.CntCredits.transform, "CntBtnBrarevan");
 			menu.CntBtnTalteto = UI<UI_Stats_Element>(menu.CntCredits.transform, "CntBtnTalteto");
+		}
+
+		// the parts that act on their screen's look: the main menu's page buttons (UI_Button), each showing its selected
+		// content while its page is shown; the bottom panel tilted back in 2.5D at the screen's bottom, its buttons rising and
+		// taking the hover colour under the pointer; the view select's planets list no wider than its maximum width
+		static void BuildTechParts(ControlUI ui)
+		{
+			ControlUI_ScreenMainMenu menu = ui.ScreenMainMenu;
+			menu.BtnUnlockMenu = MenuButton(menu, "BtnUnlockMenu");
+			menu.BtnNews = MenuButton(menu, "BtnNews");
+			menu.BtnMotivation = MenuButton(menu, "BtnMotivation");
+			menu.BtnCredits = MenuButton(menu, "BtnCredits");
+			ControlUI_CoreBottomPanel bottom = ui.CoreBottomPanel = UI<ControlUI_CoreBottomPanel>(ui.transform, "CoreBottomPanel");
+			bottom.gameObject.AddComponent<TechUI_25D_PanelRotate>().Align = TechUI_25D_PanelRotate.Align25D.Bottom;
+			// the builder's choice of the panel's place and size: a row of 400 x 100 px at the screen's bottom, its two buttons side by side
+			((RectTransform)bottom.transform).sizeDelta = new Vector2(400f, 100f);
+			bottom.transform.localPosition = new Vector3(0f, ((RectTransform)ui.transform).rect.yMin + 60f, 0f);
+			bottom.ButtonPlay = HoverButton25D(bottom.transform, "ButtonPlay", -100f);
+			bottom.ButtonTime = HoverButton25D(bottom.transform, "ButtonTime", 100f);
+			ControlUI_ScreenViewSelect select = ui.ScreenViewSelect = UI<ControlUI_ScreenViewSelect>(ui.transform, "ScreenViewSelect", true);
+			select.contentPlanets = UI<ControlUI_ViewSelectPlanets>(select.transform, "contentPlanets");
+			// the builder's choice: the list at most 1200 px wide, as tall as the screen
+			UIMaxSizeFitter fitter = select.contentPlanets.gameObject.AddComponent<UIMaxSizeFitter>();
+			fitter.maxWidth = 1200f;
+			((RectTransform)fitter.transform).anchorMin = new Vector2(0.5f, 0f);
+			((RectTransform)fitter.transform).anchorMax = new Vector2(0.5f, 1f);
+			((RectTransform)fitter.transform).sizeDelta = Vector2.zero;
+		}
+
+		static UI_Button MenuButton(ControlUI_ScreenMainMenu menu, string name)
+		{
+			UI_Button button = UI<UI_Button>(menu.transform, name);
+			button.ContentDef = new[] { UI<TMPro.TextMeshProUGUI>(button.transform, "contentDef").gameObject };
+			button.ContentSel = new[] { UI<TMPro.TextMeshProUGUI>(button.transform, "contentSel").gameObject };
+			return button;
+		}
+
+		// a button of the 2.5D panel: its face rises towards the viewer by HoverZ and its background takes HoverColor (the
+		// builder's choice of both) under the pointer
+		static TechUI_25D_ButtonHover HoverButton25D(Transform panel, string name, float x)
+		{
+			TechUI_25D_ButtonHover button = UI<TechUI_25D_ButtonHover>(panel, name);
+			((RectTransform)button.transform).sizeDelta = new Vector2(160f, 80f);
+			button.transform.localPosition = new Vector3(x, 0f, 0f);
+			button.HoverZ = -20f;
+			button.HoverColor = Color.white;
+			button.HoverObjects = new[] { UI<RectTransform>(button.transform, "face").gameObject };
+			button.ColorObjects = new[] { UI<Image>(button.transform, "background", true).gameObject };
+			return button;
 		}
 
 		static GameObject AudioSlider(Transform parent, string row, ControlUI_AudioSlider.OptionsType type)
