@@ -12,13 +12,7 @@ public class DataTests : SceneTest
 
 	static SolarSystemScene StartTrial()
 	{
-		Sss3Scene.Start();
-		PlayerLoop.Frames(150);
-		Program.Click(Program.Find(Screens + "intro/backgroundCloser"));
-		PlayerLoop.Frames(10);
-		Program.Click(Program.Find(Screens + "desktopLogin/contentFirstSelect/buttonTryIt"));
-		Program.Click(Program.Find(Screens + "desktopLogin/contentTryStart/buttonTryIt"));
-		PlayerLoop.Frames(30);
+		StartSss3PastLogin();
 		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonView"));
 		PlayerLoop.Frames(20);
 		return Sss3Scene.Current;

@@ -10,10 +10,48 @@ using Xunit;
 // Every test starts from an empty scene at frame 0, with its own PlayerPrefs folder.
 public abstract class SceneTest : IDisposable
 {
+	// what the test's run logged
+	protected readonly StringWriter log = new StringWriter();
+
 	protected SceneTest()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N")));
 		PlayerLoop.Reset();
+		Debug.Writer = log;
+	}
+
+	// the SSS3 edition from its start (the preloader, then the engine's scene): the intro closed by its closer, the app's
+	// own trial started from the login
+	protected static DrariFen.SSS3.SSS3Engine StartSss3PastLogin()
+	{
+		string screens = Player.Sss3Scene.ScreensPath;
+		Player.Sss3Scene.Start();
+		PlayerLoop.Frames(150);
+		Player.Program.Click(Player.Program.Find(screens + "intro/backgroundCloser"));
+		PlayerLoop.Frames(10);
+		Player.Program.Click(Player.Program.Find(screens + "desktopLogin/contentFirstSelect/buttonTryIt"));
+		Player.Program.Click(Player.Program.Find(screens + "desktopLogin/contentTryStart/buttonTryIt"));
+		PlayerLoop.Frames(30);
+		return (DrariFen.SSS3.SSS3Engine)Player.Sss3Scene.Current.engine;
+	}
+
+	// the first of the bodies that the view shows (they stand where today's date puts them) where no UI covers it, clicked
+	// at its screen point: its id
+	protected static string ClickABody(params string[] ids)
+	{
+		foreach (string id in ids)
+		{
+			GameObject model = Player.Program.Find("Engine/Elements/" + id + "/Model");
+			Vector2 point = Player.Program.ScreenPoint(model);
+			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
+			Input.mousePosition = point;
+			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
+			Player.Program.Click(point);
+			PlayerLoop.Frames(10);
+			return id;
+		}
+		Assert.Fail("no body on the screen");
+		return null;
 	}
 
 	public void Dispose()

@@ -193,8 +193,6 @@ public class LegacyTests : SceneTest
 		Assert.True(Program.Find(Menu + "CntNews/CntBtnSpaceLab").activeInHierarchy);
 		Run("click " + Menu + "BtnCredits");
 		Assert.False(Program.Find(Menu + "CntNews").activeInHierarchy);
-		System.IO.StringWriter log = new System.IO.StringWriter();
-		Debug.Writer = log;
 		Run("click " + Menu + "CntCredits/CntBtnBrarevan");
 		Assert.Contains("open url: https://soundcloud.com/composer-one", log.ToString());
 		Run("click " + Menu + "ButtonClose");

@@ -13,23 +13,6 @@ public class SkyTests : SceneTest
 {
 	const string Screens = Sss3Scene.ScreensPath;
 	const string View = Screens + "options/contentViewSettings/";
-	readonly System.IO.StringWriter log = new System.IO.StringWriter();
-
-	public SkyTests()
-	{
-		Debug.Writer = log;
-	}
-
-	static SSS3Engine StartPastLogin()
-	{
-		Sss3Scene.Start();
-		PlayerLoop.Frames(150);
-		Click(Screens + "intro/backgroundCloser");
-		Click(Screens + "desktopLogin/contentFirstSelect/buttonTryIt", 1);
-		Click(Screens + "desktopLogin/contentTryStart/buttonTryIt", 30);
-		return (SSS3Engine)Sss3Scene.Current.engine;
-	}
-
 	static void Click(string path, int frames = 10)
 	{
 		Program.Click(Program.Find(path));
@@ -50,7 +33,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void AmongTheNearStarsTheStarLabelsFollowTheirStarsWithTheirNames()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(View + "buttonStarsTopicsMainShow");
 		Click(Screens + "options/buttonOK");
@@ -74,7 +57,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void AStarFromTheStarListIsFocusedWithItsSystemInTheColoursOfItsData()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		Click(Screens + "sceneView/controls/leftPanel/buttonView");
 		Click(Screens + "viewSelectList/viewsList/buttonStarExplore", 30);
 		Click(Screens + "viewSelectList/starList/enhancedScroller/Container/rowPrefab(Clone)/buttonsParent/ButtonStar_Sirius", 200);
@@ -93,7 +76,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void AClickedPlanetShowsTheSelectionBox()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		var box = engine.view.addons.selectionBox.elementSel;
 		foreach (string id in new[] { "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
 		{
@@ -117,9 +100,9 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void APlanetsLayersOpenFromItsPlanetMenu()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		var structure = engine.view.addons.planetStructure;
-		string id = ClickAPlanet();
+		string id = ClickABody("mercury", "venus", "mars", "earth", "moon");
 		Click(Screens + "sceneView/controls/selPanel/button", 30);
 		Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
 		// the planet's layers (PlanetStructure.json), crust and mantle among them, with the layers' texts
@@ -131,30 +114,12 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
-	// a planet (or the Moon) on the screen, clicked: the id of the selected body
-	static string ClickAPlanet()
-	{
-		foreach (string id in new[] { "mercury", "venus", "mars", "earth", "moon" })
-		{
-			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
-			Vector2 point = Program.ScreenPoint(model);
-			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
-			Input.mousePosition = point;
-			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
-			Program.Click(point);
-			PlayerLoop.Frames(10);
-			return id;
-		}
-		Assert.Fail("no planet on the screen");
-		return null;
-	}
-
 	// the structure button shows only when the layers' texts are in the chosen language: in Spanish and Hebrew too
 	[Fact]
 	public void APlanetsStructureTextsAreInSpanishAndHebrew()
 	{
-		StartPastLogin();
-		ClickAPlanet();
+		StartSss3PastLogin();
+		ClickABody("mercury", "venus", "mars", "earth", "moon");
 		// the core's text of each body: "núcleo" in Spanish, "ליב..." in Hebrew
 		foreach ((string language, string core) in new[] { ("Spanish", "núcleo"), ("Hebrew", "ליב") })
 		{
@@ -175,7 +140,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void ConstellationLinesAndBoundariesAreShownAndHiddenByTheOptions()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		NightSky();
 		ConstellationsControl constellations = Sss3Scene.Current.stars.constellations;
 		// near the Sun the asterisms are drawn on the sky's sphere; the 3D lines wait for the near stars view
@@ -195,7 +160,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void CometsStartHiddenAsFastOptionsAndTheOptionsSayAndShowFromTheOptions()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		Body halley = Body("halley");
 		Assert.False(halley.enableElement);
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
@@ -207,7 +172,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void MessierObjectsAreHiddenByTheDSOEnablerUntilTheOptionShowsThem()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		DrariFen.DeepSpace.DSO m13 = SolarSystemScene.Find(Sss3Scene.Current, "m13").dso;
 		Assert.False(m13.enableElement);
 		Assert.True(Sss3Scene.Current.view.elementsAll.milkyWay.enableElement);
@@ -220,7 +185,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void InTheSolarSystemPathLinesAndBodyDragFollowTheirOptions()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		Click(Screens + "sceneView/controls/leftPanel/buttonView");
 		Click(Screens + "viewSelectList/viewsList/buttonSolarSystem", 200);
 		Body mars = Body("mars");
@@ -237,7 +202,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void AmongTheNearStarsThePositionLinesShowUntilTheOptionHidesThem()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		Click(Screens + "sceneView/controls/leftPanel/buttonView");
 		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
 		Assert.True(engine.view.addons.positionLines.isActiveAndEnabled);
@@ -288,7 +253,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void InTheNightSkyTheSkyboxStandsForTheStarsAndTheConstellationNamesShowAtTheirConstellations()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		NightSky();
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(View + "buttonConstellationsNamesShow");
@@ -324,7 +289,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void ASelectedPlanetDraggedOffTheScreenShowsTheSearchPointerAtTheScreensEdge()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		for (int i = 0; i < 3; i++) Program.Drag(new Vector2(300, 600), new Vector2(1100, 600));
 		GameObject jupiter = Program.Find("Engine/Elements/jupiter/Model");
 		Program.Click(Program.ScreenPoint(jupiter));
@@ -344,7 +309,7 @@ public class SkyTests : SceneTest
 	[Fact]
 	public void TheRealisticSizesOptionDimsTheAutoAmbient()
 	{
-		SSS3Engine engine = StartPastLogin();
+		SSS3Engine engine = StartSss3PastLogin();
 		Assert.Equal(Color.white, RenderSettings.ambientLight);
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(View + "schematicSizesButtonRealistic", 120);

@@ -12,24 +12,11 @@ using SphereGridLines = DrariFen.ViewAddons.SphereGrid.SphereGridLines;
 public class Sss3JobsTests : SceneTest
 {
 	const string Screens = Sss3Scene.ScreensPath;
-	readonly System.IO.StringWriter log = new System.IO.StringWriter();
-
-	public Sss3JobsTests()
-	{
-		Debug.Writer = log;
-	}
 
 	// the start, the intro closed by its closer, the app's own trial started from the login: the scene view
 	SSS3Engine StartPastLogin()
 	{
-		Sss3Scene.Start();
-		PlayerLoop.Frames(150);
-		Program.Click(Program.Find(Screens + "intro/backgroundCloser"));
-		PlayerLoop.Frames(10);
-		Program.Click(Program.Find(Screens + "desktopLogin/contentFirstSelect/buttonTryIt"));
-		Program.Click(Program.Find(Screens + "desktopLogin/contentTryStart/buttonTryIt"));
-		PlayerLoop.Frames(30);
-		SSS3Engine engine = (SSS3Engine)Sss3Scene.Current.engine;
+		SSS3Engine engine = StartSss3PastLogin();
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
 		Assert.False(Program.Find(Screens + "loading").activeSelf);
 		return engine;

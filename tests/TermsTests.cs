@@ -8,15 +8,6 @@ public class TermsTests : SceneTest
 {
 	const string Screens = Sss3Scene.ScreensPath;
 
-	static void StartPastLogin()
-	{
-		Sss3Scene.Start();
-		PlayerLoop.Frames(150);
-		Click("intro/backgroundCloser");
-		Click("desktopLogin/contentFirstSelect/buttonTryIt", 0);
-		Click("desktopLogin/contentTryStart/buttonTryIt", 30);
-	}
-
 	static void Click(string path, int frames = 10)
 	{
 		Program.Click(Program.Find(Screens + path));
@@ -33,7 +24,7 @@ public class TermsTests : SceneTest
 	[Fact]
 	public void MessierListOpensTheObjectsMenuAndChoosingALanguageChangesItsTextsHebrewRightToLeft()
 	{
-		StartPastLogin();
+		StartSss3PastLogin();
 		Assert.Contains("Distance", Texts("sceneView"));
 		Click("sceneView/controls/leftPanel/buttonView");
 		Click("viewSelectList/viewsList/buttonMessier");

@@ -56,12 +56,9 @@ public class VrTests : SceneTest
 	}
 
 	// what the log shows while the object at the path is clicked
-	static string ClickLogged(string path)
+	string ClickLogged(string path)
 	{
-		System.IO.StringWriter log = new System.IO.StringWriter();
-		Debug.Writer = log;
 		Program.Click(Program.Find(path));
-		Debug.Writer = null;
 		return log.ToString();
 	}
 
