@@ -68,7 +68,7 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
 		public bool wholeNumbers;
 		public RectTransform handleRect;
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+		public enum Direction { LeftToRight, TopToBottom }
 		public Direction direction;
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
@@ -85,9 +85,8 @@ namespace UnityEngine.UI
 		// pressing or dragging sets the value at the pointer, along the slider's rect in its direction
 		public override void OnPointerDown(PointerEventData eventData)
 		{
-			bool vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
-			bool reversed = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
-			if (eventData.button == PointerEventData.InputButton.Left && CanUse && PointerPercent(eventData, out float percent, vertical)) value = Mathf.Lerp(m_MinValue, m_MaxValue, reversed ? 1f - percent : percent);
+			bool vertical = direction == Direction.TopToBottom;
+			if (eventData.button == PointerEventData.InputButton.Left && CanUse && PointerPercent(eventData, out float percent, vertical)) value = Mathf.Lerp(m_MinValue, m_MaxValue, vertical ? 1f - percent : percent);
 		}
 		public virtual void OnDrag(PointerEventData eventData) => OnPointerDown(eventData);
 	}
