@@ -33,23 +33,6 @@ public class DataTests : SceneTest
 	}
 
 	[Fact]
-	public void AStarIsFoundByItsNameAndPickingItSelectsIt()
-	{
-		SolarSystemScene scene = StartTrial();
-		Program.Click(Program.Find(Screens + "viewSelectList/buttonBack"));
-		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonFind"));
-		PlayerLoop.Frames(30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Betelgeuse");
-		PlayerLoop.Frames(40);
-		// the star first, with its type; picked, it is selected and its name shows on the scene view
-		Assert.Contains("[Betelgeuse | Red Supergiant]", Program.Print(Program.Find(Screens + "search/searchInput/SearchCell(Clone)")));
-		Program.Click(Program.Find(Screens + "search/searchInput/SearchCell(Clone)"));
-		PlayerLoop.Frames(200);
-		Assert.Equal("Betelgeuse", scene.stars.stars.data.GetStarNameCombined(scene.view.pointerEvents.GetElementSel().GetElementGroupKey(), true));
-		Assert.Contains("Betelgeuse", Program.Print(Program.Find(Screens + "sceneView")));
-	}
-
-	[Fact]
 	public void NightSkyDrawsTheConstellationsLinesAndBoundaries()
 	{
 		SolarSystemScene scene = StartTrial();

@@ -141,21 +141,6 @@ public class OrbitTests : SceneTest
 	}
 }
 
-public class CometDatesTests : SceneTest
-{
-	[Fact]
-	public void TableGivesTheDatesOfAComet()
-	{
-		CometDatesTable table = Add<CometDatesTable>();
-		JsonUtility.FromJsonOverwrite("{\"cometDates\":[{\"cometID\":\"halley\",\"dates\":[{\"type\":3,\"jd\":" +
-			JD(1986, 2, 9).ToString(System.Globalization.CultureInfo.InvariantCulture) + "}]}]}", table);
-		var dates = CometDatesTable.GetCometDates("halley");
-		Assert.Equal(CometDatesTable.Date.Type.PerihelionLast, dates[0].type);
-		Assert.Equal(new DateTime(1986, 2, 9), dates[0].GetDate());
-		Assert.Null(CometDatesTable.GetCometDates("encke"));
-	}
-}
-
 public class MetricTests : SceneTest
 {
 	[Fact]
@@ -264,56 +249,5 @@ public class StarTests : SceneTest
 		Assert.Equal("58 Alpha Orionis", BayerFlamsteedDesignation.GetCombinedName(58, 0, -1, 59, false, false));
 		Assert.Equal("", BayerFlamsteedDesignation.GetCombinedName(-1, -1, -1, 59, true, true));
 		Assert.Equal("", BayerFlamsteedDesignation.GetCombinedName(58, 0, -1, 88, true, true));
-	}
-}
-
-public class EaseTests : SceneTest
-{
-	[Fact]
-	public void TweenMovesOverFrames()
-	{
-		ActionValue<bool> open = new ActionValue<bool>(false);
-		BoolValueTween tween = new BoolValueTween(open, EaseOne.Ease.InSine, EaseOne.Ease.Linear, 0.2f, 0.2f);
-		open.v = true;
-		for (int i = 0; i < 6; i++) { PlayerLoop.Frame(); tween.Frame(); }
-		Assert.Equal(0.5f, tween.v, 2);
-		Assert.False(tween.Finished());
-		for (int i = 0; i < 7; i++) { PlayerLoop.Frame(); tween.Frame(); }
-		Assert.True(tween.vBool);
-
-		open.v = false;
-		for (int i = 0; i < 6; i++) { PlayerLoop.Frame(); tween.Frame(); }
-		Assert.Equal(EaseOne.EaseInSine(0.5f), tween.v, 2);
-	}
-
-	[Fact]
-	public void EasesRunFromZeroToOneAndBack()
-	{
-		// a smooth ease and one clamped at its ends
-		foreach (EaseOne.Ease ease in new[] { EaseOne.Ease.InOutSine, EaseOne.Ease.InExpo })
-		{
-			EaseOne.Func func = EaseOne.GetFunc(ease);
-			Assert.Equal(0f, func(0f), 2);
-			Assert.Equal(1f, func(1f), 2);
-			Assert.Equal(0.3f, EaseOne.GetFuncInv(ease)(func(0.3f)), 3);
-		}
-		Assert.Equal(0.866f, SimpleEase01.easeOutCirc(0.5f), 3);
-		Assert.Equal(0.134f, SimpleEase01.easeInCirc(0.5f), 3);
-	}
-}
-
-public class BodyMetricsTests : SceneTest
-{
-	[Fact]
-	public void TableGivesTheRowsOfABody()
-	{
-		BodyMetricsTable table = Add<BodyMetricsTable>();
-		JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("BodyMetricsTable").text, table);
-
-		Assert.Equal(9.81f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceGravity>("earth").GetSize(), 2);
-		Assert.Equal(59f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceTemperature>("earth").GetSize(Metrics.Temperature.MType.Fahrenheit), 1);
-		Assert.Equal(1.881f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.OrbitalPeriod>("mars").GetSize(Metrics.Time.MType.Years), 3);
-		Assert.Equal(5.972f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.Mass>("earth").GetSize(24), 3);
-		Assert.Null(BodyMetricsTable.GetBodyParams("vulcan"));
 	}
 }

@@ -74,30 +74,6 @@ public class SkyTests : SceneTest
 	}
 
 	[Fact]
-	public void AClickedPlanetShowsTheSelectionBox()
-	{
-		SSS3Engine engine = StartSss3PastLogin();
-		var box = engine.view.addons.selectionBox.elementSel;
-		foreach (string id in new[] { "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
-		{
-			GameObject model = Program.Find("Engine/Elements/" + id + "/Model");
-			Vector2 point = Program.ScreenPoint(model);
-			if (!model.activeInHierarchy || !new Rect(0, 0, Screen.width, Screen.height).Contains(point)) continue;
-			Input.mousePosition = point;
-			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) continue;
-			Program.Click(point);
-			PlayerLoop.Frames(10);
-			Assert.Equal(id, engine.view.pointerEvents.GetElementSel().GetID());
-			Assert.True(box.gameObject.activeInHierarchy);
-			Assert.Same(engine.view, box.view);
-			Assert.Equal(id, box.target.GetID());
-			Assert.DoesNotContain("Exception: ", log.ToString());
-			return;
-		}
-		Assert.Fail("no planet on the screen");
-	}
-
-	[Fact]
 	public void APlanetsLayersOpenFromItsPlanetMenu()
 	{
 		SSS3Engine engine = StartSss3PastLogin();

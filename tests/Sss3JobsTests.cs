@@ -311,7 +311,10 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
 		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Sirius");
 		PlayerLoop.Frames(40);
+		// the star first, with its type; picked, it is selected and its name shows on the scene view
+		Assert.Contains("[Sirius | Main sequence star]", Program.Print(Program.Find(Screens + "search/searchInput/SearchCell(Clone)")));
 		Click(Screens + "search/searchInput/SearchCell(Clone)", 100);
+		Assert.Equal("Sirius", engine.view.elementsAll.starsGroup.stars.data.GetStarNameCombined(engine.view.pointerEvents.GetElementSel().GetElementGroupKey(), true));
 		Assert.Contains("Sirius", Program.Print(Program.Find(Screens + "sceneView")));
 		// its selection box is drawn in the stars' view group, not in one of its own beyond them
 		Assert.Same(engine.view.elementsAll.starsGroup.viewGroup, engine.view.addons.selectionBox.elementSel.viewGroup);
@@ -342,9 +345,6 @@ public class Sss3JobsTests : SceneTest
 		engine.view.target.FindViewPositionOfConstellation(stars, System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda"), ref andromeda);
 		Assert.True(Vector3.Angle(-andromeda.vector, Vector3.forward) < 1f);
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Sirius");
-		PlayerLoop.Frames(40);
-		Assert.Contains("Sirius | Main sequence star", Program.Print(Program.Find(input)));
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "");
 		PlayerLoop.Frames(40);
 
