@@ -15,5 +15,4 @@ public static class BetterStreamingAssets
     public static bool FileExists(string path) => !string.IsNullOrEmpty(path) && File.Exists(Full(path));
     public static byte[] ReadAllBytes(string path) => File.ReadAllBytes(Full(path));
     public static string ReadAllText(string path) => File.ReadAllText(Full(path));
-    public static Stream OpenRead(string path) => File.OpenRead(Full(path));
 }

@@ -35,13 +35,6 @@ public abstract class SgtBelt : MonoBehaviour
 			Models.Add(SgtHelper.CreateGameObject("Belt Model", gameObject.layer, transform, Vector3.zero, Quaternion.identity, Vector3.one).AddComponent<SgtBeltModel>());
 	}
 
-	// where an asteroid is now (local space), after Age of orbiting
-	public Vector3 GetAsteroidPosition(SgtBeltAsteroid a)
-	{
-		float angle = a.OrbitAngle + a.OrbitSpeed * OrbitSpeed * Age;
-		return new Vector3(Mathf.Sin(angle) * a.OrbitDistance, a.Height, Mathf.Cos(angle) * a.OrbitDistance);
-	}
-
 	protected virtual void OnEnable() => UpdateMeshesAndModels();
 	protected virtual void OnDisable() { }
 	protected virtual void LateUpdate() => Material.SetFloat("_Age", Age * OrbitSpeed);

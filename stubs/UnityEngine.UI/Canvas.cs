@@ -13,9 +13,6 @@ namespace UnityEngine
 		public float scaleFactor = 1f;
 		public float referencePixelsPerUnit = 100f;
 		public int sortingOrder;
-		public bool overrideSorting;
-		public bool pixelPerfect;
-		public string sortingLayerName = "Default";
 		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 		public Canvas rootCanvas { get { Canvas root = this; for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; } return root; } }
 		public static void ForceUpdateCanvases() { }

@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
@@ -27,14 +26,12 @@ namespace UnityEngine.UI
 		public Sprite sprite { get; set; }
 		public Type type { get; set; } = Type.Simple;
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-		public bool preserveAspect { get; set; }
 		public override Texture mainTexture => sprite != null ? sprite.texture : null;
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public override Texture mainTexture => texture;
 	}
 

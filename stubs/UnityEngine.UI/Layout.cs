@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 		public Vector2 normalizedPosition { get => m_Normalized; set { if (m_Normalized == value) return; m_Normalized = value; UpdateScrollbars(); onValueChanged.Invoke(value); } }
 		public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
 		public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
-		public void StopMovement() => velocity = Vector2.zero;
 
 		// a scrollbar set here follows the position and scrolls it, as in Unity
 		Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
@@ -90,8 +89,6 @@ namespace UnityEngine.UI
 	// finds the active graphics that are raycast targets of its canvas whose rect on the screen holds the point, front first
 	public class GraphicRaycaster : BaseRaycaster
 	{
-		public bool ignoreReversedGraphics = true;
-
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
 			Canvas canvas = GetComponent<Canvas>();

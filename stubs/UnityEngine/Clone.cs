@@ -73,7 +73,6 @@ namespace UnityEngine
             map[src] = dst;
             dst.layer = src.layer;
             dst.tag = src.tag;
-            dst.isStatic = src.isStatic;
             dst.hideFlags = src.hideFlags;
             Transform st = src.m_Transform;
             Transform dt = dst.m_Transform;

@@ -19,8 +19,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		public EventSystem currentInputModule;
-		public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData

@@ -9,7 +9,5 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
-        protected virtual void OnRectTransformDimensionsChange() { }
-        protected virtual void OnTransformParentChanged() { }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)s_UnscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get; internal set; }
     }
 
     // The host drives the game through this: one call to Frame() is one frame at a fixed step.
@@ -59,7 +58,6 @@ namespace UnityEngine
                 Time.frameCount++;
                 Time.unscaledDeltaTime = step;
                 Time.deltaTime = step * Time.timeScale;
-                Time.smoothDeltaTime = Time.deltaTime;
                 Time.s_UnscaledTime += step;
                 Time.s_Time += Time.deltaTime;
 
@@ -110,7 +108,7 @@ namespace UnityEngine
             s_FixedAccumulator = 0;
             Time.frameCount = 0;
             Time.s_Time = Time.s_UnscaledTime = 0;
-            Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
+            Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Random.InitState(0);
@@ -154,7 +152,7 @@ namespace UnityEngine
                     mb.m_Started = true;
                     any = true;
                     var result = Messages.Call(mb, "Start");
-                    if (result is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) Coroutines.Start(mb, e, "Start");
+                    if (result is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) Coroutines.Start(mb, e);
                 }
                 if (!any) break;
             }
@@ -246,8 +244,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
 
@@ -276,9 +272,9 @@ namespace UnityEngine
 
     internal static class Coroutines
     {
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
+            var c = new Coroutine { m_Owner = owner };
             c.m_Stack.Push(routine);
             owner.m_Coroutines.Add(c);
             PlayerLoop.AddCoroutine(c);

@@ -78,11 +78,6 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a != b) return Clamp01((value - a) / (b - a));
-            return 0f;
-        }
         public static bool Approximately(float a, float b)
             => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
     }

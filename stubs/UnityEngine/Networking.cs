@@ -139,7 +139,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public float downloadProgress => isDone ? 1f : 0f;
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
@@ -167,7 +166,6 @@ namespace UnityEngine.Networking
 
         private void Finish(WebTransport.Response r)
         {
-            responseCode = r.code;
             error = r.error;
             result = r.connectionError ? Result.ConnectionError : r.error != null ? Result.ProtocolError : Result.Success;
             if (downloadHandler != null)
@@ -195,8 +193,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { }
     }
 
     public abstract class DownloadHandler : IDisposable

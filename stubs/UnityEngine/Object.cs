@@ -130,7 +130,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -383,7 +382,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (m_GameObject != null ? m_GameObject.name : "") + "' is inactive!");
                 return null;
             }
-            return Coroutines.Start(this, routine, null);
+            return Coroutines.Start(this, routine);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
     }
@@ -497,7 +496,7 @@ namespace UnityEngine
                 PlayerLoop.Register(mb);
             }
             var result = Messages.Call(mb, "Awake");
-            if (result is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) Coroutines.Start(mb, e, "Awake");
+            if (result is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) Coroutines.Start(mb, e);
         }
 
         internal static void Enable(MonoBehaviour mb)

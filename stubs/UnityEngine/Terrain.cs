@@ -14,7 +14,6 @@ namespace UnityEngine
 		public float height = 2f;
 		public Vector3 center;
 		public Vector3 velocity { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 
 		// moves the transform by motion; nothing is in the way here
 		public CollisionFlags Move(Vector3 motion)
@@ -22,7 +21,7 @@ namespace UnityEngine
 			if (!enabled) return CollisionFlags.None;
 			transform.position += motion;
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-			return collisionFlags = CollisionFlags.None;
+			return CollisionFlags.None;
 		}
 
 		public override Bounds bounds => new Bounds(transform.TransformPoint(center), new Vector3(radius * 2f, height, radius * 2f));

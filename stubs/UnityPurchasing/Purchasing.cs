@@ -39,7 +39,6 @@ namespace UnityEngine.Purchasing
 		public ProductMetadata metadata { get; }
 		// The store's receipt of a purchase; null while the product is not paid.
 		public string receipt { get; }
-		public bool hasReceipt => !string.IsNullOrEmpty(receipt);
 
 		public Product(ProductDefinition definition, ProductMetadata metadata = null, string receipt = null)
 		{

@@ -31,8 +31,6 @@ namespace Vectrosity
 		public bool continuousTexture;
 		public bool smoothColor;
 		public bool active = true;
-		public bool isAutoDrawing { get; private set; }
-		public int drawCount { get; private set; }
 		// the points of the last Draw3D in world space (Draw: screen space), as the segments would be made of them
 		public readonly List<Vector3> drawnPoints = new List<Vector3>();
 
@@ -79,7 +77,6 @@ namespace Vectrosity
 			drawnPoints.Clear();
 			if (!active || is2D || m_points3 == null) return;
 			foreach (var p in m_points3) drawnPoints.Add(drawTransform != null ? drawTransform.localToWorldMatrix.MultiplyPoint3x4(p) : p);
-			drawCount++;
 		}
 
 		public void Draw()
@@ -96,11 +93,7 @@ namespace Vectrosity
 					drawnPoints.Add(cam != null ? cam.WorldToScreenPoint(w) : w);
 				}
 			}
-			drawCount++;
 		}
-
-		public void Draw3DAuto() { isAutoDrawing = true; Draw3D(); }
-		public void StopDrawing3DAuto() { isAutoDrawing = false; }
 
 		public void Resize(int newCount)
 		{
