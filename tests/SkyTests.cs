@@ -212,6 +212,21 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// a line a target: the lines made stay as many over the frames (each copy of the line template has its own target)
+	[Fact]
+	public void AmongTheNearStarsThePositionLinesAreMadeOnceATarget()
+	{
+		SSS3Engine engine = StartSss3PastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonView");
+		Click(Screens + "viewSelectList/viewsList/buttonNearStars", 300);
+		Transform lines = engine.view.addons.positionLines.transform;
+		int count = lines.childCount;
+		PlayerLoop.Frames(100);
+		Assert.InRange(count, 1, 100);
+		Assert.Equal(count, lines.childCount);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
 	{
 		scene = VrScene.Start(project);

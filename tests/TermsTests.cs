@@ -44,7 +44,7 @@ public class TermsTests : SceneTest
 		// Hebrew: its texts, shown right to left
 		Choose("Cell_Hebrew");
 		Assert.Equal("he", I2.Loc.LocalizationManager.CurrentLanguageCode);
-		Assert.Contains("werbeH :הפש", Texts("options/contentSystemSettings/buttonLanguageField"));
+		Assert.Contains("Hebrew :הפש", Texts("options/contentSystemSettings/buttonLanguageField"));
 		string menu = PlanetMenu();
 		Assert.Contains("גלקסיית אנדרומדה", menu);
 		Assert.Contains("הדמורדנא תייסקלג", menu);
@@ -54,6 +54,30 @@ public class TermsTests : SceneTest
 		menu = PlanetMenu();
 		Assert.Contains("Andromeda Galaxy", menu);
 		Assert.DoesNotContain("yxalaG", menu);
+	}
+
+	// in Hebrew the planet's encyclopedia reads right to left, its figures (decimal point, sign, unit, thousands) and the
+	// tags of its powers in their order
+	[Fact]
+	public void InHebrewThePlanetsEncyclopediaKeepsItsFiguresInOrder()
+	{
+		StartSss3PastLogin();
+		Click("sceneView/controls/leftPanel/buttonOptions", 20);
+		Click("options/buttonSystemSettings", 20);
+		Choose("Cell_Hebrew");
+		Click("options/buttonOK", 30);
+		Click("sceneView/controls/leftPanel/buttonFind", 30);
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Mars");
+		PlayerLoop.Frames(40);
+		Click("search/searchInput/SearchCell(Clone)", 60);
+		Click("sceneView/controls/selPanel/button", 60);
+		Click("sceneView/planetMenu/contentPlanetMenu/buttonEncyclopedia", 30);
+		string texts = Texts("sceneView/planetMenu");
+		Assert.Contains("| א\"י 1.53 |", texts);
+		Assert.Contains("| מ\"ק 6 779 |", texts);
+		Assert.Contains("<size=70%><voffset=0.6em><b>23</b></voffset></size>x 10 6.4 |", texts);
+		Assert.Contains("| -65°C |", texts);
+		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
 	// the language button of the system settings, then the language's cell in the list

@@ -1,5 +1,6 @@
 // Stand-in for RTLTMPro: TextMeshPro texts for right-to-left languages; the text set is kept as the original and shown fixed
-// (its characters in reverse order for the right-to-left drawing, numbers kept in their order); letters are not reshaped, tags not fixed.
+// (its characters in reverse order for the right-to-left drawing; runs of numbers with their sign, decimal point, unit and %,
+// Latin words and the rich-text tags, as they come out of the reversal, kept in their order); letters are not reshaped, tags not fixed.
 using TMPro;
 
 namespace RTLTMPro
@@ -49,17 +50,53 @@ namespace RTLTMPro
 			UpdateSupport();
 			string text = original ?? "";
 			if (!fix) return text;
+			int n = text.Length;
 			char[] shown = text.ToCharArray();
 			System.Array.Reverse(shown);
-			if (preserveNumbers)
-				for (int i = 0; i < shown.Length; i++)
-				{
-					int end = i;
-					while (end < shown.Length && char.IsDigit(shown[end])) end++;
-					if (end - i > 1) System.Array.Reverse(shown, i, end - i);
-					i = end;
-				}
+			// the tags as they read once reversed ("<size=70%>"), left as they are
+			bool[] tag = new bool[n];
+			for (int i = 0; i < n; i++)
+			{
+				if (shown[i] != '<') continue;
+				int end = i + 1;
+				while (end < n && shown[end] != '>' && shown[end] != '<' && shown[end] != '\n') end++;
+				if (end < n && shown[end] == '>') { for (int k = i; k <= end; k++) tag[n - 1 - k] = true; i = end; }
+			}
+			// the left-to-right runs of the original, put back in their order
+			for (int i = 0; i < n; i++)
+			{
+				int end = LeftToRightRun(text, tag, i);
+				if (end > i) { for (int k = i; k < end; k++) shown[n - end + (k - i)] = text[k]; i = end - 1; }
+			}
 			return new string(shown);
+		}
+
+		static bool IsRTL(char c) => c >= '\u0590' && c <= '\u08FF' || c >= '\uFB1D' && c <= '\uFEFC';
+		static bool IsLatin(char c) => char.IsLetter(c) && !IsRTL(c);
+		static bool IsSign(char c) => c == '-' || c == '+' || c == '\u2212' || c == '\u00B1';
+
+		// the end of the left-to-right run that starts at i (i when none starts there): a number (its sign, digits with their
+		// separators, a space between groups of thousands too, then %, ° and a unit's Latin letters), or Latin words with what follows them up to their last letter or digit
+		static int LeftToRightRun(string text, bool[] tag, int i)
+		{
+			int n = text.Length;
+			bool At(int k, System.Func<char, bool> test) => k < n && !tag[k] && test(text[k]);
+			int end = i;
+			bool latin = false;
+			if (At(i, char.IsDigit) || At(i, IsSign) && At(i + 1, char.IsDigit) && (i == 0 || !char.IsLetterOrDigit(text[i - 1])))
+			{
+				end = i + 1;
+				while (At(end, char.IsDigit) || At(end, c => c == '.' || c == ',' || c == ':' || c == '/') && At(end + 1, char.IsDigit)
+					   || At(end, c => c == ' ') && At(end + 1, char.IsDigit) && At(end + 2, char.IsDigit) && At(end + 3, char.IsDigit) && !At(end + 4, char.IsDigit)) end++;
+				while (At(end, c => c == '%' || c == '\u00B0')) end++;
+				while (At(end, IsLatin)) { end++; latin = true; }
+			}
+			else if (At(i, IsLatin)) { end = i + 1; latin = true; }
+			if (!latin) return end;
+			// Latin: the words and numbers that follow, over spaces and punctuation, up to the last letter, digit, % or °
+			for (int k = end; k < n && !tag[k] && !IsRTL(text[k]) && text[k] != '\n'; k++)
+				if (char.IsLetterOrDigit(text[k]) || text[k] == '%' || text[k] == '\u00B0') end = k + 1;
+			return end;
 		}
 	}
 }

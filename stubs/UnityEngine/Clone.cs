@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine: Object.Instantiate, copying a GameObject hierarchy and its components' fields.
+// Stand-in for Unity's UnityEngine: Object.Instantiate, copying a GameObject hierarchy and what its components serialize
+// (the project's classes: public or [SerializeField] fields of serializable types; the others keep their initial values).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,11 +116,23 @@ namespace UnityEngine
                 var list = new List<FieldInfo>();
                 for (Type t = type; t != null && !IsEngineBase(t); t = t.BaseType)
                     foreach (var fi in t.GetFields(Flags))
-                        if (!fi.IsLiteral && !fi.IsInitOnly) list.Add(fi);
+                        if (IsCopied(fi)) list.Add(fi);
                 f = list.ToArray();
                 s_Fields[type] = f;
                 return f;
             }
+        }
+
+        // a field that the copy takes: the stand-ins' own fields keep the settings that the engine and libraries serialize, so all
+        // of them; the project's fields as Unity serializes them
+        private static bool IsCopied(FieldInfo fi)
+            => IsStandIn(fi.DeclaringType) ? !fi.IsLiteral && !fi.IsInitOnly : JsonUtility.IsSerializedField(fi);
+
+        private static bool IsStandIn(Type t)
+        {
+            string ns = t.Namespace ?? "";
+            return ns == "UnityEngine" || ns.StartsWith("UnityEngine.") || ns == "TMPro" || ns == "RTLTMPro" || ns.StartsWith("DG.")
+                   || ns == "Vectrosity" || ns.StartsWith("EnhancedUI.");
         }
 
         private static void CopyFields(object src, object dst, Dictionary<object, object> map, Type stop)
@@ -167,7 +180,7 @@ namespace UnityEngine
                 map[value] = copy;
                 for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                     foreach (var fi in bt.GetFields(Flags))
-                        if (!fi.IsLiteral) fi.SetValue(copy, CopyValue(fi.GetValue(value), map));
+                        if (IsStandIn(bt) ? !fi.IsLiteral : JsonUtility.IsSerializedField(fi)) fi.SetValue(copy, CopyValue(fi.GetValue(value), map));
                 return copy;
             }
             return value; // other reference types are shared

@@ -58,13 +58,16 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             foreach (var t in chain)
                 foreach (var f in t.GetFields(Flags))
-                {
-                    if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (!IsSerializableType(f.FieldType)) continue;
-                    list.Add(f);
-                }
+                    if (IsSerializedField(f)) list.Add(f);
             return list;
+        }
+
+        // a field that Unity serializes: public or [SerializeField], not [NonSerialized], static or read-only, of a serializable type
+        internal static bool IsSerializedField(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+            if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) return false;
+            return IsSerializableType(f.FieldType);
         }
 
         private static bool IsSerializableType(Type t)
