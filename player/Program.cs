@@ -39,7 +39,7 @@ namespace Player
 		}
 
 		// runs the commands of a user: frames N, click PATH, type PATH TEXT, key NAME, print PATH, and the mouse: pointer X Y,
-		// click X Y, drag X1 Y1 X2 Y2, scroll D, hold PATH N
+		// click X Y, drag X1 Y1 X2 Y2, scroll D, hold PATH N; until the input ends or the program quits
 		public static void Run(TextReader input, TextWriter output)
 		{
 			string line;
@@ -88,6 +88,12 @@ namespace Player
 				{
 					// the project's own exception: logged with its place, as any other
 					Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+				}
+				// the program quit (Application.Quit): the player says so and ends
+				if (PlayerLoop.hasQuit)
+				{
+					output.WriteLine("quit");
+					return;
 				}
 			}
 		}

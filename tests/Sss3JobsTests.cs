@@ -414,6 +414,18 @@ public class Sss3JobsTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// the exit popup's exit ends the program: the player says so and reads no command after it
+	[Fact]
+	public void TheExitPopupsExitEndsTheProgram()
+	{
+		Sss3Scene.Start();
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		Program.Run(new System.IO.StringReader("frames 150\nclick " + Screens + "intro/backgroundCloser\nkey Escape\nframes 20\nclick "
+			+ Screens + "popup/contentExitApp/buttonYes\nprint " + Screens + "popup\n"), output);
+		Assert.Equal("quit", output.ToString().Trim());
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheLoginsPopupsExitPromptAndActivationCodeWhichTheServerRefuses()
 	{

@@ -51,8 +51,8 @@ namespace UnityEngine
 
         // no browser here: the user sees where the link goes
         public static void OpenURL(string url) => Debug.Log("open url: " + url);
-        // the host's run goes on (as in Unity's editor, where Quit does nothing)
-        public static void Quit() { }
+        // the program ends as Unity's player ends it: after this frame the player loop runs no more (PlayerLoop.hasQuit)
+        public static void Quit() => PlayerLoop.s_QuitAsked = true;
 
         public static string persistentDataPath
         {

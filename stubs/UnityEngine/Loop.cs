@@ -29,6 +29,10 @@ namespace UnityEngine
         private static readonly Dictionary<Type, int> s_OrderCache = new Dictionary<Type, int>();
         internal static int s_Phase; // 0 outside a frame, 1 before end of frame, 2 in end of frame
         private static double s_FixedAccumulator;
+        internal static bool s_QuitAsked; // Application.Quit
+
+        // the program has ended (Application.Quit): the frame that asked for it ended with OnApplicationQuit, no frame runs after it
+        public static bool hasQuit { get; private set; }
 
         // Length of one frame in seconds (unscaled); Time.deltaTime = deltaTime * Time.timeScale.
         public static float deltaTime { get; set; } = 1f / 60f;
@@ -52,6 +56,7 @@ namespace UnityEngine
         public static void Frame()
         {
             if (s_Phase != 0) throw new InvalidOperationException("PlayerLoop.Frame() called inside a frame");
+            if (hasQuit) return;
             s_Phase = 1;
             try
             {
@@ -85,6 +90,7 @@ namespace UnityEngine
                 RunCoroutines(true);
                 EndOfFrame?.Invoke();
                 RunDestroys();
+                if (s_QuitAsked) { RunMessage("OnApplicationQuit"); hasQuit = true; }
             }
             finally
             {
@@ -108,6 +114,7 @@ namespace UnityEngine
             s_Coroutines.Clear();
             s_PendingDestroy.Clear();
             s_FixedAccumulator = 0;
+            s_QuitAsked = hasQuit = false;
             Time.frameCount = 0;
             Time.s_Time = Time.s_UnscaledTime = 0;
             Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
