@@ -8,7 +8,7 @@ using Xunit;
 // Textures and asset bundles loaded by the project's loaders, from StreamingAssets or from the local web server.
 public class LoaderTests : SceneTest
 {
-	private const string Textures = "https://www.orbitviewer.example/resources/Textures/";
+	private const string Textures = "https://www.skyviewer.example/resources/Textures/";
 
 	private static string WebData => Path.Combine(Application.dataPath, "WebData");
 

@@ -44,6 +44,8 @@ public class Sss3JobsTests : SceneTest
 		Assert.DoesNotContain("texts=[0%]", Program.Print(Program.Find("PreloaderCanvas")));
 		PlayerLoop.Frames(60);
 		Assert.Null(GameObject.Find("PreloaderCanvas"));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "resources/Banners/partner_banner_a.png")));
+		Assert.DoesNotContain("could not retrieve local path", log.ToString());
 		Assert.Same(Sss3Scene.Current.engine, Engine.Instance);
 		Assert.True(Sss3Scene.Current.engine.isActiveAndEnabled);
 		Assert.DoesNotContain("Exception: ", log.ToString());
@@ -123,8 +125,11 @@ public class Sss3JobsTests : SceneTest
 		Assert.Equal(49.2505f, engine.geo.lat, 3);
 		Assert.Equal(-123.1119f, engine.geo.lon, 3);
 
-		// no location service here: the find ends in its error, which the button shows for a while, then it offers a find again
+		// no location service here: the find shows its finding, then its error for a while, then it offers a find again
+		PlayerLoop.Frames(70);
 		Program.Click(Program.Find(Screens + "geo/buttonFindMyPlace"));
+		Assert.True(Program.Find(Screens + "geo/buttonFindMyPlace/T_Finding").activeSelf);
+		PlayerLoop.Frame();
 		Assert.Equal(GeoFind.Status.Error, Singleton<GeoFind>.Instance.status);
 		Assert.True(Program.Find(Screens + "geo/buttonFindMyPlace/T_Error").activeSelf);
 		Assert.False(Program.Find(Screens + "geo/buttonFindMyPlace/T_Found").activeSelf);

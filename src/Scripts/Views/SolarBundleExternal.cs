@@ -269,7 +269,7 @@ namespace DrariFen
 		private const string CloudURLBase = @"https://cdn.orbitviewer.example";
 		private const string CloudURLPath = @"";
 		public const string CloudURL = CloudURLBase + CloudURLPath;
-		public const string HomepageURLBase = @"https://www.orbitviewer.example";
+		public const string HomepageURLBase = @"https://www.skyviewer.example";
 		private const string HomepageURLPath = @"";
 		public const string HomepageURL = HomepageURLBase + HomepageURLPath;
 		private const string PostFix = @"_mac.bundle";

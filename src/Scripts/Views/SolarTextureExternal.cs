@@ -65,8 +65,8 @@ namespace DrariFen
 			Banner_Ixtario_StrikeTelescopes
 		}
 
-		private const string WebURL = @"https://www.orbitviewer.example/resources/Textures/";
-		private const string WebURLBanners = @"https://www.orbitviewer.example/resources/Banners/";
+		private const string WebURL = @"https://www.skyviewer.example/resources/Textures/";
+		private const string WebURLBanners = @"https://www.skyviewer.example/resources/Banners/";
 		public const string URL_Messier_1_64 = WebURL + "messier_1-64" + ".jpg";
 		public const string URL_Messier_65_110 = WebURL + "messier_65-110" + ".jpg";
 		public const string URL_Banner_Ixtario_LabZZ = WebURLBanners + "ixtario_banner_labzz" + ".png";

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using com.kleberswf.lib.core;
 
@@ -27,6 +28,13 @@ public class GeoFind : Singleton<GeoFind>
 	public void FindNew()
 	{
 		status = Status.Finding;
+		StartCoroutine(Answer());
+	}
+
+	// the outcome on a later frame, as a location service answers
+	IEnumerator Answer()
+	{
+		yield return null;
 		try
 		{
 			// the invariant culture names no country
