@@ -290,11 +290,22 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
 		Click(Screens + "options/contentViewSettings/buttonCometsShow");
 		Click(Screens + "options/buttonOK", 30);
-		// Halley found by its name and picked selects it
+		// ISON's perihelion, the last date of its positions, is accepted and sets the date
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind");
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "ison");
+		PlayerLoop.Frames(40);
+		Click(Screens + "search/searchInput/SearchCell(Clone)", 30);
+		Click(Screens + "sceneView/controls/selPanel/button", 30);
+		Click(Screens + "bodyDates/buttonsList/Button_Perihelion", 30);
+		Assert.Same(engine.ui.sceneView, engine.ui.screen);
+		Assert.Equal(new System.DateTime(2013, 11, 28), engine.date.date.Date);
+
+		// Halley found by its name (its result cell one that the search's pool kept, named PoolItem) and picked selects it
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind");
 		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "halley");
 		PlayerLoop.Frames(40);
-		Click(Screens + "search/searchInput/SearchCell(Clone)", 30);
+		Program.Click(engine.ui.search.searchInput.items[0].gameObject);
+		PlayerLoop.Frames(30);
 		Click(Screens + "sceneView/controls/selPanel/button", 30);
 		Assert.Same(engine.ui.bodyDates, engine.ui.screen);
 		string dates = Program.Print(Program.Find(Screens + "bodyDates"));
