@@ -12,6 +12,9 @@ public class CalcJupiter : CalcElliptic
 		orbitalPeriod = 11.862615f;
 		rotationPeriod = 0.41354f;
 
+		radiusScaleX = 1.0226145f;
+		radiusScaleY = 0.95627298f;
+
 		N0      = 100.4542f;
 		N1      = 0.0000276854f;
 		

@@ -12,6 +12,9 @@ public class CalcMars : CalcElliptic
 		orbitalPeriod = 1.8808476f;
 		rotationPeriod = 1.02596f;
 
+		radiusScaleX = 1.0019767f;
+		radiusScaleY = 0.99607612f;
+
 		N0      = 49.5574f;
 		N1      = 0.0000211081f;
 		

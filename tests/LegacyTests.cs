@@ -273,6 +273,15 @@ public class LegacyTests : SceneTest
 	}
 
 	[Fact]
+	public void APlanetsEncyclopediaShowsItsEquatorialDiameter()
+	{
+		StartTrial();
+		// Mars from the planet explore list, then its menu's encyclopedia: the equatorial diameter, not the mean
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonPlanetExplore\nframes 5\nclick UI/ScreenViewSelect/contentPlanets/gridParent/row1/cell3/button/buttonMain\nframes 60\nclick UI/PlanetViewMenu/ButtonViewEncyclopedia\nframes 60");
+		Assert.Contains("Equatorial diameter | 6 792 km", Program.Print(Program.Find("UI/PlanetViewMenu/EncyclopediaTexts")));
+	}
+
+	[Fact]
 	public void AStarSearchedInTheNightSkyIsSelectedTheCameraTurnsToItAndOneClickedWhenTheOptionAllows()
 	{
 		ControlSSS3 sss3 = StartTrial();
