@@ -314,6 +314,9 @@ public class BodyMetricsTests : SceneTest
 		Assert.Equal(59f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceTemperature>("earth").GetSize(Metrics.Temperature.MType.Fahrenheit), 1);
 		Assert.Equal(1.881f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.OrbitalPeriod>("mars").GetSize(Metrics.Time.MType.Years), 3);
 		Assert.Equal(5.972f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.Mass>("earth").GetSize(24), 3);
+		// the dwarf planets' rows too, which their encyclopedia pages read
+		Assert.Equal(0.28f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceGravity>("ceres").GetSize(), 2);
+		Assert.Equal(-225f, BodyMetricsTable.GetBodyParam<BodyMetricsTable.Params.SurfaceTemperature>("pluto").GetSize(Metrics.Temperature.MType.Celsius), 1);
 		Assert.Null(BodyMetricsTable.GetBodyParams("vulcan"));
 	}
 }
