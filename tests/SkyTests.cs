@@ -131,7 +131,10 @@ public class SkyTests : SceneTest
 			Click(Screens + "sceneView/controls/selPanel/button", 30);
 			Assert.True(Program.Find(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure").activeSelf);
 			Click(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonStructure", 60);
-			Assert.Contains(core, Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure")));
+			string texts = Program.Print(Program.Find(Screens + "sceneView/planetMenu/contentPlanetStructure"));
+			Assert.Contains(core, texts);
+			// the layers' headings in words of the language, not their type names
+			Assert.DoesNotContain("Mantle", texts);
 			Click(Screens + "sceneView/planetMenu/buttonClose", 60);
 		}
 		Assert.DoesNotContain("Exception: ", log.ToString());

@@ -39,17 +39,14 @@ public class PlanetStructureSource
         SolarBody _venus = Control.A.solarSystem.Venus;
         Layers.Add(_venus, new PlanetStructureLayer[] {
             new PlanetStructureLayer(
-                PlanetStructureLayer.TextureType.IronHeatSolid,
-                1220),
-            new PlanetStructureLayer(
                 PlanetStructureLayer.TextureType.IronHeatMolten,
-                2180),
+                3000),
             new PlanetStructureLayer(
                 PlanetStructureLayer.TextureType.RockSolid,
-                2890),
+                3000),
             new PlanetStructureLayer(
                 PlanetStructureLayer.TextureType.RockSolid,
-                37)
+                30)
         });
 
         SolarBody _earth = Control.A.solarSystem.Earth;
