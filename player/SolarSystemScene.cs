@@ -220,8 +220,9 @@ namespace Player
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
 			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
 			bundle.prefab = SolarBundles.Prefab.SkyboxMilkyWayNASA;
-			// the bundle of SSS3 and the VR editions, as the issue asks (the builder's choice)
-			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.SSS3, ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
+			// the VR editions' bundle: SSS3's preloader fetches only its textures and banners, and nothing downloads this bundle, so
+			// SSS3 at its first start holds it as unavailable (SolarBundleExternal.IsAvailable: the file on the device) and shows its stars
+			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
 
 			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
 			// the lines on the sky's sphere as large as the skybox's (the builder's choice)

@@ -248,20 +248,23 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
-	// in SSS3 too the skybox stands for the star particles near the Sun, and the stars group leaves the view: the constellation
-	// names that the options show are placed from the skybox (ConstellationTopics), each at its constellation's centre
+	// SSS3 at its first start holds no skybox (its bundle is the VR editions'), so the night sky shows the stars group: the star names
+	// and the constellation names that the options turn on, each name at its star or its constellation's centre
 	[Fact]
-	public void InTheNightSkyTheSkyboxStandsForTheStarsAndTheConstellationNamesShowAtTheirConstellations()
+	public void InTheNightSkyTheStarAndConstellationNamesShowAsTheOptionsSay()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
 		NightSky();
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonStarsTopicsMainShow");
 		Click(View + "buttonConstellationsNamesShow");
 		Click(Screens + "options/buttonOK", 30);
 		StarsGroup stars = Sss3Scene.Current.stars;
-		Assert.True(stars.skybox.IsSkyboxEnabledAndValid());
-		Assert.True(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA").activeInHierarchy);
-		Assert.Null(stars.view);
+		Assert.False(stars.skybox.IsAvailable());
+		Assert.NotNull(stars.view);
+		var starTopics = engine.view.addons.screenTopics.starTopics.items.FindAll(t => t.gameObject.activeSelf);
+		Assert.NotEmpty(starTopics);
+		foreach (var topic in starTopics) Assert.Equal(stars.stars.data.GetStarNameCombinedBasedOnDistance(topic.id), topic.text.text);
 		var topics = engine.view.addons.screenTopics.constellationTopics;
 		Assert.Equal(88, topics.items.Count);
 		var shown = topics.items.FindAll(t => t.gameObject.activeSelf);

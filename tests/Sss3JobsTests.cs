@@ -330,17 +330,19 @@ public class Sss3JobsTests : SceneTest
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
-		// the constellation picked (as near as the galaxy): the stars group is selected and the view turns to the constellation's centre
-		// (near the Sun the skybox stands for the group's stars, so the group is out of the view and ConstellationsControl's
-		// FinalizeStats holds no selected constellation for it)
+		// the constellation picked (as near as the galaxy): the selected constellation, the view turned to its centre, its name shown highlighted
 		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Andromeda | constellation"));
 		Program.Click(cell.gameObject);
 		PlayerLoop.Frames(120);
 		DrariFen.Stars.StarsGroup stars = engine.view.elementsAll.starsGroup;
-		Assert.Same(stars, engine.view.pointerEvents.GetElementSel().GetElement());
+		int id = System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda");
+		Assert.Equal(id, stars.constellations.constellationIDSel);
 		MSpace andromeda = new MSpace();
-		engine.view.target.FindViewPositionOfConstellation(stars, System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda"), ref andromeda);
+		engine.view.target.FindViewPositionOfConstellation(stars, id, ref andromeda);
 		Assert.True(Vector3.Angle(-andromeda.vector, Vector3.forward) < 1f);
+		var topic = engine.view.addons.screenTopics.constellationTopics.items.Find(t => t.id == id);
+		Assert.True(topic.gameObject.activeInHierarchy);
+		Assert.Equal(Color.white, topic.text.color);
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Sirius");
 		PlayerLoop.Frames(40);
