@@ -49,6 +49,8 @@ namespace Player
 			scene.elements.SetParent(engineGo.transform, false);
 			scene.engine.elementsHolder = scene.elements;
 			scene.stars = BuildStars(scene.elements);
+			// the sky grid's sphere as large as the sky's, as the constellations' sphere lines have it
+			scene.view.addons.sphereGrid.gridElement.radius.CopyFrom(scene.stars.skybox.radius);
 			BuildBodies(scene);
 			BuildDSOs(scene);
 			scene.view.addons.schematizer.asteroidBelt = Belt(scene, "asteroidBelt", 2.2f, 3.3f);

@@ -278,6 +278,22 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// the equatorial grid option on: the sky grid comes into the view with its lines of the equatorial grid
+	[Fact]
+	public void InTheNightSkyTheEquatorialGridShows()
+	{
+		SSS3Engine engine = StartSss3PastLogin();
+		NightSky();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonEquatorialGrid");
+		Click(Screens + "options/buttonOK", 30);
+		var grid = engine.view.addons.sphereGrid.gridElement;
+		Assert.NotNull(grid.view);
+		Assert.True(grid.linesEquatorial.gameObject.activeInHierarchy);
+		Assert.NotEmpty(grid.linesEquatorial.lines);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheVRSolarSystemPointShowsThePlanetsPathLines()
 	{
