@@ -355,6 +355,9 @@ namespace Player
 			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
 			ce.orbitalPeriod = 1.0000174f;
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
+			// its equatorial and polar radii (NASA's Earth fact sheet: 6378.137 km and 6356.752 km), as the other bodies have theirs
+			ce.radiusEqatorial.CopyFrom(MDist.CreateKm(6378.137f));
+			ce.radiusPolar.CopyFrom(MDist.CreateKm(6356.752f));
 			ce.rotationPeriod = 1.0;
 
 			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Legacy<CalcMercury>(), 0f, null, sun);

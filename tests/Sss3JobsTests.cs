@@ -380,19 +380,19 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "options/contentSystemSettings/buttonMetricDegF");
 		Click(Screens + "options/buttonOK", 30);
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Mars");
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Earth");
 		PlayerLoop.Frames(40);
 		Click(Screens + "search/searchInput/SearchCell(Clone)", 60);
 		Click(Screens + "sceneView/controls/selPanel/button", 60);
 		string menu = Screens + "sceneView/planetMenu/";
-		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
+		Assert.Contains("texts=[Earth | planet]", Program.Print(Program.Find(menu)));
 		Click(menu + "contentPlanetMenu/buttonEncyclopedia", 30);
 		string texts = Program.Print(Program.Find(menu));
-		Assert.Contains("equatorial diameter | 4 212 mi", texts);
-		Assert.Contains("mean surface temperature | -85°F", texts);
+		Assert.Contains("equatorial diameter | 7 926 mi", texts);
+		Assert.Contains("mean surface temperature | 59°F", texts);
 		Assert.Contains("Did you know?", texts);
 		Click(menu + "titlePlanet/button", 30);
-		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
+		Assert.Contains("texts=[Earth | planet]", Program.Print(Program.Find(menu)));
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
