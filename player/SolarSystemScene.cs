@@ -340,6 +340,13 @@ namespace Player
 
 		static float RadiusKm(Body body) { return body.calc.radius.GetSize(3); }
 
+		// a moon from the older edition's elements (distances in its planet's radii), in the plane of its Calc's axial matrix
+		static Body Moon(Transform holder, string id, CalcElliptic2 from, Body planet)
+		{
+			Matrix4x4 axial = (Matrix4x4)typeof(CalcElliptic2).GetField("axialMatrix", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(from);
+			return Elliptic(holder, id, Body.BodyType.Moon, from, RadiusKm(planet), planet, null, axial);
+		}
+
 		static void BuildBodies(SolarSystemScene scene)
 		{
 			Transform h = scene.elements;
@@ -364,9 +371,9 @@ namespace Player
 			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);
 			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Legacy<CalcMars>(), 0f, null, sun);
 			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Legacy<CalcJupiter>(), 0f, null, sun);
-			Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
-			Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
-			Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
+			Body saturn = Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
+			Body uranus = Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
+			Body neptune = Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
 			Elliptic(h, "ceres", Body.BodyType.Dwarf, Legacy<CalcCeres>(), 0f, null, sun);
 			// Pluto: CalcPluto's size and rotation, its positions as CalcPluto gives them (its series' years, 1885-2099)
 			Body pluto = AddBody<CalcEphemeris>(h, "pluto", Body.BodyType.Dwarf, null, sun);
@@ -377,6 +384,27 @@ namespace Player
 			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
 			Elliptic(h, "io", Body.BodyType.Moon, Legacy<CalcIo>(), RadiusKm(jupiter), jupiter, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(3.13f, Vector3.right), Vector3.one));
 			Elliptic(h, "phobos", Body.BodyType.Moon, Legacy<CalcPhobos>(), RadiusKm(mars), mars, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(25.19f, -Vector3.forward), Vector3.one));
+			// the other moons whose Calc classes the project holds, each in its planet's equator (its Calc's axial matrix)
+			Moon(h, "deimos", Legacy<CalcDeimos>(), mars);
+			Moon(h, "europa", Legacy<CalcEuropa>(), jupiter);
+			Moon(h, "ganymede", Legacy<CalcGanymede>(), jupiter);
+			Moon(h, "callisto", Legacy<CalcCallisto>(), jupiter);
+			Moon(h, "mimas", Legacy<CalcMimas>(), saturn);
+			Moon(h, "enceladus", Legacy<CalcEnceladus>(), saturn);
+			Moon(h, "tethys", Legacy<CalcTethys>(), saturn);
+			Moon(h, "dione", Legacy<CalcDione>(), saturn);
+			Moon(h, "rhea", Legacy<CalcRhea>(), saturn);
+			Moon(h, "titan", Legacy<CalcTitan>(), saturn);
+			Moon(h, "hyperion", Legacy<CalcHyperion>(), saturn);
+			Moon(h, "iapetus", Legacy<CalcIapetus>(), saturn);
+			Moon(h, "miranda", Legacy<CalcMiranda>(), uranus);
+			Moon(h, "ariel", Legacy<CalcAriel>(), uranus);
+			Moon(h, "umbriel", Legacy<CalcUmbriel>(), uranus);
+			Moon(h, "titania", Legacy<CalcTitania>(), uranus);
+			Moon(h, "oberon", Legacy<CalcOberon>(), uranus);
+			Moon(h, "puck", Legacy<CalcPuck>(), uranus);
+			Moon(h, "triton", Legacy<CalcTriton>(), neptune);
+			Moon(h, "proteus", Legacy<CalcProteus>(), neptune);
 
 			// comets: Halley elliptic, ISON parabolic
 			Elliptic(h, "halley", Body.BodyType.Comet, Legacy<CalcHalley>(), 0f, null, sun);

@@ -354,7 +354,7 @@ public class Sss3JobsTests : SceneTest
 		string panel = Screens + "search/searchPanels/SearchPanel/enhancedScroller/Container/";
 		Click(panel + "planets", 30);
 		Click(panel + "Jupiter", 30);
-		Assert.Contains("Jupiter | moons | Io", Program.Print(Program.Find(Screens + "search/searchPanels")));
+		Assert.Contains("Jupiter | moons | Io | Europa | Ganymede | Callisto", Program.Print(Program.Find(Screens + "search/searchPanels")));
 		Click(panel + "Io", 200);
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
 		Assert.Equal("io", engine.view.pointerEvents.GetElementSel().GetElement().id);
@@ -497,12 +497,14 @@ public class Sss3JobsTests : SceneTest
 		string list = Screens + "viewSelectList/";
 		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
 		Click(list + "viewsList/buttonPlanetSystem", 30);
-		Assert.Contains("texts=[Earth | Mars | Jupiter]", Program.Print(Program.Find(list + "planetsList")));
-		Click(list + "planetsList/Cell_Row0_Col1/Button/buttonMain", 200);
-		Assert.Equal("mars", engine.view.target.focus.GetID());
-		// the planet's menu opens over the controls; its close button gives them back
-		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(Screens + "sceneView/planetMenu")));
+		Assert.Contains("texts=[Earth | Mars | Jupiter | Saturn | Uranus | Neptune]", Program.Print(Program.Find(list + "planetsList")));
+		Click(list + "planetsList/Cell_Row1_Col0/Button/buttonMain", 200);
+		Assert.Equal("saturn", engine.view.target.focus.GetID());
+		// the planet's menu opens over the controls; its close button gives them back, and the system shows its moons by name
+		Assert.Contains("texts=[Saturn | planet]", Program.Print(Program.Find(Screens + "sceneView/planetMenu")));
 		Click(Screens + "sceneView/planetMenu/buttonClose", 60);
+		Assert.Contains("Titan", Program.Print(Program.Find("Engine/View/Addons/ScreenTopics")));
+		Assert.True(Program.Find("Engine/Elements/titan/Model").activeInHierarchy);
 
 		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
 		Click(list + "viewsList/buttonPlanetExplore", 30);
