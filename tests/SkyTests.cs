@@ -294,6 +294,30 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// the night sky turned round the horizon by the pointer: every planet and the Moon whose place is in the frame shows there
+	// (at realistic sizes as its point of light), and some planet is met on the way round
+	[Fact]
+	public void InTheNightSkyThePlanetsInTheFrameShow()
+	{
+		SSS3Engine engine = StartSss3PastLogin();
+		NightSky();
+		int seen = 0;
+		for (int turn = 0; turn < 9; turn++)
+		{
+			foreach (string id in new[] { "moon", "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
+			{
+				Body body = Body(id);
+				if (!engine.view.camera.CheckOnScreen(-body.viewPosition.vector)) continue;
+				Assert.True(body.gameObject.activeInHierarchy, id);
+				Assert.NotEqual(DrariFen.Body.DisplayType.None, body.displayType);
+				seen++;
+			}
+			Program.Run(new System.IO.StringReader("drag 300 360 700 360\nframes 20\n"), System.IO.TextWriter.Null);
+		}
+		Assert.True(seen > 0);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheVRSolarSystemPointShowsThePlanetsPathLines()
 	{
