@@ -203,7 +203,30 @@ namespace Player
 			}
 			ScreenParts(scene, ui, templates.transform);
 			new SceneBuilder(templates.transform).HoldUnder(engine.gameObject).Fill(canvas.GetComponentsInChildren<SSS3UIScreen>(true));
+			SystemSettingsSliders(ui.options.contentSystemSettings);
 			return ui;
+		}
+
+		// the system settings' sliders (stars count, UI size, texture quality) each in a row of its own under the page's buttons,
+		// a background taking the press over the row, the value's field left of it and the auto button right of it (the builder's
+		// choice: rows 400 wide and 40 high, 60 apart)
+		static void SystemSettingsSliders(DrariFen.SSS3.UI.Screens.Components.Options.SystemSettings settings)
+		{
+			UISliderAddon[] sliders = { settings.starsCountSlider, settings.uiSizeSlider, settings.planetMapsSlider };
+			TextMeshProUGUI[] fields = { settings.starsCountSlider.fieldSlider, settings.uiSizeSlider.fieldSlider, settings.planetMapsSlider.fieldSlider };
+			UIButton[] autos = { settings.starsCountSlider.buttonAuto, settings.uiSizeSlider.buttonAuto, settings.planetMapsSlider.buttonAuto };
+			for (int i = 0; i < sliders.Length; i++)
+			{
+				RectTransform rect = (RectTransform)sliders[i].transform;
+				rect.sizeDelta = new Vector2(400f, 40f);
+				rect.anchoredPosition = new Vector2(0f, -120f - 60f * i);
+				UI<Image>(rect, "Background", true).transform.SetAsFirstSibling();
+				((RectTransform)fields[i].transform).anchoredPosition = new Vector2(-260f, 0f);
+				((RectTransform)autos[i].transform).anchoredPosition = new Vector2(260f, 0f);
+			}
+			// the builder's choice of the UI size's range, as the older edition's: half to one and a half times
+			settings.uiSizeSlider.slider.minValue = 0.5f;
+			settings.uiSizeSlider.slider.maxValue = 1.5f;
 		}
 
 		// the screens' parts that the scene holds as objects of their own: the geo's cities and find button, the audio

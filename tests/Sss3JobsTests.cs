@@ -490,6 +490,31 @@ public class Sss3JobsTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// the system settings' sliders each in a row of its own, reached by the pointer: the stars count dragged down, the UI size up,
+	// the texture quality to its middle (medium, which needs no purchase)
+	[Fact]
+	public void TheSystemSettingsSlidersAreEachDraggedByThePointer()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/buttonSystemSettings");
+		string page = Screens + "options/contentSystemSettings/";
+		Vector2 stars = Program.ScreenPoint(Program.Find(page + "starsCountSlider"));
+		Vector2 size = Program.ScreenPoint(Program.Find(page + "uiSizeSlider"));
+		Vector2 maps = Program.ScreenPoint(Program.Find(page + "planetMapsSlider"));
+		Program.Drag(maps + new Vector2(130f, 0f), maps);
+		PlayerLoop.Frames(5);
+		Assert.Equal(TextureQuality.Type.Mid, com.kleberswf.lib.core.Singleton<TextureQuality>.Instance.type.v);
+		Assert.Contains("Medium", Program.Print(Program.Find(page + "planetMapsSlider")));
+		Program.Drag(stars + new Vector2(130f, 0f), stars - new Vector2(100f, 0f));
+		PlayerLoop.Frames(5);
+		Assert.True(engine.options.GetStarsCount() < 5048);
+		Program.Drag(size, size + new Vector2(130f, 0f));
+		PlayerLoop.Frames(5);
+		Assert.True(engine.ui.GetManualUIScale() > 1.2f);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheViewSelectListLeadsToAPlanetsSystemAPlanetsOrbitAndTheNightSky()
 	{
