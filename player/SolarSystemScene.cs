@@ -473,19 +473,7 @@ namespace Player
 		// (50000 light years) across its disc's radius
 		internal static void MilkyWay(SolarSystemScene scene)
 		{
-			GameObject go = new GameObject("milkyWay");
-			go.transform.SetParent(scene.elements, false);
-			Galaxy galaxy = go.AddComponent<Galaxy>();
-			galaxy.id = "milkyWay";
-			galaxy.ra = 266.4168f;
-			galaxy.de = -29.0078f;
-			MDist distance = MDist.CreatePC(8178f);
-			MSpace position = galaxy.position;
-			StarsData.ConvertRaDeToPosition3D(galaxy.ra / 15f, galaxy.de, distance, ref position); // right ascension in hours
-			galaxy.radius.CopyFrom(MDist.CreatePC(15330f));
-			galaxy.possibleDistanceMin = new MDist(); galaxy.possibleDistanceMin.CopyFrom(distance);
-			galaxy.possibleDistanceMax = new MDist(); galaxy.possibleDistanceMax.CopyFrom(distance);
-			galaxy.parentTarget.SetElement(scene.stars, 0);
+			DSO<Galaxy>(scene, "milkyWay", 266.4168f / 15f, -29.0078f, MDist.CreatePC(8178f), MDist.CreatePC(15330f)); // right ascension in hours
 		}
 
 		// the scene's one stars group, its stars and constellations, where the engine's components name them
