@@ -192,8 +192,10 @@ public class Sss3JobsTests : SceneTest
 
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Mars");
 		PlayerLoop.Frames(40);
-		Assert.Contains("mars", Program.Print(Program.Find(input + "SearchCell(Clone)")).ToLower());
-		Click(input + "SearchCell(Clone)", 30);
+		// the planet's cell among the matches (the star Marsic is as near a name)
+		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Mars | planet"));
+		Program.Click(cell.gameObject);
+		PlayerLoop.Frames(30);
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
 		Assert.Equal("mars", engine.view.pointerEvents.GetElementSel().GetElement().id);
 		Assert.DoesNotContain("Exception: ", log.ToString());
