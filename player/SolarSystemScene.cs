@@ -49,6 +49,8 @@ namespace Player
 			scene.elements.SetParent(engineGo.transform, false);
 			scene.engine.elementsHolder = scene.elements;
 			scene.stars = BuildStars(scene.elements);
+			// the sky grid's sphere as large as the sky's, as the constellations' sphere lines have it
+			scene.view.addons.sphereGrid.gridElement.radius.CopyFrom(scene.stars.skybox.radius);
 			BuildBodies(scene);
 			BuildDSOs(scene);
 			scene.view.addons.schematizer.asteroidBelt = Belt(scene, "asteroidBelt", 2.2f, 3.3f);
@@ -220,8 +222,9 @@ namespace Player
 			group.skybox.radius.CopyFrom(new MDist(1, 15));
 			SolarBundleExternal bundle = Child<SolarBundleExternal>(group.skybox.gameObject, "SkyboxBundle");
 			bundle.prefab = SolarBundles.Prefab.SkyboxMilkyWayNASA;
-			// the bundle of SSS3 and the VR editions, as the issue asks (the builder's choice)
-			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.SSS3, ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
+			// the VR editions' bundle: SSS3's preloader fetches only its textures and banners, and nothing downloads this bundle, so
+			// SSS3 at its first start holds it as unavailable (SolarBundleExternal.IsAvailable: the file on the device) and shows its stars
+			bundle.availableProjects = new System.Collections.Generic.List<ProjectSwitcher.Project> { ProjectSwitcher.Project.VR, ProjectSwitcher.Project.VROrbiter };
 
 			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
 			// the lines on the sky's sphere as large as the skybox's (the builder's choice)
@@ -337,6 +340,13 @@ namespace Player
 
 		static float RadiusKm(Body body) { return body.calc.radius.GetSize(3); }
 
+		// a moon from the older edition's elements (distances in its planet's radii), in the plane of its Calc's axial matrix
+		static Body Moon(Transform holder, string id, CalcElliptic2 from, Body planet)
+		{
+			Matrix4x4 axial = (Matrix4x4)typeof(CalcElliptic2).GetField("axialMatrix", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(from);
+			return Elliptic(holder, id, Body.BodyType.Moon, from, RadiusKm(planet), planet, null, axial);
+		}
+
 		static void BuildBodies(SolarSystemScene scene)
 		{
 			Transform h = scene.elements;
@@ -352,15 +362,18 @@ namespace Player
 			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
 			ce.orbitalPeriod = 1.0000174f;
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
+			// its equatorial and polar radii (NASA's Earth fact sheet: 6378.137 km and 6356.752 km), as the other bodies have theirs
+			ce.radiusEqatorial.CopyFrom(MDist.CreateKm(6378.137f));
+			ce.radiusPolar.CopyFrom(MDist.CreateKm(6356.752f));
 			ce.rotationPeriod = 1.0;
 
 			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Legacy<CalcMercury>(), 0f, null, sun);
 			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);
 			Body mars = Elliptic(h, "mars", Body.BodyType.Planet, Legacy<CalcMars>(), 0f, null, sun);
 			Body jupiter = Elliptic(h, "jupiter", Body.BodyType.Planet, Legacy<CalcJupiter>(), 0f, null, sun);
-			Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
-			Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
-			Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
+			Body saturn = Elliptic(h, "saturn", Body.BodyType.Planet, Legacy<CalcSaturn>(), 0f, null, sun);
+			Body uranus = Elliptic(h, "uranus", Body.BodyType.Planet, Legacy<CalcUranus>(), 0f, null, sun);
+			Body neptune = Elliptic(h, "neptune", Body.BodyType.Planet, Legacy<CalcNeptune>(), 0f, null, sun);
 			Elliptic(h, "ceres", Body.BodyType.Dwarf, Legacy<CalcCeres>(), 0f, null, sun);
 			// Pluto: CalcPluto's size and rotation, its positions as CalcPluto gives them (its series' years, 1885-2099)
 			Body pluto = AddBody<CalcEphemeris>(h, "pluto", Body.BodyType.Dwarf, null, sun);
@@ -371,6 +384,27 @@ namespace Player
 			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
 			Elliptic(h, "io", Body.BodyType.Moon, Legacy<CalcIo>(), RadiusKm(jupiter), jupiter, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(3.13f, Vector3.right), Vector3.one));
 			Elliptic(h, "phobos", Body.BodyType.Moon, Legacy<CalcPhobos>(), RadiusKm(mars), mars, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(25.19f, -Vector3.forward), Vector3.one));
+			// the other moons whose Calc classes the project holds, each in its planet's equator (its Calc's axial matrix)
+			Moon(h, "deimos", Legacy<CalcDeimos>(), mars);
+			Moon(h, "europa", Legacy<CalcEuropa>(), jupiter);
+			Moon(h, "ganymede", Legacy<CalcGanymede>(), jupiter);
+			Moon(h, "callisto", Legacy<CalcCallisto>(), jupiter);
+			Moon(h, "mimas", Legacy<CalcMimas>(), saturn);
+			Moon(h, "enceladus", Legacy<CalcEnceladus>(), saturn);
+			Moon(h, "tethys", Legacy<CalcTethys>(), saturn);
+			Moon(h, "dione", Legacy<CalcDione>(), saturn);
+			Moon(h, "rhea", Legacy<CalcRhea>(), saturn);
+			Moon(h, "titan", Legacy<CalcTitan>(), saturn);
+			Moon(h, "hyperion", Legacy<CalcHyperion>(), saturn);
+			Moon(h, "iapetus", Legacy<CalcIapetus>(), saturn);
+			Moon(h, "miranda", Legacy<CalcMiranda>(), uranus);
+			Moon(h, "ariel", Legacy<CalcAriel>(), uranus);
+			Moon(h, "umbriel", Legacy<CalcUmbriel>(), uranus);
+			Moon(h, "titania", Legacy<CalcTitania>(), uranus);
+			Moon(h, "oberon", Legacy<CalcOberon>(), uranus);
+			Moon(h, "puck", Legacy<CalcPuck>(), uranus);
+			Moon(h, "triton", Legacy<CalcTriton>(), neptune);
+			Moon(h, "proteus", Legacy<CalcProteus>(), neptune);
 
 			// comets: Halley elliptic, ISON parabolic
 			Elliptic(h, "halley", Body.BodyType.Comet, Legacy<CalcHalley>(), 0f, null, sun);
@@ -439,19 +473,7 @@ namespace Player
 		// (50000 light years) across its disc's radius
 		internal static void MilkyWay(SolarSystemScene scene)
 		{
-			GameObject go = new GameObject("milkyWay");
-			go.transform.SetParent(scene.elements, false);
-			Galaxy galaxy = go.AddComponent<Galaxy>();
-			galaxy.id = "milkyWay";
-			galaxy.ra = 266.4168f;
-			galaxy.de = -29.0078f;
-			MDist distance = MDist.CreatePC(8178f);
-			MSpace position = galaxy.position;
-			StarsData.ConvertRaDeToPosition3D(galaxy.ra / 15f, galaxy.de, distance, ref position); // right ascension in hours
-			galaxy.radius.CopyFrom(MDist.CreatePC(15330f));
-			galaxy.possibleDistanceMin = new MDist(); galaxy.possibleDistanceMin.CopyFrom(distance);
-			galaxy.possibleDistanceMax = new MDist(); galaxy.possibleDistanceMax.CopyFrom(distance);
-			galaxy.parentTarget.SetElement(scene.stars, 0);
+			DSO<Galaxy>(scene, "milkyWay", 266.4168f / 15f, -29.0078f, MDist.CreatePC(8178f), MDist.CreatePC(15330f)); // right ascension in hours
 		}
 
 		// the scene's one stars group, its stars and constellations, where the engine's components name them

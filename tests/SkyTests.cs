@@ -242,20 +242,23 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
-	// in SSS3 too the skybox stands for the star particles near the Sun, and the stars group leaves the view: the constellation
-	// names that the options show are placed from the skybox (ConstellationTopics), each at its constellation's centre
+	// SSS3 at its first start holds no skybox (its bundle is the VR editions'), so the night sky shows the stars group: the star names
+	// and the constellation names that the options turn on, each name at its star or its constellation's centre
 	[Fact]
-	public void InTheNightSkyTheSkyboxStandsForTheStarsAndTheConstellationNamesShowAtTheirConstellations()
+	public void InTheNightSkyTheStarAndConstellationNamesShowAsTheOptionsSay()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
 		NightSky();
 		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonStarsTopicsMainShow");
 		Click(View + "buttonConstellationsNamesShow");
 		Click(Screens + "options/buttonOK", 30);
 		StarsGroup stars = Sss3Scene.Current.stars;
-		Assert.True(stars.skybox.IsSkyboxEnabledAndValid());
-		Assert.True(Program.Find("Engine/Elements/skybox/SkyboxBundle/Instance_SkyboxMilkyWayNASA").activeInHierarchy);
-		Assert.Null(stars.view);
+		Assert.False(stars.skybox.IsAvailable());
+		Assert.NotNull(stars.view);
+		var starTopics = engine.view.addons.screenTopics.starTopics.items.FindAll(t => t.gameObject.activeSelf);
+		Assert.NotEmpty(starTopics);
+		foreach (var topic in starTopics) Assert.Equal(stars.stars.data.GetStarNameCombinedBasedOnDistance(topic.id), topic.text.text);
 		var topics = engine.view.addons.screenTopics.constellationTopics;
 		Assert.Equal(88, topics.items.Count);
 		var shown = topics.items.FindAll(t => t.gameObject.activeSelf);
@@ -266,6 +269,46 @@ public class SkyTests : SceneTest
 			engine.view.target.FindViewPositionOfConstellation(stars, topic.id, ref centre);
 			Assert.True(Vector3.Angle(topic.transform.position, -centre.vector) < 0.5f, topic.text.text);
 		}
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	// the equatorial grid option on: the sky grid comes into the view with its lines of the equatorial grid
+	[Fact]
+	public void InTheNightSkyTheEquatorialGridShows()
+	{
+		SSS3Engine engine = StartSss3PastLogin();
+		NightSky();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(View + "buttonEquatorialGrid");
+		Click(Screens + "options/buttonOK", 30);
+		var grid = engine.view.addons.sphereGrid.gridElement;
+		Assert.NotNull(grid.view);
+		Assert.True(grid.linesEquatorial.gameObject.activeInHierarchy);
+		Assert.NotEmpty(grid.linesEquatorial.lines);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
+	// the night sky turned round the horizon by the pointer: every planet and the Moon whose place is in the frame shows there
+	// (at realistic sizes as its point of light), and some planet is met on the way round
+	[Fact]
+	public void InTheNightSkyThePlanetsInTheFrameShow()
+	{
+		SSS3Engine engine = StartSss3PastLogin();
+		NightSky();
+		int seen = 0;
+		for (int turn = 0; turn < 9; turn++)
+		{
+			foreach (string id in new[] { "moon", "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
+			{
+				Body body = Body(id);
+				if (!engine.view.camera.CheckOnScreen(-body.viewPosition.vector)) continue;
+				Assert.True(body.gameObject.activeInHierarchy, id);
+				Assert.NotEqual(DrariFen.Body.DisplayType.None, body.displayType);
+				seen++;
+			}
+			Program.Run(new System.IO.StringReader("drag 300 360 700 360\nframes 20\n"), System.IO.TextWriter.Null);
+		}
+		Assert.True(seen > 0);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 

@@ -197,8 +197,10 @@ public class Sss3JobsTests : SceneTest
 
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Mars");
 		PlayerLoop.Frames(40);
-		Assert.Contains("mars", Program.Print(Program.Find(input + "SearchCell(Clone)")).ToLower());
-		Click(input + "SearchCell(Clone)", 30);
+		// the planet's cell among the matches (the star Marsic is as near a name)
+		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Mars | planet"));
+		Program.Click(cell.gameObject);
+		PlayerLoop.Frames(30);
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
 		Assert.Equal("mars", engine.view.pointerEvents.GetElementSel().GetElement().id);
 		Assert.DoesNotContain("Exception: ", log.ToString());
@@ -349,17 +351,19 @@ public class Sss3JobsTests : SceneTest
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
-		// the constellation picked (as near as the galaxy): the stars group is selected and the view turns to the constellation's centre
-		// (near the Sun the skybox stands for the group's stars, so the group is out of the view and ConstellationsControl's
-		// FinalizeStats holds no selected constellation for it)
+		// the constellation picked (as near as the galaxy): the selected constellation, the view turned to its centre, its name shown highlighted
 		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Andromeda | constellation"));
 		Program.Click(cell.gameObject);
 		PlayerLoop.Frames(120);
 		DrariFen.Stars.StarsGroup stars = engine.view.elementsAll.starsGroup;
-		Assert.Same(stars, engine.view.pointerEvents.GetElementSel().GetElement());
+		int id = System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda");
+		Assert.Equal(id, stars.constellations.constellationIDSel);
 		MSpace andromeda = new MSpace();
-		engine.view.target.FindViewPositionOfConstellation(stars, System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda"), ref andromeda);
+		engine.view.target.FindViewPositionOfConstellation(stars, id, ref andromeda);
 		Assert.True(Vector3.Angle(-andromeda.vector, Vector3.forward) < 1f);
+		var topic = engine.view.addons.screenTopics.constellationTopics.items.Find(t => t.id == id);
+		Assert.True(topic.gameObject.activeInHierarchy);
+		Assert.Equal(Color.white, topic.text.color);
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "");
 		PlayerLoop.Frames(40);
@@ -368,7 +372,7 @@ public class Sss3JobsTests : SceneTest
 		string panel = Screens + "search/searchPanels/SearchPanel/enhancedScroller/Container/";
 		Click(panel + "planets", 30);
 		Click(panel + "Jupiter", 30);
-		Assert.Contains("Jupiter | moons | Io", Program.Print(Program.Find(Screens + "search/searchPanels")));
+		Assert.Contains("Jupiter | moons | Io | Europa | Ganymede | Callisto", Program.Print(Program.Find(Screens + "search/searchPanels")));
 		Click(panel + "Io", 200);
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
 		Assert.Equal("io", engine.view.pointerEvents.GetElementSel().GetElement().id);
@@ -394,19 +398,19 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "options/contentSystemSettings/buttonMetricDegF");
 		Click(Screens + "options/buttonOK", 30);
 		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Mars");
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Earth");
 		PlayerLoop.Frames(40);
 		Click(Screens + "search/searchInput/SearchCell(Clone)", 60);
 		Click(Screens + "sceneView/controls/selPanel/button", 60);
 		string menu = Screens + "sceneView/planetMenu/";
-		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
+		Assert.Contains("texts=[Earth | planet]", Program.Print(Program.Find(menu)));
 		Click(menu + "contentPlanetMenu/buttonEncyclopedia", 30);
 		string texts = Program.Print(Program.Find(menu));
-		Assert.Contains("equatorial diameter | 4 212 mi", texts);
-		Assert.Contains("mean surface temperature | -85°F", texts);
+		Assert.Contains("equatorial diameter | 7 926 mi", texts);
+		Assert.Contains("mean surface temperature | 59°F", texts);
 		Assert.Contains("Did you know?", texts);
 		Click(menu + "titlePlanet/button", 30);
-		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(menu)));
+		Assert.Contains("texts=[Earth | planet]", Program.Print(Program.Find(menu)));
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
@@ -516,6 +520,31 @@ public class Sss3JobsTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
+	// the system settings' sliders each in a row of its own, reached by the pointer: the stars count dragged down, the UI size up,
+	// the texture quality to its middle (medium, which needs no purchase)
+	[Fact]
+	public void TheSystemSettingsSlidersAreEachDraggedByThePointer()
+	{
+		SSS3Engine engine = StartPastLogin();
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		Click(Screens + "options/buttonSystemSettings");
+		string page = Screens + "options/contentSystemSettings/";
+		Vector2 stars = Program.ScreenPoint(Program.Find(page + "starsCountSlider"));
+		Vector2 size = Program.ScreenPoint(Program.Find(page + "uiSizeSlider"));
+		Vector2 maps = Program.ScreenPoint(Program.Find(page + "planetMapsSlider"));
+		Program.Drag(maps + new Vector2(130f, 0f), maps);
+		PlayerLoop.Frames(5);
+		Assert.Equal(TextureQuality.Type.Mid, com.kleberswf.lib.core.Singleton<TextureQuality>.Instance.type.v);
+		Assert.Contains("Medium", Program.Print(Program.Find(page + "planetMapsSlider")));
+		Program.Drag(stars + new Vector2(130f, 0f), stars - new Vector2(100f, 0f));
+		PlayerLoop.Frames(5);
+		Assert.True(engine.options.GetStarsCount() < 5048);
+		Program.Drag(size, size + new Vector2(130f, 0f));
+		PlayerLoop.Frames(5);
+		Assert.True(engine.ui.GetManualUIScale() > 1.2f);
+		Assert.DoesNotContain("Exception: ", log.ToString());
+	}
+
 	[Fact]
 	public void TheViewSelectListLeadsToAPlanetsSystemAPlanetsOrbitAndTheNightSky()
 	{
@@ -523,12 +552,14 @@ public class Sss3JobsTests : SceneTest
 		string list = Screens + "viewSelectList/";
 		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
 		Click(list + "viewsList/buttonPlanetSystem", 30);
-		Assert.Contains("texts=[Earth | Mars | Jupiter]", Program.Print(Program.Find(list + "planetsList")));
-		Click(list + "planetsList/Cell_Row0_Col1/Button/buttonMain", 200);
-		Assert.Equal("mars", engine.view.target.focus.GetID());
-		// the planet's menu opens over the controls; its close button gives them back
-		Assert.Contains("texts=[Mars | planet]", Program.Print(Program.Find(Screens + "sceneView/planetMenu")));
+		Assert.Contains("texts=[Earth | Mars | Jupiter | Saturn | Uranus | Neptune]", Program.Print(Program.Find(list + "planetsList")));
+		Click(list + "planetsList/Cell_Row1_Col0/Button/buttonMain", 200);
+		Assert.Equal("saturn", engine.view.target.focus.GetID());
+		// the planet's menu opens over the controls; its close button gives them back, and the system shows its moons by name
+		Assert.Contains("texts=[Saturn | planet]", Program.Print(Program.Find(Screens + "sceneView/planetMenu")));
 		Click(Screens + "sceneView/planetMenu/buttonClose", 60);
+		Assert.Contains("Titan", Program.Print(Program.Find("Engine/View/Addons/ScreenTopics")));
+		Assert.True(Program.Find("Engine/Elements/titan/Model").activeInHierarchy);
 
 		Click(Screens + "sceneView/controls/leftPanel/buttonView", 30);
 		Click(list + "viewsList/buttonPlanetExplore", 30);
