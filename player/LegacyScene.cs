@@ -113,11 +113,12 @@ namespace Player
 			uiGo.AddComponent<RectTransform>();
 			uiGo.AddComponent<Canvas>();
 			uiGo.AddComponent<GraphicRaycaster>();
-			uiGo.AddComponent<CanvasScaler>();
 			ControlUI ui = sss3.ui = uiGo.AddComponent<ControlUI>();
+			// ControlUI's scaler on the canvas it scales, beside the canvas' CanvasScaler that it requires
+			ui.canvasScaler = uiGo.AddComponent<CanvasScalerAdvanced>();
 
 			// the scene's shared parts: one of each, that every part naming its type refers to
-			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
+			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui, ui.canvasScaler,
 				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection);
 			builder.Hold(sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear);
 			BuildBelts(control.solarSystem);
@@ -168,9 +169,20 @@ namespace Player
 			topicsRect.localPosition = new Vector3(-15f, 0f, 0f);
 			zoombar.topics.topicPrefab.topic.raycastTarget = false;
 
-			// what the editor made and the scene holds serialized: the solar system's lists and the comets' dates
+			// what the editor made and the scene holds serialized: the solar system's lists, the comets' dates, the night sky's
+			// topics (the constellations' names, the cardinal points) and the near stars' stars with their lines and names
 			control.solarSystem.UpdateLists();
 			cometDates.CreateDates();
+			control.stars.constTopics.CreateTopics();
+			sss3.view_nightsky.topics.CreateTopics();
+			sss3.view_starsNear.starLines.UpdateStarsList();
+			// the builder's choice of their colours, as the selection box's: the hovered one grey, the selected one white (the
+			// near stars' first name, the Sun's, too), the near stars' lines a darker grey
+			control.stars.constTopics.colorOver = control.stars.starsTopics.overColor = sss3.view_starsNear.starLines.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
+			control.stars.constTopics.colorSel = control.stars.starsTopics.selColor = sss3.view_starsNear.starLines.colorSel = Color.white;
+			sss3.view_starsNear.starLines.colorDef = new Color(0.4f, 0.4f, 0.4f, 1f);
+			// the near stars' lines drawn among the stars, by the stars' camera (its layer's)
+			sss3.view_starsNear.starLines.gameObject.layer = control.stars.gameObject.layer;
 
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -224,6 +236,9 @@ namespace Player
 			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
 			ns.orbitMotionFinder = Finder(ns.orbitMotion);
 			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
+			// the cardinal points in the observer's horizon (its up the zenith, +z north), drawn by the observer's camera
+			ns.topics = Child<NightskyTopics>(ns.observerTopoRotationAndOffset, "topics");
+			ns.topics.gameObject.layer = LayerMask.NameToLayer("Observer");
 			sss3.view_heliocentric.orbitMotion = Child<CameraOrbitMotion>(sss3.view_heliocentric.gameObject, "orbitMotion");
 			sss3.view_heliocentric.orbitMotionFinder = Finder(sss3.view_heliocentric.orbitMotion);
 			foreach (ViewPlanetSystem view in new[] { sss3.view_planetSystem, sss3.view_planetStructure })

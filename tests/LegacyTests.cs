@@ -304,6 +304,10 @@ public class LegacyTests : SceneTest
 		Assert.Same(other, Control.A.sel.selStar.v);
 	}
 
+	// the UI canvas' scale at 1280 x 720 and the UI size 100% (CanvasScalerAdvanced: its base 0.7 times min(1280 / 800, 720 / 500)
+	// held to at most 1.1): a 100 px part is 77 px on the screen
+	const float UIScale = 0.77f;
+
 	// the player's commands
 	static void Run(string commands) => Program.Run(new System.IO.StringReader(commands), Console.Out);
 
@@ -394,10 +398,10 @@ public class LegacyTests : SceneTest
 		Program.Click(Program.Find("UI/ScreenTimePlay/ButtonActual"));
 		Assert.Equal(DateControl.PlayType.Actual, date.playType);
 
-		// the screen's slider clicked at three quarters of its 100 px (the builder's size): forwards at the night sky's top speed (a day a second) to the power 2 of a half
+		// the screen's slider clicked at three quarters of its 100 px (the builder's size; 77 px at the UI's scale, see UIScale): forwards at the night sky's top speed (a day a second) to the power 2 of a half
 		ControlUI_ScreenTimePlaySlider slider = sss3.view_nightsky.playSpeedSlider;
 		Assert.Same(Program.Find("UI/ScreenTimePlay").transform, slider.transform.parent);
-		Run("click 665 360");
+		Run("click 659.25 360");
 		Assert.Equal(DateControl.PlayType.Play, date.playType);
 		Assert.Equal(86400f * 0.25f, date.playSpeed, 1);
 	}
@@ -459,12 +463,18 @@ public class LegacyTests : SceneTest
 		ControlSSS3 sss3 = StartTrial();
 		const string System = "UI/ScreenOptions/ContentSystem/";
 		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ButtonSystem\nframes 2");
-		// the UI size slider dragged to 70% of its way from 50% to 150%, then its auto button
-		Run("drag 630 360 660 360\nframes 2");
-		Assert.Equal(1.2f, sss3.ui.canvasScaler.manualScale.v, 3);
-		Assert.Equal("120%", Program.Find(System + "sliderUISize/slider/handle/T_sliderHandleText").GetComponent<TMPro.TextMeshProUGUI>().text);
+		// the UI size slider dragged to about 70% of its way from 50% to 150% (the slider grows under the pointer as the UI does):
+		// the UI grows with it, the stars count slider 200 px below the page's middle at the UI's scale times the size; then its auto button
+		Transform starsCount = Program.Find(System + "sliderStarsCount").transform;
+		Assert.Equal(360f - 200f * UIScale, Program.ScreenPoint(starsCount.gameObject).y, 1);
+		Run("drag 630 360 658.5 360\nframes 2");
+		float size = sss3.ui.canvasScaler.manualScale.v;
+		Assert.InRange(size, 1.18f, 1.22f);
+		Assert.Equal(Mathf.RoundToInt(size * 100f) + "%", Program.Find(System + "sliderUISize/slider/handle/T_sliderHandleText").GetComponent<TMPro.TextMeshProUGUI>().text);
+		Assert.Equal(360f - 200f * UIScale * size, Program.ScreenPoint(starsCount.gameObject).y, 1);
 		Run("click " + System + "sliderUISize/buttonAuto");
 		Assert.Equal(1f, sss3.ui.canvasScaler.manualScale.v);
+		Assert.Equal(360f - 200f * UIScale, Program.ScreenPoint(starsCount.gameObject).y, 1);
 
 		// the texture quality slider pressed at its middle: the mid quality, no longer auto
 		TextureQuality quality = Singleton<TextureQuality>.Instance;
@@ -652,10 +662,10 @@ public class LegacyTests : SceneTest
 		const string Slider = "UI/ScreenOptions/ContentSystem/sliderStarsCount/";
 		ParticleSystem particles = Control.A.stars.particles.particleSystem;
 		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ButtonSystem\nframes 2");
-		// auto: 3000 at the desktop's quality; the slider dragged to 90% of its way from 1500 to the catalogue's 5048 stars
+		// auto: 3000 at the desktop's quality; the slider dragged to 90% of its way from 1500 to the catalogue's 5048 stars, at the UI's scale (its 100 px at 601.5 to 678.5, 200 px below the middle at 206)
 		Assert.Equal(5048, StarsList.Stars.Length);
 		Assert.Equal(3000, particles.main.maxParticles);
-		Run("drag 600 160 680 160\nframes 2");
+		Run("drag 609.2 206 670.8 206\nframes 2");
 		Assert.Equal(4693, StarsList.LimitCount.v);
 		Assert.False(StarsList.LimitCountAuto.v);
 		Assert.Equal(4693, particles.main.maxParticles);
