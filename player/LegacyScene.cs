@@ -214,13 +214,10 @@ namespace Player
 		}
 
 		// each Calc turns and scales its body's model (CalcOrbital.ScaleAndRotateObject), so that the moons, children of the
-		// body, keep their own size; the Earth's turn anchored to the sky: CalcOrbital.CalcJDRotation turns it by
-		// -(360 jd / rotationPeriod + rotationStart) and ViewNightsky puts longitude 0 on its model's +z, so the turn is 180°
-		// less Greenwich's mean sidereal time, 280.46061837° at J2000.0 (jd 1.5: DateControl counts from 2000 January 0.0)
+		// body, keep their own size (the Earth's turn anchored to the sky by its CalcEarthOrbit)
 		static void BuildBodyModels(SCSolarSystem ss)
 		{
 			foreach (SolarBody body in ss.GetComponentsInChildren<SolarBody>(true)) body.Calc.ScaleAndRotateObject = body.Model;
-			ss.Earth.Calc.rotationStart = (float)(280.46061837 - 180.0 - 360.0 * 1.5 / ss.Earth.Calc.rotationPeriod);
 		}
 
 		// the views' cameras as their code walks them: each orbitMotionFinder on its orbitMotion's object (CameraOrbitMotionFinder
@@ -799,9 +796,7 @@ namespace Player
 
 			ss.Mercury = Body<CalcMercury>(h, "Mercury");
 			ss.Venus = Body<CalcVenus, SphereVenus>(h, "Venus");
-			// the Earth: the older edition's files hold no Calc class of its own; an elliptic orbit with Schlyter's elements
-			// (the source of CalcVenus' and the others' values)
-			ss.Earth = Schlyter(h, "Earth", 0f, 0f, 0f, 0f, 102.9404f, 4.70935E-5f, 1f, 0.016709f, -1.151E-9f, 356.0470f, 0.9856002585f, 6378.14f, 23.4393f, 0.99726968f, 1.0000174f);
+			ss.Earth = Body<CalcEarthOrbit, SphereEarth>(h, "Earth");
 			ss.Mars = Body<CalcMars>(h, "Mars");
 			ss.Jupiter = Body<CalcJupiter>(h, "Jupiter");
 			ss.Saturn = Body<CalcSaturn, SphereSaturn>(h, "Saturn");
@@ -903,18 +898,6 @@ namespace Player
 			body.ModelSphere = null;
 			body.Quad = null;
 			body.ModelComet = Child<CometModel>(body.Model.gameObject, "Comet");
-			return body;
-		}
-
-		// a planet on an elliptic orbit of the given elements (rates a day), with its size and rotation
-		static SolarBody Schlyter(Transform parent, string name, float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
-		{
-			SolarBody body = name == "Earth" ? Body<CalcElliptic, SphereEarth>(parent, name) : Body<CalcElliptic>(parent, name);
-			CalcElliptic c = (CalcElliptic)body.Calc;
-			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
-			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
-			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
-			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
 		}
 	}

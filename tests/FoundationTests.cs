@@ -81,13 +81,13 @@ public class OrbitTests : SceneTest
 	[Fact]
 	public void EarthIsWhereTheSunIsSeenFrom()
 	{
-		// 1990 April 19 0h UT: the Sun at ecliptic longitude 28.6869, 1.004323 AU away (Schlyter's worked example)
-		CalcEarth earth = Add<CalcEarth>();
-		earth.w0 = 282.9404f; earth.w1 = 4.70935E-5f;
-		earth.e0 = 0.016709f; earth.e1 = -1.151E-9f;
-		earth.M0 = 356.0470f; earth.M1 = 0.9856002585f;
-		earth.SetJD(JD(1990, 4, 19));
-		Vector3 au = earth.position.vector / MDist.AuToM11;
+		// 1990 April 19 0h UT: the Sun at ecliptic longitude 28.6869, 1.004323 AU away (Schlyter's worked example); the Earth
+		// as the older edition's scene holds it (its orbit's point in AU, before a view scales it)
+		Player.LegacyScene.Start();
+		PlayerLoop.Frames(120);
+		CalcOrbital earth = Control.A.solarSystem.Earth.Calc;
+		earth.CalcJDPosition(JD(1990, 4, 19));
+		Vector3 au = earth._orbital.V;
 		Assert.Equal(1.004323f, au.magnitude, 3);
 		Assert.InRange(Deg.dif(Lon(au), 28.6869f + 180f), -0.05f, 0.05f);
 	}

@@ -121,6 +121,47 @@ public class LegacyTests : SceneTest
 		Assert.Equal(-26.204103f, Control.A.geo.lat);
 	}
 
+	[Fact]
+	public void TheNightSkyShowsTheConstellationsNamesAndTheCardinalPointsAndOrionSearchedIsSelected()
+	{
+		ControlSSS3 sss3 = StartTrial();
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonNightsky\nframes 30");
+		// the 88 constellations' names; the cardinal points on the observer's horizon, North towards the celestial pole
+		Assert.Equal(88, Array.FindAll(Program.Find("Control/Stars/ConstellationTopics").GetComponentsInChildren<TMPro.TextMeshPro>(), t => t.text.Length > 0).Length);
+		Transform observer = sss3.view_nightsky.observerTopoRotationAndOffset.transform;
+		GameObject north = Program.Find("ControlSSS3/ViewNightsky/observerGeo/observerTopoRotation/observerTopoRotationAndOffset/topics/Topic_north");
+		Assert.Equal("North", north.GetComponent<TMPro.TextMeshPro>().text);
+		Assert.True(north.activeInHierarchy);
+		Vector3 pole = StarInfo.CalcPos3D(0f, 90f);
+		Assert.True(Vector3.Angle(north.transform.position - observer.position, pole - Vector3.Dot(pole, observer.up) * observer.up) < 1f);
+
+		// Orion searched and picked: selected, its name shown where the camera turned
+		Program.Click(Search("orion").Find(cell => cell.result.type == SearchNames.Result.Type.Constellation).button.gameObject);
+		PlayerLoop.Frames(120);
+		Assert.Equal("Orion", Control.A.stars.selection.constSel.v.nameLatin);
+		GameObject orion = Program.Find("Control/Stars/ConstellationTopics/Topic_Orion");
+		Assert.True(orion.activeInHierarchy);
+		Assert.True(Vector2.Distance(new Vector2(Screen.width / 2f, Screen.height / 2f), Program.ScreenPoint(orion)) < 50f);
+		Assert.DoesNotContain("Exception", log.ToString());
+	}
+
+	[Fact]
+	public void TheNearStarsViewShowsTheStarsNamesAndTheirDistanceLines()
+	{
+		StartTrial();
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonNearStars\nframes 60");
+		// the names of its list's stars, the Sun's first
+		string names = Program.Print(Program.Find("Control/Stars/StarsTopics"));
+		Assert.Contains("texts=[Sun | Betelgeuse", names);
+		// their distance lines (Vectrosity's, at the scene's root on the stars' layer), gone with their option
+		int lines = StarsLines();
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ContentStarsNear/show_majorstars_lines/button\nclick UI/ScreenOptions/ButtonClose\nframes 10");
+		Assert.True(lines - StarsLines() >= 5);
+		Assert.DoesNotContain("Exception", log.ToString());
+	}
+
+	static int StarsLines() => Array.FindAll(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.layer == LayerMask.NameToLayer("Stars") && go.GetComponent<RectTransform>() != null).Length;
+
 	const string ManualSearch = "UI/ScreenSearch/searchManualHolder/searchManual";
 
 	// the search screen's name typed; the result cells that it lists, best first
