@@ -113,11 +113,12 @@ namespace Player
 			uiGo.AddComponent<RectTransform>();
 			uiGo.AddComponent<Canvas>();
 			uiGo.AddComponent<GraphicRaycaster>();
-			uiGo.AddComponent<CanvasScaler>();
 			ControlUI ui = sss3.ui = uiGo.AddComponent<ControlUI>();
+			// ControlUI's scaler on the canvas it scales, beside the canvas' CanvasScaler that it requires
+			ui.canvasScaler = uiGo.AddComponent<CanvasScalerAdvanced>();
 
 			// the scene's shared parts: one of each, that every part naming its type refers to
-			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui,
+			builder.Hold(control, control.camera, control.date, control.geo, control.sel, control.stars, control.solarSystem, control.planetStructure, sss3, ui, ui.canvasScaler,
 				control.stars.particles, control.stars.starsTopics, control.stars.constLines, control.stars.constTopics, control.stars.selection);
 			builder.Hold(sss3.view_heliocentric, sss3.view_nightsky, sss3.view_planetSystem, sss3.view_planetStructure, sss3.view_planetList, sss3.view_starsNear);
 			BuildBelts(control.solarSystem);
@@ -168,9 +169,20 @@ namespace Player
 			topicsRect.localPosition = new Vector3(-15f, 0f, 0f);
 			zoombar.topics.topicPrefab.topic.raycastTarget = false;
 
-			// what the editor made and the scene holds serialized: the solar system's lists and the comets' dates
+			// what the editor made and the scene holds serialized: the solar system's lists, the comets' dates, the night sky's
+			// topics (the constellations' names, the cardinal points) and the near stars' stars with their lines and names
 			control.solarSystem.UpdateLists();
 			cometDates.CreateDates();
+			control.stars.constTopics.CreateTopics();
+			sss3.view_nightsky.topics.CreateTopics();
+			sss3.view_starsNear.starLines.UpdateStarsList();
+			// the builder's choice of their colours, as the selection box's: the hovered one grey, the selected one white (the
+			// near stars' first name, the Sun's, too), the near stars' lines a darker grey
+			control.stars.constTopics.colorOver = control.stars.starsTopics.overColor = sss3.view_starsNear.starLines.colorOver = new Color(0.6f, 0.6f, 0.6f, 1f);
+			control.stars.constTopics.colorSel = control.stars.starsTopics.selColor = sss3.view_starsNear.starLines.colorSel = Color.white;
+			sss3.view_starsNear.starLines.colorDef = new Color(0.4f, 0.4f, 0.4f, 1f);
+			// the near stars' lines drawn among the stars, by the stars' camera (its layer's)
+			sss3.view_starsNear.starLines.gameObject.layer = control.stars.gameObject.layer;
 
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -202,13 +214,10 @@ namespace Player
 		}
 
 		// each Calc turns and scales its body's model (CalcOrbital.ScaleAndRotateObject), so that the moons, children of the
-		// body, keep their own size; the Earth's turn anchored to the sky: CalcOrbital.CalcJDRotation turns it by
-		// -(360 jd / rotationPeriod + rotationStart) and ViewNightsky puts longitude 0 on its model's +z, so the turn is 180°
-		// less Greenwich's mean sidereal time, 280.46061837° at J2000.0 (jd 1.5: DateControl counts from 2000 January 0.0)
+		// body, keep their own size (the Earth's turn anchored to the sky by its CalcEarthOrbit)
 		static void BuildBodyModels(SCSolarSystem ss)
 		{
 			foreach (SolarBody body in ss.GetComponentsInChildren<SolarBody>(true)) body.Calc.ScaleAndRotateObject = body.Model;
-			ss.Earth.Calc.rotationStart = (float)(280.46061837 - 180.0 - 360.0 * 1.5 / ss.Earth.Calc.rotationPeriod);
 		}
 
 		// the views' cameras as their code walks them: each orbitMotionFinder on its orbitMotion's object (CameraOrbitMotionFinder
@@ -224,6 +233,9 @@ namespace Player
 			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
 			ns.orbitMotionFinder = Finder(ns.orbitMotion);
 			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
+			// the cardinal points in the observer's horizon (its up the zenith, +z north), drawn by the observer's camera
+			ns.topics = Child<NightskyTopics>(ns.observerTopoRotationAndOffset, "topics");
+			ns.topics.gameObject.layer = LayerMask.NameToLayer("Observer");
 			sss3.view_heliocentric.orbitMotion = Child<CameraOrbitMotion>(sss3.view_heliocentric.gameObject, "orbitMotion");
 			sss3.view_heliocentric.orbitMotionFinder = Finder(sss3.view_heliocentric.orbitMotion);
 			foreach (ViewPlanetSystem view in new[] { sss3.view_planetSystem, sss3.view_planetStructure })
@@ -784,9 +796,7 @@ namespace Player
 
 			ss.Mercury = Body<CalcMercury>(h, "Mercury");
 			ss.Venus = Body<CalcVenus, SphereVenus>(h, "Venus");
-			// the Earth: the older edition's files hold no Calc class of its own; an elliptic orbit with Schlyter's elements
-			// (the source of CalcVenus' and the others' values)
-			ss.Earth = Schlyter(h, "Earth", 0f, 0f, 0f, 0f, 102.9404f, 4.70935E-5f, 1f, 0.016709f, -1.151E-9f, 356.0470f, 0.9856002585f, 6378.14f, 23.4393f, 0.99726968f, 1.0000174f);
+			ss.Earth = Body<CalcEarthOrbit, SphereEarth>(h, "Earth");
 			ss.Mars = Body<CalcMars>(h, "Mars");
 			ss.Jupiter = Body<CalcJupiter>(h, "Jupiter");
 			ss.Saturn = Body<CalcSaturn, SphereSaturn>(h, "Saturn");
@@ -888,18 +898,6 @@ namespace Player
 			body.ModelSphere = null;
 			body.Quad = null;
 			body.ModelComet = Child<CometModel>(body.Model.gameObject, "Comet");
-			return body;
-		}
-
-		// a planet on an elliptic orbit of the given elements (rates a day), with its size and rotation
-		static SolarBody Schlyter(Transform parent, string name, float N0, float N1, float i0, float i1, float w0, float w1, float a0, float e0, float e1, float M0, float M1, float radiusKm, float axialTilt, float rotationPeriod, float orbitalPeriod)
-		{
-			SolarBody body = name == "Earth" ? Body<CalcElliptic, SphereEarth>(parent, name) : Body<CalcElliptic>(parent, name);
-			CalcElliptic c = (CalcElliptic)body.Calc;
-			c.N0 = N0; c.N1 = N1; c.i0 = i0; c.i1 = i1; c.w0 = w0; c.w1 = w1; c.a0 = a0;
-			c.e0 = e0; c.e1 = e1; c.M0 = M0; c.M1 = M1;
-			c.radius = radiusKm / Kepler.AU; c.radiusRelative = radiusKm / 6378.14f; c.smAxis = a0; c.axialTilt = axialTilt;
-			c.rotationPeriod = rotationPeriod; c.orbitalPeriod = orbitalPeriod;
 			return body;
 		}
 	}
