@@ -54,6 +54,13 @@ public abstract class SceneTest : IDisposable
 		return null;
 	}
 
+	// the search's result cell that shows this text, clicked
+	protected static void ClickSearchCell(string input, string text)
+	{
+		Transform cell = System.Array.Find(Player.Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Player.Program.Print(t.gameObject).Contains(text));
+		Player.Program.Click(cell.gameObject);
+	}
+
 	public void Dispose()
 	{
 		Debug.Writer = null;

@@ -198,8 +198,7 @@ public class Sss3JobsTests : SceneTest
 		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Mars");
 		PlayerLoop.Frames(40);
 		// the planet's cell among the matches (the star Marsic is as near a name)
-		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Mars | planet"));
-		Program.Click(cell.gameObject);
+		ClickSearchCell(input, "Mars | planet");
 		PlayerLoop.Frames(30);
 		Assert.Same(engine.ui.sceneView, engine.ui.screen);
 		Assert.Equal("mars", engine.view.pointerEvents.GetElementSel().GetElement().id);
@@ -352,8 +351,7 @@ public class Sss3JobsTests : SceneTest
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
 		// the constellation picked (as near as the galaxy): the selected constellation, the view turned to its centre, its name shown highlighted
-		Transform cell = System.Array.Find(Program.Find(input).GetComponentsInChildren<Transform>(), t => t.name == "SearchCell(Clone)" && Program.Print(t.gameObject).Contains("Andromeda | constellation"));
-		Program.Click(cell.gameObject);
+		ClickSearchCell(input, "Andromeda | constellation");
 		PlayerLoop.Frames(120);
 		DrariFen.Stars.StarsGroup stars = engine.view.elementsAll.starsGroup;
 		int id = System.Array.FindIndex(stars.constellations.data.constellations, c => c.GetCurrentName() == "Andromeda");

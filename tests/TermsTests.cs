@@ -69,7 +69,9 @@ public class TermsTests : SceneTest
 		Click("sceneView/controls/leftPanel/buttonFind", 30);
 		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Mars");
 		PlayerLoop.Frames(40);
-		Click("search/searchInput/SearchCell(Clone)", 60);
+		// the planet's cell (מאדים), not the star Marsic's
+		ClickSearchCell(Screens + "search/searchInput", "מאדים");
+		PlayerLoop.Frames(60);
 		Click("sceneView/controls/selPanel/button", 60);
 		Click("sceneView/planetMenu/contentPlanetMenu/buttonEncyclopedia", 30);
 		string texts = Texts("sceneView/planetMenu");
