@@ -330,8 +330,8 @@ namespace Player
 		static void CopyBase(CalcOrbital from, Calc calc)
 		{
 			calc.radius.CopyFrom(MDist.CreateKm(from.radius * Kepler.AU));
-			calc.radiusEqatorial.CopyFrom(calc.radius);
-			calc.radiusPolar.CopyFrom(calc.radius);
+			calc.radiusEqatorial.CopyFrom(MDist.CreateKm(from.radius * from.radiusScaleX * Kepler.AU));
+			calc.radiusPolar.CopyFrom(MDist.CreateKm(from.radius * from.radiusScaleY * Kepler.AU));
 			calc.radiusScale = new Vector3(from.radiusScaleX, from.radiusScaleY, from.radiusScaleX);
 			calc.axialTilt = from.axialTilt;
 			calc.rotationPeriod = from.rotationPeriod;

@@ -76,7 +76,7 @@ public class TermsTests : SceneTest
 		Click("sceneView/planetMenu/contentPlanetMenu/buttonEncyclopedia", 30);
 		string texts = Texts("sceneView/planetMenu");
 		Assert.Contains("| א\"י 1.53 |", texts);
-		Assert.Contains("| מ\"ק 6 779 |", texts);
+		Assert.Contains("| מ\"ק 6 792 |", texts);
 		Assert.Contains("<size=70%><voffset=0.6em><b>23</b></voffset></size>x 10 6.4 |", texts);
 		Assert.Contains("| -65°C |", texts);
 		Assert.DoesNotContain("Exception: ", log.ToString());
