@@ -27,8 +27,7 @@ namespace Player
 					object value = null;
 					if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
 					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) value = Activator.CreateInstance(t);
-					else if (t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-						&& (t.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) && t.GetConstructor(Type.EmptyTypes) != null && depth < 4)
+					else if (SceneBuilder.Plain(t) && depth < 4)
 					{
 						value = Activator.CreateInstance(t);
 						SerializedDefaults(value, depth + 1);

@@ -9,8 +9,7 @@
 //   another part where the code walks them as a chain (Nested); on the object of a sibling part whose type requires it
 //   or that it requires ([RequireComponent]: the code reads it with GetComponent there); every component of a new object
 //   (those added through [RequireComponent] too) is filled the same way, breadth first, to a depth;
-// - what the code finds under a part by hierarchy (GetComponentInChildren) is made there (FoundInChildren), and the
-//   editions add what their screens find by type with Part.
+// - what the code finds under a part by hierarchy (GetComponentInChildren) is made there (FoundInChildren).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,15 +71,6 @@ namespace Player
 
 		public void Fill(params Component[] components) { Fill((IEnumerable<Component>)components); }
 
-		// a part that the code finds by hierarchy or type under its parent: a child object with the component, filled
-		public T Part<T>(Transform parent, string name) where T : Component
-		{
-			Transform child = parent.Find(name) ?? NewChild(parent, name, typeof(T));
-			T part = child.GetComponent<T>() ?? child.gameObject.AddComponent<T>();
-			Fill(part);
-			return part;
-		}
-
 		void Enqueue(Component c, int depth)
 		{
 			if (c != null && !(c is Transform) && seen.Add(c)) queue.Enqueue((c, depth));
@@ -101,7 +91,7 @@ namespace Player
 		}
 
 		// a [Serializable] class that Unity's serializer writes inline
-		static bool Plain(Type t)
+		internal static bool Plain(Type t)
 		{
 			return t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 				&& (t.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) && t.GetConstructor(Type.EmptyTypes) != null;
