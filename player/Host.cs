@@ -1,5 +1,6 @@
 // The host's part that every edition shares: a local server for what the code asks for over the network, and the
 // prefabs that the project's Resources folders would hold, wired as the prefabs would be.
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -28,14 +29,8 @@ namespace Player
 			Resources.RegisterPrefab("BodyBundleLoader", () =>
 			{
 				GameObject go = new GameObject("BodyBundleLoader");
-				BodyBundleLoader loader = go.AddComponent<BodyBundleLoader>();
-				foreach (string file in Bundles("Bodies"))
-				{
-					BodyBundleLoader.BodyBundleSource source = new BodyBundleLoader.BodyBundleSource("Bodies/" + Path.GetFileName(file),
-						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets);
-					source.textures = new BodyBundleLoader.BodyTextures();
-					loader.bundleSources.Add(source);
-				}
+				go.AddComponent<BodyBundleLoader>().bundleSources.AddRange(Bundles("Bodies",
+					(path, size, source) => new BodyBundleLoader.BodyBundleSource(path, size, source) { textures = new BodyBundleLoader.BodyTextures() }));
 				return go;
 			});
 			// the audio bundles (songs, sound effects) and the font bundles that ship in StreamingAssets, as the prefabs' lists
@@ -43,21 +38,14 @@ namespace Player
 			{
 				GameObject go = new GameObject("AudioBundleLoader");
 				AudioBundleLoader loader = go.AddComponent<AudioBundleLoader>();
-				foreach (string file in Bundles(PathMusic))
-					loader.sourcesMusic.Add(new AudioBundleLoader.AudioBundleSource(PathMusic + "/" + Path.GetFileName(file),
-						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
-				foreach (string file in Bundles(PathSFX))
-					loader.sourcesSFX.Add(new AudioBundleLoader.AudioBundleSource(PathSFX + "/" + Path.GetFileName(file),
-						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
+				loader.sourcesMusic.AddRange(Bundles(PathMusic, (path, size, source) => new AudioBundleLoader.AudioBundleSource(path, size, source)));
+				loader.sourcesSFX.AddRange(Bundles(PathSFX, (path, size, source) => new AudioBundleLoader.AudioBundleSource(path, size, source)));
 				return go;
 			});
 			Resources.RegisterPrefab("FontBundleLoader", () =>
 			{
 				GameObject go = new GameObject("FontBundleLoader");
-				FontBundleLoader loader = go.AddComponent<FontBundleLoader>();
-				foreach (string file in Bundles(PathFonts))
-					loader.sources.Add(new FontBundleLoader.FontBundleSource(PathFonts + "/" + Path.GetFileName(file),
-						new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
+				go.AddComponent<FontBundleLoader>().sources.AddRange(Bundles(PathFonts, (path, size, source) => new FontBundleLoader.FontBundleSource(path, size, source)));
 				return go;
 			});
 		}
@@ -72,14 +60,17 @@ namespace Player
 			return scene;
 		}
 
-		// the bundle files in a folder of StreamingAssets, in name order
-		static string[] Bundles(string folder)
+		// the bundle files in a folder of StreamingAssets, in name order, as the sources of a loader's list (their path there and size)
+		static List<T> Bundles<T>(string folder, System.Func<string, long, BundleLoader.BundleSource.Source, T> source)
 		{
+			List<T> sources = new List<T>();
 			string path = Path.Combine(Application.streamingAssetsPath, folder);
-			if (!Directory.Exists(path)) return new string[0];
+			if (!Directory.Exists(path)) return sources;
 			string[] files = Directory.GetFiles(path, "*.bundle");
 			System.Array.Sort(files, System.StringComparer.Ordinal);
-			return files;
+			foreach (string file in files)
+				sources.Add(source(folder + "/" + Path.GetFileName(file), new FileInfo(file).Length, BundleLoader.BundleSource.Source.StreamingAssets));
+			return sources;
 		}
 	}
 }
