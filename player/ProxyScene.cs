@@ -15,10 +15,7 @@ namespace Player
 			SolarSystemScene scene = SolarSystemScene.Build<ProxyProjectEngine>();
 			ProxyProjectEngine engine = (ProxyProjectEngine)scene.engine;
 
-			GameObject go = new GameObject("proxyBase");
-			go.transform.SetParent(scene.elements, false);
-			ProxyElement baseElement = go.AddComponent<ProxyElement>();
-			baseElement.id = "proxyBase";
+			ProxyElement baseElement = SolarSystemScene.AddElement<ProxyElement>(scene.elements, "proxyBase");
 			baseElement.parentTarget.SetElement(SolarSystemScene.Find(scene, "earth"));
 			// on the Earth's ground (its radius in km), 100 m across
 			baseElement.position.SetSphereMetrics(MDist.MType.Km, 0f, 45f, 6378.14f);

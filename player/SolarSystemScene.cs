@@ -190,8 +190,7 @@ namespace Player
 			body.type = Body.BodyType.Star;
 			body.model = body.modelPlanet = Child<ModelStar>(star, "Model");
 			// the star's shader colours it by a gradient map of its temperature
-			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
+			Set(body.modelPlanet, "shader", Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
 			BuildSky(group);
 			new SceneBuilder(GameObject.Find("Prefabs").transform).HoldUnder(go).Fill(group, group.stars, group.constellations);
@@ -229,21 +228,14 @@ namespace Player
 			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
 			// the lines on the sky's sphere as large as the skybox's (the builder's choice)
 			ConstellationsControl lines = group.constellations;
-			lines.asterismLines3D = SkyLines<ConstellationAsterismLines3D>(group, "asterismLines3D");
-			lines.asterismLinesSphere = SkyLines<ConstellationAsterismLinesSphere>(group, "asterismLinesSphere");
+			lines.asterismLines3D = AddElement<ConstellationAsterismLines3D>(group.transform.parent, "asterismLines3D");
+			lines.asterismLinesSphere = AddElement<ConstellationAsterismLinesSphere>(group.transform.parent, "asterismLinesSphere");
 			lines.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
 			lines.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
-			lines.boundaryLines = SkyLines<ConstellationBoundaryLines>(group, "boundaryLines");
+			lines.boundaryLines = AddElement<ConstellationBoundaryLines>(group.transform.parent, "boundaryLines");
 			lines.boundaryLines.material = new Material(Shader.Find("Blank"));
 			lines.boundaryLines.radius.CopyFrom(group.skybox.radius);
 			lines.asterismLines3D.material = new Material(Shader.Find("Blank"));
-		}
-
-		static T SkyLines<T>(StarsGroup group, string id) where T : Element
-		{
-			T element = Child<T>(group.transform.parent.gameObject, id);
-			element.id = id;
-			return element;
 		}
 
 		// the older edition's Calc component, made on a temporary object to read its values
@@ -454,10 +446,7 @@ namespace Player
 
 		static T DSO<T>(SolarSystemScene scene, string id, float ra, float de, MDist distance, MDist radius) where T : DSO
 		{
-			GameObject go = new GameObject(id);
-			go.transform.SetParent(scene.elements, false);
-			T dso = go.AddComponent<T>();
-			dso.id = id;
+			T dso = AddElement<T>(scene.elements, id);
 			dso.ra = ra;
 			dso.de = de;
 			MSpace position = dso.position;
@@ -491,7 +480,25 @@ namespace Player
 			scene.stars.stars.data.view = scene.view;
 		}
 
+		// an observer's place on a body (latitude and longitude in degrees)
+		internal static LatLonElement LatLon(SolarSystemScene scene, string id, Element parent, float lat, float lon)
+		{
+			LatLonElement element = AddElement<LatLonElement>(scene.elements, id);
+			element.lat = lat;
+			element.lon = lon;
+			element.parentTarget.SetElement(parent);
+			return element;
+		}
+
 		// ---- what every edition's scene is built with ----
+		// an element under its holder, its object named by its id
+		internal static T AddElement<T>(Transform holder, string id) where T : Element
+		{
+			T element = Child<T>(holder.gameObject, id);
+			element.id = id;
+			return element;
+		}
+
 		// an object that stays inactive until the scene wakes it
 		internal static GameObject Inactive(string name)
 		{
@@ -507,6 +514,17 @@ namespace Player
 			go.transform.SetParent(parent.transform, false);
 			go.layer = parent.layer;
 			return go.AddComponent<T>();
+		}
+
+		// a serialized private field of a part, as the scene sets it
+		internal static void Set(Component part, string field, object value)
+		{
+			for (Type type = part.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (info != null) { info.SetValue(part, value); return; }
+			}
+			throw new MissingFieldException(part.GetType().Name, field);
 		}
 
 		// a child object of the UI (a RectTransform) with the component; stretched, it fills its parent (anchors at its corners)

@@ -45,12 +45,8 @@ namespace Player
 			GameObject engineGo = engine.gameObject;
 
 			// the geo's place on the Earth, where the night sky preset stands
-			GameObject latLonGo = new GameObject("latLon");
-			latLonGo.transform.SetParent(scene.elements, false);
-			LatLonElement latLon = latLonGo.AddComponent<LatLonElement>();
-			latLon.id = "latLon";
+			LatLonElement latLon = LatLon(scene, "latLon", SolarSystemScene.Find(scene, "earth"), 0f, 0f);
 			latLon.geo = scene.geo;
-			latLon.parentTarget.SetElement(SolarSystemScene.Find(scene, "earth"));
 
 			// the prefabs' art: the path line's material, the particles'
 			new SceneBuilder(Prefabs.A.transform).Fill(Prefabs.A.pathLine, Prefabs.A.particle, Prefabs.A.particleComet);
@@ -452,17 +448,6 @@ namespace Player
 			T part = UI<T>(templates, name);
 			((RectTransform)part.transform).sizeDelta = new Vector2(400f, CellHeight);
 			return part;
-		}
-
-		// a serialized private field of a part, as the scene sets it
-		static void Set(Component part, string field, object value)
-		{
-			for (Type type = part.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (info != null) { info.SetValue(part, value); return; }
-			}
-			throw new MissingFieldException(part.GetType().Name, field);
 		}
 
 		static T Get<T>(Component part, string field)

@@ -72,25 +72,10 @@ namespace Player
 			points.terrainMoon = new[] { Terrain(scene, "terrainMoon", LatLon(scene, "latlonApollo11", SolarSystemScene.Find(scene, "moon"), 0.67408f, 23.47297f)) };
 		}
 
-		static LatLonElement LatLon(SolarSystemScene scene, string id, Element parent, float lat, float lon)
-		{
-			GameObject go = new GameObject(id);
-			go.transform.SetParent(scene.elements, false);
-			LatLonElement element = go.AddComponent<LatLonElement>();
-			element.id = id;
-			element.lat = lat;
-			element.lon = lon;
-			element.parentTarget.SetElement(parent);
-			return element;
-		}
-
 		// a terrain patch 2 km across at the place
 		static DrariFen.Terrain Terrain(SolarSystemScene scene, string id, Element place)
 		{
-			GameObject go = new GameObject(id);
-			go.transform.SetParent(scene.elements, false);
-			DrariFen.Terrain terrain = go.AddComponent<DrariFen.Terrain>();
-			terrain.id = id;
+			DrariFen.Terrain terrain = AddElement<DrariFen.Terrain>(scene.elements, id);
 			terrain.parentTarget.SetElement(place);
 			terrain.radius.CopyFrom(MDist.CreateKm(1f));
 			terrain.proxySpace = terrain.radius.space;
