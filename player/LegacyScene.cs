@@ -65,9 +65,7 @@ namespace Player
 
 		static GameObject BarPart(LoaderBar bar, string name)
 		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			go.transform.SetParent(bar.transform, false);
-			go.AddComponent<LayoutElement>();
+			GameObject go = UI<LayoutElement>(bar.transform, name).gameObject;
 			go.AddComponent<CanvasGroup>();
 			((RectTransform)go.transform).sizeDelta = new Vector2(100f, 20f);
 			return go;
@@ -147,10 +145,7 @@ namespace Player
 			// the zoom bar sliders' handles, which their sliders hold
 			foreach (ControlUI_Zoombar_Slider slider in uiGo.GetComponentsInChildren<ControlUI_Zoombar_Slider>(true))
 			{
-				GameObject handle = new GameObject("Handle", typeof(RectTransform));
-				handle.transform.SetParent(slider.transform, false);
-				handle.AddComponent<UI_Stats_Element>();
-				slider.slider.handleRect = (RectTransform)handle.transform;
+				slider.slider.handleRect = (RectTransform)UI<UI_Stats_Element>(slider.transform, "Handle").transform;
 			}
 			// the zoom bar as the scene lays it (its place and size the builder's choice): a column at the screen's right edge,
 			// its slider over the whole column, vertical from zoom 0 at the top, its background taking the press; the topics
@@ -227,9 +222,9 @@ namespace Player
 		static void BuildViewCameras(ControlSSS3 sss3)
 		{
 			ViewNightsky ns = sss3.view_nightsky;
-			ns.observerGeo = Nested(ns.gameObject, "observerGeo");
-			ns.observerTopoRotation = Nested(ns.observerGeo, "observerTopoRotation");
-			ns.observerTopoRotationAndOffset = Nested(ns.observerTopoRotation, "observerTopoRotationAndOffset");
+			ns.observerGeo = Child<Transform>(ns.gameObject, "observerGeo").gameObject;
+			ns.observerTopoRotation = Child<Transform>(ns.observerGeo, "observerTopoRotation").gameObject;
+			ns.observerTopoRotationAndOffset = Child<Transform>(ns.observerTopoRotation, "observerTopoRotationAndOffset").gameObject;
 			ns.orbitMotion = Child<CameraOrbitMotion>(ns.observerTopoRotationAndOffset, "orbitMotion");
 			ns.orbitMotionFinder = Finder(ns.orbitMotion);
 			ns.deviceOrientation = ns.orbitMotion.gameObject.AddComponent<CameraDeviceOrientation>();
@@ -674,13 +669,6 @@ namespace Player
 			ps.CreateAllBodyLayerModels();
 			ps.transform.SetParent(control, false);
 			ps.ClearBody();
-		}
-
-		static GameObject Nested(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
 		}
 
 		static T View<T>(GameObject parent, string name) where T : ViewConstruct
