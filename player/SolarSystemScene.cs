@@ -344,15 +344,17 @@ namespace Player
 			Transform h = scene.elements;
 			StarsGroup sun = scene.stars;
 
-			// the Earth from the Sun's apparent orbit (Schlyter's elements of the Sun, as CalcEarth wants them)
+			// the Earth from the Sun's apparent orbit, as CalcEarth wants it: the older edition's CalcEarthOrbit (Schlyter's elements)
+			// with its perihelion turned back by 180°
 			Body earth = AddBody<CalcEarth>(h, "earth", Body.BodyType.Planet, null, sun);
 			CalcEarth ce = (CalcEarth)earth.calc;
-			ce.w0 = 282.9404f; ce.w1 = 4.70935E-5f;
-			ce.e0 = 0.016709f; ce.e1 = -1.151E-9f;
-			ce.M0 = 356.0470f; ce.M1 = 0.9856002585f;
-			ce.a0 = 1f;
+			CalcEarthOrbit orbit = Legacy<CalcEarthOrbit>();
+			ce.w0 = orbit.w0 + 180f; ce.w1 = orbit.w1;
+			ce.e0 = orbit.e0; ce.e1 = orbit.e1;
+			ce.M0 = orbit.M0; ce.M1 = orbit.M1;
+			ce.a0 = orbit.a0;
 			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
-			ce.orbitalPeriod = 1.0000174f;
+			ce.orbitalPeriod = orbit.orbitalPeriod;
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
 			// its equatorial and polar radii (NASA's Earth fact sheet: 6378.137 km and 6356.752 km), as the other bodies have theirs
 			ce.radiusEqatorial.CopyFrom(MDist.CreateKm(6378.137f));
@@ -374,9 +376,9 @@ namespace Player
 
 			// moons: distances in their planet's radii
 			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
-			Elliptic(h, "io", Body.BodyType.Moon, Legacy<CalcIo>(), RadiusKm(jupiter), jupiter, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(3.13f, Vector3.right), Vector3.one));
-			Elliptic(h, "phobos", Body.BodyType.Moon, Legacy<CalcPhobos>(), RadiusKm(mars), mars, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(25.19f, -Vector3.forward), Vector3.one));
-			// the other moons whose Calc classes the project holds, each in its planet's equator (its Calc's axial matrix)
+			// the moons whose Calc classes the project holds, each in its planet's equator (its Calc's axial matrix)
+			Moon(h, "io", Legacy<CalcIo>(), jupiter);
+			Moon(h, "phobos", Legacy<CalcPhobos>(), mars);
 			Moon(h, "deimos", Legacy<CalcDeimos>(), mars);
 			Moon(h, "europa", Legacy<CalcEuropa>(), jupiter);
 			Moon(h, "ganymede", Legacy<CalcGanymede>(), jupiter);
