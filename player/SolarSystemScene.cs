@@ -190,8 +190,7 @@ namespace Player
 			body.type = Body.BodyType.Star;
 			body.model = body.modelPlanet = Child<ModelStar>(star, "Model");
 			// the star's shader colours it by a gradient map of its temperature
-			typeof(ModelPlanet).GetField("shader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-				.SetValue(body.modelPlanet, Shader.Declare("SpriteGradientMap", "_GradientMap"));
+			Set(body.modelPlanet, "shader", Shader.Declare("SpriteGradientMap", "_GradientMap"));
 			group.genericStarSystem.prefabStar = body;
 			BuildSky(group);
 			new SceneBuilder(GameObject.Find("Prefabs").transform).HoldUnder(go).Fill(group, group.stars, group.constellations);
@@ -229,21 +228,14 @@ namespace Player
 			// the constellations' line elements beside the group too, so that they show while the skybox stands for the group's stars;
 			// the lines on the sky's sphere as large as the skybox's (the builder's choice)
 			ConstellationsControl lines = group.constellations;
-			lines.asterismLines3D = SkyLines<ConstellationAsterismLines3D>(group, "asterismLines3D");
-			lines.asterismLinesSphere = SkyLines<ConstellationAsterismLinesSphere>(group, "asterismLinesSphere");
+			lines.asterismLines3D = AddElement<ConstellationAsterismLines3D>(group.transform.parent, "asterismLines3D");
+			lines.asterismLinesSphere = AddElement<ConstellationAsterismLinesSphere>(group.transform.parent, "asterismLinesSphere");
 			lines.asterismLinesSphere.material = new Material(Shader.Find("Blank"));
 			lines.asterismLinesSphere.radius.CopyFrom(group.skybox.radius);
-			lines.boundaryLines = SkyLines<ConstellationBoundaryLines>(group, "boundaryLines");
+			lines.boundaryLines = AddElement<ConstellationBoundaryLines>(group.transform.parent, "boundaryLines");
 			lines.boundaryLines.material = new Material(Shader.Find("Blank"));
 			lines.boundaryLines.radius.CopyFrom(group.skybox.radius);
 			lines.asterismLines3D.material = new Material(Shader.Find("Blank"));
-		}
-
-		static T SkyLines<T>(StarsGroup group, string id) where T : Element
-		{
-			T element = Child<T>(group.transform.parent.gameObject, id);
-			element.id = id;
-			return element;
 		}
 
 		// the older edition's Calc component, made on a temporary object to read its values
@@ -352,15 +344,17 @@ namespace Player
 			Transform h = scene.elements;
 			StarsGroup sun = scene.stars;
 
-			// the Earth from the Sun's apparent orbit (Schlyter's elements of the Sun, as CalcEarth wants them)
+			// the Earth from the Sun's apparent orbit, as CalcEarth wants it: the older edition's CalcEarthOrbit (Schlyter's elements)
+			// with its perihelion turned back by 180°
 			Body earth = AddBody<CalcEarth>(h, "earth", Body.BodyType.Planet, null, sun);
 			CalcEarth ce = (CalcEarth)earth.calc;
-			ce.w0 = 282.9404f; ce.w1 = 4.70935E-5f;
-			ce.e0 = 0.016709f; ce.e1 = -1.151E-9f;
-			ce.M0 = 356.0470f; ce.M1 = 0.9856002585f;
-			ce.a0 = 1f;
+			CalcEarthOrbit orbit = Legacy<CalcEarthOrbit>();
+			ce.w0 = orbit.w0 + 180f; ce.w1 = orbit.w1;
+			ce.e0 = orbit.e0; ce.e1 = orbit.e1;
+			ce.M0 = orbit.M0; ce.M1 = orbit.M1;
+			ce.a0 = orbit.a0;
 			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
-			ce.orbitalPeriod = 1.0000174f;
+			ce.orbitalPeriod = orbit.orbitalPeriod;
 			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
 			// its equatorial and polar radii (NASA's Earth fact sheet: 6378.137 km and 6356.752 km), as the other bodies have theirs
 			ce.radiusEqatorial.CopyFrom(MDist.CreateKm(6378.137f));
@@ -382,9 +376,9 @@ namespace Player
 
 			// moons: distances in their planet's radii
 			Elliptic(h, "moon", Body.BodyType.Moon, Legacy<CalcMoon>(), RadiusKm(earth), earth);
-			Elliptic(h, "io", Body.BodyType.Moon, Legacy<CalcIo>(), RadiusKm(jupiter), jupiter, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(3.13f, Vector3.right), Vector3.one));
-			Elliptic(h, "phobos", Body.BodyType.Moon, Legacy<CalcPhobos>(), RadiusKm(mars), mars, null, Matrix4x4.TRS(Vector3.zero, Quaternion.AngleAxis(25.19f, -Vector3.forward), Vector3.one));
-			// the other moons whose Calc classes the project holds, each in its planet's equator (its Calc's axial matrix)
+			// the moons whose Calc classes the project holds, each in its planet's equator (its Calc's axial matrix)
+			Moon(h, "io", Legacy<CalcIo>(), jupiter);
+			Moon(h, "phobos", Legacy<CalcPhobos>(), mars);
 			Moon(h, "deimos", Legacy<CalcDeimos>(), mars);
 			Moon(h, "europa", Legacy<CalcEuropa>(), jupiter);
 			Moon(h, "ganymede", Legacy<CalcGanymede>(), jupiter);
@@ -454,10 +448,7 @@ namespace Player
 
 		static T DSO<T>(SolarSystemScene scene, string id, float ra, float de, MDist distance, MDist radius) where T : DSO
 		{
-			GameObject go = new GameObject(id);
-			go.transform.SetParent(scene.elements, false);
-			T dso = go.AddComponent<T>();
-			dso.id = id;
+			T dso = AddElement<T>(scene.elements, id);
 			dso.ra = ra;
 			dso.de = de;
 			MSpace position = dso.position;
@@ -491,7 +482,25 @@ namespace Player
 			scene.stars.stars.data.view = scene.view;
 		}
 
+		// an observer's place on a body (latitude and longitude in degrees)
+		internal static LatLonElement LatLon(SolarSystemScene scene, string id, Element parent, float lat, float lon)
+		{
+			LatLonElement element = AddElement<LatLonElement>(scene.elements, id);
+			element.lat = lat;
+			element.lon = lon;
+			element.parentTarget.SetElement(parent);
+			return element;
+		}
+
 		// ---- what every edition's scene is built with ----
+		// an element under its holder, its object named by its id
+		internal static T AddElement<T>(Transform holder, string id) where T : Element
+		{
+			T element = Child<T>(holder.gameObject, id);
+			element.id = id;
+			return element;
+		}
+
 		// an object that stays inactive until the scene wakes it
 		internal static GameObject Inactive(string name)
 		{
@@ -507,6 +516,17 @@ namespace Player
 			go.transform.SetParent(parent.transform, false);
 			go.layer = parent.layer;
 			return go.AddComponent<T>();
+		}
+
+		// a serialized private field of a part, as the scene sets it
+		internal static void Set(Component part, string field, object value)
+		{
+			for (Type type = part.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (info != null) { info.SetValue(part, value); return; }
+			}
+			throw new MissingFieldException(part.GetType().Name, field);
 		}
 
 		// a child object of the UI (a RectTransform) with the component; stretched, it fills its parent (anchors at its corners)
