@@ -321,13 +321,19 @@ namespace Player
 
 		static void CopyBase(CalcOrbital from, Calc calc)
 		{
+			CopyRadii(from, calc);
+			calc.axialTilt = from.axialTilt;
+			calc.rotationPeriod = from.rotationPeriod;
+			calc.rotationStart = from.rotationStart;
+		}
+
+		// the mean radius, the equatorial and polar radii its radiusScaleX/Y
+		static void CopyRadii(CalcOrbital from, Calc calc)
+		{
 			calc.radius.CopyFrom(MDist.CreateKm(from.radius * Kepler.AU));
 			calc.radiusEqatorial.CopyFrom(MDist.CreateKm(from.radius * from.radiusScaleX * Kepler.AU));
 			calc.radiusPolar.CopyFrom(MDist.CreateKm(from.radius * from.radiusScaleY * Kepler.AU));
 			calc.radiusScale = new Vector3(from.radiusScaleX, from.radiusScaleY, from.radiusScaleX);
-			calc.axialTilt = from.axialTilt;
-			calc.rotationPeriod = from.rotationPeriod;
-			calc.rotationStart = from.rotationStart;
 		}
 
 		static float RadiusKm(Body body) { return body.calc.radius.GetSize(3); }
@@ -355,10 +361,7 @@ namespace Player
 			ce.a0 = orbit.a0;
 			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
 			ce.orbitalPeriod = orbit.orbitalPeriod;
-			ce.radius.CopyFrom(MDist.CreateKm(6378.14f));
-			// its equatorial and polar radii (NASA's Earth fact sheet: 6378.137 km and 6356.752 km), as the other bodies have theirs
-			ce.radiusEqatorial.CopyFrom(MDist.CreateKm(6378.137f));
-			ce.radiusPolar.CopyFrom(MDist.CreateKm(6356.752f));
+			CopyRadii(orbit, ce);
 			ce.rotationPeriod = 1.0;
 
 			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Legacy<CalcMercury>(), 0f, null, sun);
