@@ -288,12 +288,28 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
-	// the night sky turned round the horizon by the pointer: every planet and the Moon whose place is in the frame shows there
-	// (at realistic sizes as its point of light), and some planet is met on the way round
+	// the date screen's minute, hour and month arrows, year cells and day cell, each clicked until the engine's local date is this one (paused)
+	static void EnterDate(SSS3Engine engine, System.DateTime date)
+	{
+		string screen = Screens + "dateTime/";
+		Click(Screens + "sceneView/controls/timePanel/buttonTime", 30);
+		for (int i = 0; i < 60 && engine.date.dateLocal.Minute != date.Minute; i++) Click(screen + "valueArrows/arrowMinute/buttonRight", 1);
+		for (int i = 0; i < 24 && engine.date.dateLocal.Hour != date.Hour; i++) Click(screen + "valueArrows/arrowHour/buttonRight", 1);
+		for (int i = 0; i < 12 && engine.date.dateLocal.Month != date.Month; i++) Click(screen + "valueArrows/arrowMonth/buttonRight", 1);
+		for (int i = 0; i < 100 && engine.date.dateLocal.Year != date.Year; i++)
+			Click(screen + "yearsList/CellYear" + (engine.date.dateLocal.Year + System.Math.Sign(date.Year - engine.date.dateLocal.Year)), 1);
+		Click(screen + "calendar/CellDay" + date.Day);
+		Assert.Equal(date, engine.date.dateLocal.AddTicks(-(engine.date.dateLocal.Ticks % System.TimeSpan.TicksPerMinute)));
+		Click(screen + "buttonClose", 30);
+	}
+
+	// the night sky of 2024 June 15, 22:00 local time (entered in the date screen), turned round the horizon by the pointer: every
+	// planet and the Moon whose place is in the frame shows there (at realistic sizes as its point of light); Saturn and Neptune are met on the way round
 	[Fact]
 	public void InTheNightSkyThePlanetsInTheFrameShow()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
+		EnterDate(engine, new System.DateTime(2024, 6, 15, 22, 0, 0));
 		NightSky();
 		int seen = 0;
 		for (int turn = 0; turn < 9; turn++)
