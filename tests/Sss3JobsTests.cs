@@ -28,6 +28,15 @@ public class Sss3JobsTests : SceneTest
 		PlayerLoop.Frames(frames);
 	}
 
+	// the search opened from the left panel, the name typed: the search input's path, whose cells list the matches
+	string Search(string name)
+	{
+		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
+		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), name);
+		PlayerLoop.Frames(40);
+		return Screens + "search/searchInput/";
+	}
+
 	[Fact]
 	public void ThePreloaderAdvancesItsBarAndPlanetThenLoadsTheEngineScene()
 	{
@@ -188,10 +197,7 @@ public class Sss3JobsTests : SceneTest
 	public void TypingANameListsTheMatchesAndPickingOneSelectsItOneLetterListsNothing()
 	{
 		SSS3Engine engine = StartPastLogin();
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		string input = Screens + "search/searchInput/";
-		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "M");
-		PlayerLoop.Frames(40);
+		string input = Search("M");
 		Assert.Empty(engine.ui.search.searchInput.items);
 		Assert.True(Program.Find(input + "infoHolder").activeSelf);
 
@@ -292,9 +298,7 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "options/contentViewSettings/buttonCometsShow");
 		Click(Screens + "options/buttonOK", 30);
 		// ISON's perihelion, the last date of its positions, is accepted and sets the date
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind");
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "ison");
-		PlayerLoop.Frames(40);
+		Search("ison");
 		Click(Screens + "search/searchInput/SearchCell(Clone)", 30);
 		Click(Screens + "sceneView/controls/selPanel/button", 30);
 		Click(Screens + "bodyDates/buttonsList/Button_Perihelion", 30);
@@ -302,9 +306,7 @@ public class Sss3JobsTests : SceneTest
 		Assert.Equal(new System.DateTime(2013, 11, 28), engine.date.date.Date);
 
 		// Halley found by its name (its result cell one that the search's pool kept, named PoolItem) and picked selects it
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind");
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "halley");
-		PlayerLoop.Frames(40);
+		Search("halley");
 		Program.Click(engine.ui.search.searchInput.items[0].gameObject);
 		PlayerLoop.Frames(30);
 		Click(Screens + "sceneView/controls/selPanel/button", 30);
@@ -325,9 +327,7 @@ public class Sss3JobsTests : SceneTest
 	public void AStarPickedFromTheSearchIsSelectedAndMarkedAmongTheStars()
 	{
 		SSS3Engine engine = StartPastLogin();
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Sirius");
-		PlayerLoop.Frames(40);
+		Search("Sirius");
 		// the star first, with its type; picked, it is selected and its name shows on the scene view
 		Assert.Contains("[Sirius | Main sequence star]", Program.Print(Program.Find(Screens + "search/searchInput/SearchCell(Clone)")));
 		Click(Screens + "search/searchInput/SearchCell(Clone)", 100);
@@ -343,10 +343,7 @@ public class Sss3JobsTests : SceneTest
 	public void TheSearchListsStarsConstellationsAndDeepSpaceObjectsAndItsPanelsLeadToAPlanetsMoons()
 	{
 		SSS3Engine engine = StartPastLogin();
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		string input = Screens + "search/searchInput/";
-		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "Andromeda");
-		PlayerLoop.Frames(40);
+		string input = Search("Andromeda");
 		string found = Program.Print(Program.Find(input));
 		Assert.Contains("Andromeda | constellation", found);
 		Assert.Contains("Andromeda Galaxy | Messier object", found);
@@ -362,9 +359,7 @@ public class Sss3JobsTests : SceneTest
 		var topic = engine.view.addons.screenTopics.constellationTopics.items.Find(t => t.id == id);
 		Assert.True(topic.gameObject.activeInHierarchy);
 		Assert.Equal(Color.white, topic.text.color);
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(input + "inputFieldCell/inputField"), "");
-		PlayerLoop.Frames(40);
+		Search("");
 
 		// the panels: planets, Jupiter (its moons' panel opens), Io, which the view then looks at
 		string panel = Screens + "search/searchPanels/SearchPanel/enhancedScroller/Container/";
@@ -395,9 +390,7 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "options/contentSystemSettings/buttonMetricMi");
 		Click(Screens + "options/contentSystemSettings/buttonMetricDegF");
 		Click(Screens + "options/buttonOK", 30);
-		Click(Screens + "sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Earth");
-		PlayerLoop.Frames(40);
+		Search("Earth");
 		Click(Screens + "search/searchInput/SearchCell(Clone)", 60);
 		Click(Screens + "sceneView/controls/selPanel/button", 60);
 		string menu = Screens + "sceneView/planetMenu/";
@@ -473,18 +466,14 @@ public class Sss3JobsTests : SceneTest
 	public void AnOlderAppShowsTheVersionUpdateScreenWhoseDownloadOpensTheServedLink()
 	{
 		string version = Application.version;
+		SSS3Engine engine;
 		try
 		{
 			// the served version (desktop/version.json) is 1.0: an older build's is lower
 			Application.version = "0.9";
-			Sss3Scene.Start();
-			PlayerLoop.Frames(150);
-			Click(Screens + "intro/backgroundCloser");
-			Click(Screens + "desktopLogin/contentFirstSelect/buttonTryIt", 0);
-			Click(Screens + "desktopLogin/contentTryStart/buttonTryIt", 30);
+			engine = StartSss3PastLogin();
 		}
 		finally { Application.version = version; }
-		SSS3Engine engine = (SSS3Engine)Sss3Scene.Current.engine;
 		Assert.Same(engine.ui.desktopVersionUpdate, engine.ui.screen);
 		string screen = Program.Print(Program.Find(Screens + "desktopVersionUpdate"));
 		Assert.Contains("v1.0", screen);
