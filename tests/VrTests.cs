@@ -12,9 +12,7 @@ public class VrTests : SceneTest
 	[Fact]
 	public void StartsInNonVRModeAndTheUserChoosesTheView()
 	{
-		SolarSystemScene scene = VrScene.Start(ProjectSwitcher.Project.VROrbiter);
-		VREngine engine = (VREngine)scene.engine;
-		PlayerLoop.Frames(60);
+		VREngine engine = Start(ProjectSwitcher.Project.VROrbiter, out SolarSystemScene scene);
 		// VREngine runs, the other two engines of the switcher do not; the select mode screen asks for the mode
 		Assert.Same(engine, Engine.Instance);
 		Assert.True(engine.isActiveAndEnabled);
@@ -62,13 +60,20 @@ public class VrTests : SceneTest
 		return log.ToString();
 	}
 
-	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
+	// the start, up to the select mode screen
+	static VREngine Start(ProjectSwitcher.Project project, out SolarSystemScene scene)
 	{
 		scene = VrScene.Start(project);
 		PlayerLoop.Frames(60);
+		return (VREngine)scene.engine;
+	}
+
+	static VREngine StartNonVR(ProjectSwitcher.Project project, out SolarSystemScene scene)
+	{
+		VREngine engine = Start(project, out scene);
 		Program.Click(Program.Find(UI + "SelectMode/buttonNonVRMode"));
 		PlayerLoop.Frames(300);
-		return (VREngine)scene.engine;
+		return engine;
 	}
 
 	[Fact]
@@ -94,8 +99,7 @@ public class VrTests : SceneTest
 	[Fact]
 	public void SelectModeVRGoesThroughTheInteractModeAndItsHelpToTheVRNotAvailablePopup()
 	{
-		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
-		PlayerLoop.Frames(60);
+		VREngine engine = Start(ProjectSwitcher.Project.VR, out _);
 		Program.Click(Program.Find(UI + "SelectMode/buttonVRMode"));
 		Assert.Same(engine.ui.screenChooseVRInteractMode, engine.ui.screen);
 		Program.Click(Program.Find(UI + "ChooseVRInteractMode/buttonVRInteractClick"));
@@ -191,8 +195,7 @@ public class VrTests : SceneTest
 	[Fact]
 	public void VROrbitersAboutHasItsOwnButtons()
 	{
-		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VROrbiter).engine;
-		PlayerLoop.Frames(60);
+		VREngine engine = Start(ProjectSwitcher.Project.VROrbiter, out _);
 		Program.Click(Program.Find(UI + "SelectMode/buttonAboutApp_BeforeUpgrade"));
 		Assert.Same(engine.ui.screenAbout, engine.ui.screen);
 		Assert.False(Program.Find(UI + "About/contentPrileVioVR").activeInHierarchy);
@@ -202,8 +205,7 @@ public class VrTests : SceneTest
 	[Fact]
 	public void EscapeOpensTheExitPopup()
 	{
-		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
-		PlayerLoop.Frames(60);
+		VREngine engine = Start(ProjectSwitcher.Project.VR, out _);
 		Player("key Escape\n");
 		Assert.Same(engine.ui.screenPopup, engine.ui.screen);
 		Assert.True(Program.Find(UI + "Popup/contentExitApp").activeInHierarchy);
@@ -214,8 +216,7 @@ public class VrTests : SceneTest
 	[Fact]
 	public void InGazeModeThePointerHeldOverAButtonSelectsItAfterItsTime()
 	{
-		VREngine engine = (VREngine)VrScene.Start(ProjectSwitcher.Project.VR).engine;
-		PlayerLoop.Frames(60);
+		VREngine engine = Start(ProjectSwitcher.Project.VR, out _);
 		Program.Click(Program.Find(UI + "SelectMode/buttonVRMode"));
 		Program.Click(Program.Find(UI + "ChooseVRInteractMode/buttonVRInteractGaze"));
 		Program.Click(Program.Find(UI + "HelpVRGaze/buttonClose"));
