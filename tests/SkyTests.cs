@@ -19,10 +19,15 @@ public class SkyTests : SceneTest
 		PlayerLoop.Frames(frames);
 	}
 
-	static void NightSky()
+	// the night sky from the view select, then these buttons of the options' view settings, if any, confirmed
+	static void NightSky(params string[] viewOptions)
 	{
 		Click(Screens + "sceneView/controls/leftPanel/buttonView");
 		Click(Screens + "viewSelectList/viewsList/buttonNightsky", 200);
+		if (viewOptions.Length == 0) return;
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		foreach (string button in viewOptions) Click(View + button);
+		Click(Screens + "options/buttonOK", 30);
 	}
 
 	static Body Body(string id)
@@ -248,11 +253,7 @@ public class SkyTests : SceneTest
 	public void InTheNightSkyTheStarAndConstellationNamesShowAsTheOptionsSay()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
-		NightSky();
-		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
-		Click(View + "buttonStarsTopicsMainShow");
-		Click(View + "buttonConstellationsNamesShow");
-		Click(Screens + "options/buttonOK", 30);
+		NightSky("buttonStarsTopicsMainShow", "buttonConstellationsNamesShow");
 		StarsGroup stars = Sss3Scene.Current.stars;
 		Assert.False(stars.skybox.IsAvailable());
 		Assert.NotNull(stars.view);
@@ -277,10 +278,7 @@ public class SkyTests : SceneTest
 	public void InTheNightSkyTheEquatorialGridShows()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
-		NightSky();
-		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
-		Click(View + "buttonEquatorialGrid");
-		Click(Screens + "options/buttonOK", 30);
+		NightSky("buttonEquatorialGrid");
 		var grid = engine.view.addons.sphereGrid.gridElement;
 		Assert.NotNull(grid.view);
 		Assert.True(grid.linesEquatorial.gameObject.activeInHierarchy);
