@@ -390,6 +390,7 @@ public class LegacyTests : SceneTest
 		SCSolarSystemAsteroidBeltComposite belt = ss.asteroidBelt;
 		Assert.True(belt.isActiveAndEnabled);
 		float mars = ss.Mars.transform.position.magnitude, jupiter = ss.Jupiter.transform.position.magnitude;
+		Assert.NotEmpty(belt.Asteroids);
 		Assert.All(belt.Asteroids, a => Assert.InRange(a.OrbitDistance, mars, jupiter));
 
 		// the time play screen's play, at the speed last set (12 h a second, which the login set): after 2 s the Earth has gone
