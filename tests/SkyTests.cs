@@ -19,10 +19,15 @@ public class SkyTests : SceneTest
 		PlayerLoop.Frames(frames);
 	}
 
-	static void NightSky()
+	// the night sky from the view select, then these buttons of the options' view settings, if any, confirmed
+	static void NightSky(params string[] viewOptions)
 	{
 		Click(Screens + "sceneView/controls/leftPanel/buttonView");
 		Click(Screens + "viewSelectList/viewsList/buttonNightsky", 200);
+		if (viewOptions.Length == 0) return;
+		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
+		foreach (string button in viewOptions) Click(View + button);
+		Click(Screens + "options/buttonOK", 30);
 	}
 
 	static Body Body(string id)
@@ -248,11 +253,7 @@ public class SkyTests : SceneTest
 	public void InTheNightSkyTheStarAndConstellationNamesShowAsTheOptionsSay()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
-		NightSky();
-		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
-		Click(View + "buttonStarsTopicsMainShow");
-		Click(View + "buttonConstellationsNamesShow");
-		Click(Screens + "options/buttonOK", 30);
+		NightSky("buttonStarsTopicsMainShow", "buttonConstellationsNamesShow");
 		StarsGroup stars = Sss3Scene.Current.stars;
 		Assert.False(stars.skybox.IsAvailable());
 		Assert.NotNull(stars.view);
@@ -277,10 +278,7 @@ public class SkyTests : SceneTest
 	public void InTheNightSkyTheEquatorialGridShows()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
-		NightSky();
-		Click(Screens + "sceneView/controls/leftPanel/buttonOptions");
-		Click(View + "buttonEquatorialGrid");
-		Click(Screens + "options/buttonOK", 30);
+		NightSky("buttonEquatorialGrid");
 		var grid = engine.view.addons.sphereGrid.gridElement;
 		Assert.NotNull(grid.view);
 		Assert.True(grid.linesEquatorial.gameObject.activeInHierarchy);
@@ -288,12 +286,28 @@ public class SkyTests : SceneTest
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
-	// the night sky turned round the horizon by the pointer: every planet and the Moon whose place is in the frame shows there
-	// (at realistic sizes as its point of light), and some planet is met on the way round
+	// the date screen's minute, hour and month arrows, year cells and day cell, each clicked until the engine's local date is this one (paused)
+	static void EnterDate(SSS3Engine engine, System.DateTime date)
+	{
+		string screen = Screens + "dateTime/";
+		Click(Screens + "sceneView/controls/timePanel/buttonTime", 30);
+		for (int i = 0; i < 60 && engine.date.dateLocal.Minute != date.Minute; i++) Click(screen + "valueArrows/arrowMinute/buttonRight", 1);
+		for (int i = 0; i < 24 && engine.date.dateLocal.Hour != date.Hour; i++) Click(screen + "valueArrows/arrowHour/buttonRight", 1);
+		for (int i = 0; i < 12 && engine.date.dateLocal.Month != date.Month; i++) Click(screen + "valueArrows/arrowMonth/buttonRight", 1);
+		for (int i = 0; i < 100 && engine.date.dateLocal.Year != date.Year; i++)
+			Click(screen + "yearsList/CellYear" + (engine.date.dateLocal.Year + System.Math.Sign(date.Year - engine.date.dateLocal.Year)), 1);
+		Click(screen + "calendar/CellDay" + date.Day);
+		Assert.Equal(date, engine.date.dateLocal.AddTicks(-(engine.date.dateLocal.Ticks % System.TimeSpan.TicksPerMinute)));
+		Click(screen + "buttonClose", 30);
+	}
+
+	// the night sky of 2024 June 15, 22:00 local time (entered in the date screen), turned round the horizon by the pointer: every
+	// planet and the Moon whose place is in the frame shows there (at realistic sizes as its point of light); Saturn and Neptune are met on the way round
 	[Fact]
 	public void InTheNightSkyThePlanetsInTheFrameShow()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
+		EnterDate(engine, new System.DateTime(2024, 6, 15, 22, 0, 0));
 		NightSky();
 		int seen = 0;
 		for (int turn = 0; turn < 9; turn++)
