@@ -16,9 +16,10 @@ namespace Player
 			ProxyProjectEngine engine = (ProxyProjectEngine)scene.engine;
 
 			ProxyElement baseElement = SolarSystemScene.AddElement<ProxyElement>(scene.elements, "proxyBase");
-			baseElement.parentTarget.SetElement(SolarSystemScene.Find(scene, "earth"));
-			// on the Earth's ground (its radius in km), 100 m across
-			baseElement.position.SetSphereMetrics(MDist.MType.Km, 0f, 45f, 6378.14f);
+			Element earth = SolarSystemScene.Find(scene, "earth");
+			baseElement.parentTarget.SetElement(earth);
+			// on the Earth's ground (its equatorial radius in km), 100 m across
+			baseElement.position.SetSphereMetrics(MDist.MType.Km, 0f, 45f, earth.body.calc.radiusEqatorial.GetSize(3));
 			baseElement.radius.CopyFrom(MDist.CreateKm(0.1f));
 			baseElement.proxySpace = baseElement.radius.space;
 			engine.baseElement = baseElement;

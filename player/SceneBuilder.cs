@@ -138,7 +138,7 @@ namespace Player
 			string chain;
 			if (Nested.TryGetValue(field.DeclaringType.Name + "." + field.Name, out chain))
 			{
-				FieldInfo of = field.DeclaringType.GetField(chain);
+				FieldInfo of = field.DeclaringType.GetField(chain, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				object before = of != null ? of.GetValue(owner) : null;
 				if (before is Component bc && bc != null) parent = bc.transform;
 				else if (before is GameObject bg && bg != null) parent = bg.transform;
@@ -286,6 +286,9 @@ namespace Player
 			{ "ViewNightsky.observerTopoRotation", "observerGeo" },
 			{ "ViewNightsky.observerTopoRotationAndOffset", "observerTopoRotation" },
 			{ "ViewNightsky.orbitMotion", "observerTopoRotationAndOffset" },
+			// the view select list's button: each topic is part of its button, shown and hidden with it
+			{ "Button.topicMain", "buttonMain" },
+			{ "Button.topicSub", "buttonSub" },
 		};
 
 		// a stand-in's type for an abstract one

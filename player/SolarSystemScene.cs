@@ -359,10 +359,9 @@ namespace Player
 			ce.e0 = orbit.e0; ce.e1 = orbit.e1;
 			ce.M0 = orbit.M0; ce.M1 = orbit.M1;
 			ce.a0 = orbit.a0;
-			ce.smAxis.CopyFrom(MDist.CreateAU(1.00000261f));
+			ce.smAxis.CopyFrom(MDist.CreateAU(orbit.smAxis));
 			ce.orbitalPeriod = orbit.orbitalPeriod;
-			CopyRadii(orbit, ce);
-			ce.rotationPeriod = 1.0;
+			CopyBase(orbit, ce);
 
 			Body mercury = Elliptic(h, "mercury", Body.BodyType.Planet, Legacy<CalcMercury>(), 0f, null, sun);
 			Elliptic(h, "venus", Body.BodyType.Planet, Legacy<CalcVenus>(), 0f, null, sun);

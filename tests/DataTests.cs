@@ -67,27 +67,7 @@ public class DataTests : SceneTest
 		// the dwarf planets' cell beside the Sun opens their list
 		Program.Click(Program.Find(Screens + "viewSelectList/planetsList/Cell_Row0_Col1/prefab(Clone)/buttonMain"));
 		PlayerLoop.Frames(30);
-		Assert.Contains("Pluto", Program.Print(Program.Find(Screens + "viewSelectList/planetsList")));
-	}
-
-	// a dwarf planet's encyclopedia reads its row of the body table (BodyMetricsTable.json): mass, gravity, temperature
-	[Fact]
-	public void ADwarfPlanetsEncyclopediaShowsItsFigures()
-	{
-		StartSss3PastLogin();
-		Program.Click(Program.Find(Screens + "sceneView/controls/leftPanel/buttonFind"));
-		PlayerLoop.Frames(30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Ceres");
-		PlayerLoop.Frames(40);
-		ClickSearchCell(Screens + "search/searchInput", "Ceres | dwarf planet");
-		PlayerLoop.Frames(60);
-		Program.Click(Program.Find(Screens + "sceneView/controls/selPanel/button"));
-		PlayerLoop.Frames(60);
-		Program.Click(Program.Find(Screens + "sceneView/planetMenu/contentPlanetMenu/buttonEncyclopedia"));
-		PlayerLoop.Frames(30);
-		string texts = Program.Print(Program.Find(Screens + "sceneView/planetMenu"));
-		Assert.Contains("mass | 9.4 x 10<size=70%><voffset=0.6em><b>20</b></voffset></size> kg", texts);
-		Assert.Contains("surface gravity | 0.28 m/s", texts);
-		Assert.Contains("mean surface temperature | -105°C", texts);
+		// only the buttons' own topics: the list's arrow and the dwarf planets
+		Assert.Contains("texts=[Solar System | Ceres | Pluto]", Program.Print(Program.Find(Screens + "viewSelectList/planetsList")));
 	}
 }

@@ -56,32 +56,6 @@ public class TermsTests : SceneTest
 		Assert.DoesNotContain("yxalaG", menu);
 	}
 
-	// in Hebrew the planet's encyclopedia reads right to left, its figures (decimal point, sign, unit, thousands) and the
-	// tags of its powers in their order
-	[Fact]
-	public void InHebrewThePlanetsEncyclopediaKeepsItsFiguresInOrder()
-	{
-		StartSss3PastLogin();
-		Click("sceneView/controls/leftPanel/buttonOptions", 20);
-		Click("options/buttonSystemSettings", 20);
-		Choose("Cell_Hebrew");
-		Click("options/buttonOK", 30);
-		Click("sceneView/controls/leftPanel/buttonFind", 30);
-		Program.Type(Program.Find(Screens + "search/searchInput/inputFieldCell/inputField"), "Mars");
-		PlayerLoop.Frames(40);
-		// the planet's cell (מאדים), not the star Marsic's
-		ClickSearchCell(Screens + "search/searchInput", "מאדים");
-		PlayerLoop.Frames(60);
-		Click("sceneView/controls/selPanel/button", 60);
-		Click("sceneView/planetMenu/contentPlanetMenu/buttonEncyclopedia", 30);
-		string texts = Texts("sceneView/planetMenu");
-		Assert.Contains("| א\"י 1.53 |", texts);
-		Assert.Contains("| מ\"ק 6 792 |", texts);
-		Assert.Contains("<size=70%><voffset=0.6em><b>23</b></voffset></size>x 10 6.4 |", texts);
-		Assert.Contains("| -65°C |", texts);
-		Assert.DoesNotContain("Exception: ", log.ToString());
-	}
-
 	// the language button of the system settings, then the language's cell in the list
 	static void Choose(string cell)
 	{

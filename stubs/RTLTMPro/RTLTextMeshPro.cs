@@ -1,6 +1,9 @@
 // Stand-in for RTLTMPro: TextMeshPro texts for right-to-left languages; the text set is kept as the original and shown fixed
 // (its characters in reverse order for the right-to-left drawing; runs of numbers with their sign, decimal point, unit and %,
-// Latin words and the rich-text tags, as they come out of the reversal, kept in their order); letters are not reshaped, tags not fixed.
+// Latin words and the rich-text tags, as they come out of the reversal, kept in their order; a Latin run goes on over tags followed
+// by more of it, which stand as they read once reversed); letters are not reshaped, tags not fixed.
+using System.Collections.Generic;
+using System.Text;
 using TMPro;
 
 namespace RTLTMPro
@@ -66,7 +69,14 @@ namespace RTLTMPro
 			for (int i = 0; i < n; i++)
 			{
 				int end = LeftToRightRun(text, tag, i);
-				if (end > i) { for (int k = i; k < end; k++) shown[n - end + (k - i)] = text[k]; i = end - 1; }
+				if (end <= i) continue;
+				// its text in its order, the tags that it goes over as they read once reversed (their order and characters turned)
+				List<string> turned = new List<string>();
+				for (int k = end - 1; k >= i; k--) if (tag[k]) { if (k == end - 1 || !tag[k + 1]) turned.Add(""); turned[turned.Count - 1] += text[k]; }
+				StringBuilder run = new StringBuilder();
+				for (int k = i, g = 0; k < end; k++) if (!tag[k]) run.Append(text[k]); else if (!tag[k - 1]) run.Append(turned[g++]);
+				run.CopyTo(0, shown, n - end, end - i);
+				i = end - 1;
 			}
 			return new string(shown);
 		}
@@ -94,8 +104,10 @@ namespace RTLTMPro
 			else if (At(i, IsLatin)) { end = i + 1; latin = true; }
 			if (!latin) return end;
 			// Latin: the words and numbers that follow, over spaces and punctuation, up to the last letter, digit, % or °
-			for (int k = end; k < n && !tag[k] && !IsRTL(text[k]) && text[k] != '\n'; k++)
-				if (char.IsLetterOrDigit(text[k]) || text[k] == '%' || text[k] == '\u00B0') end = k + 1;
+			for (int k = end; k < n && (tag[k] || !IsRTL(text[k]) && text[k] != '\n'); k++)
+				if (!tag[k] && (char.IsLetterOrDigit(text[k]) || text[k] == '%' || text[k] == '\u00B0')) end = k + 1;
+			// over a tag followed by more of it, then the tags that close it
+			for (int k = i; k < end; k++) if (tag[k]) { while (end < n && tag[end]) end++; break; }
 			return end;
 		}
 	}
