@@ -319,21 +319,16 @@ namespace Player
 			calc.orbitalPeriod = from.orbitalPeriod;
 		}
 
+		// the mean radius, the equatorial and polar radii its radiusScaleX/Y; the tilt and turn
 		static void CopyBase(CalcOrbital from, Calc calc)
-		{
-			CopyRadii(from, calc);
-			calc.axialTilt = from.axialTilt;
-			calc.rotationPeriod = from.rotationPeriod;
-			calc.rotationStart = from.rotationStart;
-		}
-
-		// the mean radius, the equatorial and polar radii its radiusScaleX/Y
-		static void CopyRadii(CalcOrbital from, Calc calc)
 		{
 			calc.radius.CopyFrom(MDist.CreateKm(from.radius * Kepler.AU));
 			calc.radiusEqatorial.CopyFrom(MDist.CreateKm(from.radius * from.radiusScaleX * Kepler.AU));
 			calc.radiusPolar.CopyFrom(MDist.CreateKm(from.radius * from.radiusScaleY * Kepler.AU));
 			calc.radiusScale = new Vector3(from.radiusScaleX, from.radiusScaleY, from.radiusScaleX);
+			calc.axialTilt = from.axialTilt;
+			calc.rotationPeriod = from.rotationPeriod;
+			calc.rotationStart = from.rotationStart;
 		}
 
 		static float RadiusKm(Body body) { return body.calc.radius.GetSize(3); }
