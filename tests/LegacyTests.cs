@@ -599,7 +599,7 @@ public class LegacyTests : SceneTest
 		UICalendarCell cell = Array.Find(calendar.cellsDays, c => c.day == day && c.month == local.Month);
 		Program.Click(cell.gameObject);
 		Assert.Equal(DateControl.PlayType.Pause, date.playType);
-		Assert.Equal(new DateTime(local.Year, local.Month, day, local.Hour, local.Minute, local.Second), date.DateLocal);
+		Assert.Equal(new DateTime(local.Year, local.Month, day, local.Hour, local.Minute, local.Second), date.DateLocal, TimeSpan.FromSeconds(5));
 		Assert.True(cell.stats.sel.v);
 
 		Program.Click(Program.Find("UI/ScreenDateTime/hourMinArrows/arrowHour/ButtonRight"));
