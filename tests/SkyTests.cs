@@ -302,14 +302,14 @@ public class SkyTests : SceneTest
 	}
 
 	// the night sky of 2024 June 15, 22:00 local time (entered in the date screen), turned round the horizon by the pointer: every
-	// planet and the Moon whose place is in the frame shows there (at realistic sizes as its point of light); Saturn and Neptune are met on the way round
+	// planet and the Moon whose place is in the frame shows there (at realistic sizes as its point of light); Saturn is met on the way round
 	[Fact]
 	public void InTheNightSkyThePlanetsInTheFrameShow()
 	{
 		SSS3Engine engine = StartSss3PastLogin();
 		EnterDate(engine, new System.DateTime(2024, 6, 15, 22, 0, 0));
 		NightSky();
-		int seen = 0;
+		var seen = new System.Collections.Generic.HashSet<string>();
 		for (int turn = 0; turn < 9; turn++)
 		{
 			foreach (string id in new[] { "moon", "mercury", "venus", "mars", "jupiter", "saturn", "uranus", "neptune" })
@@ -318,11 +318,11 @@ public class SkyTests : SceneTest
 				if (!engine.view.camera.CheckOnScreen(-body.viewPosition.vector)) continue;
 				Assert.True(body.gameObject.activeInHierarchy, id);
 				Assert.NotEqual(DrariFen.Body.DisplayType.None, body.displayType);
-				seen++;
+				seen.Add(id);
 			}
 			Program.Run(new System.IO.StringReader("drag 300 360 700 360\nframes 20\n"), System.IO.TextWriter.Null);
 		}
-		Assert.True(seen > 0);
+		Assert.Contains("saturn", seen);
 		Assert.DoesNotContain("Exception: ", log.ToString());
 	}
 
