@@ -474,7 +474,7 @@ namespace DrariFen
             {
               doubleClick = true;
             }
-            if (clickCount % 3 == 1)
+            if (clickCount % 3 == 2)
             {
               tripleClick = true;
             }
