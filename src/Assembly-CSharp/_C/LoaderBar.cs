@@ -72,11 +72,11 @@ public class LoaderBar : MonoBehaviour {
 		topicPercent.text = (percentTween == 1 ? 100 : (int)(p0 * 100)).ToString () + "%";
 
 		RectTransform rt0 = part0Done.GetComponent<RectTransform>();
-		RectTransform rt1 = part0Done.GetComponent<RectTransform>();
+		RectTransform rt1 = part2Pending.GetComponent<RectTransform>();
 		float aRatio0 = Mathf.Clamp01(rt0.rect.width / rt0.rect.height);
 		float aRatio1 = Mathf.Clamp01(rt1.rect.width / rt1.rect.height);
 		CanvasGroup cg0 = part0Done.GetComponent<CanvasGroup>();
-		CanvasGroup cg1 = part0Done.GetComponent<CanvasGroup>();
+		CanvasGroup cg1 = part2Pending.GetComponent<CanvasGroup>();
 		cg0.alpha = aRatio0;
 		cg1.alpha = aRatio1;
 
