@@ -119,8 +119,8 @@ namespace DrariFen.ViewAddons
 
             view.onUpdateView_Start += OnUpdateViewStart;
 
-            float asteroidBeltMax = SchemDistAUFirst + SchemDistAUBase * (System.Array.IndexOf(SchemDistQueue, "mars")) - SchemDistAUBase * 0.20f;
-            float asteroidBeltMin = SchemDistAUFirst + SchemDistAUBase * (System.Array.IndexOf(SchemDistQueue, "earth")) + SchemDistAUBase * 0.20f;
+            float asteroidBeltMax = SchemDistAUFirst + SchemDistAUBase * (System.Array.IndexOf(SchemDistQueue, "jupiter")) - SchemDistAUBase * 0.20f;
+            float asteroidBeltMin = SchemDistAUFirst + SchemDistAUBase * (System.Array.IndexOf(SchemDistQueue, "mars")) + SchemDistAUBase * 0.20f;
 
             distTemp.SetAU(asteroidBeltMax);
             asteroidBelt.radiusSchematicOuter.CopyFrom(distTemp);
