@@ -850,16 +850,19 @@ namespace DrariFen.Stars
 			if (mergedSpecClass.mkClass == MKClass.None && specClassAlt.mkClass != MKClass.None)
 			{
 				mergedSpecClass.AddOrUpdateBlockFrom(specClassAlt.FindFirstBlockOfType(ParsedBlock.Type.MKClass));
+				mergedSpecClass.mkClass = specClassAlt.mkClass;
 			}
 
 			if (mergedSpecClass.mkClass != MKClass.None && mergedSpecClass.mkClass == specClassAlt.mkClass && float.IsNaN(mergedSpecClass.mkClassExt) && !float.IsNaN(specClassAlt.mkClassExt))
 			{
 				mergedSpecClass.AddOrUpdateBlockFrom(specClassAlt.FindFirstBlockOfType(ParsedBlock.Type.MKClassExt));
+				mergedSpecClass.mkClassExt = specClassAlt.mkClassExt;
 			}
 
 			if (mergedSpecClass.yerkesClass == YerkesClass.None && specClassAlt.yerkesClass != YerkesClass.None)
 			{
 				mergedSpecClass.AddOrUpdateBlockFrom(specClassAlt.FindFirstBlockOfType(ParsedBlock.Type.YerkesClass));
+				mergedSpecClass.yerkesClass = specClassAlt.yerkesClass;
 			}
 
 			mergedSpecClass.RecreateSourceFromBlocks();
