@@ -151,7 +151,8 @@ namespace DrariFen.SSS3
 
         Body GetBodyByID(List<Element> elements, string id)
         {
-            var body = GetElementByID(elements, id).body;
+            var element = GetElementByID(elements, id);
+            var body = element != null ? element.body : null;
             if (body == null) Debug.LogError("body id[" + id + "] not found!");
             return body;
         }
