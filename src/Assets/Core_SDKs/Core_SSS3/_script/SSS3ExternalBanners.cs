@@ -392,7 +392,7 @@ namespace DrariFen.SSS3
                 removeCountries = CloneAndLowercaseArray(jsonData.removeCountries);
                 dateStart = Date.ParseFromString(jsonData.dateStart);
                 dateEnd = Date.ParseFromString(jsonData.dateEnd);
-                if (!float.TryParse(jsonData.probability, out probability))
+                if (!float.TryParse(jsonData.probability, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out probability))
                     probability = 1;
                 if (!int.TryParse(jsonData.randomizeGroup, out randomizeGroup))
                     randomizeGroup = -1;
