@@ -89,6 +89,7 @@ namespace DrariFen.Stars {
 					StarNodeHierarchy hNode = CreateHierarchyNode(nodeWithStarID.starID, foundRootNode);
 					if (hNode == null) {
 						Debug.LogError("attempting to create hNode but failed");
+						continue;
 					}
 					UpdateStarNodePosition(hNode);
 					hNodes.Add(nodeWithStarID.starID, hNode);
