@@ -356,6 +356,11 @@ namespace DrariFen
         DatePoints.Type datePointsType = DatePoints.Type.None;
         if (calc.GetComponent<Body>().type == Body.BodyType.Comet)
         {
+          if (calc.ephemeris != null)
+          {
+            datePointsType = DatePoints.Type.Ephemeris;
+          }
+
           if (calc.elliptic != null)
           {
             datePointsType = DatePoints.Type.EllipticExponentialFromPerihelion;
@@ -368,6 +373,11 @@ namespace DrariFen
         }
         else
         {
+          if (calc.parabolic != null)
+          {
+            datePointsType = DatePoints.Type.ParabolicExponentialFromPerihelion;
+          }
+
           if (calc.elliptic != null)
           {
             datePointsType = DatePoints.Type.EllipticLinear;
