@@ -166,7 +166,7 @@ namespace DrariFen
 			{
 				for (int i = (callers.Count - 1); i >= 0; --i)
 				{
-					if (null == callers[i])
+					if ((null == callers[i]) || ((callers[i] is UnityEngine.Object) && ((UnityEngine.Object)callers[i] == null)))
 					{
 						callers.RemoveAt(i);
 					}
