@@ -292,7 +292,7 @@ public class OrbitalLine : LinesManager
             int i0 = -1;
             if(descentSegment == (pointsSegments.Length - 1)) i0 = 0;
             else if (descentSegment <= 0) i0 = -1;
-            else
+            else if (line != null)
             {
                 float dmin = float.MaxValue;
                 for (int i = 0; i < line.points3.Count; i++)
