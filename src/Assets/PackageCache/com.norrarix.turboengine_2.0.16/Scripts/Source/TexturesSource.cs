@@ -50,6 +50,7 @@ namespace TurboEngine
 
 
             bool isSavedLocally = false;
+            string packedPath = null;
             if( url.Substring( 0, 4 ).ToLower() == "http" )
             {
                 string pathSubDirectory = DrariFen.SolarBundles.GetLocalPathFromURL(url);
@@ -61,6 +62,8 @@ namespace TurboEngine
                 {
                     isSavedLocally = true;
                     url = streamingAssetsPath;
+                    if (!System.IO.File.Exists(streamingAssetsPath))
+                        packedPath = pathSubDirectory;
                 }
                 else if (System.IO.File.Exists(persistentPath))
                 {
@@ -73,7 +76,7 @@ namespace TurboEngine
             {
                 if( createItemOnLoad )
                 {
-                    byte[] binaryData = System.IO.File.ReadAllBytes(url);
+                    byte[] binaryData = packedPath != null ? BetterStreamingAssets.ReadAllBytes(packedPath) : System.IO.File.ReadAllBytes(url);
                     Texture2D tex = new Texture2D(2, 2);
                     tex.LoadImage(binaryData);
                     tex.name = System.IO.Path.GetFileName(url);
