@@ -180,6 +180,8 @@ public class BundleLoader : Singleton<BundleLoader>
                 // if download pending - begin download
                 if (uwr == null && abr == null && Caching.ready)
                 {
+                    if (source == BundleSource.Source.Default)
+                        source = BundleSource.Source.StreamingAssets;
                     if (source == BundleSource.Source.PersistentData
                         || source == BundleSource.Source.StreamingAssets
                         )
@@ -394,8 +396,15 @@ public class BundleLoader : Singleton<BundleLoader>
         {
             for (int i = 0; i < loaders.Count; i++)
             {
-                loaders[i].Load(caller, CheckLoaded);
+                loaders[i].Load(caller, null);
             }
+            for (int i = 0; i < loaders.Count; i++)
+            {
+                if (!loaders[i].finished)
+                    loaders[i].Load(caller, CheckLoaded);
+            }
+            if (loaders.Count > 0)
+                CheckLoaded();
         }
 
         protected void CheckLoaded()
