@@ -135,13 +135,21 @@ public class LegacyTests : SceneTest
 		Vector3 pole = StarInfo.CalcPos3D(0f, 90f);
 		Assert.True(Vector3.Angle(north.transform.position - observer.position, pole - Vector3.Dot(pole, observer.up) * observer.up) < 1f);
 
-		// Orion searched and picked: selected, its name shown where the camera turned
+		// Orion searched and picked (the date set directly to 2000-01-01 04:30 UTC: 10° above the default place's horizon): selected, its name shown where the camera turned
+		Control.A.date.Pause();
+		Control.A.date.SetDate(new DateTime(2000, 1, 1, 4, 30, 0, DateTimeKind.Utc));
 		Program.Click(Search("orion").Find(cell => cell.result.type == SearchNames.Result.Type.Constellation).button.gameObject);
 		PlayerLoop.Frames(120);
 		Assert.Equal("Orion", Control.A.stars.selection.constSel.v.nameLatin);
 		GameObject orion = Program.Find("Control/Stars/ConstellationTopics/Topic_Orion");
 		Assert.True(orion.activeInHierarchy);
 		Assert.True(Vector2.Distance(new Vector2(Screen.width / 2f, Screen.height / 2f), Program.ScreenPoint(orion)) < 50f);
+		// the view dragged round until Orion is behind the camera: the search pointer points to its side
+		Run("drag 340 360 940 360\nframes 60");
+		Vector3 behind = Control.A.camera.Camera_Stars.transform.InverseTransformPoint(Control.A.stars.selection.constSel.v.LineStarsCenterN);
+		Transform pointer = Program.Find("UI/searchPointer/PointerGraphics").transform;
+		Assert.True(behind.z < 0 && pointer.gameObject.activeInHierarchy);
+		Assert.True(Vector3.Angle(new Vector3(pointer.localPosition.x, pointer.localPosition.y), new Vector3(behind.x, behind.y)) < 45f);
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 

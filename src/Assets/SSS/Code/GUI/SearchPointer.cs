@@ -43,7 +43,7 @@ public class SearchPointer : MonoBehaviour {
 
         if (SearchObject != null) {
 
-            if (SearchTarget != SearchObject.transform.position || SearchCamera != SearchObject.camera || SearchCameraMatrix != SearchCamera.worldToCameraMatrix) {
+            if (SearchTarget != SearchObject.transform.position || SearchCamera != SearchObject.camera || (SearchCamera != null && SearchCameraMatrix != SearchCamera.worldToCameraMatrix)) {
                 SearchTarget = SearchObject.transform.position;
                 SearchCamera = SearchObject.camera;
                 if (SearchCamera != null) {
@@ -128,8 +128,8 @@ public class SearchPointer : MonoBehaviour {
         }
 
         if (r.z < 0) {
-            r.x *= -1;
-            r.y *= -1;
+            r.x = Screen.width - r.x;
+            r.y = Screen.height - r.y;
         } 
 
         screenCorners.x = r.x / Screen.width * 2 - 1;
