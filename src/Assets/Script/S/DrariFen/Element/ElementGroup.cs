@@ -634,7 +634,7 @@ namespace DrariFen
                
                }
                else if(target != null){
-                   if(target.GetTypeValue() != Target.Type.Element || target.GetElement().includeParentRotation){
+                   if(__from.GetTypeValue() != Target.Type.Element || __from.GetElement().includeParentRotation){
                        Quaternion keyRotation = GetKeyChildRotation(__actAsKey, __jd);
                        Quaternion __reverseRotation = Quaternion.Inverse(keyRotation);
                        
