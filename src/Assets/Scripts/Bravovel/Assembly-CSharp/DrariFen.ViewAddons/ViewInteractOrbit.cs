@@ -266,7 +266,7 @@ namespace DrariFen.ViewAddons {
 			if (direction == UnityEngine.Vector3.zero) {
 				return;
 			}
-			this.RotateToSphere(MSpace.GetSphereFromVector(direction), tween);
+			this.RotateToSphere(MSpace.GetSphereFromVector(-direction), tween);
 		}
 	}
 }
