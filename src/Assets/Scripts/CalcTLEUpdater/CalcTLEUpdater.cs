@@ -208,6 +208,7 @@ public class CalcTLEUpdater : com.kleberswf.lib.core.Singleton<CalcTLEUpdater> {
 		else {
 			SetStatus(Status.Error);
 			Debug.Log(GetPlayerPrefsKey()+"TLE Data Parse Error");
+			if( PlayerPrefs.HasKey(GetPlayerPrefsKey()) ) FinalizeData(PlayerPrefs.GetString(GetPlayerPrefsKey()));
 			
 		}
 	}
@@ -281,7 +282,7 @@ public class CalcTLEUpdater : com.kleberswf.lib.core.Singleton<CalcTLEUpdater> {
 
 		}
 		
-		return true;
+		return tleIDs.Count > 0;
 	}
 }
 	
