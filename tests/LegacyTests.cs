@@ -344,6 +344,9 @@ public class LegacyTests : SceneTest
 		Program.Click(found[0].button.gameObject);
 		PlayerLoop.Frames(120);
 		Assert.Same(sirius, Control.A.sel.selStar.v);
+		// its name shown turned to the observer
+		Transform name = Control.A.stars.starsTopics.GetTopic(sirius.key).transform;
+		Assert.True(Vector3.Angle(name.forward, name.position - name.parent.position) < 1f);
 		Assert.True(Program.Find("Control/SelectionBox/CircSel").activeInHierarchy);
 		Assert.Equal(sirius.Pos3D, Program.Find("Control/SelectionBox/CircSel").transform.position);
 		// the observer's camera looks at it

@@ -55,6 +55,8 @@ public class ScreenTopic : MonoBehaviour {
 	}
 	public void SetLocalizedText(string _localizationPath) {
 		localizationPath = _localizationPath;
+		if (isActiveAndEnabled)
+			OnEnable();
 		string[] sp = _localizationPath.Split(new char[] { '/' });
 		name = "Topic"+(key == -1 ? "_" : "["+key+"]_")+sp[sp.Length - 1];
 	}
@@ -230,7 +232,7 @@ public class ScreenTopicList : ObjectViewUpdater {
 		base.LateUpdate();
 	}
 	protected override void UpdateOnChange() {
-		if (majorUpdate || rotationUpdateType == RotationUpdateType.PerFrame || scaleUpdateType == ScaleUpdateType.PerFrame) {
+		if (majorUpdate || rotationUpdateType == RotationUpdateType.PerFrame || scaleUpdateType == ScaleUpdateType.PerFrame || scaleUpdateType == ScaleUpdateType.PerFrameDistanceModifier || topics.Exists(t => t.update)) {
 			UpdatePositionsAndScale();
 		}
 	}
@@ -409,6 +411,7 @@ public class ScreenTopicListPool : ScreenTopicList {
 			if (poolTopics.Count > 0 && (prefab == null || poolTopics[0].prefab == prefab)) {
 				ScreenTopic S = poolTopics[0];
 				S.key = key;
+				S.active = true;
 				poolTopics.RemoveAt(0);
 				topics.Add(S);
 				keys.Add(key);
