@@ -129,6 +129,9 @@ public class ControlUI_SearchManual : MonoBehaviour {
 		if(this.searchName!=searchName) {
 			searchNamePending = searchName;
 			searchPending = true;
+		} else {
+			searchNamePending = "";
+			searchPending = false;
 		}
 	}
 

@@ -163,6 +163,9 @@ namespace DrariFen.SSS3.UI.Screens.Components.Search.Input {
 			if (searchName != compare) {
 				searchNamePending = compare;
 				searchPending = true;
+			} else {
+				searchNamePending = "";
+				searchPending = false;
 			}
 		}
 
