@@ -272,6 +272,11 @@ public class Sss3JobsTests : SceneTest
 		System.DateTime paused = engine.date.date;
 		PlayerLoop.Frames(30);
 		Assert.Equal(paused, engine.date.date);
+		// the same time of day: the date goes on a day at a time, as fast as it plays
+		Click(Screens + "timePlay/buttonSameDateTime");
+		Click(Screens + "timePlay/buttonPlay", 60);
+		Assert.Equal(paused.TimeOfDay, engine.date.date.TimeOfDay);
+		Assert.InRange((engine.date.date - paused).TotalDays, 1, engine.date.playSpeed * 2 / 86400);
 		Click(Screens + "timePlay/buttonActual");
 		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
 		Assert.True(System.Math.Abs((engine.date.date - System.DateTime.UtcNow).TotalMinutes) < 1);

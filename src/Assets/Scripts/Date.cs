@@ -29,6 +29,7 @@ namespace DrariFen {
 		public event Action OnUpdateGMTType;
 
 		private DateTime dateOnKeepSameDayTime;
+		private double secondsOnKeepSameDayTime;
 		private bool changed;
 
 		// the same jd as the older edition's DateControl
@@ -139,11 +140,14 @@ namespace DrariFen {
 					DateTime dateNew = date.AddSeconds(playSpeed * Time.deltaTime);
 					if (keepSameDayTime) {
 						// the same time of day on the next (or previous) day
+						secondsOnKeepSameDayTime += playSpeed * Time.deltaTime;
+						dateNew = date.AddSeconds(secondsOnKeepSameDayTime);
 						DateTime sameDayTime = dateNew.Date + dateOnKeepSameDayTime.TimeOfDay;
 						double diffHours = (sameDayTime - dateNew).TotalHours;
 						if (diffHours <= -12) sameDayTime = sameDayTime.AddDays(1);
 						else if (diffHours > 12) sameDayTime = sameDayTime.AddDays(-1);
 						if (sameDayTime == date) return;
+						secondsOnKeepSameDayTime = (dateNew - sameDayTime).TotalSeconds;
 						dateNew = sameDayTime;
 					}
 					SetDate(dateNew);
@@ -174,6 +178,7 @@ namespace DrariFen {
 			playSpeed = speed;
 			SetPlayType((PlayType)int.Parse(parts[1]));
 			SetDate(new DateTime(ticks, DateTimeKind.Utc));
+			if (keepSameDayTime) dateOnKeepSameDayTime = date;
 		}
 
 		private void UpdateDateLocal() {
