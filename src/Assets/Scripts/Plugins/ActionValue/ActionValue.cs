@@ -21,7 +21,7 @@ namespace DrariFen
             }
             set
             {
-                if (_v.Equals(value)) return;
+                if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(_v, value)) return;
                 _v = value;
                 if (onChange != null)
                 {
