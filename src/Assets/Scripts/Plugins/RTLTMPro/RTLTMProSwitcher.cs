@@ -618,6 +618,12 @@ public class RTLTMProSwitcher : Singleton<RTLTMProSwitcher>
         {
             for (int a = RTLTMProComponent.all.Count - 1; a >= 0; a--)
             {
+                if (RTLTMProComponent.all[a] == null)
+                {
+                    RTLTMProComponent.all.RemoveAt(a);
+                    continue;
+                }
+
                 RTLTMProComponent.UnRegister(RTLTMProComponent.all[a]);
             }
         }
