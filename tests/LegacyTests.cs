@@ -165,6 +165,12 @@ public class LegacyTests : SceneTest
 		int lines = StarsLines();
 		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ContentStarsNear/show_majorstars_lines/button\nclick UI/ScreenOptions/ButtonClose\nframes 10");
 		Assert.True(lines - StarsLines() >= 5);
+		// shown again: Betelgeuse, picked from the search's stars and not in the list, gets a line of its own, gone with the view
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ContentStarsNear/show_majorstars_lines/button\nclick UI/ScreenOptions/ButtonClose\nframes 10");
+		Run("click UI/CoreLeftPanel/ButtonFind\nframes 20\nclick UI/ScreenSearch/panelsHolder/BaseStarsNear/scroller/Container/stars/button\nframes 20\nclick UI/ScreenSearch/panelsHolder/Stars/scroller/Container/Betelgeuse/button\nframes 60");
+		Assert.Equal("Betelgeuse", ControlSSS3.A.view_starsNear.starLines.lineSel.star.Name);
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonSolarSystem\nframes 30");
+		Assert.Equal(0, StarsLines());
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 

@@ -140,6 +140,7 @@ public class StarPositionLines : ObjectViewUpdater {
 			foreach (StarPositionLine starLine in lines) {
 				starLine.ClearLine();
 			}
+			lineSel.ClearLine();
 		}
 		// topics
 		Control.A.stars.starsTopics.SetDegKeysBase();
