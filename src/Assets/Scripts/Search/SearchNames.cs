@@ -94,7 +94,7 @@ public class SearchNames : MonoBehaviour
                 string name = StarsList.Stars[upperKey].Name;
                 string switchName = StarsList.Stars[upperKey].NameBayerSimple;
                 if (string.IsNullOrEmpty(name) && string.IsNullOrEmpty(switchName)) continue;
-                names.Add(upperKey, new string[] { name.ToLower().Trim(), switchName.ToLower().Trim() });
+                names.Add(upperKey, new string[] { (name ?? "").ToLower().Trim(), (switchName ?? "").ToLower().Trim() });
             }
         }
     }
