@@ -151,7 +151,7 @@ public class DateControl : MonoBehaviour, ISerializationCallbackReceiver
 
         if (Mathf.Abs((float)((Date - DateLastUpdate).TotalSeconds)) >= 1.0f)
 		{
-			JDate = (date - EpochStart).TotalDays - Kepler.J2K_DAYS;
+			JDate = (Date - EpochStart).TotalDays - Kepler.J2K_DAYS;
 			DateLastUpdate = Date;
 			SendDateUpdates();
 		}
