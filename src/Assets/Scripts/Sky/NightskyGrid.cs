@@ -77,7 +77,7 @@ public class NightskyGrid : SphereGrid
             }   
         }
         materials = null;
-        mTypes.Clear();
+        mTypes = new List<int>();
     }
 
     static void GetLinesOfType(NightskyGrid.Type type, out List<LineMesh> lines, out List<int> mTypes)
