@@ -268,6 +268,7 @@ namespace DrariFen.Stars
 						SeriDataNode parentTop = hNode.node;
 						while( parentTop.parent != null && parentTop.parent.childs.IndexOf( parentTop ) == 0 )
 							parentTop = parentTop.parent;
+						tempStarIDs.Clear();
 						parentTop.GetAllStarIDs( ref tempStarIDs, this );
 						foreach( int tempStarID in tempStarIDs )
 						{
@@ -941,7 +942,7 @@ namespace DrariFen.Stars
 		public void OnAfterDeserialize()
 		{
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-			string[] starSerialized = starSystemsSerialized.Split( new string[] { SeriDataNode.DelimeterNode }, StringSplitOptions.None );
+			string[] starSerialized = starSystemsSerialized.Split( new string[] { SeriDataNode.DelimeterNode }, StringSplitOptions.RemoveEmptyEntries );
 			List<SeriDataNode> nodes = new List<SeriDataNode>();
 			for( int i = 0; i < starSerialized.Length; i++ )
 			{
