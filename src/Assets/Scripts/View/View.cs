@@ -119,7 +119,8 @@ namespace DrariFen
 
             private void UpdateFrustumPlanesFOV60()
             {
-                UpdateFrustumPlanes(ref frustumPlanesFOV60, ref frustumCornerVectors, centerPoint, tan60, tanh60);
+                Vector3[] frustumCornerVectorsFOV60 = new Vector3[4];
+                UpdateFrustumPlanes(ref frustumPlanesFOV60, ref frustumCornerVectorsFOV60, centerPoint, tan60, tanh60);
             }
 
             private static void UpdateFrustumPlanes
