@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(Slider))]
-public class ControlUI_Zoombar_Slider : MonoBehaviour {
+public class ControlUI_Zoombar_Slider : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IPointerDownHandler, IPointerUpHandler {
 	public UI_Stats_Value drag = new UI_Stats_Value();
 
 	bool _down;
