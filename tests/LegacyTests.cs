@@ -195,6 +195,12 @@ public class LegacyTests : SceneTest
 	{
 		ControlSSS3 sss3 = StartTrial();
 		SolarBody mars = Control.A.solarSystem.Mars;
+		// F opens the search too, its close button closes it
+		Run("key F\nframes 2");
+		Assert.True(Program.Find("UI/ScreenSearch").activeInHierarchy);
+		Run("click UI/ScreenSearch/buttonClose\nframes 2");
+		Assert.False(Program.Find("UI/ScreenSearch").activeInHierarchy);
+		Assert.DoesNotContain("Exception", log.ToString());
 		Assert.Empty(Search("m"));
 		// Mars, the planet, and the star Marsic (kappa Herculis), whose name begins with it, as near
 		List<ControlUI_SearchManualCell> found = Search("mars");

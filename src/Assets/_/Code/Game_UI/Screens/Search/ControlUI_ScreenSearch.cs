@@ -180,7 +180,8 @@ public class ControlUI_ScreenSearch : MonoBehaviour {
 	{
 		for(int i = listsOpened.Count - 1; i >= fromLevel; i--)
 			listsOpened[i].gameObject.SetActive(false);
-		listsOpened.RemoveRange(fromLevel, listsOpened.Count - fromLevel);
+		if(listsOpened.Count > fromLevel)
+			listsOpened.RemoveRange(fromLevel, listsOpened.Count - fromLevel);
 	} 
 	void OpenList(ControlUI_SearchList.Type type, SolarBody _viewPlanet, int level = 0)
 	{
