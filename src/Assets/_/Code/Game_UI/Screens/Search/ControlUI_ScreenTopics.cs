@@ -36,6 +36,8 @@ public class ControlUI_ScreenTopics : MonoBehaviour {
 	{
 		main = "";
 		sub = "";
+		mainLocalized = "";
+		subLocalized = "";
 		T_Main.text = "";
 		T_Sub.text = "";
 		LocalizationManager.OnLocalizeEvent -= UpdateText;
