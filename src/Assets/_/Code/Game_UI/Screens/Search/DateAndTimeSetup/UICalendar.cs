@@ -118,7 +118,7 @@ public class UICalendar : MonoBehaviour {
 		
 		int dateDay = date.Day;
 		
-		int day_of_week = (int) date.DayOfWeek;
+		int day_of_week = (int) date.AddDays(1 - dateDay).DayOfWeek;
 		if(day_of_week == 0)
 		  day_of_week = 7;
 		
