@@ -238,7 +238,14 @@ namespace DrariFen.Stars
 
                         if (pos2.z >= 0 && view.camera.CheckOnScreenIgnoreZ(pos2))
                         {
-                            visible = true;
+                            if (!visible)
+                            {
+                                visible = true;
+                                viewNear.size = pos2.z;
+                                viewNear.space = StarPositionSpace;
+                                viewFar.size = pos2.z;
+                                viewFar.space = StarPositionSpace;
+                            }
 
                             if (viewNear.size > pos2.z)
                                 viewNear.size = pos2.z;
