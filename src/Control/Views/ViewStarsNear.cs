@@ -325,14 +325,14 @@ public class ViewStarsNear : ViewConstruct
 			{
 				if (Control.A.sel.selBody.v != null)
 				{
-					if (Control.A.solarSystem.Sun)
+					if (Control.A.sel.selBody.v == Control.A.solarSystem.Sun)
 					{
 						Control.A.stars.selection.starSel.v = StarsList.Stars[0];
 					}
 				}
 				if (Control.A.sel.overBody.v != null)
 				{
-					if (Control.A.solarSystem.Sun)
+					if (Control.A.sel.overBody.v == Control.A.solarSystem.Sun)
 					{
 						Control.A.stars.selection.starOver.v = StarsList.Stars[0];
 					}
