@@ -47,13 +47,13 @@ namespace DrariFen.UI
 
 						if (_maskRatio > aspectRatio)
 						{
-							_sizeWidth = _rect.height / aspectRatio;
+							_sizeWidth = _rect.height * aspectRatio;
 							_sizeHeight = _rect.height;
 						}
 						else
 						{
 							_sizeWidth = _rect.width;
-							_sizeHeight = _rect.width * aspectRatio;
+							_sizeHeight = _rect.width / aspectRatio;
 						}
 					}
 					break;
@@ -64,11 +64,11 @@ namespace DrariFen.UI
 						if (_maskRatio > aspectRatio)
 						{
 							_sizeWidth = _rect.width;
-							_sizeHeight = _rect.width * aspectRatio;
+							_sizeHeight = _rect.width / aspectRatio;
 						}
 						else
 						{
-							_sizeWidth = _rect.height / aspectRatio;
+							_sizeWidth = _rect.height * aspectRatio;
 							_sizeHeight = _rect.height;
 						}
 					}
