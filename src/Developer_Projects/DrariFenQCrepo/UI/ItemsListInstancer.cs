@@ -40,7 +40,9 @@ namespace DrariFen.UI
 
 			switch (poolType) {
 				case PoolType.Static:
+					while (itemsPoolStatic.Count > 0 && itemsPoolStatic.Peek() == null) itemsPoolStatic.Pop();
 					item = itemsPoolStatic.Count > 0 ? itemsPoolStatic.Pop() : InstantiateOrCreate();
+					item.transform.SetParent(itemsParent, false);
 					break;
 				case PoolType.Local:
 					item = itemsPoolLocal.Count > 0 ? itemsPoolLocal.Pop() : InstantiateOrCreate();
