@@ -132,7 +132,7 @@ namespace DrariFen.ViewAddons.SelectionBox {
 					} else if (i == cornerKey) {
 						hex [i] = hex1;
 					} else if (i > cornerKey) {
-						hex [i] = Vector3.Lerp (hex1, hex2, (i - cornerKey) * 1f / (vc - cornerKey));
+						hex [i] = Vector3.Lerp (hex1, hex2, (i - cornerKey) * 1f / (vc - 1 - cornerKey));
 					}
 					hex [i].x += hexOffset.x;
 					hex [i].y += hexOffset.y;
