@@ -129,6 +129,25 @@ namespace DrariFen
                 }
             }
             sides                    = null;
+
+            if (meshType == MeshType.CustomHeight && mesh6LODs != null && CubeSphereSource.A != null && mesh6LODs != CubeSphereSource.A.CubeSideMeshLODs)
+            {
+                for (int ll = 0; ll < mesh6LODs.Length; ll++)
+                {
+                    if (mesh6LODs[ll] == null || mesh6LODs[ll].sides == null)
+                    {
+                        continue;
+                    }
+                    for (int cc = 0; cc < mesh6LODs[ll].sides.Length; cc++)
+                    {
+                        if (mesh6LODs[ll].sides[cc] != null)
+                        {
+                            DestroyImmediate(mesh6LODs[ll].sides[cc]);
+                        }
+                    }
+                }
+                mesh6LODs = null;
+            }
         }
         //-------------------------------------------------------------------------------
         public void SetLOD(int __lod)
