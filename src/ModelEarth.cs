@@ -25,7 +25,7 @@ namespace DrariFen
                 materials[cc].SetFloat("_Shininess", 0.4f);
                 materials[cc].SetFloat("_Divide",    0.0f);
                 materials[cc].SetFloat("_Sharpness", 3.0f);
-                materials[cc].SetFloat("_SpecMap",   normalStrength);
+                materials[cc].SetFloat("_BumpScale", normalStrength);
 
             }
         }

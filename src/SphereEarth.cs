@@ -51,7 +51,7 @@ public class SphereEarth : SphereBody
 				materials[i].SetFloat("_Shininess", 0.4f);
 				materials[i].SetFloat("_Divide", 0f);
 				materials[i].SetFloat("_Sharpness", 3);
-				materials[i].SetFloat("_SpecMap", NormalStrength);
+				materials[i].SetFloat("_BumpScale", NormalStrength);
 				Sides[i].GetComponent<Renderer>().sharedMaterial = materials[i];
 			}
 		}
