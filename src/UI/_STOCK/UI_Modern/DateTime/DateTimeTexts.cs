@@ -46,7 +46,7 @@ public class DateTimeTexts : MonoBehaviour
 		System.DateTime now = Control.A.date.DateLocal;
 		int y = now.Year;
 		int d = now.Day;
-		int h = (hourType12 && now.Hour >= 12) ? (now.Hour - 12) : now.Hour;
+		int h = hourType12 ? (now.Hour % 12 == 0 ? 12 : now.Hour % 12) : now.Hour;
 		int min = now.Minute;
 		float GMT = (float)(now - Control.A.date.Date.ToUniversalTime()).TotalHours;
 

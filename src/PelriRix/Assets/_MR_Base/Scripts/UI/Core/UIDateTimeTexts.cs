@@ -75,7 +75,7 @@ namespace DrariFen.UI{
 				ApplyText((dayLZ?_date.Day.ToString("D2"):_date.Day.ToString()), T_Day);
 			}
 			if(T_Hour.Count>0){
-				int h=hourType12&&_date.Hour>=12?_date.Hour-12:_date.Hour;
+				int h=hourType12?(_date.Hour%12==0?12:_date.Hour%12):_date.Hour;
 				ApplyText((hourLZ?h.ToString("D2"):h.ToString()), T_Hour);
 			}
 			if(T_Minute.Count>0){
