@@ -64,8 +64,8 @@ public class CircHexPoints : MonoBehaviour
             float scale = 1.0f/h - 1;
             for (int x = 0; x < halfVertCount; x++)
             {
-                hexTR[x].x += scale;
-                hexTR[x].y += scale;
+                hexTR[x].x *= scale + 1;
+                hexTR[x].y *= scale + 1;
             }
 
             u = 0;
