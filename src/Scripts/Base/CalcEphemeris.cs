@@ -112,7 +112,7 @@ namespace DrariFen
 
 		public override bool IsJDAllowed(double jd)
 		{
-			return jd >= this.launchDateJD && (this.enableFutureJD || jd <= this.jds[this.jds.Length - 1]);
+			return (double.IsNaN(this.launchDateJD) || jd >= this.launchDateJD) && (this.enableFutureJD || jd <= this.jds[this.jds.Length - 1]);
 		}
 
 		protected override void ValidateCalc()
