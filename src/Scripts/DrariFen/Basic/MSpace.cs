@@ -137,6 +137,7 @@ namespace DrariFen
 
             _sphere.x = degX;
             _sphere.y = degY;
+            _sphere.z = _size;
 
             vectorPending = true;
             spherePending = false;
@@ -166,7 +167,7 @@ namespace DrariFen
 
         public Quaternion GetSphereViewForwardRotation()
         {
-            return GetSphereViewForwardRotation(sphere);
+            return GetSphereViewForwardRotation(new Vector3(sphere.x, sphere.y, 0));
         }
 
         public static Quaternion GetSphereViewForwardRotation(Vector3 sphere)

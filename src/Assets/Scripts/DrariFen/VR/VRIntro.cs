@@ -346,6 +346,7 @@ namespace DrariFen.VR
 							sphere.x += deltaValue.x;
 							sphere.y += deltaValue.y;
 							sphere.y = Mathf.Clamp(sphere.y, -89.9f, 89.9f);
+							sphere.z = 0f;
 							viewTarget.rotation = MSpace.GetSphereViewForwardRotation(sphere);
 							break;
 					}				

@@ -297,6 +297,7 @@ public partial class SSS3Intro : MonoBehaviour {
 					s.x += deltaValue.x;
 					s.y += deltaValue.y;
 					s.y = Mathf.Clamp(s.y,-89.9f, 89.9f);
+					s.z = 0f;
 					viewTarget.rotation = MSpace.GetSphereViewForwardRotation(s);
 					break;
 				}
