@@ -326,12 +326,13 @@ namespace DrariFen.SSS3
 			
 			Body planet = target.GetNearestSphereBodyUpwards();
 			
-			if( planet.type == Body.BodyType.Moon && planet.parentTarget != null && ! planet.parentTarget.IsEmpty() ){ //move to target moon's mothering planet
+			if( planet != null && planet.type == Body.BodyType.Moon && planet.parentTarget != null && ! planet.parentTarget.IsEmpty() ){ //move to target moon's mothering planet
 				planet = planet.parentTarget.GetElementOrCreatedGroupKeyElement().body;
 			}
 			
 			if( planet == null || ! view.elementsAll.moonsDict.ContainsKey( planet ) || view.elementsAll.moonsDict[ planet ].Count == 0 ){
 				Debug.LogError( "setting view preset PlanetSystem with target which has no moons" );
+				if( planet == null ) return;
 			}
 			
 			if( ! planet.FindLowestOrbitPointOfChildMoons( ref lowestOrbitPointOfChildMoons, view.engine.date.jd ) ){
