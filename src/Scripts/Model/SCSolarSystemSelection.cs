@@ -260,7 +260,7 @@ public class SCSolarSystemSelection : MonoBehaviour
 
                 bodyDragStatus = 2;
                 float orbitalPeriod = (bodyDrag.v.Calc.orbitalPeriod > 0 ? bodyDrag.v.Calc.orbitalPeriod : 8f) * 365.25f;
-                float jd = (float)bodyDrag.v.Calc.jd;
+                double jd = bodyDrag.v.Calc.jd;
                 float orbitalPeriodCap = (float)(orbitalPeriod * Time.deltaTime * 2);
                 float precision = orbitalPeriodCap * 0.001f;
                 Vector2 mousePos = pointerPosition + pointerDownPositionOffsetFromBody;
