@@ -438,6 +438,7 @@ public class CameraOrbitMotion : MonoBehaviour
 
 		if(zoom)
 		{
+            transform.localPosition = Vector3.zero;
             transform.position = transform.position + transform.forward*-1f*Mathf.Lerp(ZoomRangeMin, ZoomRangeMax, Zoom) + Center;
         }
 
