@@ -113,7 +113,7 @@ public class AudioVisualizationLines : MonoBehaviour {
         for (int i = 0; i < columns.Count; i++) {
             int keyFinish = Mathf.RoundToInt(Mathf.Pow((float)i / (columns.Count-1), samplesRangePow) * (samples.Length - 1));
             if (keyFinish < keyFinishPrev)
-                keyFinish = keyFinishPrev;
+                keyFinish = Mathf.Min(keyFinishPrev, samples.Length - 1);
             columnSampleKeyFinish.Add(keyFinish);
             keyFinishPrev = keyFinish + 1;
         }
