@@ -98,6 +98,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.StarSelectList
             if(starNode.starData == null)
             {
                 Debug.LogError("missing starData for node[" + starNode.name + "] type["+ starNode.nodeType + "]");
+                return null;
             }
             float temperatureK = starNode.starData.temperatureK;
             SpectralClass spectralClass = starNode.GetSpecClass();
