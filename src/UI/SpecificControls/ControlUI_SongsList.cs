@@ -19,6 +19,7 @@ public class ControlUI_SongsList : MonoBehaviour {
 		}
 
 		item.SetSong(song);
+		item.transform.SetAsLastSibling();
 		item.gameObject.SetActive(true);
 		items.Add(item);
 		return item;
