@@ -462,9 +462,9 @@ public class UIEncyclopediaBodyParameters {
         }
 
         private static string GetLocalizedValue_Mass(float kg_10_24) {
-            for (int i = 12; i > 0; i--) { if (kg_10_24 * 0.1f < 1f / Mathf.Pow(10, i)) { return GetLocalizedValue_Number(kg_10_24 * Mathf.Pow(10, i)) + " x <sup><b>" + (24-i) + "</b></sup> " + LocalizationManager.GetTranslation("basics/weight/kg_abbr"); } }
-            for (int i = 12; i > 0; i--) { if (kg_10_24 > Mathf.Pow(10, i)) { return GetLocalizedValue_Number(kg_10_24 / Mathf.Pow(10, i)) + " x <sup><b>" + (24+i) + "</b></sup> " + LocalizationManager.GetTranslation("basics/weight/kg_abbr"); } }
-            return GetLocalizedValue_Number(kg_10_24) + " x <sup><b>"+24+"</b></sup> " + LocalizationManager.GetTranslation("basics/weight/kg_abbr");
+            for (int i = 12; i > 0; i--) { if (kg_10_24 * 0.1f < 1f / Mathf.Pow(10, i)) { return GetLocalizedValue_Number(kg_10_24 * Mathf.Pow(10, i)) + " x 10<sup><b>" + (24-i) + "</b></sup> " + LocalizationManager.GetTranslation("basics/weight/kg_abbr"); } }
+            for (int i = 12; i > 0; i--) { if (kg_10_24 > Mathf.Pow(10, i)) { return GetLocalizedValue_Number(kg_10_24 / Mathf.Pow(10, i)) + " x 10<sup><b>" + (24+i) + "</b></sup> " + LocalizationManager.GetTranslation("basics/weight/kg_abbr"); } }
+            return GetLocalizedValue_Number(kg_10_24) + " x 10<sup><b>"+24+"</b></sup> " + LocalizationManager.GetTranslation("basics/weight/kg_abbr");
         }
 
         private static string GetLocalizedValue_Number(float v, bool abs = true, bool forcesig = false) {
