@@ -114,7 +114,7 @@ namespace DrariFen.SSS3.UI.Screens.Components.Ads.SpaceShop
             }
 
             //check if the previous line is at the end position, now was "1.00000.." changed to "1"
-            if (!enhancedScroller.Loop && (jumpingIndex + cellCount - 1) >= (data.Count - 1))
+            if (!enhancedScroller.Loop && (jumpingIndex + cellCount - 1) > (data.Count - 1))
                 jumpingIndex = 0;
 
             dragging = false;
