@@ -117,7 +117,7 @@ public class BodyTopicsVisibility: ViewAddon
 		for (; target != null && !target.IsEmpty(); target = target.GetParent()) 
 		{
 			var e = target.GetElementOrCreatedGroupKeyElement();
-			Body b = e.body != null ? e.body : null;
+			Body b = e != null ? e.body : null;
 			if (b != null) return b;
 		}
 		return null;

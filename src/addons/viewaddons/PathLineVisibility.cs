@@ -153,7 +153,7 @@ public class PathLineVisibility: ViewAddon
 		for (; target != null && !target.IsEmpty(); target = target.GetParent()) 
 		{
 			Element e = target.GetElementOrCreatedGroupKeyElement();
-			Body b = e.body != null ? e.body : null;
+			Body b = e != null ? e.body : null;
 			if (b != null && b.pathLine != null && b.pathLine.view != null
 				&& b.viewPosition.size < (b.pathLine.radius.GetSize(b.viewPosition.space) * 0.025f))
 			{
@@ -168,7 +168,7 @@ public class PathLineVisibility: ViewAddon
 		for (; target != null && !target.IsEmpty(); target = target.GetParent()) 
 		{
 			Element e = target.GetElementOrCreatedGroupKeyElement();
-			Body b = e.body != null ? e.body : null;
+			Body b = e != null ? e.body : null;
 			if (b != null && (b.type == Body.BodyType.Planet || 
 				b.type == Body.BodyType.Moon || 
 				b.type == Body.BodyType.Dwarf || 
@@ -185,7 +185,7 @@ public class PathLineVisibility: ViewAddon
 		for (; target != null && !target.IsEmpty(); target = target.GetParent()) 
 		{
 			Element e = target.GetElementOrCreatedGroupKeyElement();
-			Body body = e.body != null ? e.body : null;
+			Body body = e != null ? e.body : null;
 			if (body != null)
 			{
 				MDist childSMA = body.radius;
