@@ -526,6 +526,7 @@ public class ViewNightsky : ViewConstruct
 
 		Camera cam = Control.A.camera.GetObjectCamera(Target);
 		orbitMotionFinder.ground   = (cam == Control.A.camera.Camera_PlanetSystem) ? (observerTopoRotationAndOffset.transform) : (observerTopoRotation.transform);
+		orbitMotionFinder.groundPosition = null;
 		orbitMotionFinder.fov      = cam.fieldOfView;
 
 		orbitMotionFinder.SetTarget(Target.transform);
