@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using TMPro;
 
-public class OptionsUI_SliderUISize : MonoBehaviour
+public class OptionsUI_SliderUISize : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 {
     public UI_Stats_Element buttonAuto;
     public Slider slider;
