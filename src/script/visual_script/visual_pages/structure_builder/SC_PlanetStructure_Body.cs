@@ -211,6 +211,14 @@ public class SC_PlanetStructure_Body : ObjectViewUpdater
             k++;
         }
 
+        if (!open)
+        {
+            if (openTweens.Count > 0)
+                openTweens[openTweens.Count - 1].OnComplete(() => SetBodySphereBOpenPercent(0));
+            else
+                SetBodySphereBOpenPercent(0);
+        }
+
 
     }
 
