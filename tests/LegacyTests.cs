@@ -135,13 +135,21 @@ public class LegacyTests : SceneTest
 		Vector3 pole = StarInfo.CalcPos3D(0f, 90f);
 		Assert.True(Vector3.Angle(north.transform.position - observer.position, pole - Vector3.Dot(pole, observer.up) * observer.up) < 1f);
 
-		// Orion searched and picked: selected, its name shown where the camera turned
+		// Orion searched and picked (the date set directly to 2000-01-01 04:30 UTC: 10° above the default place's horizon): selected, its name shown where the camera turned
+		Control.A.date.Pause();
+		Control.A.date.SetDate(new DateTime(2000, 1, 1, 4, 30, 0, DateTimeKind.Utc));
 		Program.Click(Search("orion").Find(cell => cell.result.type == SearchNames.Result.Type.Constellation).button.gameObject);
 		PlayerLoop.Frames(120);
 		Assert.Equal("Orion", Control.A.stars.selection.constSel.v.nameLatin);
 		GameObject orion = Program.Find("Control/Stars/ConstellationTopics/Topic_Orion");
 		Assert.True(orion.activeInHierarchy);
 		Assert.True(Vector2.Distance(new Vector2(Screen.width / 2f, Screen.height / 2f), Program.ScreenPoint(orion)) < 50f);
+		// the view dragged round until Orion is behind the camera: the search pointer points to its side
+		Run("drag 340 360 940 360\nframes 60");
+		Vector3 behind = Control.A.camera.Camera_Stars.transform.InverseTransformPoint(Control.A.stars.selection.constSel.v.LineStarsCenterN);
+		Transform pointer = Program.Find("UI/searchPointer/PointerGraphics").transform;
+		Assert.True(behind.z < 0 && pointer.gameObject.activeInHierarchy);
+		Assert.True(Vector3.Angle(new Vector3(pointer.localPosition.x, pointer.localPosition.y), new Vector3(behind.x, behind.y)) < 45f);
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
@@ -157,6 +165,12 @@ public class LegacyTests : SceneTest
 		int lines = StarsLines();
 		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ContentStarsNear/show_majorstars_lines/button\nclick UI/ScreenOptions/ButtonClose\nframes 10");
 		Assert.True(lines - StarsLines() >= 5);
+		// shown again: Betelgeuse, picked from the search's stars and not in the list, gets a line of its own, gone with the view
+		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ContentStarsNear/show_majorstars_lines/button\nclick UI/ScreenOptions/ButtonClose\nframes 10");
+		Run("click UI/CoreLeftPanel/ButtonFind\nframes 20\nclick UI/ScreenSearch/panelsHolder/BaseStarsNear/scroller/Container/stars/button\nframes 20\nclick UI/ScreenSearch/panelsHolder/Stars/scroller/Container/Betelgeuse/button\nframes 60");
+		Assert.Equal("Betelgeuse", ControlSSS3.A.view_starsNear.starLines.lineSel.star.Name);
+		Run("click UI/CoreLeftPanel/ButtonView\nclick UI/ScreenViewSelect/contentBase/buttonSolarSystem\nframes 30");
+		Assert.Equal(0, StarsLines());
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
@@ -181,6 +195,12 @@ public class LegacyTests : SceneTest
 	{
 		ControlSSS3 sss3 = StartTrial();
 		SolarBody mars = Control.A.solarSystem.Mars;
+		// F opens the search too, its close button closes it
+		Run("key F\nframes 2");
+		Assert.True(Program.Find("UI/ScreenSearch").activeInHierarchy);
+		Run("click UI/ScreenSearch/buttonClose\nframes 2");
+		Assert.False(Program.Find("UI/ScreenSearch").activeInHierarchy);
+		Assert.DoesNotContain("Exception", log.ToString());
 		Assert.Empty(Search("m"));
 		// Mars, the planet, and the star Marsic (kappa Herculis), whose name begins with it, as near
 		List<ControlUI_SearchManualCell> found = Search("mars");
@@ -336,6 +356,9 @@ public class LegacyTests : SceneTest
 		Program.Click(found[0].button.gameObject);
 		PlayerLoop.Frames(120);
 		Assert.Same(sirius, Control.A.sel.selStar.v);
+		// its name shown turned to the observer
+		Transform name = Control.A.stars.starsTopics.GetTopic(sirius.key).transform;
+		Assert.True(Vector3.Angle(name.forward, name.position - name.parent.position) < 1f);
 		Assert.True(Program.Find("Control/SelectionBox/CircSel").activeInHierarchy);
 		Assert.Equal(sirius.Pos3D, Program.Find("Control/SelectionBox/CircSel").transform.position);
 		// the observer's camera looks at it
