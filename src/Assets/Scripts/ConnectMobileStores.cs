@@ -1,4 +1,4 @@
-using com.valmeto.lib.core;
+using com.kleberswf.lib.core;
 using DrariFen;
 using System;
 using UnityEngine;

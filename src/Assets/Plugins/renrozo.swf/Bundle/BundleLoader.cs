@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using DrariFen;
-using com.valmeto.lib.core;
+using com.kleberswf.lib.core;
 
 [Prefab("BundleLoader", true)]
 public class BundleLoader : Singleton<BundleLoader>
