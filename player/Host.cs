@@ -10,7 +10,7 @@ namespace Player
 	{
 		// the TLE list that CalcTLEUpdater's prefab downloads (the address its comment names), served by LocalServer
 		public const string TLEUrl = "http://www.celestrak.com/NORAD/elements/active.txt";
-		// the builder's choice: the first commit names no place for the audio and font bundles
+		// the builder's choice: no code names a place for the audio and font bundles
 		const string PathMusic = "Audio/Music", PathSFX = "Audio/SFX", PathFonts = "Fonts";
 
 		public static void Start()

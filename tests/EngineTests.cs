@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// The engine's jobs (issue 3), each through the proxy start that the player uses (ProxyScene.Start, SolarSystemScene.Build).
+// The engine's jobs, each through the proxy start that the player uses (ProxyScene.Start, SolarSystemScene.Build).
 public class EngineTests : SceneTest
 {
 	static readonly DateTime Day2020 = new DateTime(2020, 3, 1, 0, 0, 0, DateTimeKind.Utc);

@@ -7,7 +7,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// The sky and the view addons (issue 9) in the SSS3 edition past its intro and the login's trial, and in VR, from the
+// The sky and the view addons in the SSS3 edition past its intro and the login's trial, and in VR, from the
 // start with the player's commands; no exception may be logged on the way.
 public class SkyTests : SceneTest
 {

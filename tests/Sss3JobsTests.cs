@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using SphereGridLines = DrariFen.ViewAddons.SphereGrid.SphereGridLines;
 
-// The SSS3 edition's jobs (issue 8), each from the start (Sss3Scene.Start: the preloader, then the engine's scene) with
+// The SSS3 edition's jobs, each from the start (Sss3Scene.Start: the preloader, then the engine's scene) with
 // the player's commands, past the intro and the login's trial; no exception may be logged on the way.
 public class Sss3JobsTests : SceneTest
 {

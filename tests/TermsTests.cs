@@ -2,7 +2,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// The language source's jobs (issue 7), from the SSS3 start past the intro and the login's trial: the terms in each
+// The language source's jobs, from the SSS3 start past the intro and the login's trial: the terms in each
 // language of the source, and what the code builds from them.
 public class TermsTests : SceneTest
 {

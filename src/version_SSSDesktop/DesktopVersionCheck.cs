@@ -9,7 +9,7 @@ using UnityEngine.Networking;
 [Prefab("DesktopVersionCheck", true)]
 public class DesktopVersionCheck : Singleton<DesktopVersionCheck>
 {
-	// the homepage as SSS3Engine links it; the path is invented (the first commit names none)
+	// the homepage as SSS3Engine links it; the path is invented (no code names one)
 	public const string URL = "https://www.skyviewer.example/desktop/version.json";
 
 	public enum Status { None, Checking, FinishedVersionPending, FinishedVersionUpToDate }

@@ -12,7 +12,7 @@ namespace DrariFen.ImageLoaders
     [Prefab("MessierImageLoader", true)]
     public class Messier : Singleton<Messier>
     {
-        // an invented grid: the first commit does not say how the gallery textures are laid out
+        // an invented grid: nothing says how the gallery textures are laid out
         public const int Columns = 8;
         public const int Rows = 8;
         public const int PicturesPerTexture = Columns * Rows;
