@@ -403,7 +403,7 @@ namespace Player
 			global::CalcParabolic from = Legacy<CalcISON>();
 			DrariFen.CalcParabolic cp = (DrariFen.CalcParabolic)ison.calc;
 			cp.e = from.e; cp.q = from.q; cp.i = from.i; cp.N = from.N; cp.w = from.w;
-			cp.tp = (float)from.tp; cp.jd_min = (float)from.jd_min; cp.jd_max = (float)from.jd_max;
+			cp.tp = from.tp; cp.jd_min = from.jd_min; cp.jd_max = from.jd_max;
 			cp.jdPlus = from.jdPlus;
 			CopyBase(from, cp);
 			cp.UpdateKEQ();

@@ -24,23 +24,23 @@ public class ControlUI_ViewSelectBase : MonoBehaviour {
 
     private void UpdateStats()
     {
-        var ssstats1 = buttonSolarSystem.stats;
-        var ssstats2 = buttonPlanetSystem.stats;
-        var ssstats3 = buttonPlanetExplore.stats;
-        var ssstats4 = buttonNightsky.stats;
-        var ssstats5 = buttonNearStars.stats;
+        var solarSystemStats = buttonSolarSystem.stats;
+        var planetSystemStats = buttonPlanetSystem.stats;
+        var planetExploreStats = buttonPlanetExplore.stats;
+        var nightskyStats = buttonNightsky.stats;
+        var nearStarsStats = buttonNearStars.stats;
 
-        ssstats1.over.v = false;
-        ssstats2.over.v = false;
-        ssstats3.over.v = false;
-        ssstats4.over.v = false;
-        ssstats5.over.v = false;
+        solarSystemStats.over.v = false;
+        planetSystemStats.over.v = false;
+        planetExploreStats.over.v = false;
+        nightskyStats.over.v = false;
+        nearStarsStats.over.v = false;
 
-        ssstats1.down.v = false;
-        ssstats2.down.v = false;
-        ssstats3.down.v = false;
-        ssstats4.down.v = false;
-        ssstats5.down.v = false;
+        solarSystemStats.down.v = false;
+        planetSystemStats.down.v = false;
+        planetExploreStats.down.v = false;
+        nightskyStats.down.v = false;
+        nearStarsStats.down.v = false;
 
         ViewConstruct vc = ControlSSS3.A.ui.viewAct;
 
@@ -54,10 +54,10 @@ public class ControlUI_ViewSelectBase : MonoBehaviour {
         }
         bool isPlanetDetail = s == ControlUI.UIScreen.PlanetMenu || s == ControlUI.UIScreen.PlanetMenuEncyclopedia || s == ControlUI.UIScreen.PlanetMenuStructure;
 
-        ssstats1.sel.v = vc == ControlSSS3.A.view_heliocentric;
-        ssstats2.sel.v = vc == ControlSSS3.A.view_planetSystem && !isPlanetDetail;
-        ssstats3.sel.v = (vc == ControlSSS3.A.view_planetSystem || vc == ControlSSS3.A.view_planetStructure) && isPlanetDetail;
-        ssstats4.sel.v = vc == ControlSSS3.A.view_nightsky;
-        ssstats5.sel.v = vc == ControlSSS3.A.view_starsNear;
+        solarSystemStats.sel.v = vc == ControlSSS3.A.view_heliocentric;
+        planetSystemStats.sel.v = vc == ControlSSS3.A.view_planetSystem && !isPlanetDetail;
+        planetExploreStats.sel.v = (vc == ControlSSS3.A.view_planetSystem || vc == ControlSSS3.A.view_planetStructure) && isPlanetDetail;
+        nightskyStats.sel.v = vc == ControlSSS3.A.view_nightsky;
+        nearStarsStats.sel.v = vc == ControlSSS3.A.view_starsNear;
     }
 }
