@@ -31,7 +31,7 @@ public class EngineTests : SceneTest
 	{
 		SolarSystemScene scene = Start();
 		Element earth = SolarSystemScene.Find(scene, "earth");
-		scene.date.Play(86400f); // a day a second
+		scene.date.Play(Kepler.DAY_S); // a day a second
 		scene.date.SetDate(Day2020);
 		PlayerLoop.Frames(1);
 		MSpace expected = new MSpace();
@@ -47,7 +47,7 @@ public class EngineTests : SceneTest
 	{
 		SolarSystemScene scene = Start();
 		Element earth = SolarSystemScene.Find(scene, "earth");
-		scene.date.Play(86400f);
+		scene.date.Play(Kepler.DAY_S);
 		PlayerLoop.Frames(2);
 		scene.date.Pause();
 		Vector3 paused = earth.position.vector;

@@ -477,7 +477,7 @@ public class LegacyTests : SceneTest
 		Assert.Same(Program.Find("UI/ScreenTimePlay").transform, slider.transform.parent);
 		Run("click 659.25 360");
 		Assert.Equal(DateControl.PlayType.Play, date.playType);
-		Assert.Equal(86400f * 0.25f, date.playSpeed, 1);
+		Assert.Equal(Kepler.DAY_S * 0.25f, date.playSpeed, 1);
 	}
 
 	[Fact]
