@@ -276,7 +276,7 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "timePlay/buttonSameDateTime");
 		Click(Screens + "timePlay/buttonPlay", 60);
 		Assert.Equal(paused.TimeOfDay, engine.date.date.TimeOfDay);
-		Assert.InRange((engine.date.date - paused).TotalDays, 1, engine.date.playSpeed * 2 / 86400);
+		Assert.InRange((engine.date.date - paused).TotalDays, 1, engine.date.playSpeed * 2 / Kepler.DAY_S);
 		Click(Screens + "timePlay/buttonActual");
 		Assert.Equal(Date.PlayType.Actual, engine.date.playType);
 		Assert.True(System.Math.Abs((engine.date.date - System.DateTime.UtcNow).TotalMinutes) < 1);
