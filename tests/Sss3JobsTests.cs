@@ -81,7 +81,14 @@ public class Sss3JobsTests : SceneTest
 		Click(Screens + "options/buttonSystemSettings");
 		Click(Screens + "options/contentSystemSettings/buttonQualityFast", 80);
 		Assert.NotNull(Program.Find("PreloaderCanvas"));
-		PlayerLoop.Frames(150);
+		// the restored solar system view takes its preset from its first frame: no frame in the night sky's mode
+		bool nightskyMode = false;
+		for (int i = 0; i < 150; i++)
+		{
+			PlayerLoop.Frame();
+			nightskyMode |= Sss3Scene.Current != null && Sss3Scene.Current.engine.view.addons.schematizer.nightskyModeID != null;
+		}
+		Assert.False(nightskyMode);
 		engine = (SSS3Engine)Sss3Scene.Current.engine;
 		Assert.Same(engine, Engine.Instance);
 		Assert.Equal(0, engine.GetCurrentQuality());

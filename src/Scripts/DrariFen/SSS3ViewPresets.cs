@@ -52,7 +52,7 @@ namespace DrariFen.SSS3
 		public bool majorChange = true;
 		private Element.Target _currentTarget = new Element.Target();
 		public Type current { get {
-			if( _currentTarget.EqualsCountingWithCreatedGroupChild( view.target.focus ) ){
+			if( ! _currentTarget.EqualsCountingWithCreatedGroupChild( view.target.focus ) ){
 				UpdateCurrentPreset();
 			}
 			return _current;
