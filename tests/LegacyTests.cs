@@ -161,6 +161,10 @@ public class LegacyTests : SceneTest
 		// the names of its list's stars, the Sun's first
 		string names = Program.Print(Program.Find("Control/Stars/StarsTopics"));
 		Assert.Contains("texts=[Sun | Betelgeuse", names);
+		// the list's brightest picks and the stars' sizes go by the stars' brightness: never less for a brighter star
+		StarInfo[] byMagnitude = (StarInfo[])StarsList.Stars.Clone();
+		Array.Sort(byMagnitude, (star0, star1) => star0.AMag.CompareTo(star1.AMag));
+		for (int i = 1; i < byMagnitude.Length; i++) Assert.True(byMagnitude[i - 1].AMagP >= byMagnitude[i].AMagP, byMagnitude[i - 1].Name);
 		// their distance lines (Vectrosity's, at the scene's root on the stars' layer), gone with their option
 		int lines = StarsLines();
 		Run("click UI/CoreLeftPanel/ButtonOptions\nclick UI/ScreenOptions/ContentStarsNear/show_majorstars_lines/button\nclick UI/ScreenOptions/ButtonClose\nframes 10");

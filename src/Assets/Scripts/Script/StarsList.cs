@@ -271,12 +271,12 @@ public class StarInfo {
 		float VMagP = 1;
 		int i;
 		for (i = -1; i < VMag; i++) {
-			VMagP *= 2.51f;
 			if (i + 1 > VMag) {
 				float d = VMag - (i);
 				VMagP *= 1f * (1 - d) + 2.51f * (d);
 				break;
 			}
+			VMagP *= 2.51f;
 		}
 
 		float VMagP0 = 1 / VMagP;
