@@ -435,47 +435,47 @@ namespace DrariFen.Stars
 
                     if (useCount == maxQuadCount) break;
                 }
-
-
-
-                if (manuallyEnableFindingOfStarIDs.Count > 0)
-                {
-                    foreach (int key in manuallyEnableFindingOfStarIDs)
-                    {
-                        Vector3 position = starsGroup.transformMatrixSpace16.MultiplyPoint3x4(data.starPositions[key]);
-                        Vector3 p1 = uCamera.WorldToScreenPoint(position);
-                        float xDiff = p1.x - mousePositionX;
-                        float yDiff = p1.y - mousePositionY;
-                        float dist = xDiff * xDiff + yDiff * yDiff;
-
-                        if (pointerStarIDClosestDist > dist)
-                        {
-                            pointerStarIDClosestDist = dist;
-                            pointerStarID = key;
-                        }
-                    }
-                }
-
-                // Finish setting the mouse pointer star up
-                if (pointerStarID != -1)
-                {
-                    float hitScreenPercent = Mathf.Sqrt(pointerStarIDClosestDist) / Screen.height;
-
-                    float pwHit = view.hitScreenPercent; // for pointer distance checks
-
-                    if (hitScreenPercent <= pwHit)
-                    {
-                        pointerStarHitPercent = 1.0f - hitScreenPercent / pwHit;
-                        view.pointerEvents.ProcessElementHit(starsGroup, pointerStarID, pointerStarHitPercent);
-                    }
-                    else
-                    {
-                        pointerStarID = -1;
-                        pointerStarHitPercent = 0.0f;
-                    }
-                }
-
             } // sectors loop
+
+
+
+            if (manuallyEnableFindingOfStarIDs.Count > 0)
+            {
+                foreach (int key in manuallyEnableFindingOfStarIDs)
+                {
+                    Vector3 position = starsGroup.transformMatrixSpace16.MultiplyPoint3x4(data.starPositions[key]);
+                    Vector3 p1 = uCamera.WorldToScreenPoint(position);
+                    float xDiff = p1.x - mousePositionX;
+                    float yDiff = p1.y - mousePositionY;
+                    float dist = xDiff * xDiff + yDiff * yDiff;
+
+                    if (pointerStarIDClosestDist > dist)
+                    {
+                        pointerStarIDClosestDist = dist;
+                        pointerStarID = key;
+                    }
+                }
+            }
+
+            // Finish setting the mouse pointer star up
+            if (pointerStarID != -1)
+            {
+                float hitScreenPercent = Mathf.Sqrt(pointerStarIDClosestDist) / Screen.height;
+
+                float pwHit = view.hitScreenPercent; // for pointer distance checks
+
+                if (hitScreenPercent <= pwHit)
+                {
+                    pointerStarHitPercent = 1.0f - hitScreenPercent / pwHit;
+                    view.pointerEvents.ProcessElementHit(starsGroup, pointerStarID, pointerStarHitPercent);
+                }
+                else
+                {
+                    pointerStarID = -1;
+                    pointerStarHitPercent = 0.0f;
+                }
+            }
+
 
 
 
